@@ -1,0 +1,9 @@
+namespace FullSerializer
+{
+	public enum fsMemberSerialization
+	{
+		OptIn,
+		OptOut,
+		Default
+	}
+}

@@ -1,0 +1,7 @@
+namespace GameSparks.Platforms
+{
+	public interface IControlledTimer : IGameSparksTimer
+	{
+		void Update (long ticks);
+	}
+}

@@ -1,0 +1,9 @@
+namespace PridaTor.AI.PathFinding
+{
+	public enum HeuristicType
+	{
+		Manhattan,
+		Euclidean,
+		Chebyshev
+	}
+}

@@ -1,0 +1,7 @@
+namespace PridaTor.AI.PathFinding
+{
+	public interface INodeComparable<INode>
+	{
+		int CompareNodeTo (INode other);
+	}
+}

@@ -1,0 +1,7 @@
+namespace PridaTor.Collections
+{
+	public interface IPriorityQueueComparable<T>
+	{
+		int CompareQueueElementTo (T other);
+	}
+}

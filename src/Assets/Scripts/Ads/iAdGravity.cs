@@ -1,0 +1,5 @@
+public enum iAdGravity
+{
+	TOP,
+	BOTTOM
+}

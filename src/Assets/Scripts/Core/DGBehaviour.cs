@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DG.Core
+{
+    public class DGBehaviour : MonoBehaviour
+    {
+        public int objectId;
+    }
+}

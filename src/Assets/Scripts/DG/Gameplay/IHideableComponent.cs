@@ -1,0 +1,7 @@
+namespace DG.Gameplay
+{
+	public interface IHideableComponent
+	{
+		void Hide ();
+	}
+}

@@ -1,0 +1,4 @@
+namespace DG.Input
+{
+	public delegate void MapEventHandler (object sender, MapEventArgs e);
+}

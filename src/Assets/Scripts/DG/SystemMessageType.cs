@@ -1,0 +1,8 @@
+namespace DG
+{
+	public enum SystemMessageType
+	{
+		Positive,
+		Negative
+	}
+}

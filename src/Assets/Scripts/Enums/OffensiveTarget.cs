@@ -1,0 +1,7 @@
+public enum OffensiveTarget
+{
+	All,
+	Buildings,
+	Units,
+	NumberOfEnums
+}

@@ -1,0 +1,6 @@
+public enum Offer
+{
+	StarterPack,
+	RateUs,
+	NumberOfEnums
+}

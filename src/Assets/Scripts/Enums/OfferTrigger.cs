@@ -1,0 +1,8 @@
+public enum OfferTrigger
+{
+	ShopClosed,
+	WorkerPanelClosed,
+	FreeWorkerClosed,
+	AfterBattleWon,
+	NumberOfEnums
+}

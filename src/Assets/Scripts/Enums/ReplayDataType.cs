@@ -1,0 +1,8 @@
+public enum ReplayDataType
+{
+	Base,
+	DefenderBuildingActions,
+	DefenderUnitActions,
+	AttackerUnitActions,
+	NumberOfEnums
+}

@@ -1,0 +1,8 @@
+public enum Resource
+{
+	Diamond,
+	Gold,
+	Food,
+	Mana,
+	NumberOfEnums
+}

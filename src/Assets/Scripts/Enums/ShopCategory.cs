@@ -1,0 +1,8 @@
+public enum ShopCategory
+{
+	InAppPurchase,
+	Building,
+	Worker,
+	Shield,
+	NumberOfEnums
+}

@@ -1,0 +1,19 @@
+public enum SystemAction
+{
+	MoveCamera,
+	ShowArrow,
+	FocusBuilding,
+	ShowInfo,
+	ShowOnBoarding,
+	WaitInput,
+	ToggleHud,
+	FollowWorker,
+	DeselectBuilding,
+	ClosePopup,
+	SaveTutorialProgress,
+	ZoomCamera,
+	SpawnUnit,
+	LogEvent,
+	EnterName,
+	NumberOfEnums
+}

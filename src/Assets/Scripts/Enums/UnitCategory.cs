@@ -1,0 +1,8 @@
+public enum UnitCategory
+{
+	BastionTroop,
+	Worker,
+	HouseTroop,
+	Dragon,
+	NumberOfEnums
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Zenrorel.Diagnostic;
+
+
+namespace DG.UI
+{
+	public class TextContentBehaviour : MonoBehaviour
+	{
+		public tk2dTextMesh text;
+	}
+}

@@ -1,0 +1,7 @@
+namespace PridaTor.FSM.Variables
+{
+    public interface IFSMVariable
+    {
+        object Value { get; set; }
+    }
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using Holoville.HOTween;
+using UnityEngine;
+using DG.Utils;
+using DG.Core;
+
+namespace DG.UI
+{
+	class SystemMessageBehaviour : DGBehaviour
+	{
+		public tk2dTextMesh messageLabel;
+		public tk2dCameraAnchor anchor;
+
+		private List<tk2dTextMesh> messagesList;
+
+		void Start()
+		{
+			messageLabel.gameObject.SetActive(false);
+			messagesList = new List<tk2dTextMesh>();
+		}
+
+		public void DisplayMessage(string text, Color c)
+		{
+			GameObject obj = (GameObject)Instantiate(messageLabel.gameObject);
+			if (obj != null)
+			{
+				tk2dTextMesh msg = obj.GetComponent<tk2dTextMesh>();
+				msg.color = c;
+				msg.gameObject.SetActive(true);
+				msg.text = text;
+				msg.transform.parent = transform;
+				msg.transform.localPosition = Vector3.zero;
+
+				messagesList.Add(msg);
+
+				int i = 0;
+				foreach (tk2dTextMesh otherMessage in messagesList)
+				{
+					otherMessage.gameObject.transform.localPosition = new Vector3(msg.gameObject.transform.localPosition.x, msg.gameObject.transform.localPosition.y + 80 * (messagesList.Count - i), -30.0f);
+					++i;
+				}
+
+				TweenParms parameters = new TweenParms();
+				parameters.Prop("color", c);
+				parameters.Ease(EaseType.Linear);
+				
+				HOTween.To(msg, 0.2f, parameters);
+
+				HideAfterDelay(msg, 6.0f);
+			}
+
+			Utils.Utils.ChangeLayersRecursively(transform, "PopupLayer");
+		}
+
+		void HideAfterDelay(tk2dTextMesh message, float delay)
+		{
+			TweenParms p = new TweenParms();
+			p.Delay(delay);
+			p.Prop("color", new Color(255.0f, 0.0f, 0.0f, 0.0f));
+			p.Ease(EaseType.Linear);
+			p.OnComplete(OnHideComplete, new object[0]);
+
+			HOTween.To(message, 0.2f, p);
+		}
+
+		void OnHideComplete(TweenEvent p_callbackData)
+		{
+			tk2dTextMesh message = messagesList[0];
+			messagesList.RemoveAt(0);
+			Destroy(message.gameObject);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+namespace UnionAssets.FLE
+{
+
+	public delegate void EventHandlerFunction ();
+}

@@ -1,0 +1,25 @@
+using DG.Commands.Base;
+using DG.Commands.Processors;
+using DG.Model;
+using DG.Utils;
+using Zenrorel.Commands;
+using Zenrorel.Core;
+
+using DG.VO;
+using DG.DataStructures;
+
+
+namespace DG.Commands.Net
+{
+	public class GetGameConfigCommand : GameSparksEventCommand
+	{
+		public GetGameConfigCommand() : base("GetGameConfigR")
+		{	
+		}
+		
+		protected override void OnSuccess(CommandResponse response) {
+			
+			DataManager.Instance.Get<ConfigModel>().GameConfig = StringSerializationAPI.Deserialize<GameConfig>(response.OriginalData);
+		}
+	}
+}

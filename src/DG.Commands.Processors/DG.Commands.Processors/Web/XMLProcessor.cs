@@ -1,0 +1,39 @@
+using UnityEngine;
+using Zenrorel.Text;
+using DG.Data;
+
+namespace DG.Commands.Processors
+{
+	public class XMLProcessor : BaseProcessor
+	{
+		//*******************************************************************************
+		// Instance Variables
+		//*******************************************************************************
+		private string path;
+		
+		//*******************************************************************************
+		// Constructor
+		//*******************************************************************************
+		public XMLProcessor(string path)
+		{
+			this.path = path;
+		}
+		
+		//*******************************************************************************
+		// Public - Methods
+		//*******************************************************************************
+		public override void Process()
+		{
+			TextAsset textAsset = DungeonGameResources.Load<TextAsset>(DungeonGameResources.ResourceType.Data, this.path);
+
+			if(textAsset!=null)
+			{
+				this.OnSucess(textAsset);
+			}
+			else
+			{
+				this.OnError("Unknown path");
+			}
+		}
+	}
+}

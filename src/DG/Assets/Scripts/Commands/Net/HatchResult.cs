@@ -1,0 +1,11 @@
+namespace DG.Commands.Net
+{
+	public class HatchResult
+	{
+		public HatchResult()
+		{
+		}
+		
+		public int UnitId{get;set;}
+	}
+}

@@ -1,0 +1,11 @@
+namespace DG.Commands.Net
+{
+	public class RedeemResult
+	{
+		public RedeemResult()
+		{
+		}
+		
+		public int[] Resources{get;set;}
+	}
+}

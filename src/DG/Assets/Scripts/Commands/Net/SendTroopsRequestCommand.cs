@@ -1,0 +1,11 @@
+using Zenrorel.Commands;
+
+namespace DG.Commands.Net
+{
+    public class SendTroopsRequestCommand : GameSparksEventCommand
+    {
+        public SendTroopsRequestCommand() : base("SendTroopsRequestR")
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace DG.Gameplay
+{
+    [RequireComponent(typeof(OffensiveComponent))]
+	public class ThiefBehaviour : UnitBehaviour
+	{
+
+	}
+}

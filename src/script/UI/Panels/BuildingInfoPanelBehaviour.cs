@@ -1,0 +1,194 @@
+using UnityEngine;
+using Zenrorel.Core;
+using System.Collections;
+using System.Collections.Generic;
+
+using DG.Core;
+using DG.Gameplay;
+using DG.Utils;
+using DG.VO;
+using DG.UI.Panels.Components;
+using DG.Model;
+
+namespace DG.UI.Panels
+{
+    public class BuildingInfoPanelBehaviour : DGBehaviour
+    {
+        public tk2dTextMesh description;
+        public tk2dTextMesh hp;
+        public tk2dTextMesh capacityInfoLabel;
+        public tk2dSprite capacitySprite;
+        public tk2dTextMesh ratInfoLabel;
+        public tk2dSprite ratSprite;
+        public tk2dTextMesh rngInfoLabel;
+        public tk2dSprite rngSprite;
+        public tk2dTextMesh atkInfoLabel;
+        public tk2dSprite atkSprite;
+        public tk2dTextMesh protectLabel;
+        public GameObject protectIcon;
+
+        public Transform buildingIconHolder;
+
+        public tk2dUIScrollableArea scrollableArea;
+
+        public GameObject bastionBox;
+        public GameObject bastionBoxContent;
+        public UnitInfoIconBehaviour unitIcon;
+
+        public GameObject towerBox;
+        public tk2dTextMesh towerBoxLabel;
+
+        public GameObject workshopBox;
+        public tk2dTextMesh workersCapacityInfoLabel;
+
+        public void setData(BuildingBehaviour building, int level, int spriteId)
+        {
+            BuildingVO vo = building.BuildingData;
+            description.text = vo.LocalizedDescription() + "\n\n" + vo.LocalizedStory();
+            description.maxChars = description.text.Length;
+            description.Commit();
+
+            scrollableArea.ContentLength = scrollableArea.MeasureContentLength();
+
+            // Health
+            hp.text = vo.Levels[level].Health.FormatPrice();
+
+            SetBuildingSprite(vo, spriteId, building);
+
+            bastionBox.SetActive(false);
+            workshopBox.SetActive(false);
+            towerBox.SetActive(false);
+            capacitySprite.gameObject.SetActive(false);
+            rngSprite.gameObject.SetActive(false);
+            ratSprite.gameObject.SetActive(false);
+            atkSprite.gameObject.SetActive(false);
+            protectIcon.SetActive(false);
+
+            if (vo.Category == 4)
+            {
+                towerBox.SetActive(true);
+
+                rngSprite.gameObject.SetActive(true);
+                ratSprite.gameObject.SetActive(true);
+                atkSprite.gameObject.SetActive(true);
+
+                rngInfoLabel.text = vo.Levels[level].BlindRange + 1 + " - " + (vo.Levels[level].DetectionRange + 1);
+                ratInfoLabel.text = vo.Levels[level].Rate.ToString();
+                atkInfoLabel.text = vo.Levels[level].Damage.ToString();
+                towerBoxLabel.text = vo.LocalizedCombatInfo(); 
+            }
+            else if (vo.Category == 1)
+            {
+                capacityInfoLabel.text = vo.Levels[level].Capacity.ToPrice();
+                capacitySprite.gameObject.SetActive(true);
+
+                ShowUnitsInBastion(building);
+            }
+            else if (vo.Category == 2)
+            {
+                capacityInfoLabel.text = vo.Levels[level].Capacity.ToPrice();
+                capacitySprite.gameObject.SetActive(true);
+                capacitySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[vo.ResourceId].spriteId);
+            }
+            else if (vo.Category == 3)
+            {
+                workshopBox.SetActive(true);
+
+                var unitsTmp = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
+                foreach (var unit in unitsTmp)
+                {
+                    UnitVO unitVo = (UnitVO)unit.Value;
+                    if (unitVo.Category == 1)
+                    {
+                        float percentageOffsetWorkerCapacity = 100;
+                        if (level > 1)
+                        {
+                            float capUnit = unitVo.Levels[1].Capacity;
+                            float capWorkshop = unitVo.Levels[level].Capacity;
+
+                            percentageOffsetWorkerCapacity = (1 + ((capWorkshop - capUnit) / capUnit)) * 100;
+                            percentageOffsetWorkerCapacity = Mathf.Floor(percentageOffsetWorkerCapacity);
+                        }
+
+                        workersCapacityInfoLabel.text = percentageOffsetWorkerCapacity + "%";
+                        break;
+                    }
+                }
+            }
+            else if (vo.Category == 6)
+            {
+                protectLabel.text = vo.Levels[level].Protection * 100 + " %";
+                protectIcon.SetActive(true);
+            }
+            else if (vo.Category == 5)
+            {
+                capacityInfoLabel.text = vo.Levels[level].Capacity.ToString();
+                capacitySprite.gameObject.SetActive(true);
+            }
+            else
+            {
+                capacitySprite.gameObject.SetActive(false);
+            }
+
+            Utils.Utils.ChangeLayersRecursively(this.transform, "PopupLayer");
+        }
+		
+		void SetBuildingSprite(BuildingVO vo, int spriteId, BuildingBehaviour building)
+		{
+
+            Transform tmpTransform = building.gameObject.transform.Find("Assets");
+            GameObject prefab = Instantiate(tmpTransform.gameObject) as GameObject;
+            prefab.transform.parent = buildingIconHolder;
+			prefab.transform.localPosition = new Vector3(0, 0, 0);
+			prefab.transform.localScale = new Vector3(0.8f,0.8f,1);
+            if (vo.Category == 8)
+            {
+                buildingIconHolder.localPosition += new Vector3(0, -25, 0);
+            }
+
+            if (vo.Category == 0)
+            {
+                prefab.transform.localScale = new Vector3(0.42f, 0.42f, 1);
+            }
+
+		   	Transform tmpTransform2 = building.gameObject.transform.Find("Upgrades");
+		   	if (tmpTransform2 != null)
+		   	{
+                GameObject upgradedPrefab = Instantiate(tmpTransform2.gameObject) as GameObject;
+                upgradedPrefab.transform.parent = buildingIconHolder.transform;
+                upgradedPrefab.transform.localPosition = new Vector3(0, 0, 0);
+                upgradedPrefab.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+				if (vo.Category == 0)
+				{
+					upgradedPrefab.transform.localScale = new Vector3(0.42f, 0.42f, 1);
+				}
+		   	}
+
+            Transform tmpTransform3 = building.gameObject.transform.Find("HouseItems");
+            if (tmpTransform3 != null)
+            {
+                GameObject generalHouseItems = Instantiate(tmpTransform3.gameObject) as GameObject;
+                generalHouseItems.transform.parent = buildingIconHolder;
+                generalHouseItems.transform.localPosition = new Vector3(0, 0, 0);
+                generalHouseItems.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+            }
+		}
+		
+		void ShowUnitsInBastion(BuildingBehaviour building)
+		{
+			bastionBox.SetActive(true);
+			
+			int index = 0;
+			IDictionary<UnitVO, int> data = building.gameObject.GetComponent<TrainComponent>().ComputeOriginalUnitsSize();
+			foreach (var unitElem in data)
+			{
+                GameObject instance = Instantiate(unitIcon.gameObject) as GameObject;
+                instance.transform.parent = bastionBoxContent.transform;
+                instance.transform.localPosition = new Vector3(80 + index * 100, 80, -15);
+                instance.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitElem.Key.IconName);
+                instance.GetComponent<UnitInfoIconBehaviour>().countLabel.text = "x" + unitElem.Value;
+				index++;
+			}
+		}
+    }
+}
