@@ -608,8 +608,8 @@ namespace DG.Model
 
         public void AddBuilding(BuildingBehaviour building, BuildingVO buildingData, Block block, int level, int constructionTime, string ownerId, bool isBattle)
         {
-            building.Init(isBattle && DataManager.Instance.Get<BattleModel>().Type == BattleModel.BattleType.Replay ? BuildingBehaviour.BuildingBehaviourType.Replay :
-                                                    BuildingBehaviour.BuildingBehaviourType.Default, buildingData, level, constructionTime, ownerId, block);
+            building.Init(isBattle && DataManager.Instance.Get<BattleModel>().Type == BattleModel.BattleType.Replay ? BuildingBehaviour.BuildingBehaviourType.Bot :
+                                                    BuildingBehaviour.BuildingBehaviourType.Defense, buildingData, level, constructionTime, ownerId, block);
             block.AttachBuilding(building);
 
             BuildingsByCategory[BuildingCategory.None].Add(block);
@@ -864,7 +864,7 @@ namespace DG.Model
                 }
             }
 
-            if (DungeonGame.Instance.gameMode == DungeonGame.GameMode.Home && isMapOwner)
+            if (DungeonGame.Instance.gameMode == DungeonGame.GameMode.Game && isMapOwner)
             {
                 int pitsCount = pitsBlocks.Count;
                 for (i = 0; i < pitsCount; ++i)
@@ -928,7 +928,7 @@ namespace DG.Model
                 }
             }
 
-            if (DungeonGame.Instance.gameMode == DungeonGame.GameMode.Home && isMapOwner)
+            if (DungeonGame.Instance.gameMode == DungeonGame.GameMode.Game && isMapOwner)
                 SetVideoBuilding(configModel.GameConfig.VideoBuildingCoords[0], configModel.GameConfig.VideoBuildingCoords[1], ownerId);
 
             yield return null;

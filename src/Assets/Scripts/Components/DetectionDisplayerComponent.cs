@@ -243,7 +243,7 @@ namespace DG.Gameplay
             }
         }
 
-        public void SetDetectionRangeVisivility(bool visibility, float time, Color color, TweenDelegate.TweenCallback callback)
+        public void SetDetectionRangeVisivility(bool visibility, float time, Color color, TweenDelegate.TweenCallback callback = null)
         {
             if (detectionRangeRenderedInstance != null)
             {

@@ -28,7 +28,7 @@ namespace DG.Gameplay
                 {
                     block = (Block)blocks[i, j];
                     bool N, W, S, E;
-                    if (block.State == Block.BlockState.Normal && IsWayPoint(block, out N, out W, out S, out E))
+                    if (block.State == Block.BlockState.Activated && IsWayPoint(block, out N, out W, out S, out E))
                     {
                         if (!HasWayPoint(wayPoints, i, j))
                         {
@@ -156,7 +156,7 @@ namespace DG.Gameplay
                 0 <= blockY && blockY < Singleton<DataManager>.Instance.Get<MapModel>().Map.mapHeight)
             {
                 Block block = (Block)blocks[blockX, blockY];
-                while (block.State == Block.BlockState.Normal &&
+                while (block.State == Block.BlockState.Activated &&
                     !(isWayPoint = IsWayPoint(block)))
                 {
                     blockX = blockX + offsetX;

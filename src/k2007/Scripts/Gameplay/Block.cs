@@ -860,8 +860,8 @@ namespace DG.Gameplay
 
             behaviour.Init(isBattle
                 && DG.Core.DataManager.Instance.Get<DG.Model.BattleModel>().Type == BattleModel.BattleType.Replay
-                ? UnitBehaviour.UnitBehaviourType.Replay
-				: UnitBehaviour.UnitBehaviourType.Defend,
+                ? UnitBehaviour.UnitBehaviourType.Bot
+				: UnitBehaviour.UnitBehaviourType.Defense,
                             unitId,
                             userModel.GetUnitLevel(unitId),
                             ownerId,

@@ -185,7 +185,7 @@ namespace DG.Gameplay.Items.Pits
 			{
 				affectedWorker.Show();
 
-				if(affectedWorker.Action == WorkerBehaviour.UnitAction.Nothing && state == CollectingState.InProgress)
+				if(affectedWorker.Action == WorkerBehaviour.UnitAction.None && state == CollectingState.InProgress)
 				{
 					findPathNeeded = true;
 
@@ -288,7 +288,7 @@ namespace DG.Gameplay.Items.Pits
 			var tWorkers = unitModel.Workers;
 			foreach (WorkerBehaviour tWorker in tWorkers)
 			{
-				if (tWorker.Action == WorkerBehaviour.UnitAction.Nothing)
+				if (tWorker.Action == WorkerBehaviour.UnitAction.None)
 				{
 					affectedWorker = tWorker;
 					break;
@@ -397,7 +397,7 @@ namespace DG.Gameplay.Items.Pits
 
 		private void StartCollect(int startCollectingTime, int endCollectingTime)
 		{
-			if (affectedWorker != null && affectedWorker.Action == WorkerBehaviour.UnitAction.Nothing && collectionRate > 0 && endCollectingTime > 0)
+			if (affectedWorker != null && affectedWorker.Action == WorkerBehaviour.UnitAction.None && collectionRate > 0 && endCollectingTime > 0)
 			{
 				this.startCollectingTime = startCollectingTime;
 				remainingCollectTime = (endCollectingTime - serverModel.UTCTime);
