@@ -3,7 +3,6 @@ using DG.Commands.Net;
 using DG.Core;
 using DG.Input;
 using DG.Model;
-using DG.Model.DataStructures;
 using Zenrorel.Core;
 using UnityEngine;
 

@@ -5,10 +5,7 @@ using Holoville.HOTween;
 using PridaTor.AI.PathFinding;
 using Zenrorel.Core;
 using DG.Core;
-using DG.VO.Abstract;
 using DG.Model;
-using DG.Service.Message;
-using DG.Service.Communication;
 using DG.DataStructures;
 
 namespace DG.Gameplay

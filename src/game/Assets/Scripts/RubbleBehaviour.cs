@@ -6,8 +6,6 @@ using Zenrorel.Core;
 using DG.Core;
 using DG.Model;
 using Holoville.HOTween;
-using DG.Gameplay.Items.Rubble;
-using DG.VO.Abstract;
 using DG.DataStructures;
 
 namespace DG.Gameplay

@@ -1,7 +1,5 @@
 using Zenrorel.Core;
-using DG.MVCS;
 using DG.Core;
-using DG.Common;
 using DG.Gameplay;
 using DG.Commands.Net;
 using DG.Model;

@@ -5,7 +5,6 @@ using System;
 using Holoville.HOTween;
 using DG.Utils;
 using PridaTor.FSM;
-using DG.Commons.Utils;
 using DG.Model;
 using DG.Core;
 

@@ -10,8 +10,6 @@ using DG.Stats;
 using Assets.Scripts.Gameplay.Items.BuildingComponent;
 using DG.UI;
 using DG.UI.Panels;
-using DG.UI.Popup;
-using DG.UI.Screen;
 using DG.Commands.Net;
 using DG.Commands;
 using DG.Utils;

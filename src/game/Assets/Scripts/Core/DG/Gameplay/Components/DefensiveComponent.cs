@@ -1,5 +1,3 @@
-using DG.Service.Communication;
-using DG.Service.Message;
 using HOTween = Holoville.HOTween.HOTween;
 using Zenrorel.Core;
 using System;
@@ -9,7 +7,6 @@ using UnityEngine;
 using DG.UI.Component;
 using DG.Model;
 using DG.Core;
-using DG.Net.Client;
 
 namespace DG.Gameplay
 {

@@ -2,7 +2,6 @@ namespace HutongGames.PlayMaker.Actions
 {
     using System;
     using System.Collections.Generic;
-    using DG.Audio;
     using DG.Gameplay;
     using DG.UI;
 
