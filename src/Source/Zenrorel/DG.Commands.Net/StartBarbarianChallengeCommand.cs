@@ -3,6 +3,7 @@ using DG.Core;
 using DG.Model;
 using PridaTor.Utils;
 using Zenrorel.Commands;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

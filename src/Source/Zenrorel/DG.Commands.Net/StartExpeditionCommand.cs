@@ -6,6 +6,7 @@ using Zenrorel.Core;
 using Zenrorel.Text;
 using Zenrorel.Commands;
 using FullSerializer;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -5,6 +5,7 @@ using Zenrorel.Commands;
 using Zenrorel.Text;
 using FullSerializer;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

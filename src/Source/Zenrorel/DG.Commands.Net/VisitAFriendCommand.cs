@@ -6,6 +6,7 @@ using Zenrorel.Persistence.Net;
 using Zenrorel.Commands;
 using FullSerializer;
 using Zenrorel.Text;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -7,6 +7,7 @@ using DG.Stats;
 using DG.VO;
 using Zenrorel.Commands;
 using Zenrorel.Core;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

@@ -6,6 +6,7 @@ using DG.DataStructures;
 using DG.Model;
 using Zenrorel.Commands;
 using Zenrorel.Core;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

@@ -7,6 +7,7 @@ using DG.Game;
 using DG.Model;
 using Zenrorel.Commands;
 using Zenrorel.Core;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

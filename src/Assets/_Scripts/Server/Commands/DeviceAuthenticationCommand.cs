@@ -21,6 +21,7 @@ using UnityEngine;
 using UnionAssets.FLE;
 
 using EventHandler = System.EventHandler;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

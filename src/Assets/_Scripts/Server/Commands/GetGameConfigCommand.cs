@@ -7,6 +7,7 @@ using Zenrorel.Core;
 
 using DG.VO;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

@@ -217,7 +217,7 @@ namespace DG.Gameplay.Items.Pits
 					PitBehaviour.MapPositionComponent.NodeCoords.X, 
 					PitBehaviour.MapPositionComponent.NodeCoords.Y,
 					totalDist,
-					OnCollectPitResumeCommandSuccess
+					OnCollectPitResumeCommandSuccess, null
 					);
 				command.Execute();
 			}

@@ -46,16 +46,16 @@ namespace HutongGames.PlayMaker.Actions
 
 			switch (battleModel.Type) {
 			case BattleModel.BattleType.Visit:
-				initBattleCommand = new VisitAFriendCommand (battleModel.MapId, InitBattleCommandComplete);
+				initBattleCommand = new VisitAFriendCommand (battleModel.MapId, InitBattleCommandComplete, null);
 				initBattleCommand.Execute ();
 				break;
 			case BattleModel.BattleType.Replay:
-				initBattleCommand = new BattleReplayCommand (battleModel.BattleResult.BattleId, InitBattleCommandComplete);
+				initBattleCommand = new BattleReplayCommand (battleModel.BattleResult.BattleId, InitBattleCommandComplete, null);
 				initBattleCommand.Execute ();
 				break;
 			case BattleModel.BattleType.AutoAttack:
                 SoundManager.i.PlayMusic(SoundManager.i.music_battle);
-                initBattleCommand = new StartBarbarianChallengeCommand (battleModel.BarbarianCoords.X, battleModel.BarbarianCoords.Y, InitBattleCommandComplete);
+                initBattleCommand = new StartBarbarianChallengeCommand (battleModel.BarbarianCoords.X, battleModel.BarbarianCoords.Y, InitBattleCommandComplete, null);
 				initBattleCommand.Execute ();
 				break;
 			case BattleModel.BattleType.PVE:
@@ -73,7 +73,7 @@ namespace HutongGames.PlayMaker.Actions
 						}
 					}
 				}
-				initBattleCommand = new InitBattleCommand (battleModel.Type, battleModel.MapId, houses.ToArray(), battleModel.byPass, InitBattleCommandComplete);
+				initBattleCommand = new InitBattleCommand (battleModel.Type, battleModel.MapId, houses.ToArray(), battleModel.byPass, InitBattleCommandComplete, null);
 				initBattleCommand.Execute ();
 				break;
 			}

@@ -5,6 +5,7 @@ using DG.Core;
 using DG.Model;
 using DG.VO;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -5,6 +5,7 @@ using DG.Model;
 using DG.DataStructures;
 using DG.Stats;
 using UnityEngine;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {    

@@ -1,5 +1,6 @@
 using Zenrorel.Commands;
 using System.Collections.Generic;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -1,4 +1,5 @@
 using Zenrorel.Commands;
+using Zenrorel.IO;
 
 
 namespace DG.Commands.Net

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Zenrorel.Commands;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

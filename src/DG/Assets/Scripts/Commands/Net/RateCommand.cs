@@ -5,6 +5,7 @@ using DG.Model;
 using Zenrorel.Core;
 using DG.Core;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -5,6 +5,7 @@ using Zenrorel.Core;
 using DG.Core;
 using DG.Gameplay;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

@@ -4,6 +4,7 @@ using DG.Core;
 using Zenrorel.Core;
 using DG.Model;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

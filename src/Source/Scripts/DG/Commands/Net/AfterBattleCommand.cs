@@ -2,6 +2,7 @@ using Zenrorel.Commands;
 using DG.Core;
 using DG.Model;
 using Zenrorel.Core;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {

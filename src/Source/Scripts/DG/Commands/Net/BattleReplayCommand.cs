@@ -4,6 +4,7 @@ using DG.Core;
 using DG.Model;
 using Zenrorel.Core;
 using DG.DataStructures;
+using Zenrorel.IO;
 namespace DG.Commands.Net
 {
 	public class BattleReplayCommand : GameSparksEventCommand
