@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenrorel.Text;
 using DG.Data;
 
 namespace DG.Commands.Processors

@@ -1,6 +1,5 @@
 using DG.DataStructures;
 using FullSerializer;
-using DG.RandomSeedDS;
 
 namespace DG.Commands.Net
 {

@@ -1,9 +1,7 @@
 using DG.Model;
 using DG.VO;
-using DG.RandomSeedDS;
 using DG.Core;
 using Zenrorel.Core;
-using Zenrorel.Text;
 using Zenrorel.Commands;
 using FullSerializer;
 

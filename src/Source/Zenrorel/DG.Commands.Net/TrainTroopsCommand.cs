@@ -1,12 +1,9 @@
 using DG.Core;
 using DG.Model;
-using DG.Text;
 using DG.VO;
 using Zenrorel.Core;
 using Zenrorel.Commands;
-using Zenrorel.Text;
 using FullSerializer;
-using DG.RandomSeedDS;
 
 namespace DG.Commands.Net
 {

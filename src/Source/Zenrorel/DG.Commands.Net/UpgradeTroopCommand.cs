@@ -2,7 +2,6 @@ using DG.Core;
 using DG.Model;
 using Zenrorel.Core;
 using Zenrorel.Commands;
-using Zenrorel.Text;
 using FullSerializer;
 using DG.DataStructures;
 using Zenrorel.IO;

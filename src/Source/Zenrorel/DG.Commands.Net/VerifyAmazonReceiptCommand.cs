@@ -1,6 +1,5 @@
 using DG.Data;
 using DG.Core;
-using DG.Storages;
 using DG.Model;
 using Zenrorel.Core;
 using Zenrorel.Commands;

@@ -2,10 +2,8 @@ using DG.Core;
 using DG.Model;
 using DG.DataStructures;
 using Zenrorel.Core;
-using Zenrorel.Persistence.Net;
 using Zenrorel.Commands;
 using FullSerializer;
-using Zenrorel.Text;
 using Zenrorel.IO;
 
 namespace DG.Commands.Net

@@ -3,7 +3,6 @@ using DG.Commands.Net;
 using DG.Commands.Processors;
 using DG.Core;
 using DG.DataStructures;
-using DG.Game;
 using DG.Model;
 using Zenrorel.Commands;
 using Zenrorel.Core;

@@ -1,4 +1,3 @@
-using DG.CommandCenter;
 using DG.Commands.Base;
 using DG.Commands.Processors;
 using DG.DataStructures;
