@@ -2,6 +2,8 @@
 
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 #endregion
@@ -40,7 +42,8 @@ namespace Zenrorel.Net
 
 		public ServerRequestData AddJSONStringAsObject(string key, string value)
 		{
-			return Add(key, ParseJSONValue(JToken.Parse(value)));
+			var reader = new JsonTextReader(new StringReader(value)) { DateParseHandling = DateParseHandling.None };
+			return Add(key, ParseJSONValue(JToken.ReadFrom(reader)));
 		}
 
 		public ServerRequestData AddNumber(string key, double value)
