@@ -2,9 +2,9 @@ using DG.Core;
 using DG.Model;
 using Zenrorel.Core;
 using Zenrorel.Commands;
-using Zenrorel.Text;
 using FullSerializer;
 using DG.DataStructures;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {
