@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Eppy;
 using PridaTor.AI.PathFinding;
 using PridaTor.Utils;
 using UnityEngine;
 
 namespace DG.Managers
 {
+    using Eppy;
     public class PathFinderManager : MonoBehaviour
     {
         #region EVENTS

@@ -5,18 +5,18 @@ using System.Collections;
 using System.Text;
 using DG.VO;
 using DG.Core;
-using DG.Utils.Directions;
+using Direction = DG.Utils.Directions.Direction;
 using DG.Gameplay;
 using DG.DataStructures;
 using DG.Managers;
 using PridaTor.Utils;
 using PridaTor.Utils.Pooling;
-using Eppy;
 using GameSparks.Core;
 using DG.Gameplay.Items.Pits;
 
 namespace DG.Model
 {
+    using Eppy;
     public class MapModel : BaseModel
     {
         private Direction[,] blocksLinks;
@@ -121,13 +121,13 @@ namespace DG.Model
             if (Map == null)
                 return;
 
-            if (args.Message.Type == MessageVO.MessageType.DefenderHand)
+            if (args.Message.Type == ServiceMessageType.DefenderHand)
             {
                 var messageData = StringSerializationAPI.Deserialize<SpawnHouseUnitData>(args.Message.Data.ToString());
                 AddTroopFromMessage(messageData.FromX, messageData.FromY, messageData.UnitId);
             }
             else
-            if (args.Message.Type == MessageVO.MessageType.ResourceFound)
+            if (args.Message.Type == ServiceMessageType.ResourceFound)
             {
                 var messageData = StringSerializationAPI.Deserialize<GetNewPitCommandData>(args.Message.Data.ToString());
 
@@ -162,7 +162,7 @@ namespace DG.Model
                 }
             }
             else
-            if (args.Message.Type == MessageVO.MessageType.RequestTroops)
+            if (args.Message.Type == ServiceMessageType.RequestTroops)
             {
                 userModel.HasTroopsRequests = true;
 
@@ -596,7 +596,7 @@ namespace DG.Model
                 int remainingTimeInSeconds = buildingInfo.EndConstructionTime - DataManager.Instance.Get<ServerModel>().UTCTime;
                 AddBuilding(buildingBehaviour, buildingData, block, buildingInfo.Level, remainingTimeInSeconds, ownerId, isBattle);
 
-                if (buildingBehaviour.BuildingData.Category == (int)BuildingCategory.ResourceBuilding && buildingInfo.PendingResources > 0)
+                if (buildingBehaviour.BuildingData.Category == BuildingCategory.ResourceBuilding && buildingInfo.PendingResources > 0)
                 {
                     buildingBehaviour.gameObject.GetComponent<StorageComponent>().hasResourcesPending = true;
                 }
@@ -859,7 +859,7 @@ namespace DG.Model
                         newBlock.Building.GetComponent<HatcheryComponent>().SetExpedition(mapBlock.Building.Expedition.EndExpeditionTime, mapBlock.Building.Expedition.Id, mapBlock.Building.Expedition.Reward.UnitId, isMapOwner);
                     }
                     
-                    if (newBlock.Building.BuildingData.Category == (int)BuildingCategory.HouseBuilding)
+                    if (newBlock.Building.BuildingData.Category == BuildingCategory.HouseBuilding)
                         AddWorkers(newBlock, ownerId, map.Workers, isBattle);
                 }
             }
@@ -1027,7 +1027,7 @@ namespace DG.Model
         {
             UnitVO unit = DataManager.Instance.Get<GameModel>().Get<UnitVO>(id);
             var addTroop = true;
-            if (unit == null || (unit.Category == (int)UnitBehaviour.Category.DefenderUnit && isBattle))
+            if (unit == null || (unit.Category == (int)UnitCategory.HouseTroop && isBattle))
             {
                 addTroop = false;
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DG.Utils.Directions;
+using Direction = DG.Utils.Directions.Direction;
 using PridaTor.Collections;
 using PridaTor.Utils;
 

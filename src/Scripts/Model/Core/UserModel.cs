@@ -374,7 +374,7 @@ namespace DG.Model
 			IsPayingUser = savegame.IsPayingUser;
 			resources = savegame.Resources;
 			maxResources = savegame.MaxResources;
-            maxResources[(int) Resource.GEM] = int.MaxValue;
+            maxResources[(int) Resource.Diamond] = int.MaxValue;
 			Trophies = savegame.Trophies;
 			HouseId = savegame.HouseId;
 			Workers = savegame.Map.Workers;

@@ -102,7 +102,7 @@ namespace DG.Model
                     this.userTroops.Add(unit);
                     this.userUnits.Add(unit);
 
-                    if (unit.UnitData.Category == UnitCategory.TROOP_HOUSE)
+                    if (unit.UnitData.Category == (int)UnitCategory.HouseTroop)
                     {
                         this.HouseTroops.Add(unit);
                     }

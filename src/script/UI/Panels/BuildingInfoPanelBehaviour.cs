@@ -64,7 +64,7 @@ namespace DG.UI.Panels
             atkSprite.gameObject.SetActive(false);
             protectIcon.SetActive(false);
 
-            if (vo.Category == 4)
+            if (vo.Category == BuildingCategory.Tower)
             {
                 towerBox.SetActive(true);
 
@@ -77,20 +77,20 @@ namespace DG.UI.Panels
                 atkInfoLabel.text = vo.Levels[level].Damage.ToString();
                 towerBoxLabel.text = vo.LocalizedCombatInfo(); 
             }
-            else if (vo.Category == 1)
+            else if (vo.Category == BuildingCategory.Bastion)
             {
                 capacityInfoLabel.text = vo.Levels[level].Capacity.ToPrice();
                 capacitySprite.gameObject.SetActive(true);
 
                 ShowUnitsInBastion(building);
             }
-            else if (vo.Category == 2)
+            else if (vo.Category == BuildingCategory.Storage)
             {
                 capacityInfoLabel.text = vo.Levels[level].Capacity.ToPrice();
                 capacitySprite.gameObject.SetActive(true);
                 capacitySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[vo.ResourceId].spriteId);
             }
-            else if (vo.Category == 3)
+            else if (vo.Category == BuildingCategory.Workshop)
             {
                 workshopBox.SetActive(true);
 
@@ -115,12 +115,12 @@ namespace DG.UI.Panels
                     }
                 }
             }
-            else if (vo.Category == 6)
+            else if (vo.Category == BuildingCategory.AntiMagic)
             {
                 protectLabel.text = vo.Levels[level].Protection * 100 + " %";
                 protectIcon.SetActive(true);
             }
-            else if (vo.Category == 5)
+            else if (vo.Category == BuildingCategory.Stable)
             {
                 capacityInfoLabel.text = vo.Levels[level].Capacity.ToString();
                 capacitySprite.gameObject.SetActive(true);
@@ -141,7 +141,7 @@ namespace DG.UI.Panels
             prefab.transform.parent = buildingIconHolder;
 			prefab.transform.localPosition = new Vector3(0, 0, 0);
 			prefab.transform.localScale = new Vector3(0.8f,0.8f,1);
-            if (vo.Category == 8)
+            if (vo.Category == BuildingCategory.Wall)
             {
                 buildingIconHolder.localPosition += new Vector3(0, -25, 0);
             }

@@ -12,7 +12,7 @@ using PridaTor.Utils;
 using PridaTor.Utils.Pooling;
 using DG.DataStructures;
 using DG.Gameplay;
-using DG.Utils.Directions;
+using Direction = DG.Utils.Directions.Direction;
 using DG.Managers;
 using DG.Utils;
 using Holoville.HOTween;
@@ -777,7 +777,7 @@ namespace DG.Model
 		private void BuildingDefensiveComponentAttacked(object sender, ItemEventArgs e)
 		{
 			BuildingBehaviour building = ((DefensiveComponent)sender).gameObject.GetComponent<BuildingBehaviour>();
-			if (building.BuildingData.Category == ((int)BuildingCategory.Storage))
+			if (building.BuildingData.Category == BuildingCategory.Storage)
 			{
 				float destructionPercentage = 1 - building.StatsComponent.health / building.BuildingData.Levels[building.StatsComponent.level].Health;
 				int att = (int)Mathf.Floor(LootableResources[(int)building.StatsComponent.resourceId] * destructionPercentage);
@@ -903,7 +903,7 @@ namespace DG.Model
 		{
 			BuildingBehaviour building = (BuildingBehaviour)e.Item;
 			//If the building is a resource storage we need to update the looted resources
-			if (building.BuildingData.Category == ((int)BuildingCategory.Storage))
+			if (building.BuildingData.Category == BuildingCategory.Storage)
 			{
 				BattleResult.AttackerLootedResources[(int)building.StatsComponent.resourceId] = LootableResources[(int)building.StatsComponent.resourceId];
 				OnLootedResourcesUpdate();
@@ -917,7 +917,7 @@ namespace DG.Model
 				}
 			}
 			//If the building is the town hall the attacker won
-			if (building.BuildingData.Category == ((int)BuildingCategory.Resource))
+			if (building.BuildingData.Category == BuildingCategory.Resource)
 			{
 				OnWin();
 			}

@@ -54,8 +54,8 @@ namespace DG.View.Mediator {
         }
 
         public void Init() {
-            configModel = DataManager.i.Get<ConfigModel>();
-            IDictionary<int, IItemVO> shopData = DataManager.i.Get<GameModel>().Get<ShopVO>();
+            configModel = DataManager.Instance.Get<ConfigModel>();
+            IDictionary<int, IItemVO> shopData = DataManager.Instance.Get<GameModel>().Get<ShopVO>();
 
             shopMainMenuButtons = new ArrayList<ShopButtonElement>(shopData.Count);
             buildingButtonList = new List<ShopItemButtonBehaviour>();
@@ -69,7 +69,7 @@ namespace DG.View.Mediator {
 
             Utils.Utils.ChangeLayersRecursively(this.transform, "PopupLayer");
 
-            if (DataManager.i.Get<UserModel>().TutorialSteps.Count > 0) {
+            if (DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0) {
                 backButton.enabled = false;
             }
         }
@@ -90,12 +90,12 @@ namespace DG.View.Mediator {
 
         #region MAIN MENU
         private void ShopMainMenuButtonOnClick(tk2dUIItem uiItem) {
-            IDictionary<int, IItemVO> shopData = DataManager.i.Get<GameModel>().Get<ShopVO>();
+            IDictionary<int, IItemVO> shopData = DataManager.Instance.Get<GameModel>().Get<ShopVO>();
             int shopId = uiItem.GetComponent<DGBehaviour>().objectId;
             ShopVO shopVO = (ShopVO) shopData[shopId];
 
             if (shopVO.Items.Length == 0) {
-                DataManager.i.Get<GameModel>().DisplayMessage(Language.Get("WF_PANEL_CONTENT_4"), SystemMessageType.Negative);
+                DataManager.Instance.Get<GameModel>().DisplayMessage(Language.Get("WF_PANEL_CONTENT_4"), SystemMessageType.Negative);
                 return;
             }
 
@@ -125,7 +125,7 @@ namespace DG.View.Mediator {
                     }
             }
 
-            if (DataManager.i.Get<UserModel>().TutorialSteps.Count > 0) {
+            if (DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0) {
                 ActionManager.i.ShopCategory();
             }
 
@@ -140,7 +140,7 @@ namespace DG.View.Mediator {
         private void ShopBuildingButtonOnClick(tk2dUIItem uiItem) {
             Debug.Log(this + "ShopItemButtonOnClick ");
 
-            if (DataManager.i.Get<UserModel>().TutorialSteps.Count > 0) {
+            if (DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0) {
                 ActionManager.i.ShopCategory();
             }
 
@@ -149,8 +149,8 @@ namespace DG.View.Mediator {
 
             BuildState.selectedBuildingId = shopItem.BuildingId;
 
-            var buildingVO = DataManager.i.Get<GameModel>().Get<BuildingVO>(shopItem.BuildingId);
-            var hasEnoughResources = DataManager.i.Get<UserModel>().HasEnoughResources(buildingVO.Levels[0].Cost);
+            var buildingVO = DataManager.Instance.Get<GameModel>().Get<BuildingVO>(shopItem.BuildingId);
+            var hasEnoughResources = DataManager.Instance.Get<UserModel>().HasEnoughResources(buildingVO.Levels[0].Cost);
 
             if (hasEnoughResources == 1 || hasEnoughResources == 0) {
                 PopupManager.i.CloseButtonClicked();
@@ -164,9 +164,9 @@ namespace DG.View.Mediator {
             Debug.Log(this + "ShopItemButtonOnClick ");
             ShopItem shopItem = uiItem.transform.parent.GetComponent<ShopItemButtonBehaviour>().shopItemData;
             int shieldId = shopItem.ShieldId;
-            ShieldVO shieldVO = DataManager.i.Get<GameModel>().Get<ShieldVO>(shieldId);
+            ShieldVO shieldVO = DataManager.Instance.Get<GameModel>().Get<ShieldVO>(shieldId);
 
-            int gems = DataManager.i.Get<UserModel>().GetResource(Resource.Diamond);
+            int gems = DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond);
 
             if (gems >= shieldVO.Price) {
                 BuyShieldCommand command = new BuyShieldCommand(shieldId);
@@ -186,7 +186,7 @@ namespace DG.View.Mediator {
         private void ShopWorkerButtonOnClick() {
             AnalyticsManager.i.LogWorker(AnalyticsManagerEvents.WORKER_Purchase_Attempt, 0);
 
-            int gems = DataManager.i.Get<UserModel>().GetResource(Resource.Diamond);
+            int gems = DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond);
 
             if (gems >= nextWorkerPrice) {
                 AnalyticsManager.i.LogWorker(AnalyticsManagerEvents.WORKER_Purchase_Succeed, nextWorkerPrice);
@@ -194,11 +194,11 @@ namespace DG.View.Mediator {
                 var command = new RecruitWorkerCommand();
                 command.Execute();
 
-                DataManager.i.Get<UserModel>().ActiveOffer(Offer.StarterPack, false);
+                DataManager.Instance.Get<UserModel>().ActiveOffer(Offer.StarterPack, false);
 
                 SoundManager.i.PlaySound(SoundManager.i.sfx_mine_gem_02);
 
-                if (DataManager.i.Get<UserModel>().TutorialSteps.Count > 0) {
+                if (DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0) {
                     ActionManager.i.WorkerRecruited();
                 }
 
@@ -221,7 +221,7 @@ namespace DG.View.Mediator {
             bool blockAvailable = false;
             int newBlockX;
             int newBlockY;
-            blockAvailable = DataManager.i.Get<MapModel>().GetNextBlockToBuild(size, out newBlockX, out newBlockY);
+            blockAvailable = DataManager.Instance.Get<MapModel>().GetNextBlockToBuild(size, out newBlockX, out newBlockY);
 
             if (blockAvailable) {
                 Gameplay.DungeonGame.FSM.SendEvent("OnShopBuildingButtonClicked");
@@ -243,7 +243,7 @@ namespace DG.View.Mediator {
             GameObject itemPrefab = DungeonGameResources.Load<GameObject>(DungeonGameResources.ResourceType.Shop, "ShopItemButton");
 
             #region SHOP MAIN MENU & ITEMS
-            IDictionary<int, IItemVO> shopData = DataManager.i.Get<GameModel>().Get<ShopVO>();
+            IDictionary<int, IItemVO> shopData = DataManager.Instance.Get<GameModel>().Get<ShopVO>();
 
             ShopVO shopVO;
             foreach (KeyValuePair<int, IItemVO> item in shopData) {
@@ -260,7 +260,7 @@ namespace DG.View.Mediator {
                 tk2dUIItem mainButtonItem = mainButton.GetComponent<tk2dUIItem>();
                 mainButtonItem.OnClickUIItem += ShopMainMenuButtonOnClick;
                 mainButtonItem.GetComponent<DGBehaviour>().objectId = shopVO.id;
-                if (shopVO.id != 0 && DataManager.i.Get<UserModel>().TutorialSteps.Count > 0) {
+                if (shopVO.id != 0 && DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0) {
                     mainButtonItem.enabled = false;
                 }
 
@@ -330,7 +330,7 @@ namespace DG.View.Mediator {
                                 shopItem.transform.localPosition = position;
 
                                 if (shopItemData.BuildingId != 0) {
-                                    buttonBehaviour.BuildingVO = DataManager.i.Get<GameModel>().Get<BuildingVO>(shopItemData.BuildingId);
+                                    buttonBehaviour.BuildingVO = DataManager.Instance.Get<GameModel>().Get<BuildingVO>(shopItemData.BuildingId);
                                     buildingButtonList.Add(buttonBehaviour);
                                     buildingsList.Add(buttonBehaviour.BuildingVO);
                                 }
@@ -344,10 +344,10 @@ namespace DG.View.Mediator {
 
                             //NOTIFICATIONS
                             var notificationCount = 0;
-                            var strongholdLevel = DataManager.i.Get<UserModel>().StrongholdLevel;
-                            var buildingData = DataManager.i.Get<GameModel>().Get<BuildingVO>();
+                            var strongholdLevel = DataManager.Instance.Get<UserModel>().StrongholdLevel;
+                            var buildingData = DataManager.Instance.Get<GameModel>().Get<BuildingVO>();
                             foreach (BuildingVO building in buildingsList) {
-                                var existingCount = DataManager.i.Get<MapModel>().FindBlocksByBuildingId(building.id).Count;
+                                var existingCount = DataManager.Instance.Get<MapModel>().FindBlocksByBuildingId(building.id).Count;
                                 var availableCount = 0;
                                 if (building.ConstructionForStrongholdLevel != null) {
                                     availableCount = building.ConstructionForStrongholdLevel[strongholdLevel];
@@ -391,7 +391,7 @@ namespace DG.View.Mediator {
                                 shopItem.transform.localPosition = position;
 
                                 if (shopItemData.ShieldId != 0) {
-                                    buttonBehaviour.ShieldVO = DataManager.i.Get<GameModel>().Get<ShieldVO>(shopItemData.ShieldId);
+                                    buttonBehaviour.ShieldVO = DataManager.Instance.Get<GameModel>().Get<ShieldVO>(shopItemData.ShieldId);
                                     shieldButtonList.Add(buttonBehaviour);
                                 }
 
@@ -411,7 +411,7 @@ namespace DG.View.Mediator {
                             itemsContent.transform.MoveOut();
 
                             tk2dTextMesh workersCountTextMesh = itemsContent.transform.Find("WorkersCount").GetComponent<tk2dTextMesh>();
-                            var currentWorkersCount = DataManager.i.Get<UnitModel>().Workers.Count;
+                            var currentWorkersCount = DataManager.Instance.Get<UnitModel>().Workers.Count;
                             workersCountTextMesh.text = Language.Get("WF_PANEL_CONTENT_69") + " " + currentWorkersCount + " / " + configModel.GameConfig.MaxWorkersCount;
 
                             GameObject itemButtonPrefab = DungeonGameResources.Load<GameObject>(DungeonGameResources.ResourceType.Shop, "WorkerButton");
@@ -466,7 +466,7 @@ namespace DG.View.Mediator {
 
         #region EXTERNAL COMMANDS
         public void RefreshAvailableShields() {
-            MapModel mapModel = DataManager.i.Get<MapModel>();
+            MapModel mapModel = DataManager.Instance.Get<MapModel>();
             foreach (ShopItemButtonBehaviour itemBehaviour in shieldButtonList) {
                 itemBehaviour.button.OnClickUIItem -= ShopShieldButtonOnClick;
                 itemBehaviour.button.OnClickUIItem += ShopShieldButtonOnClick;
@@ -495,10 +495,10 @@ namespace DG.View.Mediator {
         }
 
         public void RefreshAvailableBuildings() {
-            MapModel mapModel = DataManager.i.Get<MapModel>();
+            MapModel mapModel = DataManager.Instance.Get<MapModel>();
             foreach (ShopItemButtonBehaviour itemBehaviour in buildingButtonList) {
-                itemBehaviour.numberOfBuilding = DataManager.i.Get<MapModel>().FindBlocksByBuildingId(itemBehaviour.shopItemData.BuildingId).Count;
-                itemBehaviour.strongHoldLevel = DataManager.i.Get<UserModel>().StrongholdLevel;
+                itemBehaviour.numberOfBuilding = DataManager.Instance.Get<MapModel>().FindBlocksByBuildingId(itemBehaviour.shopItemData.BuildingId).Count;
+                itemBehaviour.strongHoldLevel = DataManager.Instance.Get<UserModel>().StrongholdLevel;
                 itemBehaviour.Refresh();
                 if (itemBehaviour.IsAvailable) {
                     itemBehaviour.button.OnClickUIItem -= ShopBuildingButtonOnClick;

@@ -317,7 +317,7 @@ namespace HutongGames.PlayMaker.Actions
 			var unitCount = new Dictionary<int, int>();
 			foreach (var unit in enemyUnits)
 			{
-				if (unit.UnitData.Category != (int)UnitVO.UnitCategory.Flying && unit.UnitData.Category != (int)UnitVO.UnitCategory.Siege)
+				if (unit.UnitData.Category != (int)UnitCategory.Dragon && unit.UnitData.Category != (int)UnitCategory.Worker)
 				{
 					if (!uniqUnits.ContainsKey(unit.UnitData.id))
 					{
@@ -549,7 +549,7 @@ namespace HutongGames.PlayMaker.Actions
 					
 					var unitVO = DataManager.Instance.Get<GameModel>().Get<UnitVO>(unit.Key);
 					UnitButtonBehaviour button;
-					if (unitVO.Category == (int)UnitVO.UnitCategory.Dragon)
+					if (unitVO.Category == (int)UnitCategory.Dragon)
 					{
 						button = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/BattleMenu/DragonButton"))).GetComponent<UnitButtonBehaviour>();
 						button.transform.parent = unitButtonHolderRight;
@@ -775,7 +775,7 @@ namespace HutongGames.PlayMaker.Actions
 			foreach(KeyValuePair<int, IItemVO> entry in vos)
 			{
 				UnitVO vo = (UnitVO)entry.Value;
-				if (vo.Category == (int)UnitVO.UnitCategory.Troop)
+				if (vo.Category == (int)UnitCategory.BastionTroop)
 				{
 					troops += GetAvailableUnitsCount(entry.Key);
 				}
@@ -837,7 +837,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			BuildingBehaviour b = (BuildingBehaviour)e.Item;
 			
-			if (b.BuildingData.Category == (int)BuildingVO.BuildingCategory.Defensive && DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0 && secondSlideShown == false)
+			if (b.BuildingData.Category == BuildingVO.BuildingCategory.Defensive && DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0 && secondSlideShown == false)
 			{
 				secondSlideShown = true;
 				
@@ -852,7 +852,7 @@ namespace HutongGames.PlayMaker.Actions
 				HOTween.To(archerTutorial.StatsComponent, 2, parms);
 			}
 			
-			if (b.BuildingData.Category != (int)BuildingVO.BuildingCategory.Base)
+			if (b.BuildingData.Category != BuildingVO.BuildingCategory.Base)
 			{
 				DungeonGame.Instance.mapGestures.Shake();
 				

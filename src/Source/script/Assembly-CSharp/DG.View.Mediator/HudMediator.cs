@@ -609,7 +609,7 @@ namespace DG.View.Mediator
 		/// <param name="sender">Sender.</param>
 		/// <param name="args">Arguments.</param>
 		private void OnTroopAdded(object sender, AddTroopEventArgs args) {
-			if (!(args.Unit.StatsComponent.ownerId == this.userModel.UserId && args.Unit.UnitData.Category == (int)Category_Unit.Troop)) {
+			if (!(args.Unit.StatsComponent.ownerId == this.userModel.UserId && args.Unit.UnitData.Category == (int)UnitCategory.BastionTroop)) {
 				return;
 			}
 			this.unitOnField += args.UnitData.HousingSpace;
@@ -663,13 +663,13 @@ namespace DG.View.Mediator
 		/// <param name="e">Event arguments.</param>
 		private void OnBuildingAdded(object sender, SetBuildingEventArgs e) {
 			if (e.Building != null) {
-				if(e.Building.BuildingData.Category == (int)Category_Building.MilitaryBuilding) {
+				if(e.Building.BuildingData.Category == BuildingCategory.Military) {
 					if (e.Building.StatsComponent.level > 0) {
 						this.unitCapacity += e.Building.Capacity();
 						this.UpdateUnitCountLabel(false);
 					}
 					e.Building.StatsComponent.LevelUpped += this.OnBastionLevelUp;
-				} else if(e.Building.BuildingData.Category == (int)Category_Building.Stronghold) {
+				} else if(e.Building.BuildingData.Category == BuildingCategory.Stronghold) {
 					this.userModel.StrongholdLevel = e.Building.StatsComponent.level;
 					e.Building.StatsComponent.LevelUpped += this.OnStrongholdLevelUp;
 				}

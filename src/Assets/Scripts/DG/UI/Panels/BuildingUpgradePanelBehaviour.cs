@@ -145,7 +145,7 @@ namespace DG.UI.Panels
             }
 
             // Capacity Building Sprite
-            if (vo.Category == BuildingCategory.Storage)
+            if (vo.Category == BuildingCategory.Bastion)
             {
                 capacitySprite.gameObject.SetActive(true);
                 capacityBonusLabel.gameObject.SetActive(true);
@@ -184,7 +184,7 @@ namespace DG.UI.Panels
                 foreach (var kvp in dic)
                 {
                     var unitVO = (UnitVO)kvp.Value;
-                    if (unitVO.Category == UnitCategory.Worker)
+                    if (unitVO.Category == (int)UnitCategory.Worker)
                     {
                         float workerCapacityBoost = 100;
                         float workerToNextLvlCapacityBoost = 0;
@@ -366,7 +366,7 @@ namespace DG.UI.Panels
             foreach (var kvp in dic)
             {
                 var unitVO = (UnitVO)kvp.Value;
-                if (unitVO.Category == UnitCategory.Infantry && unitVO.RequieredBastionLevel == (level + 1))
+                if (unitVO.Category == (int)UnitCategory.BastionTroop && unitVO.RequieredBastionLevel == (level + 1))
                 {
                     var gameObject = Instantiate(unitIcon.gameObject) as GameObject;
                     gameObject.transform.parent = unlockBoxContent.transform;

@@ -54,7 +54,7 @@ namespace DG.UI.Panels
       IDictionary<int, IItemVO> list = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
       foreach (KeyValuePair<int, IItemVO> pair in list)
       {
-        if ((pair.Value as UnitVO).Category == BuildingCategory.Uncategorized)
+        if ((pair.Value as UnitVO).Category == (int)UnitCategory.BastionTroop)
         {
           GameObject instance = GameObject.Instantiate(trainUnitButtonTemplate) as GameObject;
           ResearchUnitButtonBehaviour button = instance.GetComponent<ResearchUnitButtonBehaviour>();

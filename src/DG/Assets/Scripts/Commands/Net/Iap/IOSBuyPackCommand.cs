@@ -4,6 +4,7 @@ using DG.Commands.Base;
 using DG.Commands.Processors;
 using DG.Utils;
 using DG.Core;
+using Zenrorel.Core;
 using DG.Model;
 
 namespace DG.Commands.Net

@@ -155,7 +155,7 @@ namespace DG.UI.Panels.Components
 						iemUnit.transform.localPosition = new Vector3(80 + (amount * 80), 90, -15);
 						iemUnit.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
 
-						if (unitDataUnit.Category == UnitVO.UnitCategory.DRAGON)
+						if (unitDataUnit.Category == (int)UnitCategory.Dragon)
 						{
 							iemUnit.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite("icon_unit_dragon");
 

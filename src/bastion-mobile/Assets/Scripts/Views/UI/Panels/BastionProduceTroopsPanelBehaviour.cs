@@ -79,7 +79,7 @@ namespace DG.UI.Panels
 
 			foreach (KeyValuePair<int, IItemVO> item in itemList)
 			{
-				if ((item.Value as UnitVO).Category == UnitVO.UnitCategory.Army)
+				if ((item.Value as UnitVO).Category == (int)UnitCategory.BastionTroop)
 				{
 					GameObject unitButton = (GameObject)GameObject.Instantiate(trainUnitButtonTemplate);
 					TrainUnitButtonBehaviour unitButtonBehaviour = unitButton.GetComponent<TrainUnitButtonBehaviour>();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Core;
+using Zenrorel.Core;
 using DG.Gameplay;
 using DG.Model;
 

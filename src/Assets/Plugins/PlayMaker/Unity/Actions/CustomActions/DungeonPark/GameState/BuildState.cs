@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using DG.Core;
+using Zenrorel.Core;
 using DG.Model;
 using DG.VO;
 using DG.Gameplay;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Core;
+using Zenrorel.Core;
 using DG.Model;
 using DG.VO;
 using DG.Gameplay;
