@@ -5,6 +5,7 @@ using UnityEngine;
 using Zenrorel.Core;
 using Zenrorel.Commands;
 using Zenrorel.Net;
+using Zenrorel.IO;
 using DG.Core;
 using DG.Commands.Net;
 using DG.Gameplay.Items;

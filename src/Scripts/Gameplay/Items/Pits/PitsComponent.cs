@@ -8,6 +8,7 @@ using DG.Stats;
 using DG.UI;
 using DG.Utils;
 using DG.VO;
+using Zenrorel.IO;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using PridaTor.AI.PathFinding;

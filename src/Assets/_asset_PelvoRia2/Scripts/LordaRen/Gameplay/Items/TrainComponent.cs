@@ -96,7 +96,7 @@ public class TrainComponent : DGBehaviour {
 
 				UnitVO troopFirstInQueueVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId);
 				// The new troop is added and we forget the current spawning time
-				mapModel.AddTroop(mainBlock, troopFirstInQueueVO.id, Singleton<DataManager>.Instance.Get<UserModel>().UserId);
+				mapModel.AddTroop(mainBlock, troopFirstInQueueVO.id, Singleton<DataManager>.Instance.Get<UserModel>().UserId, false, false);
 
 				originalUnitsSize += troopFirstInQueueVO.HousingSpace;
 				
@@ -202,7 +202,7 @@ public class TrainComponent : DGBehaviour {
 		for (int i = queue.Count, j = 0; j < i; j++) {
 			for (int k = queue[j].Queue.Length, l = 0; l < k; l++) {
 				UnitVO troopFirstInQueueVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[j].UnitId);
-				mapModel.AddTroop(mainBlock, troopFirstInQueueVO.id, Singleton<DataManager>.Instance.Get<UserModel>().UserId);
+				mapModel.AddTroop(mainBlock, troopFirstInQueueVO.id, Singleton<DataManager>.Instance.Get<UserModel>().UserId, false, false);
 				originalUnitsSize += troopFirstInQueueVO.HousingSpace;
 			}
 		}
