@@ -6,6 +6,7 @@ using PridaTor.AI.PathFinding;
 using UnityEngine;
 using DG.Model;
 using DG.Core;
+using DG.VO;
 using Direction = DG.Utils.Directions.Direction;
 using DG.Gameplay.Items.Pits;
 using Zenrorel.Core;
