@@ -5,6 +5,7 @@ using System.Collections;
 using System.Text;
 using DG.VO;
 using DG.Core;
+using Zenrorel.IO;
 using Direction = DG.Utils.Directions.Direction;
 using DG.Gameplay;
 using DG.DataStructures;

@@ -6,7 +6,6 @@ using Zenrorel.Core;
 using DG.DataStructures;
 using DG.Gameplay;
 using DG.Gameplay.Items.Units;
-using DG.Gameplay.Items.Buildings.Procedural;
 using System.Linq;
 
 namespace DG.Model

@@ -6,7 +6,7 @@ namespace DG.VO
 	/// <summary>
 	/// Interface para las entidades que cuentan con descripciones
 	/// </summary>
-	public interface IDescribabletemVO
+	public interface IDescribabletemVO : IItemVO, INameableItemVO
 	{
 		string Description { get; set; }
 	}

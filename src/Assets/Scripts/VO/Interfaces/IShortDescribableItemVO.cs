@@ -6,7 +6,7 @@ namespace DG.VO
 	/// <summary>
 	/// Interface para las entidades que cuentan con descripciones
 	/// </summary>
-	public interface IShortDescribabletemVO
+	public interface IShortDescribabletemVO : IDescribabletemVO
 	{
 		string ShortDescription { get; set; }
 	}

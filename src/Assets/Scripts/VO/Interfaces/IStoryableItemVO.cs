@@ -3,7 +3,7 @@ using DG.VO;
 
 namespace DG.VO
 {
-	public interface IStoryableItemVO
+	public interface IStoryableItemVO : IDescribabletemVO
 	{
 		string CombatInfo { get; set; }
 
