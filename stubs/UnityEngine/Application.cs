@@ -21,17 +21,6 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork = 2
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
-    }
-
     public enum DeviceType
     {
         Unknown = 0,
@@ -50,10 +39,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
 
         internal void Complete()
         {
@@ -74,15 +59,7 @@ namespace UnityEngine
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
 
         public static void LoadLevel(string name)
         {
@@ -237,14 +214,10 @@ namespace UnityEngine
 
         public static int GetInt(string key)
         {
-            return GetInt(key, 0);
+            object value;
+            return Values.TryGetValue(key, out value) && value is int ? (int)value : 0;
         }
 
-        public static int GetInt(string key, int defaultValue)
-        {
-            object value;
-            return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
-        }
 
         public static void SetInt(string key, int value)
         {
@@ -253,32 +226,21 @@ namespace UnityEngine
 
         public static string GetString(string key)
         {
-            return GetString(key, "");
+            object value;
+            return Values.TryGetValue(key, out value) && value is string ? (string)value : "";
         }
 
-        public static string GetString(string key, string defaultValue)
-        {
-            object value;
-            return Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
-        }
 
         public static void SetString(string key, string value)
         {
             Values[key] = value;
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
 
         public static void DeleteAll()
         {
             Values.Clear();
         }
 
-        public static void Save()
-        {
-        }
     }
 }

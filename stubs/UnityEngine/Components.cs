@@ -14,7 +14,7 @@ namespace UnityEngine
         {
             get
             {
-                return (Camera)Engine.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera"));
+                return (Camera)Engine.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).gameObject.tag == "MainCamera");
             }
         }
 
@@ -65,10 +65,6 @@ namespace UnityEngine
             _trigger = id;
         }
 
-        public void SetTrigger(string name)
-        {
-            SetTrigger(StringToHash(name));
-        }
     }
 
     public class ParticleSystem : Component

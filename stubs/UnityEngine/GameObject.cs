@@ -87,10 +87,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _tag == tag;
-        }
 
         public void SetActive(bool value)
         {
@@ -190,10 +186,6 @@ namespace UnityEngine
             return found;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -255,11 +247,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

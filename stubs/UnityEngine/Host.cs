@@ -90,14 +90,9 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount
-        {
-            get { return Engine.Frame; }
-        }
     }
 
     internal sealed class LifeMethods
@@ -166,7 +161,6 @@ namespace UnityEngine
             QuitRequested = false;
             Time.time = 0f;
             Time.deltaTime = 0f;
-            Time.unscaledDeltaTime = 0f;
             Time.timeSinceLevelLoad = 0f;
             Time.realtimeSinceStartup = 0f;
             Time.timeScale = 1f;
@@ -177,6 +171,7 @@ namespace UnityEngine
 
         public static void Step(float seconds)
         {
+            WWW.WaitInFlight(seconds);
             _inFrame = true;
             try
             {
@@ -194,7 +189,6 @@ namespace UnityEngine
                         Debug.LogException(e);
                     }
                 }
-                Time.unscaledDeltaTime = seconds;
                 Time.deltaTime = seconds * Time.timeScale;
                 Time.time += Time.deltaTime;
                 Time.timeSinceLevelLoad += Time.deltaTime;

@@ -21,10 +21,6 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
 
         public void CancelInvoke(string methodName)
         {
@@ -59,10 +55,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, null);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction
@@ -95,9 +87,5 @@ namespace UnityEngine
         {
             Seconds = seconds;
         }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 }

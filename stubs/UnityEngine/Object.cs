@@ -79,16 +79,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
@@ -109,14 +99,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj != null)
-            {
-                Engine.DestroyNow(obj);
-            }
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -134,16 +116,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.FindObjectsOfType(type).ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Engine.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         }
 
         internal Object ShallowCopy()
@@ -190,10 +162,6 @@ namespace UnityEngine
             set { _gameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
 
         public T GetComponent<T>()
         {
@@ -205,30 +173,12 @@ namespace UnityEngine
             return _gameObject.GetComponent(type);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return _gameObject.GetComponents<T>();
-        }
 
         public Component[] GetComponents(Type type)
         {
             return _gameObject.GetComponents(type);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return _gameObject.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
     }
 
     public class Behaviour : Component
@@ -249,10 +199,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; }
-        }
     }
 
     // Clones objects for Instantiate: a GameObject tree with its components; references into the

@@ -41,63 +41,17 @@ namespace UnityEngine
             get { return _text; }
         }
 
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(_text); }
-        }
     }
 
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
-        private Texture2D()
-        {
-        }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect };
-        }
     }
 
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
-    }
-
-    public class Material : Object
-    {
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 }

@@ -8,9 +8,10 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        private static readonly List<Task> InFlight = new List<Task>();
 
         private readonly object _lock = new object();
         private bool _done;
@@ -27,11 +28,26 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData)
         {
-            this.url = url;
-            Task.Run(() => Fetch(url, postData));
+            lock (InFlight)
+            {
+                InFlight.Add(Task.Run(() => Fetch(url, postData)));
+            }
         }
 
-        public string url { get; private set; }
+        // While requests are in flight, a frame lasts its real time at least, so that answers can arrive.
+        internal static void WaitInFlight(float seconds)
+        {
+            Task[] tasks;
+            lock (InFlight)
+            {
+                InFlight.RemoveAll(t => t.IsCompleted);
+                tasks = InFlight.ToArray();
+            }
+            if (tasks.Length > 0)
+            {
+                Task.WaitAny(tasks, TimeSpan.FromSeconds(seconds));
+            }
+        }
 
         public bool isDone
         {
@@ -71,10 +87,6 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(bytes); }
         }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
 
         private async Task Fetch(string url, byte[] postData)
         {
@@ -84,7 +96,7 @@ namespace UnityEngine
             {
                 HttpResponseMessage response = postData == null
                     ? await Client.GetAsync(url)
-                    : await Client.PostAsync(url, new ByteArrayContent(postData));
+                    : await Client.PostAsync(url, FormContent(postData));
                 body = await response.Content.ReadAsByteArrayAsync();
                 if (!response.IsSuccessStatusCode)
                 {
@@ -103,9 +115,13 @@ namespace UnityEngine
             }
         }
 
-        public void Dispose()
+        private static HttpContent FormContent(byte[] postData)
         {
+            ByteArrayContent content = new ByteArrayContent(postData);
+            content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
+            return content;
         }
+
     }
 
     public class WWWForm
@@ -117,10 +133,6 @@ namespace UnityEngine
             _fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? ""));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
 
         // The fields, url-encoded as an HTML form posts them.
         public byte[] data
