@@ -122,7 +122,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> Scripts = new List<MonoBehaviour>();
         private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
         private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, float>> DestroyQueue = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> DestroyQueue = new List<Object>();
         private static readonly List<GameObject> Dirty = new List<GameObject>();
         private static readonly Dictionary<Type, LifeMethods> Life = new Dictionary<Type, LifeMethods>();
         private static int _suspended;
@@ -229,11 +229,11 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
-            List<KeyValuePair<Object, float>> due = DestroyQueue.Where(d => d.Value <= Time.time).ToList();
-            DestroyQueue.RemoveAll(d => d.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> d in due)
+            Object[] due = DestroyQueue.ToArray();
+            DestroyQueue.Clear();
+            foreach (Object obj in due)
             {
-                DestroyNow(d.Key);
+                DestroyNow(obj);
             }
             if (_pendingScene != null)
             {
@@ -380,9 +380,9 @@ namespace UnityEngine
             }
         }
 
-        public static void ScheduleDestroy(Object obj, float delay)
+        public static void ScheduleDestroy(Object obj)
         {
-            DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            DestroyQueue.Add(obj);
         }
 
         public static void DestroyNow(Object obj)

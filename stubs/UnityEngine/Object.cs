@@ -76,27 +76,21 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
+            return Cloner.Instantiate(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
+            return (T)Cloner.Instantiate(original);
         }
 
         // Takes effect at the end of the frame.
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj == null)
+            if (obj != null)
             {
-                return;
+                Engine.ScheduleDestroy(obj);
             }
-            Engine.ScheduleDestroy(obj, t);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -113,10 +107,6 @@ namespace UnityEngine
             return Engine.FindObjectsOfType(type).FirstOrDefault();
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
 
         internal Object ShallowCopy()
         {
@@ -179,6 +169,11 @@ namespace UnityEngine
             return _gameObject.GetComponents(type);
         }
 
+        public T GetComponentInChildren<T>()
+        {
+            return _gameObject.GetComponentInChildren<T>();
+        }
+
     }
 
     public class Behaviour : Component
@@ -205,7 +200,7 @@ namespace UnityEngine
     // original tree are pointed at the clone's copies, as Unity's serialization does.
     internal static class Cloner
     {
-        public static Object Instantiate(Object original, Transform parent, bool setPose, Vector3 position, Quaternion rotation)
+        public static Object Instantiate(Object original)
         {
             if ((object)original == null || original._destroyed)
             {
@@ -232,19 +227,7 @@ namespace UnityEngine
                     }
                 }
                 clone.name = go.name + "(Clone)";
-                if (setPose)
-                {
-                    clone.transform.position = position;
-                    clone.transform.rotation = rotation;
-                }
-                if (parent != null)
-                {
-                    clone.transform.SetParent(parent, false);
-                }
-                if (parent == null || parent.gameObject._inScene)
-                {
-                    Engine.SetInScene(clone, true);
-                }
+                Engine.SetInScene(clone, true);
             }
             finally
             {
