@@ -14,6 +14,7 @@ namespace UnityEngine
         internal bool _inScene;
         internal bool _lifeActive;
         internal bool _keepOnLoad;
+        internal bool _listed;
         private readonly Transform _transform;
         private string _tag = "Untagged";
 

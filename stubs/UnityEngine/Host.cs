@@ -117,7 +117,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, Object> Blanks = new Dictionary<string, Object>();
         public static readonly List<Action> LaterActions = new List<Action>();
 
-        private static readonly List<GameObject> All = new List<GameObject>();
+        private static readonly HashSet<GameObject> All = new HashSet<GameObject>();
         private static readonly List<GameObject> Scene = new List<GameObject>();
         private static readonly List<MonoBehaviour> Scripts = new List<MonoBehaviour>();
         private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
@@ -229,6 +229,8 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
+            Scene.RemoveAll(go => !(go._listed = go._inScene));
+            Scripts.RemoveAll(mb => mb._destroyed);
             Object[] due = DestroyQueue.ToArray();
             DestroyQueue.Clear();
             foreach (Object obj in due)
@@ -252,23 +254,17 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> SceneObjects()
         {
-            return Scene.Where(go => !go._destroyed).ToArray();
+            return Scene.Where(go => go._inScene && !go._destroyed).ToArray();
         }
 
         public static void SetInScene(GameObject go, bool inScene)
         {
-            if (go._inScene != inScene)
+            if (inScene && !go._listed)
             {
-                go._inScene = inScene;
-                if (inScene)
-                {
-                    Scene.Add(go);
-                }
-                else
-                {
-                    Scene.Remove(go);
-                }
+                go._listed = true;
+                Scene.Add(go);
             }
+            go._inScene = inScene;
             foreach (Transform child in go.transform._children)
             {
                 SetInScene(child.gameObject, inScene);
@@ -473,17 +469,12 @@ namespace UnityEngine
             }
             go._destroyed = true;
             go._lifeActive = false;
-            if (go._inScene)
-            {
-                go._inScene = false;
-                Scene.Remove(go);
-            }
+            go._inScene = false;
             All.Remove(go);
         }
 
         private static void Forget(MonoBehaviour mb)
         {
-            Scripts.Remove(mb);
             Invokes.RemoveAll(i => i.Target == (object)mb);
             StopCoroutines(mb, null);
         }
@@ -873,7 +864,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0 || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
                     {
                         continue;
                     }

@@ -291,7 +291,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo field)
         {
-            if (field.IsStatic || field.IsLiteral || field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0)
+            if (field.IsStatic || field.IsLiteral || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
             {
                 return false;
             }
@@ -325,7 +325,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            return type.Namespace == "UnityEngine" && type.IsValueType || (type.Attributes & TypeAttributes.Serializable) != 0;
+            return type.Namespace == "UnityEngine" && type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static object Remap(object value, Dictionary<object, object> map, int depth)
@@ -363,7 +363,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !IsDelegate(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsGenericType)
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !IsDelegate(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsGenericType)
             {
                 object copy = Activator.CreateInstance(type);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
