@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
 
-
         internal void Complete()
         {
             isDone = true;
@@ -58,8 +57,6 @@ namespace UnityEngine
         {
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
-
-
 
         public static void LoadLevel(string name)
         {
@@ -218,7 +215,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value is int ? (int)value : 0;
         }
 
-
         public static void SetInt(string key, int value)
         {
             Values[key] = value;
@@ -230,17 +226,14 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value is string ? (string)value : "";
         }
 
-
         public static void SetString(string key, string value)
         {
             Values[key] = value;
         }
 
-
         public static void DeleteAll()
         {
             Values.Clear();
         }
-
     }
 }

@@ -64,7 +64,6 @@ namespace UnityEngine
         {
             _trigger = id;
         }
-
     }
 
     public class ParticleSystem : Component

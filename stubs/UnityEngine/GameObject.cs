@@ -31,14 +31,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         internal GameObject(string name, bool inScene)
         {
             this.name = name;
@@ -87,7 +79,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
 
         public void SetActive(bool value)
         {
@@ -179,7 +170,9 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            T found = GetComponentsInChildren<T>(false).FirstOrDefault();
+            List<T> inChildren = new List<T>();
+            CollectInChildren(inChildren);
+            T found = inChildren.FirstOrDefault();
             if (found == null && IsBlankPrefab)
             {
                 found = GetComponent<T>();
@@ -187,24 +180,17 @@ namespace UnityEngine
             return found;
         }
 
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        // Components of active objects in the tree, this one first.
+        private void CollectInChildren<T>(List<T> found)
         {
-            List<T> found = new List<T>();
-            CollectInChildren(found, includeInactive);
-            return found.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> found, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy)
+            if (!activeInHierarchy)
             {
                 return;
             }
             found.AddRange(GetComponents<T>());
             foreach (Transform child in _transform._children.ToArray())
             {
-                child.gameObject.CollectInChildren(found, includeInactive);
+                child.gameObject.CollectInChildren(found);
             }
         }
 

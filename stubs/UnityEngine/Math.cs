@@ -14,7 +14,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 
         public static float Distance(Vector2 a, Vector2 b)

@@ -21,7 +21,6 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvoke(this, methodName);
@@ -54,7 +53,6 @@ namespace UnityEngine
         {
             Engine.StopCoroutines(this, null);
         }
-
     }
 
     public class YieldInstruction

@@ -107,7 +107,6 @@ namespace UnityEngine
             return Engine.FindObjectsOfType(type).FirstOrDefault();
         }
 
-
         internal Object ShallowCopy()
         {
             Object copy = (Object)MemberwiseClone();
@@ -146,13 +145,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -163,7 +155,6 @@ namespace UnityEngine
             return _gameObject.GetComponent(type);
         }
 
-
         public Component[] GetComponents(Type type)
         {
             return _gameObject.GetComponents(type);
@@ -173,7 +164,6 @@ namespace UnityEngine
         {
             return _gameObject.GetComponentInChildren<T>();
         }
-
     }
 
     public class Behaviour : Component
@@ -193,7 +183,6 @@ namespace UnityEngine
                 Engine.SyncBehaviour(this);
             }
         }
-
     }
 
     // Clones objects for Instantiate: a GameObject tree with its components; references into the

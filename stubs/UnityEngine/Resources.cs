@@ -1,24 +1,17 @@
 // Stands in for Unity's engine (UnityEngine): Resources.Load, answering what the host registered under a path,
-// else a blank placeholder, and the asset types (TextAsset, Sprite, Texture, AudioClip, Material, Shader).
-using System;
-
+// else a blank placeholder, and the asset types (TextAsset, Sprite, Texture, AudioClip).
 namespace UnityEngine
 {
     public static class Resources
     {
         public static Object Load(string path)
         {
-            return Load(path, typeof(Object));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            return Engine.LoadAsset(path, systemTypeInstance);
+            return Engine.LoadAsset(path, typeof(Object));
         }
 
         public static T Load<T>(string path) where T : Object
         {
-            return (T)Load(path, typeof(T));
+            return (T)Engine.LoadAsset(path, typeof(T));
         }
     }
 
@@ -40,7 +33,6 @@ namespace UnityEngine
         {
             get { return _text; }
         }
-
     }
 
     public class Texture : Object

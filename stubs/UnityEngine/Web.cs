@@ -87,7 +87,6 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(bytes); }
         }
 
-
         private async Task Fetch(string url, byte[] postData)
         {
             byte[] body = new byte[0];
@@ -121,7 +120,6 @@ namespace UnityEngine
             content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
             return content;
         }
-
     }
 
     public class WWWForm
@@ -132,7 +130,6 @@ namespace UnityEngine
         {
             _fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? ""));
         }
-
 
         // The fields, url-encoded as an HTML form posts them.
         public byte[] data
