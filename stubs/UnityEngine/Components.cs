@@ -14,7 +14,7 @@ namespace UnityEngine
         {
             get
             {
-                return (Camera)Engine.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera"));
+                return (Camera)Engine.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).gameObject.tag == "MainCamera");
             }
         }
 
@@ -63,11 +63,6 @@ namespace UnityEngine
         public void SetTrigger(int id)
         {
             _trigger = id;
-        }
-
-        public void SetTrigger(string name)
-        {
-            SetTrigger(StringToHash(name));
         }
     }
 

@@ -14,6 +14,7 @@ namespace UnityEngine
         internal bool _inScene;
         internal bool _lifeActive;
         internal bool _keepOnLoad;
+        internal bool _listed;
         private readonly Transform _transform;
         private string _tag = "Untagged";
 
@@ -28,14 +29,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         internal GameObject(string name, bool inScene)
@@ -85,11 +78,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _tag == tag;
         }
 
         public void SetActive(bool value)
@@ -182,7 +170,9 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            T found = GetComponentsInChildren<T>(false).FirstOrDefault();
+            List<T> inChildren = new List<T>();
+            CollectInChildren(inChildren);
+            T found = inChildren.FirstOrDefault();
             if (found == null && IsBlankPrefab)
             {
                 found = GetComponent<T>();
@@ -190,28 +180,17 @@ namespace UnityEngine
             return found;
         }
 
-        public T[] GetComponentsInChildren<T>()
+        // Components of active objects in the tree, this one first.
+        private void CollectInChildren<T>(List<T> found)
         {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            List<T> found = new List<T>();
-            CollectInChildren(found, includeInactive);
-            return found.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> found, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy)
+            if (!activeInHierarchy)
             {
                 return;
             }
             found.AddRange(GetComponents<T>());
             foreach (Transform child in _transform._children.ToArray())
             {
-                child.gameObject.CollectInChildren(found, includeInactive);
+                child.gameObject.CollectInChildren(found);
             }
         }
 
@@ -255,11 +234,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -90,14 +90,9 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount
-        {
-            get { return Engine.Frame; }
-        }
     }
 
     internal sealed class LifeMethods
@@ -122,12 +117,12 @@ namespace UnityEngine
         public static readonly Dictionary<string, Object> Blanks = new Dictionary<string, Object>();
         public static readonly List<Action> LaterActions = new List<Action>();
 
-        private static readonly List<GameObject> All = new List<GameObject>();
+        private static readonly HashSet<GameObject> All = new HashSet<GameObject>();
         private static readonly List<GameObject> Scene = new List<GameObject>();
         private static readonly List<MonoBehaviour> Scripts = new List<MonoBehaviour>();
         private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
         private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, float>> DestroyQueue = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> DestroyQueue = new List<Object>();
         private static readonly List<GameObject> Dirty = new List<GameObject>();
         private static readonly Dictionary<Type, LifeMethods> Life = new Dictionary<Type, LifeMethods>();
         private static int _suspended;
@@ -166,7 +161,6 @@ namespace UnityEngine
             QuitRequested = false;
             Time.time = 0f;
             Time.deltaTime = 0f;
-            Time.unscaledDeltaTime = 0f;
             Time.timeSinceLevelLoad = 0f;
             Time.realtimeSinceStartup = 0f;
             Time.timeScale = 1f;
@@ -177,6 +171,7 @@ namespace UnityEngine
 
         public static void Step(float seconds)
         {
+            WWW.WaitInFlight(seconds);
             _inFrame = true;
             try
             {
@@ -194,7 +189,6 @@ namespace UnityEngine
                         Debug.LogException(e);
                     }
                 }
-                Time.unscaledDeltaTime = seconds;
                 Time.deltaTime = seconds * Time.timeScale;
                 Time.time += Time.deltaTime;
                 Time.timeSinceLevelLoad += Time.deltaTime;
@@ -235,11 +229,13 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
-            List<KeyValuePair<Object, float>> due = DestroyQueue.Where(d => d.Value <= Time.time).ToList();
-            DestroyQueue.RemoveAll(d => d.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> d in due)
+            Scene.RemoveAll(go => !(go._listed = go._inScene));
+            Scripts.RemoveAll(mb => mb._destroyed);
+            Object[] due = DestroyQueue.ToArray();
+            DestroyQueue.Clear();
+            foreach (Object obj in due)
             {
-                DestroyNow(d.Key);
+                DestroyNow(obj);
             }
             if (_pendingScene != null)
             {
@@ -258,23 +254,17 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> SceneObjects()
         {
-            return Scene.Where(go => !go._destroyed).ToArray();
+            return Scene.Where(go => go._inScene && !go._destroyed).ToArray();
         }
 
         public static void SetInScene(GameObject go, bool inScene)
         {
-            if (go._inScene != inScene)
+            if (inScene && !go._listed)
             {
-                go._inScene = inScene;
-                if (inScene)
-                {
-                    Scene.Add(go);
-                }
-                else
-                {
-                    Scene.Remove(go);
-                }
+                go._listed = true;
+                Scene.Add(go);
             }
+            go._inScene = inScene;
             foreach (Transform child in go.transform._children)
             {
                 SetInScene(child.gameObject, inScene);
@@ -386,9 +376,9 @@ namespace UnityEngine
             }
         }
 
-        public static void ScheduleDestroy(Object obj, float delay)
+        public static void ScheduleDestroy(Object obj)
         {
-            DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            DestroyQueue.Add(obj);
         }
 
         public static void DestroyNow(Object obj)
@@ -479,17 +469,12 @@ namespace UnityEngine
             }
             go._destroyed = true;
             go._lifeActive = false;
-            if (go._inScene)
-            {
-                go._inScene = false;
-                Scene.Remove(go);
-            }
+            go._inScene = false;
             All.Remove(go);
         }
 
         private static void Forget(MonoBehaviour mb)
         {
-            Scripts.Remove(mb);
             Invokes.RemoveAll(i => i.Target == (object)mb);
             StopCoroutines(mb, null);
         }
@@ -879,7 +864,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0 || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
                     {
                         continue;
                     }
