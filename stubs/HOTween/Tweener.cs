@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Holoville.HOTween.Core;
 using UnityEngine;
 
 namespace Holoville.HOTween
@@ -11,10 +12,15 @@ namespace Holoville.HOTween
     public class Tweener
     {
         private readonly List<PropertyTween> properties = new List<PropertyTween>();
-        private readonly TweenParms parms;
         private readonly float duration;
         private readonly bool shake;
         private readonly float shakePeriod;
+        private readonly int loops;
+        private readonly LoopType loopType;
+        private readonly EaseType easeType;
+        private readonly TweenDelegate.TweenCallback onComplete;
+        private readonly TweenDelegate.TweenCallbackWParms onCompleteWParms;
+        private readonly object[] onCompleteParms;
         private float delayLeft;
         private float elapsed;
         private int completedLoops;
@@ -24,35 +30,22 @@ namespace Holoville.HOTween
         {
             this.target = target;
             this.duration = duration;
-            this.parms = parms;
             this.shake = shake;
             this.shakePeriod = shakePeriod;
             delayLeft = parms.delay;
-            foreach (KeyValuePair<string, object> prop in parms.props)
-            {
-                properties.Add(new PropertyTween(target, prop.Key, prop.Value));
-            }
             loops = parms.loops;
             loopType = parms.loopType;
             easeType = parms.easeType;
             onComplete = parms.onComplete;
             onCompleteWParms = parms.onCompleteWParms;
             onCompleteParms = parms.onCompleteParms;
+            foreach (KeyValuePair<string, object> prop in parms.props)
+            {
+                properties.Add(new PropertyTween(target, prop.Key, prop.Value));
+            }
         }
 
         public object target { get; private set; }
-
-        internal int loops { get; private set; }
-
-        internal LoopType loopType { get; private set; }
-
-        internal EaseType easeType { get; private set; }
-
-        internal Core.TweenDelegate.TweenCallback onComplete { get; private set; }
-
-        internal Core.TweenDelegate.TweenCallbackWParms onCompleteWParms { get; private set; }
-
-        internal object[] onCompleteParms { get; private set; }
 
         // Advances the tween by deltaTime; answers true when it has completed.
         internal bool Update(float deltaTime)
