@@ -12,10 +12,5 @@ namespace HutongGames.PlayMaker
         }
 
         public string Name { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }

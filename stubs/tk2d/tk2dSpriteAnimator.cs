@@ -25,11 +25,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         get { return clipTime; }
     }
 
-    public bool Playing
-    {
-        get { return playing; }
-    }
-
     // The sprite the animator drives: the one on its GameObject (one is added when there is none).
     public tk2dBaseSprite Sprite
     {
@@ -65,7 +60,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
         }
     }
 
-    public void Play(tk2dSpriteAnimationClip clip)
+    private void Play(tk2dSpriteAnimationClip clip)
     {
         if (clip == currentClip && playing)
         {
