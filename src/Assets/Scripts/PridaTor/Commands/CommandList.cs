@@ -1,5 +1,4 @@
 using System;
-using DG.View.Mediator;
 using UnityEngine;
 
 public enum ScreenPosition
