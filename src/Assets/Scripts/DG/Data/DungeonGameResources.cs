@@ -3,21 +3,24 @@ using UnityEngine;
 namespace DG.Data
 {
 	/// <summary>
-	/// Loads the game's resources by kind: each kind has its own folder under Resources/Prefabs (data files under Resources/Data).
+	/// Loads the game resources by kind: prefabs from "Prefabs/[kind]/[name]", data files from "Data/[name]".
 	/// </summary>
 	public static class DungeonGameResources
 	{
 		public enum ResourceType
 		{
-			Buildings,
 			Data,
 			Paths,
+			Buildings,
+			Units,
 			Projectiles,
-			Shop,
 			SpawnPoints,
-			Units
+			Shop
 		}
 
+		/// <summary>
+		/// Gets the resources path of a resource.
+		/// </summary>
 		private static string GetPath(ResourceType type, string name)
 		{
 			if (type == ResourceType.Data)
@@ -34,7 +37,7 @@ namespace DG.Data
 
 		public static T Load<T>(ResourceType type, string name) where T : Object
 		{
-			return Resources.Load<T>(GetPath(type, name));
+			return Resources.Load(GetPath(type, name), typeof(T)) as T;
 		}
 	}
 }
