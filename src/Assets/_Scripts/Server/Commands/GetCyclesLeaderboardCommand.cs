@@ -1,10 +1,10 @@
-using DG.CommandCenter;
 using DG.Commands.Base;
 using DG.Commands.Processors;
 using DG.DataStructures;
 using DG.Model;
 using Zenrorel.Commands;
 using Zenrorel.Core;
+using Zenrorel.IO;
 
 namespace DG.Commands.Net
 {
