@@ -3,6 +3,7 @@ using Holoville.HOTween;
 using UnityEngine;
 using DG.Utils;
 using DG.Core;
+using DG.Model;
 
 namespace DG.UI
 {
@@ -17,6 +18,17 @@ namespace DG.UI
 		{
 			messageLabel.gameObject.SetActive(false);
 			messagesList = new List<tk2dTextMesh>();
+			DataManager.Instance.Get<GameModel>().SystemMessage += OnSystemMessage;
+		}
+
+		void OnDestroy()
+		{
+			DataManager.Instance.Get<GameModel>().SystemMessage -= OnSystemMessage;
+		}
+
+		void OnSystemMessage(object sender, MessageEventArgs args)
+		{
+			DisplayMessage(args.Message, args.Type == SystemMessageType.Positive ? Color.green : Color.red);
 		}
 
 		public void DisplayMessage(string text, Color c)

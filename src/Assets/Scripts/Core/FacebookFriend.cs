@@ -1,0 +1,12 @@
+namespace DG.Core
+{
+	/// <summary>
+	/// A Facebook friend of the player, and whether he has the game.
+	/// </summary>
+	public class FacebookFriend
+	{
+		public string Id { get; set; }
+		public string Name { get; set; }
+		public bool Installed { get; set; }
+	}
+}
