@@ -21,17 +21,6 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork = 2
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
-    }
-
     public enum DeviceType
     {
         Unknown = 0,
@@ -50,11 +39,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
         internal void Complete()
         {
             isDone = true;
@@ -72,16 +56,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability
         {
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
-
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
         }
 
         public static void LoadLevel(string name)
@@ -237,13 +211,8 @@ namespace UnityEngine
 
         public static int GetInt(string key)
         {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
             object value;
-            return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
+            return Values.TryGetValue(key, out value) && value is int ? (int)value : 0;
         }
 
         public static void SetInt(string key, int value)
@@ -253,13 +222,8 @@ namespace UnityEngine
 
         public static string GetString(string key)
         {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
             object value;
-            return Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
+            return Values.TryGetValue(key, out value) && value is string ? (string)value : "";
         }
 
         public static void SetString(string key, string value)
@@ -267,18 +231,9 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
-        }
-
-        public static void Save()
-        {
         }
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null)
+            if ((object)o == null && other != null)
             {
                 return false;
             }
@@ -76,44 +76,20 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
+            return Cloner.Instantiate(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
+            return (T)Cloner.Instantiate(original);
         }
 
         // Takes effect at the end of the frame.
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj == null)
-            {
-                return;
-            }
-            Engine.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
             if (obj != null)
             {
-                Engine.DestroyNow(obj);
+                Engine.ScheduleDestroy(obj);
             }
         }
 
@@ -129,21 +105,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type)
         {
             return Engine.FindObjectsOfType(type).FirstOrDefault();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.FindObjectsOfType(type).ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Engine.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         }
 
         internal Object ShallowCopy()
@@ -184,17 +145,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -205,11 +155,6 @@ namespace UnityEngine
             return _gameObject.GetComponent(type);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return _gameObject.GetComponents<T>();
-        }
-
         public Component[] GetComponents(Type type)
         {
             return _gameObject.GetComponents(type);
@@ -218,16 +163,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return _gameObject.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
         }
     }
 
@@ -248,18 +183,13 @@ namespace UnityEngine
                 Engine.SyncBehaviour(this);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; }
-        }
     }
 
     // Clones objects for Instantiate: a GameObject tree with its components; references into the
     // original tree are pointed at the clone's copies, as Unity's serialization does.
     internal static class Cloner
     {
-        public static Object Instantiate(Object original, Transform parent, bool setPose, Vector3 position, Quaternion rotation)
+        public static Object Instantiate(Object original)
         {
             if ((object)original == null || original._destroyed)
             {
@@ -286,19 +216,7 @@ namespace UnityEngine
                     }
                 }
                 clone.name = go.name + "(Clone)";
-                if (setPose)
-                {
-                    clone.transform.position = position;
-                    clone.transform.rotation = rotation;
-                }
-                if (parent != null)
-                {
-                    clone.transform.SetParent(parent, false);
-                }
-                if (parent == null || parent.gameObject._inScene)
-                {
-                    Engine.SetInScene(clone, true);
-                }
+                Engine.SetInScene(clone, true);
             }
             finally
             {
@@ -362,7 +280,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo field)
         {
-            if (field.IsStatic || field.IsLiteral || field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0)
+            if (field.IsStatic || field.IsLiteral || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
             {
                 return false;
             }
@@ -396,7 +314,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            return type.Namespace == "UnityEngine" && type.IsValueType || (type.Attributes & TypeAttributes.Serializable) != 0;
+            return type.Namespace == "UnityEngine" && type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static object Remap(object value, Dictionary<object, object> map, int depth)
@@ -434,7 +352,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !IsDelegate(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsGenericType)
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !IsDelegate(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsGenericType)
             {
                 object copy = Activator.CreateInstance(type);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
