@@ -1,11 +1,10 @@
 using System;
-
 using DG.VO;
 
 namespace DG.DataStructures
 {
 	/// <summary>
-	/// The players of the game found for a list of ids on an external platform (the player's Facebook friends).
+	/// The players of the game known under the given ids of an external platform.
 	/// </summary>
 	[Serializable()]
 	public class UserDataFromExternalIdsResult
