@@ -54,7 +54,7 @@ namespace DG.UI.Panels
 
             houseList = list;
 
-            list = list.Shuffle();
+            list = list.Shuffle().ToList();
             int xOffset = 215;
             int yOffset = -160;
             for (int i = 0; i < list.Count; i++)

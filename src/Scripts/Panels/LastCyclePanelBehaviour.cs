@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Core;
 using DG.Model;
+using DG.VO;
 namespace DG.UI.Panels
 {
     public class LastCyclePanelBehaviour : DGBehaviour

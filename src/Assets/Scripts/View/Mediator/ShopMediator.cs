@@ -43,11 +43,11 @@ namespace DG.View.Mediator {
             shopMainMenu = transform.gameObject.transform.Find("Main");
             shopContentMenu = transform.gameObject.transform.Find("Content");
 
-            PopupManager.i.Closed += OnClosed;
+            PopupManager.Instance.Closed += OnClosed;
         }
 
         public void OnDestroy() {
-            PopupManager.i.Closed -= OnClosed;
+            PopupManager.Instance.Closed -= OnClosed;
             if (recruitButtonItem != null) {
                 recruitButtonItem.OnClick -= ShopWorkerButtonOnClick;
             }
@@ -153,7 +153,7 @@ namespace DG.View.Mediator {
             var hasEnoughResources = DataManager.Instance.Get<UserModel>().HasEnoughResources(buildingVO.Levels[0].Cost);
 
             if (hasEnoughResources == 1 || hasEnoughResources == 0) {
-                PopupManager.i.CloseButtonClicked();
+                PopupManager.Instance.CloseButtonClicked();
                 TestAvailableSpace(buildingVO.Size, buildingVO.Prefab);
             }
         }
@@ -171,13 +171,13 @@ namespace DG.View.Mediator {
             if (gems >= shieldVO.Price) {
                 BuyShieldCommand command = new BuyShieldCommand(shieldId);
                 command.Execute();
-                PopupManager.i.CloseButtonClicked();
+                PopupManager.Instance.CloseButtonClicked();
             }
             else {
                 GameObject popup = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/BuyGemsContent"));
                 int requieredGems = Mathf.Abs(gems - shieldVO.Price);
                 popup.GetComponent<BuyGemsContentBehaviour>().Init("BuyShield", requieredGems);
-                PopupManager.i.ShowPopup("LightPopup", PopupManager.PopupButton.Close, Language.Get("WF_POPUP_TITLE_5"), popup);
+                PopupManager.Instance.ShowPopup("LightPopup", PopupManager.PopupButton.Close, Language.Get("WF_POPUP_TITLE_5"), popup);
             }
         }
         #endregion
@@ -202,7 +202,7 @@ namespace DG.View.Mediator {
                     ActionManager.i.WorkerRecruited();
                 }
 
-                DG.UI.PopupManager.i.CloseButtonClicked();
+                DG.UI.PopupManager.Instance.CloseButtonClicked();
             }
             else {
                 AnalyticsManager.i.LogWorker(AnalyticsManagerEvents.WORKER_Purchase_Fail, nextWorkerPrice);
@@ -210,7 +210,7 @@ namespace DG.View.Mediator {
                 GameObject popup = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/BuyGemsContent"));
                 int requieredGems = Mathf.Abs(gems - nextWorkerPrice);
                 popup.GetComponent<BuyGemsContentBehaviour>().Init("BuyWorker", requieredGems);
-                PopupManager.i.ShowPopup("LightPopup", PopupManager.PopupButton.Close, Language.Get("WF_POPUP_TITLE_5"), popup);
+                PopupManager.Instance.ShowPopup("LightPopup", PopupManager.PopupButton.Close, Language.Get("WF_POPUP_TITLE_5"), popup);
             }
         }
         #endregion
@@ -230,7 +230,7 @@ namespace DG.View.Mediator {
 
                 GameObject popup = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/CreateMoreBlocksInfo"));
                 popup.transform.Find("InfoLabel").GetComponent<tk2dTextMesh>().text = string.Format(Language.Get("WF_POPUP_CONTENT_14"), (size + "x" + size));
-                PopupManager.i.ShowPopup("LightPopup", PopupManager.PopupButton.None, Language.Get("WF_POPUP_TITLE_14"), popup);
+                PopupManager.Instance.ShowPopup("LightPopup", PopupManager.PopupButton.None, Language.Get("WF_POPUP_TITLE_14"), popup);
             }
         }
         #endregion

@@ -263,7 +263,7 @@ namespace DG.UI.Panels
                 }
             }
 
-            Utils.ChangeLayersRecursively(transform, "PopupLayer");
+            Utils.Utils.ChangeLayersRecursively(transform, "PopupLayer");
         }
 
         private void ShowBuildingUnlockedContent(int level)

@@ -94,7 +94,7 @@ namespace DG.UI.Panels
             var rot = new Vector3(0, 0, -15);
             HOTween.To(spiner, 1f, new TweenParms().Prop("localRotation", rot).Ease(EaseType.Linear).Loops(-1, LoopType.Incremental));
 
-            Utils.ChangeLayersRecursively(transform, "PopupLayer");
+            Utils.Utils.ChangeLayersRecursively(transform, "PopupLayer");
         }
 
         private void OnClaimQuest()
