@@ -85,7 +85,7 @@ namespace DG.Gameplay
 		public static tk2dCamera GameCamera {
 			get {
 				if(Instance.gameCamera == null){
-					Instance.gameCamera = Camera.main.GetComponent<tk2dCamera>();
+					Instance.gameCamera = UnityEngine.Camera.main.GetComponent<tk2dCamera>();
 				}
 				return Instance.gameCamera;
 			}

@@ -10,7 +10,6 @@ using HutongGames.PlayMaker;
 using Holoville.HOTween;
 using Zenrorel.Core;
 using UnityEngine;
-using DG.Serialization;
 
 namespace HutongGames.PlayMaker.Actions
 {
@@ -144,7 +143,7 @@ namespace HutongGames.PlayMaker.Actions
 
         void ProcessClick(Block block)
         {
-            if (block != null && block.State == MapLevel.EBlockState.f /*full*/&& block.Building != null)
+            if (block != null && block.State == Block.BlockState.Activated /*full*/&& block.Building != null)
             {
                 EditState.selectedBlockX = block.ParentNode.Coords.X;
                 EditState.selectedBlockY = block.ParentNode.Coords.Y;
@@ -170,7 +169,7 @@ namespace HutongGames.PlayMaker.Actions
                 else
                     DungeonGame.FSM.SendEvent("OnBuildingClicked");
             }
-            else if (block != null && block.State == MapLevel.EBlockState.f && block.Pit != null && selectedBlock != block)
+            else if (block != null && block.State == Block.BlockState.Activated && block.Pit != null && selectedBlock != block)
             {
                 ShowPitMenu(block);
             }

@@ -1,3 +1,4 @@
+using DG;
 using DG.Commands.Net;
 using DG.Core;
 using DG.Model;
@@ -10,8 +11,6 @@ using Zenrorel.Core;
 using UnityEngine;
 using System;
 using DG.Gameplay;
-using DG.Serialization;
-using DG.Localization;
 namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory("DungeonPark/GameState")]

@@ -13,9 +13,6 @@ using DG.Gameplay;
 using DG.Core;
 using DG.Data;
 using DG.Utils;
-using DG.Gameplay.Data;
-using DG.Server.Data;
-using DG.Tools;
 using DG.Stats;
 
 using GameSparks.Core;

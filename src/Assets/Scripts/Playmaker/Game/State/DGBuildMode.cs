@@ -8,11 +8,9 @@ using DG.Gameplay;
 using DG.Core;
 using DG.Data;
 using DG.Input;
-using DG.Gameplay.Data;
 using DG.UI;
 
 using DG.Commands;
-using DG.Commands.Buildings;
 
 namespace HutongGames.PlayMaker.Actions
 {	

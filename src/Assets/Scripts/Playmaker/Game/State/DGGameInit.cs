@@ -10,7 +10,6 @@ using DG.Model;
 using DG.Core;
 using DG.Authentication;
 using DG.Gameplay;
-using DG.Gameplay.Data;
 using DG.Data;
 using DG.Utils;
 using DG.View.Mediator;

@@ -6,7 +6,6 @@ using DG.Model;
 using DG.VO;
 using DG.Gameplay;
 using DG.DataStructures;
-using DG.Gameplay.Factories;
 using DG.UI;
 using PridaTor.AI.PathFinding;
 using DG.Commands.Net;

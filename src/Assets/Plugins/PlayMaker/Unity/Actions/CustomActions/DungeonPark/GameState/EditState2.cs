@@ -5,7 +5,6 @@ using Zenrorel.Core;
 using DG.Model;
 using DG.VO;
 using DG.Gameplay;
-using DG.Gameplay.Factories;
 using DG.Input;
 using PridaTor.AI.PathFinding;
 using DG.DataStructures;
@@ -121,10 +120,10 @@ namespace HutongGames.PlayMaker.Actions
 		
 		private bool HasNeightbours(int x, int y)
 		{	
-			return (mapModel.BlockExists(x, y - 1) == true && mapModel.GetBlock(x, y - 1).State == Block.BlockState.Activated) ||
-				   (mapModel.BlockExists(x + 1, y) == true && mapModel.GetBlock(x + 1, y).State == Block.BlockState.Activated) ||
-				   (mapModel.BlockExists(x, y + 1) == true && mapModel.GetBlock(x, y + 1).State == Block.BlockState.Activated) ||
-				   (mapModel.BlockExists(x - 1, y) == true && mapModel.GetBlock(x - 1, y).State == Block.BlockState.Activated);
+			return (mapModel.BlockExists(x, y - 1, 1, true) == true && mapModel.GetBlock(x, y - 1).State == Block.BlockState.Activated) ||
+				   (mapModel.BlockExists(x + 1, y, 1, true) == true && mapModel.GetBlock(x + 1, y).State == Block.BlockState.Activated) ||
+				   (mapModel.BlockExists(x, y + 1, 1, true) == true && mapModel.GetBlock(x, y + 1).State == Block.BlockState.Activated) ||
+				   (mapModel.BlockExists(x - 1, y, 1, true) == true && mapModel.GetBlock(x - 1, y).State == Block.BlockState.Activated);
 		}
 		
 		private void ClearHighlighting()
