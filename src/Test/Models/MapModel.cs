@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using DG.Gameplay.Items.Units;
 using System.Collections.Generic;
 using System.Collections;
 using System.Text;
@@ -305,7 +306,7 @@ namespace DG.Model
         }
 
 
-        public bool BlockExists(int x, int y, int size, bool checkInMargin)
+        public bool BlockExists(int x, int y, int size = 1, bool checkInMargin = false)
         {
             if (Map != null)
             {
@@ -704,7 +705,7 @@ namespace DG.Model
             RubbleVO rubbleData = DataManager.Instance.Get<GameModel>().Get<RubbleVO>(rubble.Id);
 
             Block block = GetBlock(x, y);
-            PoolManager poolManager = PoolManager.Get("Rubbles");
+            ObjectsPool poolManager = PoolManager.Get("Rubbles");
             var rubblePrefab = DataManager.Instance.Get<PrefabModel>().RubblePrefabs[1];
             RubbleBehaviour rubbleBehaviour;
 
