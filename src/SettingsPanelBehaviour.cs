@@ -4,7 +4,6 @@ using DG.Core;
 using DG.Authentication;
 using DG.Utils;
 using DG.Model;
-using DG.Commands.Local;
 
 
 namespace DG.UI

@@ -87,6 +87,12 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(bytes); }
         }
 
+        // The downloaded image, as a blank texture (the stand-in draws nothing).
+        public Texture texture
+        {
+            get { return new Texture(); }
+        }
+
         private async Task Fetch(string url, byte[] postData)
         {
             byte[] body = new byte[0];

@@ -9,6 +9,7 @@ using Zenrorel.Core;
 using Zenrorel.Net;
 using System;
 using UnityEngine;
+using Zenrorel.IO;
 
 namespace DG.UI.Panels
 {

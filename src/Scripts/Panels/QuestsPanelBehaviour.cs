@@ -9,7 +9,6 @@ using Zenrorel.Core;
 using Zenrorel.Commands;
 using DG.Model;
 using Zenrorel.Net;
-using DG.Controllers.Net.Handlers;
 
 namespace DG.UI.Panels
 {

@@ -4,5 +4,7 @@ public enum ShopCategory
 	Building,
 	Worker,
 	Shield,
+	Trap,
+	Decoration,
 	NumberOfEnums
 }

@@ -13,6 +13,7 @@ using Zenrorel.Net;
 using DG.DataStructures;
 using DG.View.Mediator;
 using DG.UI.Panels;
+using Zenrorel.IO;
 
 namespace DG.UI
 {

@@ -4,6 +4,7 @@ using Zenrorel.Core;
 using Holoville.HOTween.Core;
 using Holoville.HOTween;
 using System;
+using DG.Core;
 
 namespace DG.UI
 {

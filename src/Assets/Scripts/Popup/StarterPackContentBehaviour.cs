@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using Zenrorel.Core;
-using Zenrorel.Diagnostic;
 using DG.Core;
-using DG.Camera;
 using DG.Shop;
 using DG.Model;
 using DG.Stats;

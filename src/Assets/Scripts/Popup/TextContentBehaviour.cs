@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenrorel.Diagnostic;
 
 
 namespace DG.UI

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Core;
 using DG.Gameplay;
-using Zenrorel.Diagnostic;
 
 
 namespace DG.UI

@@ -117,5 +117,15 @@ namespace DG.Utils
 				ChangeLayersRecursively(transform.GetChild(i), layerName);
 			}
 		}
+
+		/// <summary>
+		/// Moves the transform out of the view (a menu is shown again by putting it back in place)
+		/// </summary>
+		public static void MoveOut(this Transform transform)
+		{
+			transform.localPosition = new Vector3(OutOfViewOffset, 0, transform.localPosition.z);
+		}
+
+		private const float OutOfViewOffset = 100000f;
 	}
 }

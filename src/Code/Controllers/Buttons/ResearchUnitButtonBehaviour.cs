@@ -1,9 +1,7 @@
 using Zenrorel.Core;
 using UnityEngine;
-using DG.Controller.Panels;
 using DG.Core;
 using DG.Model;
-using DG.UI.Controllers.Integrations;
 using DG.UI.Panels;
 using DG.Utils;
 using DG.VO;

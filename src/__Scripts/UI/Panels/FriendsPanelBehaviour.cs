@@ -5,7 +5,6 @@ using DG.Commands.Net;
 using DG.Core;
 using DG.DataStructures;
 using DG.UI.Panels.Components;
-using DG.UI.Popup;
 using DG.Utils;
 using DG.VO;
 using Zenrorel.Commands;
@@ -13,6 +12,7 @@ using Zenrorel.Core;
 using Zenrorel.Net;
 using UnityEngine;
 using Logger = DG.Utils.Logger;
+using Zenrorel.IO;
 
 namespace DG.UI.Panels
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Zenrorel.Core;
 using DG.Core;
 using DG.UI;
-using DG.GeneralConfig;
 using DG.Model;
 namespace DG.UI
 {

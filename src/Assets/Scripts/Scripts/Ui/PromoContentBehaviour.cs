@@ -10,6 +10,7 @@ using Zenrorel.Net;
 using Zenrorel;
 using DG.Commands.Net;
 using DG.Utils;
+using Zenrorel.IO;
 
 namespace DG.UI
 {

@@ -2,6 +2,7 @@ using DG.Commands.Base;
 using DG.Commands.Processors;
 using DG.Model;
 using Zenrorel.Core;
+using DG.Core;
 
 
 namespace DG.Commands.Net

@@ -6,6 +6,7 @@ using DG.Model;
 using Zenrorel.Commands;
 using Zenrorel.Core;
 using Zenrorel.IO;
+using DG.Core;
 
 
 namespace DG.Commands.Net

@@ -8,6 +8,7 @@ using Zenrorel.Core;
 using DG.VO;
 using DG.DataStructures;
 using Zenrorel.IO;
+using DG.Core;
 
 
 namespace DG.Commands.Net

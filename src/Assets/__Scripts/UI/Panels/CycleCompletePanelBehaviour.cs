@@ -4,7 +4,7 @@ namespace DG.UI.Panels
 	using DataStructures;
 	using Utils;
     using System;
-    using Popup;
+    using UnityEngine;
 
 	public class CycleCompletePanelBehaviour : DGBehaviour
 	{

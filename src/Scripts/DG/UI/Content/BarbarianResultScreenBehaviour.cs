@@ -1,4 +1,3 @@
-using DG.Gameplay.Items.Buildings;
 using DG.Model;
 using DG.Utils;
 

@@ -1,5 +1,4 @@
 using DG.Core;
-using DG.Descriptor;
 using DG.Gameplay;
 using DG.Gameplay.Debris;
 using DG.Model;

@@ -8,7 +8,6 @@ using DG.Gameplay;
 using DG.Gameplay.Items;
 using DG.Gameplay.Items.Units;
 using DG.Model;
-using DG.Net;
 using DG.Commands.Net;
 using DG.Stats;
 using DG.Utils;
@@ -520,7 +519,7 @@ namespace DG.View.Mediator
 			IDictionary<int,IItemVO> shopItemVOs = this.gameModel.Get<ShopVO>();
 			foreach (KeyValuePair<int, IItemVO> pair in shopItemVOs) {
 				ShopVO item = pair.Value as ShopVO;
-				if (item.Category == (int)Category_Shop.Worker) {
+				if (item.Category == (int)ShopCategory.Worker) {
 					workerItemId = item.id;
 					break;
 				}
@@ -537,7 +536,7 @@ namespace DG.View.Mediator
 			IDictionary<int,IItemVO> shopItemVOs = this.gameModel.Get<ShopVO>();
 			foreach (KeyValuePair<int, IItemVO> pair in shopItemVOs) {
 				ShopVO item = pair.Value as ShopVO;
-				if (item.Category == (int)Category_Shop.Treasure) {
+				if (item.Category == (int)ShopCategory.Shield) {
 					shieldItemId = item.id;
 					break;
 				}

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using DG.Commands.Net;
 using Zenrorel.Commands;
 using Zenrorel.Net;
+using Zenrorel.IO;
 
 namespace DG.UI.Panels
 {

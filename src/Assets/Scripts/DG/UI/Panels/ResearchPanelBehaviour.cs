@@ -1,5 +1,4 @@
 using DG.Core;
-using DG.Gamedata;
 using DG.Gameplay;
 using DG.Model;
 using DG.Utils;

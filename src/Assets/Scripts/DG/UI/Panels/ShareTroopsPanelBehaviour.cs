@@ -1,7 +1,6 @@
 using Zenrorel.Core;
 using DG.Commands.Net;
 using DG.Core;
-using DG.Gamedata;
 using DG.Model;
 using DG.UI.Panels.Components;
 using DG.Utils;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Core;
-using DG.View.Assets;
 using DG.Gameplay;
 using DG.VO;
 using DG.Model;

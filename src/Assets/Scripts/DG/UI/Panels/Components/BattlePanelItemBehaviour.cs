@@ -4,7 +4,6 @@ using DG.Core;
 using DG.Gameplay;
 using DG.Model;
 using DG.Stats;
-using DG.UI.Screens;
 using DG.Utils;
 using DG.VO;
 using Holoville.HOTween;

@@ -6,7 +6,6 @@ using DG.VO;
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Commands.Events;
 using DG.Model;
 using DG.Commands.Net;
 using DG.DataStructures;
