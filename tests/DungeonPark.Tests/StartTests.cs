@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DG.Core;
+using DG.Model;
+using DG.VO;
+using DungeonPark.Example;
+using GameSparks;
+using UnityEngine;
+using Xunit;
+
+namespace DungeonPark.Tests
+{
+    public class StartTests
+    {
+        private const string Maintenance = "{\"Success\": true, \"Data\": {\"IsMaintenance\": true}}";
+
+        private static void StartGame(Func<GameSparksServer.Request, string> answers = null)
+        {
+            Host.Reset();
+            GameSparksServer.Reset();
+            PlayerConfig.Instance.Sound = true;
+            PlayerConfig.Instance.Music = true;
+            StartScenes.Register(StartScenes.DefaultServerFolder);
+            if (answers != null)
+            {
+                GameSparksServer.Responder = request => answers(request) ?? GameSparksServer.ReadAnswerFile(request);
+            }
+            StartScenes.Start();
+        }
+
+        private static IEnumerable<AudioSource> Sources(SoundManager sound)
+        {
+            return sound.GetComponents(typeof(AudioSource)).Cast<AudioSource>();
+        }
+
+        private static List<string> Services()
+        {
+            return GameSparksServer.Received.Select(request => request.Service).ToList();
+        }
+
+        [Fact]
+        public void TheStartReachesTheHomeStateWithTheSaveGame()
+        {
+            StartGame();
+
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+
+            List<string> services = Services();
+            Assert.Equal(new[] { "DeviceAuthenticationRequest", "GetGameConfigR", "GetGameDataR", "GetSaveGameR" },
+                services.Where(s => s == "DeviceAuthenticationRequest" || s.StartsWith("Get")).Take(4));
+
+            UserModel userModel = DataManager.Instance.Get<UserModel>();
+            Assert.Equal("Example Keeper", userModel.DisplayName);
+            Assert.Equal(1200, userModel.GetResource(Resource.Gold));
+            Assert.Equal(2, DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.None].Count);
+            Assert.True(Sources(SoundManager.i).Any(source => source.isPlaying && source.clip == SoundManager.i.music_manage));
+        }
+
+        [Fact]
+        public void MaintenanceShowsItsPopupThenReloadsTheFirstScene()
+        {
+            StartGame(request => request.Service == "DeviceAuthenticationRequest" ? Maintenance : null);
+
+            Assert.True(Host.Run(10f, () => AndroidMessage.Last != null));
+            Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
+            Assert.Single(Services());
+
+            AndroidMessage.Last.Click();
+
+            // The first scene starts again and authenticates again; the models are registered once
+            Assert.True(Host.Run(10f, () => Services().Count == 2));
+            Assert.Equal("DeviceAuthenticationRequest", Services()[1]);
+            Assert.DoesNotContain("GetGameConfigR", Services());
+        }
+
+        [Fact]
+        public void ACycleBeingProcessedGoesThroughTheCleanSceneToTheSceneAsked()
+        {
+            bool cycleSceneBuilt = false;
+            StartGame(request => request.Service == "DeviceAuthenticationRequest"
+                ? "{\"Success\": true, \"Data\": {\"IsCycle\": true, \"IsCycleInitialized\": true, \"IsCycleProcessing\": true}}" : null);
+            Host.RegisterScene("DungeonParkCycleComplete", () => cycleSceneBuilt = true);
+
+            Assert.True(Host.Run(10f, () => cycleSceneBuilt));
+            Assert.Equal("DungeonParkCycleComplete", GameManager.Instance.NextSceneToLoad);
+        }
+
+        [Fact]
+        public void ServerMessagesReachTheModelsOnlyWhileActivated()
+        {
+            StartGame();
+            Assert.True(Host.Run(10f, () => DataManager.Instance.Get<MapModel>() != null));
+            List<ServiceMessageType> received = new List<ServiceMessageType>();
+            GameManager.Instance.MessageReceived += (sender, args) => received.Add(args.Message.Type);
+
+            GameManager.Instance.MessageActivated = false;
+            GameSparksServer.PushScriptMessage("RequestTroops", "{}");
+            Host.Step();
+            GameManager.Instance.MessageActivated = true;
+            GameSparksServer.PushScriptMessage("QUEST_UPDATE", "{\"id\": 1}");
+            Host.Step();
+
+            Assert.Equal(new[] { ServiceMessageType.QUEST_UPDATE }, received);
+        }
+
+        [Fact]
+        public void MusicAndLoopingSoundsFollowTheSettings()
+        {
+            StartGame();
+            Host.Step();
+            SoundManager sound = SoundManager.i;
+
+            PlayerConfig.Instance.Music = false;
+            sound.PlayMusic(sound.music_battle);
+            PlayerConfig.Instance.Sound = false;
+            sound.PlaySound(sound.ambient_loop, true);
+            Assert.DoesNotContain(Sources(sound), source => source.isPlaying);
+
+            PlayerConfig.Instance.Music = true;
+            PlayerConfig.Instance.Sound = true;
+            sound.PlayMusic(sound.music_battle);
+            sound.PlaySound(sound.ambient_loop, true);
+            sound.PlaySound(sound.ambient_loop, true);
+            Assert.Equal(2, Sources(sound).Count(source => source.isPlaying));
+
+            sound.StopSound(sound.ambient_loop);
+            sound.StopMusic();
+            Assert.DoesNotContain(Sources(sound), source => source.isPlaying);
+        }
+
+        [Fact]
+        public void ATutorialStepWaitsForTheInputItAsksFor()
+        {
+            Host.Reset();
+            ActionManager actionManager = new GameObject("ActionManager").AddComponent<ActionManager>();
+            int completed = 0;
+            actionManager.ActionsCompleted += (sender, e) => completed++;
+
+            actionManager.ProcessActions(new[]
+            {
+                new ActionVO { Type = SystemAction.WaitInput, Params = new[] { "ConfirmBuild" } },
+                new ActionVO { Type = SystemAction.WaitInput, Params = new[] { "UnitProduced", "3" } }
+            });
+            actionManager.OnBlockAdded();
+            actionManager.UnitProduced(3);
+            Assert.Equal(0, completed);
+
+            actionManager.ConfirmBuildClicked();
+            actionManager.UnitProduced(2);
+            Assert.Equal(0, completed);
+            actionManager.UnitProduced(3);
+            Assert.Equal(1, completed);
+        }
+    }
+}
