@@ -58,6 +58,20 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void ReloadingTheGameLoadsItsDataAgainAndReturnsHome()
+        {
+            StartGame();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+
+            GameManager.Instance.ReloadGame();
+
+            Assert.False(StartScenes.HomeStateReached());
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+            Assert.Equal(2, Services().Count(service => service == "GetGameDataR"));
+            Assert.Equal(2, DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.None].Count);
+        }
+
+        [Fact]
         public void MaintenanceShowsItsPopupThenReloadsTheFirstScene()
         {
             StartGame(request => request.Service == "DeviceAuthenticationRequest" ? Maintenance : null);

@@ -3,6 +3,8 @@ using UnityEngine;
 using DG.Commands.Base;
 using DG.Commands.Game;
 using DG.Commands.Net;
+using DG.Core;
+using DG.Model;
 
 /// <summary>
 /// Script of the DungeonParkLoading scene: loads the game config, the game data, the resources and the save game
@@ -14,6 +16,10 @@ public class DungeonParkLoading : MonoBehaviour
 
     private void Start()
     {
+        // When the game starts again, its data and prefabs are loaded anew
+        DataManager.Instance.Get<GameModel>().ResetModel();
+        DataManager.Instance.Get<PrefabModel>().ResetModel();
+
         commandStack = new CommandStack();
         commandStack.Add(new GetGameConfigCommand());
         // The resources are picked from the game data's paths, buildings, units and projectiles

@@ -35,7 +35,7 @@ namespace DG.Model
 
         public override void ResetModel()
         {
-            
+            InitModel();
         }
 	}
 }

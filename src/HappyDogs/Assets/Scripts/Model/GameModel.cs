@@ -130,6 +130,7 @@ namespace DG.Model
 
 		public override void ResetModel ()
 		{
+			InitModel();
 		}
 	}
 
