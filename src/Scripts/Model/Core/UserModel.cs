@@ -333,6 +333,7 @@ namespace DG.Model
 
                         if (content.Completed)
                         {
+                            quest.Completed = true;
                             this.AfterBattleWonTrigger = false;
                             PopupHelper.DisplayCompletedQuestPopup(quest);
                         }
