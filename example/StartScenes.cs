@@ -75,6 +75,12 @@ namespace DungeonPark.Example
             videoBuilding.AddComponent<VideoBuildingBehaviour>();
             PrefabFields(videoBuilding);
             Host.RegisterAsset("Prefabs/Buildings/VideoBuilding", videoBuilding);
+
+            // The popup content of a cycle that prevents connections
+            GameObject preventCycleConnection = Host.NewPrefab("PopupPreventCycleConnectionContent");
+            preventCycleConnection.AddComponent<PreventCycleConnectionContentBehaviour>();
+            PrefabFields(preventCycleConnection);
+            Host.RegisterAsset("Prefabs/Popups/PopupPreventCycleConnectionContent", preventCycleConnection);
         }
 
         // A building: its main sprite under Assets, its behaviour and the components that behaviour requires
@@ -161,6 +167,12 @@ namespace DungeonPark.Example
             SetClips(soundManagerPrefab.GetComponent<SoundManager>());
             preLoading.SoundManagerPrefab = soundManagerPrefab;
 
+            // The popups, which stay across scenes
+            SceneObject<PopupManager>(PreLoadingScene, "PopupManager", popupManager =>
+            {
+                popupManager.popups = new[] { Popup(popupManager, "LightPopup"), Popup(popupManager, "LargePopup") };
+            });
+
             preLoadingObject.SetActive(true);
         }
 
@@ -189,14 +201,6 @@ namespace DungeonPark.Example
             TagCamera(SceneObject<Camera>("HUDCamera"), "HUDCamera");
             TagCamera(SceneObject<Camera>("PopupCamera"), "PopupCamera");
 
-            SceneObject<PopupManager>("PopupManager", popupManager =>
-            {
-                popupManager.popups = new[]
-                {
-                    SceneObject<PopupBehavior>("LightPopup").gameObject,
-                    SceneObject<PopupBehavior>("LargePopup").gameObject
-                };
-            });
             SceneObject<ActionManager>("ActionManager");
             MapGestures mapGestures = SceneObject<MapGestures>("MapGestures");
 
@@ -250,7 +254,12 @@ namespace DungeonPark.Example
         // get objects of their own, as the scene's prefab instances had; then the scene's own settings, before it wakes
         private static T SceneObject<T>(string name, Action<T> setUp = null) where T : Component
         {
-            GameObject sceneObject = (GameObject)Object.Instantiate(Resources.Load("Scenes/" + ManagementScene + "/" + name));
+            return SceneObject<T>(ManagementScene, name, setUp);
+        }
+
+        private static T SceneObject<T>(string scene, string name, Action<T> setUp = null) where T : Component
+        {
+            GameObject sceneObject = (GameObject)Object.Instantiate(Resources.Load("Scenes/" + scene + "/" + name));
             sceneObject.name = name;
             sceneObject.SetActive(false);
             T component = sceneObject.GetComponent<T>();
@@ -273,7 +282,7 @@ namespace DungeonPark.Example
                     continue;
                 }
 
-                GameObject child = (GameObject)Object.Instantiate(Resources.Load("Scenes/" + ManagementScene + "/" + type.Name));
+                GameObject child = (GameObject)Object.Instantiate(Resources.Load("Scenes/Objects/" + type.Name));
                 child.name = field.Name;
                 child.SetActive(false);
                 child.transform.SetParent(component.transform, false);
@@ -288,6 +297,15 @@ namespace DungeonPark.Example
         {
             string ns = type.Namespace ?? string.Empty;
             return ns == "DG" || ns.StartsWith("DG.") || ns.StartsWith("Zenrorel") || ns.StartsWith("PridaTor");
+        }
+
+        // A popup under the popup manager, its OK button with the text that callers can change
+        private static GameObject Popup(PopupManager popupManager, string name)
+        {
+            PopupBehavior popup = SceneObject<PopupBehavior>(PreLoadingScene, name);
+            popup.transform.SetParent(popupManager.transform, false);
+            Child(Child(popup.okButton.gameObject, "ButtonGraphic"), "Text").AddComponent<tk2dTextMesh>();
+            return popup.gameObject;
         }
 
         private static void TagCamera(Camera camera, string tag)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Core;
 using DG.Model;
+using DG.UI;
 using DG.VO;
 using DungeonPark.Example;
 using GameSparks;
@@ -54,7 +55,7 @@ namespace DungeonPark.Tests
             Assert.Equal("Example Keeper", userModel.DisplayName);
             Assert.Equal(1200, userModel.GetResource(Resource.Gold));
             Assert.Equal(2, DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.None].Count);
-            Assert.True(Sources(SoundManager.i).Any(source => source.isPlaying && source.clip == SoundManager.i.music_manage));
+            Assert.Contains(Sources(SoundManager.i), source => source.isPlaying && source.clip == SoundManager.i.music_manage);
         }
 
         [Fact]
@@ -86,6 +87,25 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(10f, () => Services().Count == 2));
             Assert.Equal("DeviceAuthenticationRequest", Services()[1]);
             Assert.DoesNotContain("GetGameConfigR", Services());
+        }
+
+        [Fact]
+        public void APreventedConnectionWaitsForTheCycleEndThenReloads()
+        {
+            StartGame(request => request.Service == "DeviceAuthenticationRequest" && GameSparksServer.Received.Count == 1
+                ? "{\"Success\": true, \"Data\": {\"IsCycle\": true, \"IsCycleInitialized\": true, \"PreventConnectionToCycle\": true, "
+                  + "\"UTCTime\": 1000, \"Cycle\": {\"EndTime\": 1003}}}" : null);
+            Assert.True(Host.Run(10f, () => PopupManager.Instance.CurrentPopup != null));
+
+            PopupManager.Instance.CurrentPopup.okButton.Click();
+            Host.Run(1f);
+            Assert.Single(Services());
+
+            // Once the cycle's remaining 3 s are over, OK starts the game again
+            Host.Run(3f);
+            PopupManager.Instance.CurrentPopup.okButton.Click();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+            Assert.Equal(2, Services().Count(service => service == "DeviceAuthenticationRequest"));
         }
 
         [Fact]
