@@ -40,6 +40,11 @@ namespace DungeonPark.Tests
             answers[service] = ("{'Success':true,'Data':" + data + "}").Replace('\'', '"');
         }
 
+        private void Fail(string service, string message)
+        {
+            answers[service] = "{\"Success\":false,\"Message\":\"" + message + "\"}";
+        }
+
         // Runs the command until it completes; gives the request the server received for it.
         private static GameSparksServer.Request Run(ICommand command)
         {
@@ -135,6 +140,122 @@ namespace DungeonPark.Tests
             GameModel game = Model<GameModel>();
             Assert.Equal(2, game.Get<BuildingVO>().Count);
             Assert.NotNull(game.Get<UnitVO>(7));
+        }
+
+        // 1.3, 1.4, 1.5, 1.8, 1.9, 1.11: commands whose answer holds the player's resources [gems, gold, food, mana].
+        [Fact]
+        public void BuildingResourceTroopExpeditionHouseAndRateAnswersSetTheResources()
+        {
+            UserModel user = LoadUser();
+            int resumed = 0;
+            Model<GameModel>().ResumeCollect += (s, e) => resumed++;
+            var collect = new CollectResourcesCommand(1);
+            int expeditionUnit = 0;
+            var expedition = new StartExpeditionCommand(3, 4, 2, false,
+                r => expeditionUnit = StringSerializationAPI.Deserialize<StartExpeditionResult>(r.OriginalData).Expedition.Reward.UnitId);
+            var cases = new (ICommand Command, string Service, string Sent)[]
+            {
+                (new SetBuildingCommand(7, 3, 4, true), "SetBuildingR", "{'buildingId':7,'buildingX':3,'buildingY':4,'convertMissingResources':1}"),
+                (new BuildingUpgradeCommand(3, 4, true, false), "BuildingUpgradeR", "{'buildingX':3,'buildingY':4,'instant':1,'convertMissingResources':0}"),
+                (collect, "CollectResourcesR", "{'resourceId':1}"),
+                (new CollectTreasureChestCommand(5, 6), "CollectTreasureChestR", "{'blockX':5,'blockY':6}"),
+                (new UpgradeTroopCommand(7, false), "UpgradeTroopR", "{'unitId':7,'convertMissingResources':0}"),
+                (expedition, "StartExpeditionR", "{'buildingX':3,'buildingY':4,'expeditionId':2,'convertMissingResources':0}"),
+                (new ClaimHouseCommand(2), "ClaimHouseR", "{'houseId':2}"),
+                (new RateCommand(), "RateGameR", "{}"),
+            };
+            int gold = 200;
+            foreach (var c in cases)
+            {
+                Answer(c.Service, "{'Resources':[1," + gold + ",300,400],'CollectedResources':50,'Expedition':{'Reward':{'UnitId':9}}}");
+                AssertSent(Run(c.Command), c.Service, c.Sent);
+                Assert.Equal(gold, user.GetResource(Resource.Gold));
+                gold += 100;
+            }
+            Assert.Equal(1, user.GetResource(Resource.Diamond));
+            Assert.Equal(1, resumed);
+            Assert.Equal(50, collect.response.CollectedResources);
+            Assert.Equal(9, expeditionUnit);
+        }
+
+        // 1.6: a PVE battle is set up from the server's battle, its result is updated at the end, and the next PVE follows.
+        [Fact]
+        public void BattleIsSetUpEndedAndFollowedByTheNextPve()
+        {
+            Host.RegisterAsset("Languages/EN", new TextAsset("WF_PVE_SUBTITLE=Dungeon {0}"));
+            UserModel user = LoadUser();
+            BattleModel battle = Model<BattleModel>();
+            battle.Type = BattleModel.BattleType.PVE;
+            battle.MapId = "12";
+            Answer("InitBattleR", "{'AttackerUserId':'u1','TargetUserId':'t1','TargetUserName':'Bob','TargetUserTrophies':70,'BattleId':'b1',"
+                + "'BattleTime':99,'LootableResources':[0,50,60,0],'Units':[{'Id':7,'Count':5}],'Resources':[10,80,100,100],'Map':{'Width':10}}");
+            var request = Run(new InitBattleCommand(battle.Type, battle.MapId, new int[0], battle.byPass, r => { }, null));
+
+            AssertSent(request, "InitBattleR", "{'battleType':'PVE','mapId':'12','houseIds':[],'convertMissingResources':0}");
+            Assert.Equal("Dungeon 12", battle.TargetUserName);
+            Assert.Equal(0, battle.TargetUserHouseId);
+            Assert.Equal(10, battle.Map.Width);
+            Assert.Equal(5, battle.Units[7]);
+            Assert.Equal("b1", battle.BattleResult.BattleId);
+            Assert.Equal("Keeper", battle.BattleResult.AttackerName);
+            Assert.Equal(70, battle.BattleResult.DefenderTrophies);
+            Assert.Equal(80, user.GetResource(Resource.Gold));
+
+            battle.BattleResult.AttackerUnitsSet.Add(new BattleResultUnit { Id = 7, Count = 5, Dead = 2 });
+            Answer("EndBattleR", "{'Result':{'BattleId':'b1','IsVictory':true,'AttackerEarnedTrophies':12}}");
+            request = Run(new EndBattleCommand(battle.BattleResult.BattleId, battle.BattleResult));
+            Assert.Equal("b1", request.Data.GetString("battleId"));
+            Assert.Equal("[{'Id':7,'Count':5,'Spawned':0,'Dead':2,'Retreated':0}]".Replace('\'', '"'),
+                Newtonsoft.Json.JsonConvert.SerializeObject(request.Data.GetObject("result").BaseData["AttackerUnits"]));
+            Assert.Equal(12, battle.BattleResult.AttackerEarnedTrophies);
+            Assert.Equal(2, battle.BattleResult.AttackerUnitsSet[0].Dead);
+
+            Answer("AfterBattleR", "{'NextPVE':'13'}");
+            AssertSent(Run(new AfterBattleCommand("b1")), "AfterBattleR", "{'battleId':'b1'}");
+            Assert.Equal("13", battle.MapId);
+            Assert.Empty(battle.Units);
+        }
+
+        // 1.7: a barbarian challenge sets up an auto attack on the camp's block.
+        [Fact]
+        public void BarbarianChallengeSetsUpTheBattle()
+        {
+            LoadUser();
+            BattleModel battle = Model<BattleModel>();
+            Answer("StartBarbarianChallengeR", "{'ChallengeId':'c1','Level':3,'Reward':[0,40,0,0],'AttackerUserId':'u1','TargetUserId':'barbarians',"
+                + "'TargetUserName':'Barbarians','Troops':[{'Id':7,'Count':4}],'Map':{'Width':6}}");
+            AssertSent(Run(new StartBarbarianChallengeCommand(2, 3, r => { }, null)), "StartBarbarianChallengeR", "{'blockX':2,'blockY':3}");
+
+            Assert.Equal(2, battle.BarbarianCoords.X);
+            Assert.Equal(3, battle.BarbarianCoords.Y);
+            Assert.Equal("c1", battle.BattleResult.BattleId);
+            Assert.Equal(3, battle.ChallengeLevel);
+            Assert.Equal(40, battle.ChallengeReward[1]);
+            Assert.Equal("Barbarians", battle.TargetUserName);
+            Assert.Equal(6, battle.Map.Width);
+            Assert.Equal(4, battle.Units[7]);
+        }
+
+        // An answer with Success false, or no answer, reaches the command's error path: the localised message is shown,
+        // and a battle that cannot start goes back to the management scene.
+        [Fact]
+        public void FailedOrUnansweredRequestShowsTheLocalisedMessage()
+        {
+            Host.RegisterAsset("Languages/EN", new TextAsset("WF_ALERT_NEGATIVE_1=Not enough gems"));
+            bool management = false;
+            Host.RegisterScene("DungeonParkManagement", () => management = true);
+            UserModel user = LoadUser();
+            var messages = new List<string>();
+            Model<GameModel>().SystemMessage += (s, e) => messages.Add(e.Type + " " + e.Message);
+            Fail("BuyShieldR", "WF_ALERT_NEGATIVE_1");
+            Run(new BuyShieldCommand(1));
+            Assert.Equal(0, user.Immunity);
+            Assert.False(management);
+
+            Run(new StartBarbarianChallengeCommand(2, 3, r => Assert.Fail("success"), null));
+            Host.Step();
+            Assert.True(management);
+            Assert.Equal(new[] { "Negative Not enough gems", "Negative StartBarbarianChallengeR has no answer" }, messages);
         }
     }
 }
