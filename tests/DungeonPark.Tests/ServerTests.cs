@@ -257,5 +257,87 @@ namespace DungeonPark.Tests
             Assert.True(management);
             Assert.Equal(new[] { "Negative Not enough gems", "Negative StartBarbarianChallengeR has no answer" }, messages);
         }
+
+        // 1.11, 1.12: a shield gives immunity and takes its price; a claimed quest is completed, its reward added, the new quests listed.
+        [Fact]
+        public void ShieldGivesImmunityAndClaimedQuestGivesItsReward()
+        {
+            new GameObject("Analytics").AddComponent<AnalyticsManager>();
+            UserModel user = LoadUser();
+            int immunityUpdates = 0;
+            user.ImmunityUpdated += (s, e) => immunityUpdates++;
+            Answer("BuyShieldR", "{'ImmunityTime':86400,'Resources':[2,100,100,100]}");
+            AssertSent(Run(new BuyShieldCommand(1)), "BuyShieldR", "{'shieldId':1}");
+            Assert.Equal(86400, user.Immunity);
+            Assert.Equal(1, immunityUpdates);
+            Assert.Equal(2, user.GetResource(Resource.Diamond));
+
+            Answer("ClaimQuestR", "{'NewQuests':[{'id':8,'ResourcesReward':[0,0,0,0]}]}");
+            AssertSent(Run(new ClaimQuestCommand(4)), "ClaimQuestR", "{'questId':4}");
+            Assert.True(user.Quests[0].Completed);
+            Assert.False(user.Quests[1].Completed);
+            Assert.Equal(7, user.GetResource(Resource.Diamond));
+            Assert.Equal(120, user.GetResource(Resource.Gold));
+            Assert.Equal(1, user.QuestsCount);
+            Assert.Equal(8, user.Quests[2].id);
+        }
+
+        // 1.9, 1.10, 1.13, 1.14: troop sharing, likes, friends, tutorial and leaderboards send their keys; the answers are read as their callers read them.
+        [Fact]
+        public void HouseSocialTutorialAndLeaderboardRequests()
+        {
+            GameManager.Instance.Init();
+            Answer("GetTroopsRequestsR", "{'GiveableTroopsCount':2,'TroopsRequests':[{'UserId':'f1','Name':'Ann'}],'TopPlayerData':{'Name':'Zed','GivenTroops':9}}");
+            var troops = new GetTroopsRequestsCommand();
+            AssertSent(Run(troops), "GetTroopsRequestsR", "{}");
+            Assert.Equal(2, troops.GiveableTroopsCount);
+            Assert.Equal("Ann", Assert.Single(troops.list).Name);
+            Assert.Equal(9, troops.topPlayer.GivenTroops);
+
+            foreach (string service in new[] { "SendTroopGiftR", "LikeAUserR", "UpdateTutorialStepR" })
+            {
+                Answer(service, "{}");
+            }
+            AssertSent(Run(new SendTroopGiftCommand("f1")), "SendTroopGiftR", "{'toPlayerId':'f1'}");
+            AssertSent(Run(new LikeAUserCommand("f1")), "LikeAUserR", "{'toPlayerId':'f1'}");
+            AssertSent(Run(new UpdateTutorialStepCommand(3)), "UpdateTutorialStepR", "{'step':3}");
+
+            UserDataFromExternalIdsResult friends = null;
+            Answer("GetUserDatasFromExternalIdsR", "{'ExternalPlatform':1,'Users':[{'id':1,'userId':'u2'}]}");
+            var request = Run(new GetUserDatasFromExternalIdsCommand(ExternalPlatform.Facebook, new[] { "fb1", "fb2" },
+                r => friends = r.OriginalData.Deserialize<UserDataFromExternalIdsResult>(), null));
+            AssertSent(request, "GetUserDatasFromExternalIdsR", "{'externalPlatform':1,'externalIds':['fb1','fb2']}");
+            Assert.Equal("u2", Assert.Single(friends.Users).userId);
+
+            HousesLeaderboard houses = null;
+            Answer("GetHousesLeaderboardR", "{'CurrentHouse':{'HouseId':2,'Rank':5},'Houses':[{'HouseId':1,'Rank':1}]}");
+            AssertSent(Run(new GetHousesLeaderboardCommand(r => houses = StringSerializationAPI.Deserialize<HousesLeaderboard>(r.OriginalData), null)),
+                "GetHousesLeaderboardR", "{}");
+            Assert.Equal(5, houses.CurrentHouse.Rank);
+            Assert.Equal(1, Assert.Single(houses.Houses).HouseId);
+        }
+
+        // 1.15 and the older processor chain (1.1): error logs and user tags go as events; user details and push registration
+        // go as the SDK's own requests, and the new name is kept once the server has it.
+        [Fact]
+        public void LogTagUserDetailsAndPushRegistrationReachTheServer()
+        {
+            UserModel user = LoadUser();
+            Answer("LogR", "{}");
+            AssertSent(Run(new LogCommand("boom", "at X", LogType.Error.ToString())), "LogR", "{'message':'boom','stackTrace':'at X','type':'Error'}");
+
+            Answer("AddUserTagR", "{}");
+            user.AddTag("Music", true);
+            Host.Run(1f, () => GameSparksServer.Received.Count == 3);
+            AssertSent(GameSparksServer.Received[2], "AddUserTagR", "{'key':'Music','value':'True'}");
+            Assert.True(user.GetBooleanTag("Music"));
+
+            Answer("ChangeUserDetailsRequest", "{}");
+            AssertSent(Run(new ChangeUserDetailsCommand("Bob")), "ChangeUserDetailsRequest", "{'@class':'.ChangeUserDetailsRequest','displayName':'Bob'}");
+            Assert.Equal("Bob", user.DisplayName);
+
+            Answer("PushRegistrationRequest", "{}");
+            AssertSent(Run(new PushRegistrationRequestCommand("p1")), "PushRegistrationRequest", "{'@class':'.PushRegistrationRequest','deviceOS':'ANDROID','pushId':'p1'}");
+        }
     }
 }
