@@ -124,22 +124,16 @@ namespace DungeonPark.Tests
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
         }
 
-        // 1.2: game data fills the game model's items; the save game resets and fills the user.
+        // 1.2: the loading scene's first command keeps the game config (save game and game data: ModelTests).
         [Fact]
-        public void GameDataAndSaveGameAreLoaded()
+        public void GameConfigIsKept()
         {
-            UserModel user = LoadUser();
-            AssertSent(GameSparksServer.Received[0], "GetSaveGameR", "{}");
-            Assert.Equal("Keeper", user.DisplayName);
-            Assert.Equal(100, user.GetResource(Resource.Gold));
-            Assert.Equal(1, user.Workers);
-            Assert.Equal(2, user.Quests.Count);
-
-            Answer("GetGameDataR", "{'Buildings':[{'id':1},{'id':2}],'Units':[{'id':7}]}");
-            AssertSent(Run(new GetGameDataCommand()), "GetGameDataR", "{}");
-            GameModel game = Model<GameModel>();
-            Assert.Equal(2, game.Get<BuildingVO>().Count);
-            Assert.NotNull(game.Get<UnitVO>(7));
+            GameManager.Instance.Init();
+            Answer("GetGameConfigR", "{'GameVersion':'1.15.41','BattleTime':180,'InitialResources':[50,500,500,0]}");
+            AssertSent(Run(new GetGameConfigCommand()), "GetGameConfigR", "{}");
+            GameConfig config = Model<ConfigModel>().GameConfig;
+            Assert.Equal(180, config.BattleTime);
+            Assert.Equal(new[] { 50, 500, 500, 0 }, config.InitialResources);
         }
 
         // 1.3, 1.4, 1.5, 1.8, 1.9, 1.11: commands whose answer holds the player's resources [gems, gold, food, mana].
@@ -317,20 +311,14 @@ namespace DungeonPark.Tests
             Assert.Equal(1, Assert.Single(houses.Houses).HouseId);
         }
 
-        // 1.15 and the older processor chain (1.1): error logs and user tags go as events; user details and push registration
+        // 1.15 and the older processor chain (1.1): error logs go as events (user tags: ModelTests); user details and push registration
         // go as the SDK's own requests, and the new name is kept once the server has it.
         [Fact]
-        public void LogTagUserDetailsAndPushRegistrationReachTheServer()
+        public void LogUserDetailsAndPushRegistrationReachTheServer()
         {
             UserModel user = LoadUser();
             Answer("LogR", "{}");
             AssertSent(Run(new LogCommand("boom", "at X", LogType.Error.ToString())), "LogR", "{'message':'boom','stackTrace':'at X','type':'Error'}");
-
-            Answer("AddUserTagR", "{}");
-            user.AddTag("Music", true);
-            Host.Run(1f, () => GameSparksServer.Received.Count == 3);
-            AssertSent(GameSparksServer.Received[2], "AddUserTagR", "{'key':'Music','value':'True'}");
-            Assert.True(user.GetBooleanTag("Music"));
 
             Answer("ChangeUserDetailsRequest", "{}");
             AssertSent(Run(new ChangeUserDetailsCommand("Bob")), "ChangeUserDetailsRequest", "{'@class':'.ChangeUserDetailsRequest','displayName':'Bob'}");
