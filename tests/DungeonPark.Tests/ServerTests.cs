@@ -18,7 +18,7 @@ namespace DungeonPark.Tests
 {
     // The game's server calls (gaps/net.md section 1): each command built as its caller builds it, frames stepped,
     // the answer given through the server stand-in, then the request the server received and what the command did with the answer.
-    public class ServerTests
+    public class ServerTests : System.IDisposable
     {
         private const string SaveGame = "{'UserId':'u1','DisplayName':'Keeper','Resources':[10,100,100,100],'MaxResources':[0,1000,1000,1000],"
             + "'Trophies':50,'Map':{'Workers':1},'Offers':[],'DefenseReports':[],'PVEs':[],"
@@ -32,6 +32,12 @@ namespace DungeonPark.Tests
             GameSparksServer.Reset();
             Language.SwitchLanguage(LanguageCode.EN);
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : null;
+        }
+
+        // Texts are read again from each test's own assets: a language file registered here does not outlive its test.
+        public void Dispose()
+        {
+            Language.SwitchLanguage(LanguageCode.EN);
         }
 
         // The service answers Success with this data (JSON written with single quotes); a service not answered has no answer.
