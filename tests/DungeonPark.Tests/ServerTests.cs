@@ -101,9 +101,9 @@ namespace DungeonPark.Tests
         }
 
         // 1.1: the device authentication of the start path (PreLoading) fills the server model and lets the start go on;
-        // a maintenance answer or no answer disconnects and shows the maintenance box.
+        // a player already connected is told so; no answer shows the maintenance box, whose button starts the game again.
         [Fact]
-        public void DeviceAuthenticationSetsUpTheServerModelOrShowsMaintenance()
+        public void DeviceAuthenticationSetsUpTheServerModelOrTellsWhyNot()
         {
             GameManager.Instance.Init();
             Answer("DeviceAuthenticationRequest", "{'Type':'PROD','UTCTime':1700000000,'IsCycle':true,'IsCycleInitialized':true,"
@@ -123,11 +123,20 @@ namespace DungeonPark.Tests
             Assert.True(GameManager.Instance.AuthSucess);
             Assert.Equal("d1", GameManager.Instance.DeviceId);
 
-            Answer("DeviceAuthenticationRequest", "{'IsMaintenance':true}");
+            Answer("DeviceAuthenticationRequest", "{'IsAlreadyConnected':true}");
             Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => { }, null));
             Assert.False(GameManager.Instance.AuthSucess);
             Assert.False(GS.Available);
+            Assert.Equal("WF_OS_CONNECTION_6", AndroidMessage.Last.title);
+
+            bool reloaded = false;
+            Host.RegisterScene("DungeonParkPreLoading", () => reloaded = true);
+            answers.Clear();
+            Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => Assert.Fail("success"), null));
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
+            AndroidMessage.Last.Click();
+            Host.Step();
+            Assert.True(reloaded);
         }
 
         // 1.2: the loading scene's first command keeps the game config (save game and game data: ModelTests).
