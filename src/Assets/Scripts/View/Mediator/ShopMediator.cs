@@ -307,7 +307,7 @@ namespace DG.View.Mediator {
                     case ShopCategory.Building: {
                             GameObject itemsContent = AddShopContent(shopVO.id, itemsAreaPrefab);
                             itemsContent.transform.MoveOut();
-                            GameObject content = GameObject.Find(itemsContent.name + "Content");
+                            GameObject content = itemsContent.transform.Find("Content").gameObject;
                             itemsContent.GetComponent<tk2dUIScrollableArea>().ContentLength = 20;
 
                             var buildingsList = new List<BuildingVO>();
@@ -370,7 +370,7 @@ namespace DG.View.Mediator {
                     case ShopCategory.Shield: {
                             GameObject itemsContent = AddShopContent(shopVO.id, itemsAreaPrefab);
                             itemsContent.transform.MoveOut();
-                            GameObject content = GameObject.Find(itemsContent.name + "Content");
+                            GameObject content = itemsContent.transform.Find("Content").gameObject;
                             itemsContent.GetComponent<tk2dUIScrollableArea>().ContentLength = 20;
 
                             for (int j = 0; j < itemsLength; j++) {
