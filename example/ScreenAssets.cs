@@ -1,0 +1,159 @@
+using System;
+using DG.Core;
+using DG.Gameplay;
+using DG.UI;
+using DG.UI.Panels;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace DungeonPark.Example
+{
+    /// <summary>
+    /// What the screens' prefabs and the home scene hold beyond the start: the inner objects that the screens look up
+    /// by name or hold in arrays. Each prefab stays a blank one (its scripts get blank labels, sprites and buttons when
+    /// asked for); only those inner objects are added here.
+    /// </summary>
+    public static class ScreenAssets
+    {
+        private const string ScenePath = "Scenes/" + StartScenes.ManagementScene + "/";
+
+        /// <summary>
+        /// Registers the screens' prefabs and adds the system messages to the home scene.
+        /// </summary>
+        public static void Register()
+        {
+            Popups();
+            ResourceIcons();
+            Shop();
+            QuestClaim();
+            Leaderboard();
+            Host.RegisterScene(StartScenes.ManagementScene, () =>
+            {
+                StartScenes.BuildManagement();
+                SystemMessages();
+                BuildMode();
+            });
+        }
+
+        // The popup frames: the OK button's label
+        private static void Popups()
+        {
+            foreach (string popup in new[] { "LightPopup", "LargePopup" })
+            {
+                PopupBehavior frame = Prefab(ScenePath + popup).GetComponent<PopupBehavior>();
+                Part<tk2dTextMesh>(Part(frame.okButton.gameObject, "ButtonGraphic"), "Text");
+            }
+        }
+
+        // The config's icons of the four resources (gems, gold, food, mana)
+        private static void ResourceIcons()
+        {
+            Config config = Prefab(ScenePath + "DungeonGame").GetComponent<Config>();
+            config.resourceIcons = new tk2dSprite[4];
+            for (int i = 0; i < 4; i++)
+            {
+                config.resourceIcons[i] = Part<tk2dSprite>(config.gameObject, "ResourceIcon" + i);
+                config.resourceIcons[i].spriteId = i;
+            }
+        }
+
+        // The shop: its main menu and content areas, the main buttons (icon, glass, notification box), the items' area
+        private static void Shop()
+        {
+            GameObject content = Prefab("Prefabs/Popups/ShopPopupContent");
+            Part(content, "Main");
+            Part(content, "Content");
+
+            GameObject mainButton = Prefab("Prefabs/Shop/ShopMainButton");
+            Part(mainButton, "Icon");
+            GameObject glass = Part(mainButton, "GlassBox");
+            Part<tk2dSlicedSprite>(glass, "GlassL");
+            Part<tk2dSlicedSprite>(glass, "GlassR");
+            Part<NotificationBoxBehaviour>(mainButton, "NotificationBox");
+
+            Part(Prefab("Prefabs/Shop/ShopItemScrollableArea"), "Content");
+        }
+
+        // The quest claim: its four rewards (gems, gold, food, mana)
+        private static void QuestClaim()
+        {
+            ClaimQuestPanelBehaviour panel = Prefab("Prefabs/Popups/ClaimQuestPanel").GetComponent<ClaimQuestPanelBehaviour>();
+            panel.rewards = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                panel.rewards[i] = Part(panel.gameObject, "Reward" + i);
+            }
+        }
+
+        // The leaderboard: the row it copies, and its tabs' graphics
+        private static void Leaderboard()
+        {
+            foreach (string prefab in new[] { "LeaderboardPanel", "LeaderboardCyclePanel" })
+            {
+                LeaderboardPanelBehaviour panel = Prefab("Prefabs/Popups/" + prefab).GetComponent<LeaderboardPanelBehaviour>();
+                panel.item = Part<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(panel.gameObject, "Item");
+                foreach (tk2dUIItem tab in new[] { panel.topPlayersButton, panel.topLikesButton, panel.topAlliancesButton, panel.topCyclesButton })
+                {
+                    Part<tk2dSlicedSprite>(tab.gameObject, "ButtonGraphic");
+                }
+            }
+        }
+
+        // The HUD's system messages (the script is internal to the game)
+        private static void SystemMessages()
+        {
+            SceneObject("SystemMessage").GetComponent(typeof(PopupManager).Assembly.GetType("DG.UI.SystemMessageBehaviour"));
+        }
+
+        // The game's build mode, entered from the shop: the new building with its confirm and cancel buttons
+        private static void BuildMode()
+        {
+            GameObject arrows = Prefab("Prefabs/Paths/Arrows");
+            foreach (string arrow in new[] { "ArrowW", "ArrowE", "ArrowS", "ArrowN" })
+            {
+                Part(arrows, arrow);
+            }
+            foreach (string ground in new[] { "4x4Green", "4x4Red", "3x3Green", "3x3Red" })
+            {
+                Part<tk2dStaticSpriteBatcher>(arrows, ground);
+            }
+            SceneObject("BuildingArrows").GetComponent<BuildingArrows>();
+
+            BuildState build = new BuildState();
+            build.confirmButton = SceneObject("ConfirmBuildButton").GetComponent<tk2dUIItem>();
+            build.cancelButton = SceneObject("CancelBuildButton").GetComponent<tk2dUIItem>();
+
+            PlayMakerFSM fsm = GameObject.Find("DungeonGame").GetComponent<PlayMakerFSM>();
+            fsm.AddState("BuildState", build);
+            fsm.AddTransition("GamePlayState", "OnShopBuildingButtonClicked", "BuildState");
+            fsm.AddTransition("BuildState", "OnBuildModeExit", "GamePlayState");
+        }
+
+        private static GameObject SceneObject(string name)
+        {
+            GameObject sceneObject = (GameObject)Object.Instantiate(Resources.Load(ScenePath + name));
+            sceneObject.name = name;
+            return sceneObject;
+        }
+
+        private static GameObject Prefab(string path)
+        {
+            return (GameObject)Resources.Load(path);
+        }
+
+        // An inner object of a blank prefab, itself blank
+        private static GameObject Part(GameObject parent, string name)
+        {
+            GameObject part = (GameObject)Resources.Load(ScenePath + "Parts/" + Guid.NewGuid());
+            part.name = name;
+            part.transform.SetParent(parent.transform, false);
+            return part;
+        }
+
+        private static T Part<T>(GameObject parent, string name) where T : Component
+        {
+            return Part(parent, name).GetComponent<T>();
+        }
+    }
+}
