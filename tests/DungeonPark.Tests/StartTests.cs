@@ -8,6 +8,7 @@ using DG.VO;
 using DungeonPark.Example;
 using GameSparks;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace DungeonPark.Tests
@@ -73,11 +74,45 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void AnIdlePlayerIsDisconnectedButATouchKeepsTheGameOn()
+        {
+            StartGame();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+            DataManager.Instance.Get<ConfigModel>().GameConfig.NoActivityPopupTime = 5;
+            AndroidMessage before = AndroidMessage.Last;
+
+            Input.PointerDown(Vector3.zero);
+            Host.Run(6f);
+            Input.PointerUp();
+            Host.Run(4f);
+            Assert.Same(before, AndroidMessage.Last);
+
+            Host.Run(2f);
+            Assert.Equal("WF_OS_CONNECTION_3", AndroidMessage.Last.title);
+            Assert.False(GameSparks.GameSparksApi.isAvailable);
+        }
+
+        [Fact]
+        public void TheRatePopupWaitsADayAfterANo()
+        {
+            StartGame();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+
+            Assert.True(GameManager.Instance.ShowRateMe());
+            RateGameContent content = (RateGameContent)Object.FindObjectOfType(typeof(RateGameContent));
+            content.noButton.Click();
+
+            Assert.False(GameManager.Instance.ShowRateMe());
+            Assert.Equal(1700000000 + 24 * 60 * 60, PlayerConfig.Instance.NextRatePopupPrompt);
+        }
+
+        [Fact]
         public void MaintenanceShowsItsPopupThenReloadsTheFirstScene()
         {
+            AndroidMessage before = AndroidMessage.Last;
             StartGame(request => request.Service == "DeviceAuthenticationRequest" ? Maintenance : null);
 
-            Assert.True(Host.Run(10f, () => AndroidMessage.Last != null));
+            Assert.True(Host.Run(10f, () => AndroidMessage.Last != before));
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
             Assert.Single(Services());
 
