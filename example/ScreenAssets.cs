@@ -1,6 +1,7 @@
 using System;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items.BuildingComponent;
 using DG.UI;
 using DG.UI.Panels;
 using HutongGames.PlayMaker.Actions;
@@ -28,6 +29,10 @@ namespace DungeonPark.Example
             Shop();
             QuestClaim();
             Leaderboard();
+            Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
+            Selectable("Stronghold");
+            Selectable("GoldStorage");
+            Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
@@ -98,6 +103,19 @@ namespace DungeonPark.Example
                     Part<tk2dSlicedSprite>(tab.gameObject, "ButtonGraphic");
                 }
             }
+        }
+
+        // A building of the start, as the player selects it: its construction (upgrade, cancel, hurry) and its menu
+        private static void Selectable(string building)
+        {
+            GameObject prefab = Prefab("Prefabs/Buildings/" + building);
+            ConstructionComponent construction = prefab.AddComponent<ConstructionComponent>();
+            construction.constructionOverlay = Part(prefab, "ConstructionOverlay");
+            construction.LabelPosition = Part(prefab, "LabelPosition").transform;
+            construction.timeLabel = Part<tk2dTextMesh>(prefab, "TimeLabel");
+            construction.visualSteps = new GameObject[0];
+            construction.progressBar = Part<tk2dUIProgressBar>(prefab, "ProgressBar");
+            prefab.AddComponent<BuildingMainComponent>();
         }
 
         // The HUD's system messages (the script is internal to the game)

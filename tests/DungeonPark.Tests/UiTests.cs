@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items;
 using DG.Model;
 using DG.UI;
 using DG.View.Mediator;
@@ -45,12 +46,17 @@ namespace DungeonPark.Tests
             gameData["Data"]["Shop"] = JArray.Parse(Shops);
             gameData["Data"]["Shields"] = JArray.Parse("[{'id':1,'Name':'WF_SHIELD_1','ShortDescription':'WF_SHIELD_SHORTDESC_1','Price':30}]");
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Vault));
+            // The gold storage's next level needs a stronger stronghold
+            JArray storageLevels = (JArray)gameData["Data"]["Buildings"][1]["Levels"];
+            storageLevels[1]["requiredStrongholdLevel"] = 2;
+            storageLevels.Add(storageLevels[1].DeepClone());
             answers["GetGameDataR"] = gameData.ToString();
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
             answers["GetSaveGameR"] = saveGame.ToString();
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
 
+            Language.SwitchLanguage(LanguageCode.EN);
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
         }
@@ -80,6 +86,12 @@ namespace DungeonPark.Tests
             return GameSparksServer.Received.Select(r => r.Service).ToList();
         }
 
+        // A value of the last request sent
+        private static object LastSent(string key)
+        {
+            return GameSparksServer.Received.Last().Data.BaseData[key];
+        }
+
         // The scripts of a kind in a tree
         private static IEnumerable<T> InTree<T>(Transform root)
         {
@@ -103,6 +115,11 @@ namespace DungeonPark.Tests
             return InTree<tk2dTextMesh>(GameObject.Find("SystemMessage").transform).Where(t => t.gameObject.activeSelf).Select(t => t.text).ToList();
         }
 
+        private static T Shown<T>() where T : Component
+        {
+            return InTree<T>(Popup.transform).Single();
+        }
+
         private static void Click(tk2dUIItem item)
         {
             item.Click();
@@ -123,6 +140,100 @@ namespace DungeonPark.Tests
             Assert.Null(Popup);
             Assert.Equal(2, BuildState.selectedBuildingId);
             Assert.Equal("BuildState", DungeonGame.FSM.ActiveStateName);
+        }
+    
+        [Fact]
+        public void AShieldBoughtWithGemsIsSentToTheServer()
+        {
+            answers["BuyShieldR"] = "{'Success':true,'Data':{'ImmunityTime':86400,'Resources':[10,1200,800,300]}}";
+
+            Click(Hud.shieldButton);
+            Click(Find<DG.View.ButtonBehaviour.ShopItemButtonBehaviour>("ShopItemButton3_0").button);
+
+            Assert.Null(Popup);
+            Assert.Equal(1L, LastSent("shieldId"));
+            Assert.True(Host.Run(1f, () => User.GetResource(Resource.Diamond) == 10));
+        }
+
+        [Fact]
+        public void AGemPackPurchaseMeetsTheUnpaidAnswer()
+        {
+            Click(Hud.buyGemsButton);
+            int sent = GameSparksServer.Received.Count;
+            Click(Shown<DG.View.ButtonBehaviour.ShopItemButtonBehaviour>().button);
+            Host.Run(1f);
+
+            Assert.NotNull(Popup);
+            Assert.Equal(40, User.GetResource(Resource.Diamond));
+            Assert.False(User.IsPayingUser);
+            Assert.DoesNotContain(Sent().Skip(sent), s => s != "LogR");
+        }
+
+        [Fact]
+        public void ACompletedQuestIsClaimedAndPaysItsReward()
+        {
+            answers["ClaimQuestR"] = "{'Success':true,'Data':{'NewQuests':[]}}";
+            GameSparksServer.PushScriptMessage("QUEST_UPDATE", "{'id':7,'Progression':5,'Value':5,'Completed':true}");
+            Host.Step();
+            DG.UI.Panels.ClaimQuestPanelBehaviour claim = (DG.UI.Panels.ClaimQuestPanelBehaviour)Object.FindObjectOfType(typeof(DG.UI.Panels.ClaimQuestPanelBehaviour));
+
+            Click(claim.button);
+
+            Assert.Equal("ClaimQuestR", Sent().Last());
+            Assert.Equal(7L, LastSent("questId"));
+            Assert.True(Host.Run(1f, () => User.GetResource(Resource.Gold) == 1300));
+            Assert.Equal(45, User.GetResource(Resource.Diamond));
+            Assert.True(User.Quests[0].Claimed);
+        }
+
+        [Fact]
+        public void APromoCodeIsRedeemedAndTheGainShown()
+        {
+            Host.RegisterAsset("Languages/EN", new TextAsset("WF_ALERT_POSITIVE_17=You got {0} gems"));
+            Language.SwitchLanguage(LanguageCode.EN);
+            answers["RedeemACodeR"] = "{'Success':true,'Data':{'Resources':[65,1200,800,300]}}";
+
+            Click(Hud.settingsButton);
+            Click(Shown<SettingsPanelBehaviour>().promoButton);
+            PromoContentBehaviour promo = Shown<PromoContentBehaviour>();
+            promo.input.Text = "DUNGEON";
+            Click(promo.okButton);
+
+            Assert.Equal("DUNGEON", LastSent("code"));
+            Assert.True(Host.Run(1f, () => Popup == null));
+            Assert.Equal("You got 25 gems", Messages().Last());
+            Assert.Equal(65, User.GetResource(Resource.Diamond));
+        }
+
+        [Fact]
+        public void TheUpgradePanelRefusesBelowTheRequiredStrongholdLevel()
+        {
+            Block storage = DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.Storage][0];
+            storage.Building.GetComponent<BuildingMainComponent>().Select();
+            Click(((BuildingMenu)Object.FindObjectOfType(typeof(BuildingMenu))).upgradeButton);
+
+            DG.UI.Panels.BuildingUpgradePanelBehaviour panel = Shown<DG.UI.Panels.BuildingUpgradePanelBehaviour>();
+            Assert.Equal("WF_ALERT_NEGATIVE_3", panel.upgradeNotPossibleLabel.text);
+            Assert.False(panel.upgradeBox.activeSelf);
+            int sent = GameSparksServer.Received.Count;
+            Click(panel.upgradeButton);
+            Assert.Equal(sent, GameSparksServer.Received.Count);
+        }
+
+        [Fact]
+        public void TheLeaderboardShowsTheRowsTheServerAnswered()
+        {
+            answers["GetUsersLeaderboardR"] = "{'Success':true,'Data':{" +
+                "'CurrentUser':{'userId':'example-user','rank':12,'userName':'Example Keeper','trophies':120}," +
+                "'Users':[{'userId':'u1','rank':1,'userName':'Ann','trophies':900},{'userId':'u2','rank':2,'userName':'Bob','trophies':800}]}}";
+
+            Click(Hud.trophiesButton);
+            Assert.True(Host.Run(1f, () => Popup != null));
+
+            DG.UI.Panels.LeaderboardPanelBehaviour panel = Shown<DG.UI.Panels.LeaderboardPanelBehaviour>();
+            List<string> rows = InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform)
+                .Where(row => row != panel.item).Select(row => row.rank.text + " " + row.playerName.text + " " + row.number.text).ToList();
+            Assert.Equal(new[] { "1 Ann 900", "2 Bob 800", "12 Example Keeper 120" }, rows);
         }
     }
 }
