@@ -478,8 +478,9 @@ namespace DG.Model
                             return false;
                     }
                 }
+                return true;
             }
-            return true;
+            return false;
         }
 
 
