@@ -1,0 +1,156 @@
+using System;
+using System.Reflection;
+using Assets.Scripts.Gameplay.Items.BuildingComponent;
+using DG.Core;
+using DG.Gameplay;
+using DG.Gameplay.Items.BuildingComponent;
+using DG.Gameplay.Items.Pits;
+using DG.Gameplay.Items.Units;
+using DG.UI;
+using UnityEngine;
+
+namespace DungeonPark.Example
+{
+    /// <summary>
+    /// The items' prefabs, as their prefab files held them: each kind of item with its scripts, their inspector fields
+    /// set to blank objects of the engine and plug-in types, and the inner objects that the scripts find by name.
+    /// </summary>
+    public static class ItemAssets
+    {
+        /// <summary>
+        /// The item prefabs that the example's game data names, and the building menu in the home scene.
+        /// </summary>
+        public static void Register()
+        {
+            RegisterBuilding("Stronghold");
+            RegisterBuilding("GoldStorage", typeof(StorageComponent));
+            RegisterBuilding("Bastion", typeof(TrainComponent));
+            RegisterBuilding("Tower", typeof(TowerComponent), typeof(OffensiveComponent));
+            RegisterBuilding("House", typeof(HouseBuildingComponent));
+            RegisterBuilding("CollectorHouse", typeof(WorkerHouseComponent));
+            RegisterPrefab("Prefabs/Buildings/ResourcePit", typeof(PitBehaviour), typeof(PitsComponent), typeof(BuildingMainComponent));
+            RegisterPrefab("Prefabs/Buildings/VideoBuilding", typeof(VideoBuildingBehaviour), typeof(BuildingMainComponent));
+            RegisterPrefab("Prefabs/Projectiles/Arrow", typeof(ProjectileBehaviour));
+            RegisterUnit("Swordsman", typeof(SwordmanBehaviour));
+            RegisterUnit("Worker", typeof(WorkerBehaviour));
+            HomeScene();
+        }
+
+        // The home scene's building menu (the hurry button's graphic, the info label that the pits find by name)
+        // and the fill sprites of the resources in the game's config
+        private static void HomeScene()
+        {
+            string scenePath = "Scenes/" + StartScenes.ManagementScene + "/";
+            GameObject menu = (GameObject)Resources.Load(scenePath + "BuildingMenu");
+            Child(menu.GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            Child(menu, "InfoLabel").AddComponent<tk2dTextMesh>();
+            Host.RegisterAsset(scenePath + "BuildingMenu", menu);
+
+            Config config = ((GameObject)Resources.Load(scenePath + "DungeonGame")).GetComponent<Config>();
+            config.resourceFill = new tk2dClippedSprite[4];
+            for (int i = 0; i < 4; i++)
+            {
+                config.resourceFill[i] = Child(config.gameObject, "ResourceFill" + i).AddComponent<tk2dClippedSprite>();
+            }
+            Host.RegisterAsset(scenePath + "DungeonGame", config.gameObject);
+        }
+
+        /// <summary>
+        /// A building (Resources/Prefabs/Buildings/name): its behaviour, menu, info and construction, the scripts of its kind,
+        /// and its sprites under "Assets".
+        /// </summary>
+        public static GameObject RegisterBuilding(string name, params Type[] scripts)
+        {
+            GameObject prefab = RegisterPrefab("Prefabs/Buildings/" + name, typeof(BuildingBehaviour), typeof(BuildingMainComponent),
+                typeof(InfoComponent), typeof(ConstructionComponent), typeof(DetectionComponent));
+            AddScripts(prefab, scripts);
+            Host.RegisterAsset("Prefabs/Buildings/" + name, prefab);
+            return prefab;
+        }
+
+        /// <summary>
+        /// A unit (Resources/Prefabs/Units/name): its behaviour, its movement, sprite, shadow and debug label.
+        /// </summary>
+        public static GameObject RegisterUnit(string name, Type behaviour)
+        {
+            GameObject prefab = RegisterPrefab("Prefabs/Units/" + name, behaviour, typeof(GridMovementComponent), typeof(DetectionComponent), typeof(OffensiveComponent),
+                typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(PlayMakerFSM));
+            prefab.GetComponent<PlayMakerFSM>().AddState("Idle");
+            Child(prefab, "Shadow");
+            Child(prefab, "DebugText").AddComponent<tk2dTextMesh>();
+            Host.RegisterAsset("Prefabs/Units/" + name, prefab);
+            return prefab;
+        }
+
+        /// <summary>
+        /// A prefab carrying the scripts given, its sprite under "Assets/MainSprite0", registered under the path.
+        /// </summary>
+        public static GameObject RegisterPrefab(string path, params Type[] scripts)
+        {
+            GameObject prefab = Host.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
+            Child(Child(prefab, "Assets"), "MainSprite0").AddComponent<tk2dSprite>();
+            AddScripts(prefab, scripts);
+            Host.RegisterAsset(path, prefab);
+            return prefab;
+        }
+
+        private static void AddScripts(GameObject prefab, Type[] scripts)
+        {
+            foreach (Type script in scripts)
+            {
+                if (prefab.GetComponent(script) == null)
+                {
+                    prefab.AddComponent(script);
+                }
+            }
+            foreach (Component component in prefab.GetComponents(typeof(MonoBehaviour)))
+            {
+                SetInspectorFields(component);
+            }
+        }
+
+        // The script's inspector fields of engine and plug-in types that are not set yet get blank objects under the prefab
+        private static void SetInspectorFields(Component component)
+        {
+            for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(component) != null)
+                    {
+                        continue;
+                    }
+                    Type fieldType = field.FieldType;
+                    if (fieldType == typeof(GameObject))
+                    {
+                        field.SetValue(component, Child(component.gameObject, field.Name));
+                    }
+                    else if (fieldType == typeof(Transform))
+                    {
+                        field.SetValue(component, Child(component.gameObject, field.Name).transform);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && IsPlugIn(fieldType))
+                    {
+                        field.SetValue(component, Child(component.gameObject, field.Name).AddComponent(fieldType));
+                    }
+                    else if (fieldType.IsArray && fieldType.GetElementType() == typeof(GameObject))
+                    {
+                        field.SetValue(component, new GameObject[0]);
+                    }
+                }
+            }
+        }
+
+        private static bool IsPlugIn(Type type)
+        {
+            return type.Namespace == null ? type.Name.StartsWith("tk2d") : type.Namespace.StartsWith("UnityEngine");
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}

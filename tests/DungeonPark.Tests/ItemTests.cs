@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using DG.Core;
+using DG.Gameplay;
+using DG.Gameplay.Items.Units;
+using DG.Model;
+using DungeonPark.Example;
+using GameSparks;
+using UnityEngine;
+using Xunit;
+
+namespace DungeonPark.Tests
+{
+    // The items as the game places them: the home scene started by the example, its map loaded from the server's Map
+    // (Items/GetSaveGameR.json: a 10 x 10 map centred in the 20 x 20 dungeon, so map (x, y) is block (x + 5, y + 5)).
+    public class ItemTests
+    {
+        private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+
+        private static string Data(string name)
+        {
+            return File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Items", name + ".json"));
+        }
+
+        private static MapModel Map
+        {
+            get { return DataManager.Instance.Get<MapModel>(); }
+        }
+
+        private void StartHome()
+        {
+            Host.Reset();
+            GameSparksServer.Reset();
+            StartScenes.Register(StartScenes.DefaultServerFolder);
+            ScreenAssets.Register();
+            ItemAssets.Register();
+            answers["GetGameDataR"] = Data("GetGameDataR");
+            answers["GetSaveGameR"] = Data("GetSaveGameR");
+            GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
+            StartScenes.Start();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+        }
+
+        [Fact]
+        public void TheDungeonLoadedFromTheServerMapHoldsEachBuildingOnItsBlocks()
+        {
+            StartHome();
+
+            Block stronghold = Map.GetBlock(5, 5);
+            Assert.Equal(1, stronghold.Building.BuildingData.id);
+            Assert.Same(stronghold, Map.GetMainBlock(7, 7));
+            Assert.Same(stronghold, Assert.Single(Map.BuildingsByCategory[BuildingCategory.Stronghold]));
+            Assert.Same(Map.GetBlock(12, 12), Assert.Single(Map.BuildingsByCategory[BuildingCategory.Tower]));
+            Assert.Equal(6, Map.BuildingsByCategory[BuildingCategory.None].Count);
+            Assert.Equal(new[] { Map.GetBlock(9, 9) }, Map.FindBlocksByBuildingId(2));
+            Assert.Equal(2, DataManager.Instance.Get<UnitModel>().Workers.Count);
+            Assert.Same(Map.GetBlock(1, 7), Assert.Single(Map.Pits));
+
+            int x, y;
+            Assert.False(Map.IsBuildable(6, 8, 2));
+            Assert.True(Map.IsBuildable(5, 12, 2));
+            // out of the map's inner area (3 to 16)
+            Assert.False(Map.IsBuildable(16, 16, 2));
+            Assert.True(Map.GetNextBlockToBuild(2, out x, out y));
+            Assert.Equal(new[] { 5, 12 }, new[] { x, y });
+
+            Assert.True(Map.IsAllLinkedToEnter());
+            Map.GetBlock(4, 4).Activate();
+            Assert.False(Map.IsAllLinkedToEnter());
+        }
+    }
+}
