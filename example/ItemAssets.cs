@@ -7,6 +7,7 @@ using DG.Gameplay.Items.BuildingComponent;
 using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.UI;
+using DG.UI.Panels;
 using UnityEngine;
 
 namespace DungeonPark.Example
@@ -36,8 +37,8 @@ namespace DungeonPark.Example
             HomeScene();
         }
 
-        // The home scene's building menu (the hurry button's graphic, the info label that the pits find by name)
-        // and the fill sprites of the resources in the game's config
+        // The home scene's building menu (the hurry button's graphic, the info label that the pits find by name),
+        // the fill sprites of the resources in the game's config, and the building upgrade panel
         private static void HomeScene()
         {
             string scenePath = "Scenes/" + StartScenes.ManagementScene + "/";
@@ -53,6 +54,11 @@ namespace DungeonPark.Example
                 config.resourceFill[i] = Child(config.gameObject, "ResourceFill" + i).AddComponent<tk2dClippedSprite>();
             }
             Host.RegisterAsset(scenePath + "DungeonGame", config.gameObject);
+
+            // The upgrade panel's button graphic, which blinks while the upgrade is affordable
+            GameObject upgradePanel = (GameObject)Resources.Load("Prefabs/Popups/BuildingUpgradePanel");
+            Child(upgradePanel.GetComponent<BuildingUpgradePanelBehaviour>().upgradeButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            Host.RegisterAsset("Prefabs/Popups/BuildingUpgradePanel", upgradePanel);
         }
 
         /// <summary>

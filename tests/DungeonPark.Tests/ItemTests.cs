@@ -5,6 +5,8 @@ using DG.Core;
 using DG.Gameplay;
 using DG.Gameplay.Items.Units;
 using DG.Model;
+using DG.UI;
+using DG.UI.Panels;
 using DungeonPark.Example;
 using GameSparks;
 using UnityEngine;
@@ -68,6 +70,29 @@ namespace DungeonPark.Tests
             Assert.True(Map.IsAllLinkedToEnter());
             Map.GetBlock(4, 4).Activate();
             Assert.False(Map.IsAllLinkedToEnter());
+        }
+
+        [Fact]
+        public void ABuildingUpgradeStartedAndFinishedRaisesItsLevelAndFreesTheWorker()
+        {
+            StartHome();
+            answers["BuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300]}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            BuildingBehaviour stronghold = Map.GetBlock(5, 5).Building;
+
+            stronghold.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().upgradeButton.Click();
+            ((BuildingUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(BuildingUpgradePanelBehaviour))).upgradeButton.Click();
+
+            Assert.True(Host.Run(2f, () => units.GetAvailableWorkersCount() == 1));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "BuildingUpgradeR");
+            Assert.Equal("5 5", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+            Assert.Equal(1100, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
+            Assert.Equal(1, stronghold.StatsComponent.level);
+
+            // Levels[1] of the stronghold takes 30 s
+            Assert.True(Host.Run(35f, () => stronghold.StatsComponent.level == 2));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
         }
     }
 }
