@@ -101,7 +101,7 @@ namespace DungeonPark.Tests
         }
 
         // 1.1: the device authentication of the start path (PreLoading) fills the server model and lets the start go on;
-        // a player already connected is told so; no answer shows the maintenance box, whose button starts the game again.
+        // a player already connected is told so; no answer shows the maintenance box (its button and the other boxes: StartTests).
         [Fact]
         public void DeviceAuthenticationSetsUpTheServerModelOrTellsWhyNot()
         {
@@ -129,14 +129,9 @@ namespace DungeonPark.Tests
             Assert.False(GS.Available);
             Assert.Equal("WF_OS_CONNECTION_6", AndroidMessage.Last.title);
 
-            bool reloaded = false;
-            Host.RegisterScene("DungeonParkPreLoading", () => reloaded = true);
             answers.Clear();
             Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => Assert.Fail("success"), null));
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
-            AndroidMessage.Last.Click();
-            Host.Step();
-            Assert.True(reloaded);
         }
 
         // 1.2: the loading scene's first command keeps the game config (save game and game data: ModelTests).
