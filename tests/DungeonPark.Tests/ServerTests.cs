@@ -248,6 +248,8 @@ namespace DungeonPark.Tests
             Host.RegisterAsset("Languages/EN", new TextAsset("WF_ALERT_NEGATIVE_1=Not enough gems"));
             bool management = false;
             Host.RegisterScene("DungeonParkManagement", () => management = true);
+            // the live server, as PlayerConfig stores it first (Host.Reset cleared the stored settings, not PlayerConfig itself)
+            PlayerConfig.Instance.Server = PlayerConfig.ServerList.PROD;
             UserModel user = LoadUser();
             var messages = new List<string>();
             Model<GameModel>().SystemMessage += (s, e) => messages.Add(e.Type + " " + e.Message);
