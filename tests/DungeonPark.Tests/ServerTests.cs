@@ -31,8 +31,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             Language.SwitchLanguage(LanguageCode.EN);
-            // PlayerConfig seeds its PlayerPrefs on first use only, and Host.Reset wiped them: seed them again, as a new install does.
-            typeof(PlayerConfig).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : null;
         }
 
