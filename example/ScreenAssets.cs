@@ -123,6 +123,10 @@ namespace DungeonPark.Example
             BuildState build = new BuildState();
             build.confirmButton = SceneObject("ConfirmBuildButton").GetComponent<tk2dUIItem>();
             build.cancelButton = SceneObject("CancelBuildButton").GetComponent<tk2dUIItem>();
+            // the buttons' holder in the HUD, to which they go back once the building is placed
+            GameObject holder = SceneObject("BuildButtons");
+            build.confirmButton.transform.SetParent(holder.transform, false);
+            build.cancelButton.transform.SetParent(holder.transform, false);
 
             PlayMakerFSM fsm = GameObject.Find("DungeonGame").GetComponent<PlayMakerFSM>();
             fsm.AddState("BuildState", build);

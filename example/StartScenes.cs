@@ -22,7 +22,7 @@ namespace DungeonPark.Example
     /// would build it (root objects, their scripts and inspector fields), and the server stand-in answers from a folder.
     /// Tests use the same builders.
     /// </summary>
-    public static class StartScenes
+    public static partial class StartScenes
     {
         public const string PreLoadingScene = "DungeonParkPreLoading";
         public const string LoadingScene = "DungeonParkLoading";
@@ -48,6 +48,7 @@ namespace DungeonPark.Example
             Host.RegisterScene(LoadingScene, BuildLoading);
             Host.RegisterScene(CleanScene, BuildCleanScene);
             Host.RegisterScene(ManagementScene, BuildManagement);
+            Host.RegisterScene(BattleScene, BuildBattle);
 
             RegisterAssets();
         }
@@ -246,6 +247,7 @@ namespace DungeonPark.Example
                 fsm.AddState("GamePlayState", gamePlay);
                 fsm.AddTransition("DGGameInit", "FINISHED", "GamePlayState");
                 fsm.StartState = "DGGameInit";
+                AddHomeStates(fsm);
             });
         }
 

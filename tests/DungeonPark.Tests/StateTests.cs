@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using DG.Core;
+using DG.Gameplay;
+using DG.Model;
+using DungeonPark.Example;
+using GameSparks;
+using GameSparks.Core;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+namespace DungeonPark.Tests
+{
+    public class StateTests
+    {
+        private const string Ok = "{\"Success\": true, \"Data\": {}}";
+
+        // The game started to its home state, on the items' dungeon (Items/: map (x, y) is block (x + 5, y + 5)); the server
+        // answers the given services, the others from the example's files
+        private static void StartHome(Func<GameSparksServer.Request, string> answers = null)
+        {
+            Host.Reset();
+            GameSparksServer.Reset();
+            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) Console.WriteLine("DBG " + st); };
+            StartScenes.Register(StartScenes.DefaultServerFolder);
+            ScreenAssets.Register();
+            ItemAssets.Register();
+            GameSparksServer.Responder = request => (answers != null ? answers(request) : null) ?? ItemData(request.Service)
+                ?? GameSparksServer.ReadAnswerFile(request) ?? Ok;
+            StartScenes.Start();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+        }
+
+        private static string ItemData(string service)
+        {
+            string path = System.IO.Path.Combine(AppContext.BaseDirectory, "Items", service + ".json");
+            return service.StartsWith("Get") && File.Exists(path) ? File.ReadAllText(path) : null;
+        }
+
+        private static T Active<T>() where T : FsmStateAction
+        {
+            return DungeonGame.FSM.Fsm.ActiveState.Actions.OfType<T>().Single();
+        }
+
+        private static MapModel Map
+        {
+            get { return DataManager.Instance.Get<MapModel>(); }
+        }
+
+        private static GSData Sent(string service)
+        {
+            return GameSparksServer.Received.Last(request => request.Service == service).Data;
+        }
+
+        private static int Number(GSData data, string key)
+        {
+            return Convert.ToInt32(data.BaseData[key]);
+        }
+
+        // A tap of the pointer on a map block, as the player's finger
+        private static void Tap(int x, int y)
+        {
+            Touch(x, y, x, y);
+        }
+
+        // A touch on a block, dragged to another block, then released
+        private static void Touch(int x, int y, int toX, int toY)
+        {
+            Input.PointerDown(ScreenPoint(x, y));
+            Host.Step();
+            Input.PointerMove(ScreenPoint(toX, toY));
+            Host.Step();
+            Input.PointerUp();
+            Host.Run(0.2f);
+        }
+
+        private static Vector3 ScreenPoint(int x, int y)
+        {
+            Camera camera = Camera.main;
+            float pixelsPerUnit = Screen.height / (2f * camera.orthographicSize);
+            Vector3 offset = (Map.GetBlockPosition(x, y, 1) - camera.transform.position) * pixelsPerUnit;
+            return new Vector3(offset.x + Screen.width / 2f, offset.y + Screen.height / 2f, 0);
+        }
+
+        [Fact]
+        public void ABuildingConfirmedFromTheShopIsSentAndBuilt()
+        {
+            StartHome(request => request.Service == "SetBuildingR" ? "{\"Success\": true, \"Data\": {\"Resources\": [40, 1000, 800, 300]}}" : null);
+            int buildings = Map.BuildingsByCategory[BuildingCategory.None].Count;
+
+            BuildState.selectedBuildingId = 2;
+            DungeonGame.FSM.SendEvent("OnShopBuildingButtonClicked");
+            Host.Step();
+            Active<BuildState>().confirmButton.Click();
+            // Built, then selected to be moved
+            Assert.True(Host.Run(2f, () => DungeonGame.FSM.ActiveStateName == "EditState"));
+            GSData sent = Sent("SetBuildingR");
+            Assert.Equal(2, Number(sent, "buildingId"));
+            Tap(14, 5);
+            Assert.True(StartScenes.HomeStateReached());
+            Block block = Map.GetBlock(Number(sent, "buildingX"), Number(sent, "buildingY"));
+            Assert.Equal(2, block.Building.BuildingData.id);
+            Assert.Equal(buildings + 1, Map.BuildingsByCategory[BuildingCategory.None].Count);
+            Assert.Equal(new[] { block.Coords.X, block.Coords.Y }, new[] { EditState.selectedBlockX, EditState.selectedBlockY });
+        }
+    }
+}
