@@ -4,6 +4,8 @@
 // Entering a state calls OnEnter of its actions in order; an event sent while entering leaves the state at once
 // (the remaining actions are not entered). When every action of the active state has called Finish(), the
 // FINISHED event is sent. Leaving a state calls OnExit of the actions that were entered.
+// An event sent before the FSM has started (a script's Init right after Instantiate, before the component's Start)
+// is held and followed once the start state is entered.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -14,8 +16,10 @@ namespace HutongGames.PlayMaker
     {
         private readonly Dictionary<string, FsmState> states = new Dictionary<string, FsmState>();
         private readonly Dictionary<string, string> globalTransitions = new Dictionary<string, string>();
+        private readonly List<string> heldEvents = new List<string>();
         private FsmState enteringState;
         private int switchCount;
+        private bool started;
 
         public Fsm(PlayMakerFSM component)
         {
@@ -75,6 +79,10 @@ namespace HutongGames.PlayMaker
         {
             if (ActiveState == null)
             {
+                if (!started)
+                {
+                    heldEvents.Add(eventName);
+                }
                 return;
             }
             string target;
@@ -89,7 +97,14 @@ namespace HutongGames.PlayMaker
         {
             if (ActiveState == null && StartState != null)
             {
+                started = true;
                 SwitchState(states[StartState]);
+                List<string> events = new List<string>(heldEvents);
+                heldEvents.Clear();
+                foreach (string eventName in events)
+                {
+                    Event(eventName);
+                }
             }
         }
 
