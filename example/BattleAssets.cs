@@ -1,0 +1,112 @@
+using System.Reflection;
+using DG.UI.Panels.Components;
+using DG.UI.ResultScreen;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+
+namespace DungeonPark.Example
+{
+    /// <summary>
+    /// The battle graphs of the items' FSMs, as the FSM assets had them: a troop's attack behaviour and a tower's defence.
+    /// Each state is named after its action and each transition after the event that the action sends.
+    /// Also the battle scene's building menu and the result screen's inner objects.
+    /// Call after StartScenes.Register and ItemAssets.Register, whose scene and prefabs they add to.
+    /// </summary>
+    public static class BattleAssets
+    {
+        public static void Register()
+        {
+            AttackBehaviour((GameObject)Resources.Load("Prefabs/Units/Swordsman"));
+            TowerBehaviour((GameObject)Resources.Load("Prefabs/Buildings/Tower"));
+            Host.RegisterScene(StartScenes.BattleScene, () =>
+            {
+                StartScenes.BuildBattle();
+                // the building menu that every building's info and construction look up, as in the home scene
+                Object.Instantiate(Resources.Load("Scenes/" + StartScenes.ManagementScene + "/BuildingMenu")).name = "BuildingMenu";
+            });
+            ResultScreen();
+        }
+
+        // The result screen's rewards (gems, gold, food, mana, trophies), its banners, and the icon of a casualty
+        private static void ResultScreen()
+        {
+            GameObject prefab = (GameObject)Resources.Load("Prefabs/UI/ResultScreen");
+            ResultScreenBehaviour screen = prefab.GetComponent<ResultScreenBehaviour>();
+            screen.rewards = new GameObject[5];
+            for (int i = 0; i < screen.rewards.Length; i++)
+            {
+                screen.rewards[i] = new GameObject("Reward" + i);
+                screen.rewards[i].transform.SetParent(prefab.transform, false);
+            }
+            screen.bannerSprites = new tk2dClippedSprite[0];
+            screen.unitIcon = ((GameObject)Resources.Load("Prefabs/UI/UnitInfoIcon")).GetComponent<UnitInfoIconBehaviour>();
+            screen.unitIcon.transform.SetParent(prefab.transform, false);
+            Host.RegisterAsset("Prefabs/UI/ResultScreen", prefab);
+        }
+
+        // A troop sent in by the attacker: it finds the closest building, waits its turn beside it and attacks;
+        // when attacked or near an enemy it follows and attacks that enemy; when its target falls it looks again
+        private static void AttackBehaviour(GameObject unit)
+        {
+            PlayMakerFSM fsm = unit.GetComponent<PlayMakerFSM>();
+            AttackBehaviourWaitTimeSpreaderAction spreader = Events(new AttackBehaviourWaitTimeSpreaderAction());
+            spreader.spreadTime = new FsmFloat();
+            fsm.AddState("AttackBehaviourFindTarget", Events(new AttackBehaviourFindTargetAction()));
+            fsm.AddState("AttackBehaviourWaitTimeSpreader", spreader, new Wait { time = spreader.spreadTime });
+            fsm.AddState("AttackBehaviourFollowTarget", Events(new AttackBehaviourFollowTargetAction()));
+            fsm.AddState("AttackBehaviourAttack", Events(new AttackBehaviourAttackAction()));
+
+            fsm.AddTransition("Idle", "UNIT ATTACK BEHAVIOUR", "AttackBehaviourFindTarget");
+            Transitions(fsm, "AttackBehaviourFindTarget", "moveCompletedEvent", "AttackBehaviourWaitTimeSpreader", "targetReachedEvent",
+                "AttackBehaviourWaitTimeSpreader", "targetDestroyedEvent", "AttackBehaviourFindTarget", "attackedEvent", "AttackBehaviourFollowTarget",
+                "enemyInAttackRangeEvent", "AttackBehaviourAttack");
+            Transitions(fsm, "AttackBehaviourWaitTimeSpreader", "FINISHED", "AttackBehaviourAttack", "attackedEvent", "AttackBehaviourFollowTarget");
+            Transitions(fsm, "AttackBehaviourFollowTarget", "moveCompletedEvent", "AttackBehaviourAttack", "targetReachedEvent", "AttackBehaviourAttack",
+                "targetDestroyedEvent", "AttackBehaviourFindTarget", "enemyOutEvent", "AttackBehaviourFindTarget", "attackedEvent", "AttackBehaviourFollowTarget",
+                "enemyInAttackRangeEvent", "AttackBehaviourAttack", "targetNotReachable", "AttackBehaviourFindTarget");
+            Transitions(fsm, "AttackBehaviourAttack", "targetDestroyedEvent", "AttackBehaviourFindTarget", "enemyOutEvent", "AttackBehaviourFindTarget",
+                "attackedEvent", "AttackBehaviourFollowTarget");
+        }
+
+        // A tower: it turns to a direction and watches; an enemy detected puts it in alert, facing the enemy; the enemy in
+        // its attack range is fired at until it falls or leaves
+        private static void TowerBehaviour(GameObject tower)
+        {
+            PlayMakerFSM fsm = tower.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Idle");
+            fsm.AddState("TowerUpdateDirection", Events(new TowerUpdateDirectionAction()));
+            fsm.AddState("TowerPatrol", Events(new TowerPatrolAction()));
+            fsm.AddState("TowerInAlert", Events(new TowerInAlertAction()));
+            fsm.AddState("TowerAttack", Events(new TowerAttackAction()));
+
+            fsm.AddTransition("Idle", "BUILDING DEFENSE BEHAVIOUR", "TowerUpdateDirection");
+            Transitions(fsm, "TowerUpdateDirection", "directionUpdatedEvent", "TowerPatrol", "enemyDetectedEvent", "TowerInAlert");
+            Transitions(fsm, "TowerPatrol", "enemyDetectedEvent", "TowerInAlert");
+            Transitions(fsm, "TowerInAlert", "enemyInAttackRangeEvent", "TowerAttack");
+            Transitions(fsm, "TowerAttack", "targetDestroyedEvent", "TowerUpdateDirection", "enemyOutEvent", "TowerPatrol");
+        }
+
+        // The action's events, each named after its field
+        private static T Events<T>(T action) where T : FsmStateAction
+        {
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(FsmEvent))
+                {
+                    field.SetValue(action, new FsmEvent(field.Name));
+                }
+            }
+            return action;
+        }
+
+        // Pairs of event and target state leaving a state
+        private static void Transitions(PlayMakerFSM fsm, string state, params string[] eventsAndTargets)
+        {
+            for (int i = 0; i < eventsAndTargets.Length; i += 2)
+            {
+                fsm.AddTransition(state, eventsAndTargets[i], eventsAndTargets[i + 1]);
+            }
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DG.Core;
+using DG.Gameplay;
+using DG.Model;
+using DungeonPark.Example;
+using GameSparks;
+using UnityEngine;
+using Xunit;
+
+namespace DungeonPark.Tests
+{
+    // Battles as the game runs them: the home scene started on the items' data (Items/), a PVP battle opened as the
+    // visit's attack does (BattleModel.Type, MapId, GameManager.LoadBattle), the opponent's map answered to InitBattleR
+    // (its 14 x 14 blocks fill the 20 x 20 dungeon's inner area: map (x, y) is block (x + 3, y + 3); the West enter is
+    // block (16, 10), its spawn point block (17, 10)), troops dropped on the spawn point by a tap, the items' FSMs as the example builds them.
+    public class BattleTests
+    {
+        private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+
+        private static BattleModel Battle
+        {
+            get { return DataManager.Instance.Get<BattleModel>(); }
+        }
+
+        private static MapModel Map
+        {
+            get { return DataManager.Instance.Get<MapModel>(); }
+        }
+
+        private static string Data(string name)
+        {
+            return File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Items", name + ".json"));
+        }
+
+        // The opponent's map: corridors everywhere, the buildings given as (id, x, y)
+        private static string MapJson(params int[][] buildings)
+        {
+            List<string> blocks = new List<string>();
+            for (int x = 0; x < 14; x++)
+            {
+                for (int y = 0; y < 14; y++)
+                {
+                    int[] building = buildings.FirstOrDefault(b => b[1] == x && b[2] == y);
+                    blocks.Add("{\"X\":" + x + ",\"Y\":" + y + ",\"Path\":true" + (building != null ? ",\"Building\":{\"Id\":" + building[0] + ",\"Level\":1}" : "") + "}");
+                }
+            }
+            return "{\"Width\":14,\"Height\":14,\"Workers\":0,\"Blocks\":[" + string.Join(",", blocks) + "]}";
+        }
+
+        // The home started, then a PVP battle against the map holding the buildings, with this many swordsmen
+        private void StartBattle(int swordsmen, params int[][] buildings)
+        {
+            Host.Reset();
+            GameSparksServer.Reset();
+            StartScenes.Register(StartScenes.DefaultServerFolder);
+            ScreenAssets.Register();
+            ItemAssets.Register();
+            BattleAssets.Register();
+            // the items' game data, its troops walking a block a second and the arrows flying ten blocks a second
+            answers["GetGameDataR"] = Data("GetGameDataR").Replace("\"Speed\":20,", "\"Speed\":1280,").Replace("\"Speed\":2,", "\"Speed\":128,");
+            answers["GetSaveGameR"] = Data("GetSaveGameR");
+            answers["InitBattleR"] = "{\"Success\":true,\"Data\":{\"AttackerUserId\":\"example-user\",\"TargetUserId\":\"rival\",\"TargetUserName\":\"Rival\","
+                + "\"BattleId\":\"battle-1\",\"BattleTime\":180,\"LootableResources\":[0,300,200,0],\"Units\":[{\"Id\":1,\"Count\":" + swordsmen + "}],"
+                + "\"Resources\":[40,1150,800,300],\"Map\":" + MapJson(buildings) + "}}";
+            GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
+            StartScenes.Start();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+
+            Battle.ResetModel();
+            Battle.Type = BattleModel.BattleType.PVP;
+            Battle.MapId = "rival";
+            GameManager.Instance.LoadBattle();
+            Assert.True(Host.Run(10f, () => DungeonGame.FSM != null && DungeonGame.FSM.ActiveStateName == "BattleGameState"));
+        }
+
+        // A tap on a block, as the player's finger
+        private static void Tap(int x, int y)
+        {
+            Camera camera = Camera.main;
+            float pixelsPerUnit = Screen.height / (2f * camera.orthographicSize);
+            Vector3 offset = (Map.GetBlockPosition(x, y, 1) - camera.transform.position) * pixelsPerUnit;
+            Input.PointerDown(new Vector3(offset.x + Screen.width / 2f, offset.y + Screen.height / 2f, 0));
+            Host.Step();
+            Input.PointerUp();
+            Host.Step();
+        }
+
+        private static List<UnitBehaviour> Troops
+        {
+            get { return DataManager.Instance.Get<UnitModel>().GetUserTroops(Battle.AttackerUserId).ToList(); }
+        }
+
+        [Fact]
+        public void ATowerDestroysAnAttackingUnitInRange()
+        {
+            // a tower at blocks (13, 8) to (14, 9), near the spawn point; the stronghold away
+            StartBattle(1, new[] { 4, 10, 5 }, new[] { 1, 0, 0 });
+            BuildingBehaviour tower = Map.GetBlock(13, 8).Building;
+
+            Tap(17, 10);
+            UnitBehaviour swordsman = Assert.Single(Troops);
+            Assert.True(Host.Run(20f, () => swordsman.State == UnitBehaviour.UnitState.Destroyed));
+            Assert.Equal(1, Battle.BattleResult.AttackerUnitsSet[0].Dead);
+            Assert.True(tower.StatsComponent.health > 0);
+            // its only troop dead, the attacker has lost
+            Assert.Equal(BattleModel.BattleStatus.Loose, Battle.Status);
+        }
+
+        [Fact]
+        public void AnAttackerDestroysABuildingAndTheBattleRecordsIt()
+        {
+            // a gold storage at blocks (13, 9) to (14, 10), beside the spawn point; the stronghold away
+            StartBattle(1, new[] { 2, 10, 6 }, new[] { 1, 0, 0 });
+            BuildingBehaviour storage = Map.GetBlock(13, 9).Building;
+
+            Tap(17, 10);
+            Assert.True(Host.Run(30f, () => storage.State == BuildingBehaviour.BuildingState.Destroyed));
+            // the storage's gold is looted, and its destruction is in its record for the replay
+            Assert.Equal(300, Battle.BattleResult.AttackerLootedResources[1]);
+            Assert.Equal("Destroy", storage.Recording.Last().ActionName);
+            Assert.Equal(BattleModel.BattleStatus.None, Battle.Status);
+        }
+    }
+}
