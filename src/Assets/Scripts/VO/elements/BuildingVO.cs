@@ -30,7 +30,7 @@ namespace DG.VO
 		// Other names the game uses for the building categories
 		public static class BuildingCategory
 		{
-			public const global::BuildingCategory Base = global::BuildingCategory.Military;
+			public const global::BuildingCategory Base = global::BuildingCategory.Stronghold;
 			public const global::BuildingCategory Offensive = global::BuildingCategory.Bastion;
 			public const global::BuildingCategory Upgrade = global::BuildingCategory.Workshop;
 			public const global::BuildingCategory Storage = global::BuildingCategory.Storage;
