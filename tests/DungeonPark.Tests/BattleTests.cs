@@ -123,5 +123,28 @@ namespace DungeonPark.Tests
             Assert.Equal("Destroy", storage.Recording.Last().ActionName);
             Assert.Equal(BattleModel.BattleStatus.None, Battle.Status);
         }
+
+        [Fact]
+        public void TheStrongholdDestroyedWinsTheBattle()
+        {
+            // the stronghold alone, at blocks (12, 9) to (14, 11), before the spawn point; three swordsmen
+            StartBattle(3, new[] { 1, 9, 6 });
+            answers["EndBattleR"] = "{\"Success\":true,\"Data\":{\"Result\":{\"BattleId\":\"battle-1\",\"IsVictory\":true,\"AttackerEarnedTrophies\":12,"
+                + "\"AttackerLootedResources\":[0,300,200,0],\"AttackerUnits\":[],\"DefenserUnits\":[]}}}";
+            BuildingBehaviour stronghold = Map.GetBlock(12, 9).Building;
+
+            Tap(17, 10);
+            Tap(17, 10);
+            Tap(17, 10);
+            Assert.Equal(3, Troops.Count);
+            Assert.True(Host.Run(30f, () => DungeonGame.FSM.ActiveStateName == "BattleFinishGameState"));
+            Assert.Equal(BuildingBehaviour.BuildingState.Destroyed, stronghold.State);
+            Assert.Equal(BattleModel.BattleStatus.Win, Battle.Status);
+            // the result sent to the server: a victory with the whole loot; the server's answer (trophies) kept
+            GameSparks.Core.GSData result = GameSparksServer.Received.Last(r => r.Service == "EndBattleR").Data.GetObject("result");
+            Assert.True(result.GetBoolean("IsVictory"));
+            Assert.Equal(new[] { 0, 300, 200, 0 }, ((System.Collections.IEnumerable)result.BaseData["AttackerLootedResources"]).Cast<object>().Select(Convert.ToInt32));
+            Assert.Equal(12, Battle.BattleResult.AttackerEarnedTrophies);
+        }
     }
 }
