@@ -15,7 +15,8 @@ namespace DungeonPark.Tests
     // Battles as the game runs them: the home scene started on the items' data (Items/), a PVP battle opened as the
     // visit's attack does (BattleModel.Type, MapId, GameManager.LoadBattle), the opponent's map answered to InitBattleR
     // (its 14 x 14 blocks fill the 20 x 20 dungeon's inner area: map (x, y) is block (x + 3, y + 3); the West enter is
-    // block (16, 10), its spawn point block (17, 10)), troops dropped on the spawn point by a tap, the items' FSMs as the example builds them.
+    // block (16, 10), its spawn point block (17, 10)), troops dropped on the spawn point by taps, the items' FSMs as the
+    // example builds them.
     public class BattleTests
     {
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -76,16 +77,19 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(10f, () => DungeonGame.FSM != null && DungeonGame.FSM.ActiveStateName == "BattleGameState"));
         }
 
-        // A tap on a block, as the player's finger
-        private static void Tap(int x, int y)
+        // Taps on the spawn point, as the player's finger drops each troop
+        private static void DropTroops(int count)
         {
             Camera camera = Camera.main;
             float pixelsPerUnit = Screen.height / (2f * camera.orthographicSize);
-            Vector3 offset = (Map.GetBlockPosition(x, y, 1) - camera.transform.position) * pixelsPerUnit;
-            Input.PointerDown(new Vector3(offset.x + Screen.width / 2f, offset.y + Screen.height / 2f, 0));
-            Host.Step();
-            Input.PointerUp();
-            Host.Step();
+            Vector3 offset = (Map.GetBlockPosition(17, 10, 1) - camera.transform.position) * pixelsPerUnit;
+            for (int i = 0; i < count; i++)
+            {
+                Input.PointerDown(new Vector3(offset.x + Screen.width / 2f, offset.y + Screen.height / 2f, 0));
+                Host.Step();
+                Input.PointerUp();
+                Host.Step();
+            }
         }
 
         private static List<UnitBehaviour> Troops
@@ -100,7 +104,7 @@ namespace DungeonPark.Tests
             StartBattle(1, new[] { 4, 10, 5 }, new[] { 1, 0, 0 });
             BuildingBehaviour tower = Map.GetBlock(13, 8).Building;
 
-            Tap(17, 10);
+            DropTroops(1);
             UnitBehaviour swordsman = Assert.Single(Troops);
             Assert.True(Host.Run(20f, () => swordsman.State == UnitBehaviour.UnitState.Destroyed));
             Assert.Equal(1, Battle.BattleResult.AttackerUnitsSet[0].Dead);
@@ -116,7 +120,7 @@ namespace DungeonPark.Tests
             StartBattle(1, new[] { 2, 10, 6 }, new[] { 1, 0, 0 });
             BuildingBehaviour storage = Map.GetBlock(13, 9).Building;
 
-            Tap(17, 10);
+            DropTroops(1);
             Assert.True(Host.Run(30f, () => storage.State == BuildingBehaviour.BuildingState.Destroyed));
             // the storage's gold is looted, and its destruction is in its record for the replay
             Assert.Equal(300, Battle.BattleResult.AttackerLootedResources[1]);
@@ -133,9 +137,7 @@ namespace DungeonPark.Tests
                 + "\"AttackerLootedResources\":[0,300,200,0],\"AttackerUnits\":[],\"DefenserUnits\":[]}}}";
             BuildingBehaviour stronghold = Map.GetBlock(12, 9).Building;
 
-            Tap(17, 10);
-            Tap(17, 10);
-            Tap(17, 10);
+            DropTroops(3);
             Assert.Equal(3, Troops.Count);
             Assert.True(Host.Run(30f, () => DungeonGame.FSM.ActiveStateName == "BattleFinishGameState"));
             Assert.Equal(BuildingBehaviour.BuildingState.Destroyed, stronghold.State);
@@ -145,6 +147,42 @@ namespace DungeonPark.Tests
             Assert.True(result.GetBoolean("IsVictory"));
             Assert.Equal(new[] { 0, 300, 200, 0 }, ((System.Collections.IEnumerable)result.BaseData["AttackerLootedResources"]).Cast<object>().Select(Convert.ToInt32));
             Assert.Equal(12, Battle.BattleResult.AttackerEarnedTrophies);
+        }
+
+        [Fact]
+        public void ARecordedBattleIsUploadedAndPlayedBack()
+        {
+            // the battle of the stronghold, recorded
+            StartBattle(3, new[] { 1, 9, 6 });
+            DropTroops(3);
+            Assert.True(Host.Run(30f, () => DungeonGame.FSM.ActiveStateName == "BattleFinishGameState"));
+            GameSparks.Core.GSData sent = GameSparksServer.Received.Last(r => r.Service == "UpdateReplayR").Data;
+            Assert.Equal("battle-1", sent.GetString("battleId"));
+            GameSparks.Core.GSData replay = sent.GetObject("replay");
+            Assert.Equal(3, ((System.Collections.IEnumerable)replay.BaseData["AttackerUnitActions"]).Cast<object>().Count());
+
+            // back home, the report's replay button: the server answers with the record it was sent
+            GameManager.Instance.LoadManagement();
+            Assert.True(Host.Run(10f, StartScenes.HomeStateReached));
+            answers["BattleReplayR"] = "{\"Success\":true,\"Data\":{\"AttackerUserId\":\"example-user\",\"TargetUserId\":\"rival\",\"TargetUserName\":\"Rival\","
+                + "\"LootableResources\":[0,300,200,0],\"Units\":[{\"Id\":1,\"Count\":3}],\"Map\":" + MapJson(new[] { 1, 9, 6 })
+                + ",\"Result\":" + GameSparksServer.Received.Last(r => r.Service == "EndBattleR").Data.GetObject("result").JSON + ",\"Replay\":" + replay.JSON + "}}";
+            int endBattles = GameSparksServer.Received.Count(r => r.Service == "EndBattleR");
+            Battle.ResetModel();
+            Battle.BattleResult.BattleId = "battle-1";
+            Battle.Type = BattleModel.BattleType.Replay;
+            GameManager.Instance.LoadBattle();
+
+            // the troops come in and hit the stronghold as they did, the replay ends in the victory; no result is sent again
+            Assert.True(Host.Run(10f, () => DungeonGame.FSM != null && DungeonGame.FSM.ActiveStateName == "BattleGameState"));
+            BuildingBehaviour stronghold = Map.GetBlock(12, 9).Building;
+            Assert.True(Host.Run(30f, () => Battle.Status == BattleModel.BattleStatus.Win));
+            Assert.Equal(3, Troops.Count);
+            // the recorded hits played on the stronghold (in a replay the troops' own hits do no damage)
+            Assert.True(stronghold.StatsComponent.health < stronghold.StatsComponent.maxHealth);
+            Assert.True(Host.Run(5f, () => DungeonGame.FSM.ActiveStateName == "BattleFinishGameState"));
+            Assert.Equal(BuildingBehaviour.BuildingState.Destroyed, stronghold.State);
+            Assert.Equal(endBattles, GameSparksServer.Received.Count(r => r.Service == "EndBattleR"));
         }
     }
 }
