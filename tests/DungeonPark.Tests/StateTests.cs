@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DG.Core;
@@ -105,6 +106,44 @@ namespace DungeonPark.Tests
             Assert.Equal(2, block.Building.BuildingData.id);
             Assert.Equal(buildings + 1, Map.BuildingsByCategory[BuildingCategory.None].Count);
             Assert.Equal(new[] { block.Coords.X, block.Coords.Y }, new[] { EditState.selectedBlockX, EditState.selectedBlockY });
+        }
+
+        [Fact]
+        public void ABuildingTappedIsDraggedAndMovedOnLeaving()
+        {
+            StartHome();
+            Block storage = Map.GetBlock(9, 9);
+
+            Tap(9, 9);
+            Assert.Equal("EditState", DungeonGame.FSM.ActiveStateName);
+            Touch(9, 9, 5, 12);
+            Tap(14, 5);
+
+            Assert.True(StartScenes.HomeStateReached());
+            GSData sent = Sent("MoveBuildingR");
+            Assert.Equal(new[] { 9, 9, 5, 12, 2 }, new[] { "fromBuildingX", "fromBuildingY", "toBuildingX", "toBuildingY", "buildingId" }.Select(key => Number(sent, key)));
+            Assert.Null(storage.Building);
+            Assert.Equal(2, Map.GetBlock(5, 12).Building.BuildingData.id);
+        }
+
+        [Fact]
+        public void ACorridorBlockAddedInEditModeIsSentOnConfirm()
+        {
+            StartHome();
+
+            DungeonGame.FSM.SendEvent("OnEditButtonClicked");
+            // a block offered to be added: empty, beside the corridors
+            Block added = Enumerable.Range(3, 14).SelectMany(x => Enumerable.Range(3, 14).Select(y => Map.GetBlock(x, y)))
+                .First(b => b.State == Block.BlockState.Simulated);
+            Tap(added.Coords.X, added.Coords.Y);
+            Active<EditState2>().confirmButton.Click();
+            Host.Step();
+
+            Assert.True(StartScenes.HomeStateReached());
+            Assert.Equal(Block.BlockState.Activated, added.State);
+            GSData block = new GSData((IDictionary<string, object>)((IList<object>)Sent("SetBlocksR").BaseData["blocks"]).Single());
+            Assert.Equal(new[] { added.Coords.X, added.Coords.Y }, new[] { Number(block.GetObject("Key"), "X"), Number(block.GetObject("Key"), "Y") });
+            Assert.True(block.GetBoolean("Value"));
         }
     }
 }
