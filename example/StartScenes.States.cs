@@ -3,6 +3,7 @@ using System.Reflection;
 using DG.Gameplay;
 using DG.Input;
 using DG.Managers;
+using DG.UI;
 using DG.Utils;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -58,11 +59,24 @@ namespace DungeonPark.Example
                 map.gameObject.AddComponent<PathFinderManager>();
             });
 
+            SceneObject<BuildingMenu>("BuildingMenu");
+
             // The battle HUD's unit level box: its icon, level and count labels
             GameObject unitLevelBox = Host.NewPrefab("UnitLevelBox");
             unitLevelBox.AddComponent<tk2dSprite>();
             Child(unitLevelBox, "Label").AddComponent<tk2dTextMesh>();
             Child(unitLevelBox, "Count").AddComponent<tk2dTextMesh>();
+
+            // The barbarians' result screen: its four rewards (gems, gold, food, mana)
+            GameObject barbarianResult = Host.NewPrefab("BarbarianResultScreen");
+            BarbarianResultScreenBehaviour resultScreen = barbarianResult.AddComponent<BarbarianResultScreenBehaviour>();
+            PrefabFields(barbarianResult);
+            resultScreen.rewards = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                resultScreen.rewards[i] = Child(barbarianResult, "Reward" + i);
+            }
+            Host.RegisterAsset("Prefabs/Popups/BarbarianResultScreen", barbarianResult);
 
             GameObject hud = new GameObject("BattleHUD");
             SceneObject<DungeonGame>("DungeonGame", game =>

@@ -10,6 +10,8 @@ using GameSparks;
 using GameSparks.Core;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
+using Newtonsoft.Json.Linq;
+using PridaTor.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -25,7 +27,6 @@ namespace DungeonPark.Tests
         {
             Host.Reset();
             GameSparksServer.Reset();
-            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) Console.WriteLine("DBG " + st); };
             StartScenes.Register(StartScenes.DefaultServerFolder);
             ScreenAssets.Register();
             ItemAssets.Register();
@@ -144,6 +145,103 @@ namespace DungeonPark.Tests
             GSData block = new GSData((IDictionary<string, object>)((IList<object>)Sent("SetBlocksR").BaseData["blocks"]).Single());
             Assert.Equal(new[] { added.Coords.X, added.Coords.Y }, new[] { Number(block.GetObject("Key"), "X"), Number(block.GetObject("Key"), "Y") });
             Assert.True(block.GetBoolean("Value"));
+        }
+
+        // The items' dungeon as a map to fight on, the attacker's troops and the other data that the service names
+        private static string BattleAnswer(object data)
+        {
+            JObject answer = JObject.FromObject(data);
+            answer["Map"] = JObject.Parse(ItemData("GetSaveGameR"))["Data"]["Map"];
+            return new JObject { ["Success"] = true, ["Data"] = answer }.ToString();
+        }
+
+        private static void StartBattle(BattleModel.BattleType type, Func<GameSparksServer.Request, string> answers)
+        {
+            StartHome(answers);
+            BattleModel battleModel = DataManager.Instance.Get<BattleModel>();
+            battleModel.ResetModel();
+            battleModel.Type = type;
+            battleModel.MapId = "1";
+            // where barbarians come from: a block of 3 x 3 (the house), as their camp is
+            battleModel.BarbarianCoords = new TwoDPoint(9, 5);
+            // a short battle
+            DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime = 10;
+            GameManager.Instance.LoadBattle();
+        }
+
+        private static bool RunUntilState(string state, float seconds)
+        {
+            for (float time = 0; time < seconds; time += 0.5f)
+            {
+                if (DungeonGame.FSM != null && DungeonGame.FSM.ActiveStateName == state)
+                {
+                    return true;
+                }
+                Host.Step(0.5f);
+            }
+            return false;
+        }
+
+        [Fact]
+        public void APveBattleSpawnsWhereTappedAndRetreatsWhenTimeRunsOut()
+        {
+            StartBattle(BattleModel.BattleType.PVE, request => request.Service == "InitBattleR" ? BattleAnswer(new
+            {
+                AttackerUserId = "example-user", TargetUserId = "pve-1", BattleId = "battle-1", LootableResources = new[] { 0, 100, 100, 100 },
+                Units = new[] { new { Id = 1, Count = 3 } }, Resources = new[] { 40, 1200, 800, 300 }
+            }) : null);
+
+            Assert.True(RunUntilState("BattleGameState", 5f));
+            GSData sent = Sent("InitBattleR");
+            Assert.Equal(new[] { "PVE", "1" }, new[] { sent.GetString("battleType"), sent.GetString("mapId") });
+
+            Block spawnPoint = Enumerable.Range(0, 20).SelectMany(x => Enumerable.Range(0, 20).Select(y => Map.GetBlock(x, y))).First(b => b.IsSpawnPoint);
+            Tap(spawnPoint.Coords.X, spawnPoint.Coords.Y);
+            UnitBehaviour unit = Assert.Single(DataManager.Instance.Get<UnitModel>().GetUserUnits("example-user"));
+            Assert.Equal(new[] { spawnPoint.Coords.X, spawnPoint.Coords.Y }, new[] { unit.MapPositionComponent.NodeCoords.X, unit.MapPositionComponent.NodeCoords.Y });
+            Assert.Contains("StartBattleR", GameSparksServer.Received.Select(request => request.Service));
+
+            Assert.True(RunUntilState("BattleRetreatGameState", DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime + 1));
+        }
+
+        [Fact]
+        public void ALikeOnAVisitIsSent()
+        {
+            StartBattle(BattleModel.BattleType.Visit, request => request.Service == "VisitAFriendR" ? BattleAnswer(new
+            {
+                AttackerUserId = "example-user", TargetUserId = "friend-1", TargetUserName = "Friend", TargetUserLikes = 4
+            }) : null);
+            Assert.True(RunUntilState("VisitGameState", 5f));
+            Assert.Equal("1", Sent("VisitAFriendR").GetString("friendId"));
+
+            VisitGameState visit = Active<VisitGameState>();
+            visit.likeButton.Click();
+            Host.Step();
+
+            Assert.Equal("friend-1", Sent("LikeAUserR").GetString("toPlayerId"));
+            Assert.Equal("5", visit.likes.text);
+            Assert.False(visit.likeButton.enabled);
+        }
+
+        [Fact]
+        public void ABarbarianChallengeSpawnsBarbariansAndEndsWithTheTime()
+        {
+            StartBattle(BattleModel.BattleType.AutoAttack, request => request.Service == "StartBarbarianChallengeR" ? BattleAnswer(new
+            {
+                ChallengeId = "challenge-1", Level = 1, Reward = new[] { 10, 0, 0, 0 }, AttackerUserId = "barbarians", TargetUserId = "example-user",
+                Troops = new[] { new { Id = 1, Count = 4 } }
+            }) : null);
+
+            Assert.True(RunUntilState("AutoAttackGameState", 5f));
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            // half of them at once, beside the camp
+            Assert.Equal(2, units.GetUserUnits("barbarians").Count);
+            Host.Run(4f);
+            Assert.True(units.GetUserUnits("barbarians").Count > 2);
+
+            Assert.True(RunUntilState("BattleFinishGameState", 11f));
+            Host.Step();
+            Assert.Equal("challenge-1", Sent("EndBarbarianChallengeR").GetString("challengeId"));
         }
     }
 }
