@@ -171,6 +171,14 @@ namespace DungeonPark.Tests
             Host.Step();
 
             Assert.Equal(new[] { ServiceMessageType.QUEST_UPDATE }, received);
+
+            // once home, the map owner's resources follow a pushed resources update
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+            GameSparksServer.PushScriptMessage("MAP_UPDATE_RESOURCES", "{\"Resources\": [7, 300, 200, 0], \"Source\": \"Gift\"}");
+            Host.Step();
+            UserModel user = DataManager.Instance.Get<UserModel>();
+            Assert.Equal(7, user.GetResource(Resource.Diamond));
+            Assert.Equal(300, user.GetResource(Resource.Gold));
         }
 
         [Fact]
