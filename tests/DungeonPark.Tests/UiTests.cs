@@ -54,9 +54,16 @@ namespace DungeonPark.Tests
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
             answers["GetSaveGameR"] = saveGame.ToString();
+            JObject device = Answer("DeviceAuthenticationRequest");
+            // The current cycle ends in 2 days and 3 hours and a half
+            device["Data"]["Cycle"] = JObject.Parse("{'Id':3,'EndTime':1700185400,'PlayerRewards':[500],'HouseRewards':[200]}");
+            answers["DeviceAuthenticationRequest"] = device.ToString();
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
 
             Language.SwitchLanguage(LanguageCode.EN);
+            // Sound and music on, as a new install has them
+            PlayerConfig.Instance.Sound = true;
+            PlayerConfig.Instance.Music = true;
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
         }
@@ -118,6 +125,12 @@ namespace DungeonPark.Tests
         private static T Shown<T>() where T : Component
         {
             return InTree<T>(Popup.transform).Single();
+        }
+
+        // The clips the sound manager plays
+        private static List<AudioClip> Playing()
+        {
+            return SoundManager.i.gameObject.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip).ToList();
         }
 
         private static void Click(tk2dUIItem item)
@@ -234,6 +247,62 @@ namespace DungeonPark.Tests
             List<string> rows = InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform)
                 .Where(row => row != panel.item).Select(row => row.rank.text + " " + row.playerName.text + " " + row.number.text).ToList();
             Assert.Equal(new[] { "1 Ann 900", "2 Bob 800", "12 Example Keeper 120" }, rows);
+        }
+        [Fact]
+        public void TheHudShowsTheAccountAndPulsesOnTheResourcesEarned()
+        {
+            GameSparksServer.PushScriptMessage("MAP_UPDATE_RESOURCES", "{'Resources':[50,1300,800,300]}");
+            Host.Step();
+
+            Assert.Equal("50", Hud.diamondAmountText.text);
+            Assert.Equal("1 300", Hud.goldBar.currentResourcesAmountTextMesh.text);
+            Assert.Equal("Max: 5 000", Hud.goldBar.maxResourcesAmountTestMesh.text);
+            Assert.Equal(0.26f, Hud.goldBar.progressBar.Value, 3);
+            Assert.Equal("120", Hud.trophiesLabel.text);
+            Assert.Equal("Example Keeper", Hud.playerNameText.text);
+            Assert.Equal("WF_HOUSE_NAME_0", Hud.playerHouseLabel.text);
+            Assert.Equal("WF_GENERAL_UI_20", Hud.shieldValueLabel.text);
+            // The gems and the gold earned pulse, the food kept does not
+            Assert.True(Hud.goldBar.transform.localScale.x > 1f);
+            Assert.True(Hud.diamondAmountText.transform.parent.localScale.x > 1f);
+            Assert.Equal(1f, Hud.foodBar.transform.localScale.x);
+        }
+
+        [Fact]
+        public void TheSettingsSwitchMusicSoundAndLanguage()
+        {
+            Host.RegisterAsset("Languages/FR", new TextAsset("WF_PANEL_TITLE_6=Options"));
+            Assert.Equal(new[] { SoundManager.i.music_manage, SoundManager.i.ambient_loop }, Playing());
+
+            Click(Hud.settingsButton);
+            SettingsPanelBehaviour settings = Shown<SettingsPanelBehaviour>();
+            Assert.True(settings.musicButton.IsOn && settings.soundButton.IsOn);
+            settings.musicButton.IsOn = false;
+            settings.soundButton.IsOn = false;
+            Host.Step();
+
+            Assert.False(PlayerConfig.Instance.Music);
+            Assert.False(PlayerConfig.Instance.Sound);
+            Assert.Empty(Playing());
+
+            settings.soundButton.IsOn = true;
+            Assert.Equal(new[] { SoundManager.i.ambient_loop }, Playing());
+
+            Click(settings.frButton);
+            Click(Hud.settingsButton);
+            Assert.Equal(LanguageCode.FR, Language.CurrentLanguage());
+            Assert.Equal("Options", Popup.GetComponent<PopupBehavior>().titleTextMesh.text);
+        }
+
+        [Fact]
+        public void TheWorldEndShowsTheCycleRewardsAndTimeLeft()
+        {
+            Click(Hud.cycleButton);
+
+            DG.UI.Panels.WorldEndPanelBehaviour panel = Shown<DG.UI.Panels.WorldEndPanelBehaviour>();
+            Assert.Equal("500", panel.playerRewardLabel.text);
+            Assert.Equal("200", panel.houseRewardLabel.text);
+            Assert.Equal("2d 3h", panel.remainingTimeLabel.text);
         }
     }
 }
