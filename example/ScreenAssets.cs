@@ -32,6 +32,7 @@ namespace DungeonPark.Example
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             Selectable("Stronghold");
             Selectable("GoldStorage");
+            Bastion();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
@@ -116,6 +117,22 @@ namespace DungeonPark.Example
             construction.visualSteps = new GameObject[0];
             construction.progressBar = Part<tk2dUIProgressBar>(prefab, "ProgressBar");
             prefab.AddComponent<BuildingMainComponent>();
+        }
+
+        // A bastion, which trains troops, and its training panel: one queue slot per troop it trains (unit 2)
+        private static void Bastion()
+        {
+            GameObject bastion = Host.NewPrefab("Bastion");
+            Part<tk2dSprite>(Part(bastion, "Assets"), "MainSprite0");
+            bastion.AddComponent<BuildingBehaviour>();
+            bastion.AddComponent<TrainComponent>().unitIcon = Part<tk2dSprite>(bastion, "UnitIcon");
+            Host.RegisterAsset("Prefabs/Buildings/Bastion", bastion);
+            Selectable("Bastion");
+
+            BastionProduceTroopsPanelBehaviour panel = Prefab("Prefabs/Popups/BastionProduceTroopsPanel").GetComponent<BastionProduceTroopsPanelBehaviour>();
+            DG.UI.Panels.Components.QueuedUnitComponentBehaviour slot = Part<DG.UI.Panels.Components.QueuedUnitComponentBehaviour>(panel.gameObject, "QueuedUnit2");
+            slot.unitId = 2;
+            panel.queuedUnits = new[] { slot };
         }
 
         // The HUD's system messages (the script is internal to the game)

@@ -31,6 +31,13 @@ namespace DungeonPark.Tests
         private const string Vault = "{'id':3,'Prefab':'GoldStorage','Category':2,'ResourceId':1,'Size':1,'Name':'WF_BUILDING_NAME_3'," +
             "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':500,'ConstructionTime':60,'Cost':[0,6000,0,0]}]}";
 
+        // A bastion of 20 places, and a troop that it trains for 50 food
+        private const string Bastion = "{'id':4,'Prefab':'Bastion','Category':1,'ProjectileId':-1,'ResourceId':0,'Size':1,'Name':'WF_BUILDING_NAME_4'," +
+            "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':20,'ConstructionTime':60,'Cost':[0,100,0,0]}]}";
+
+        private const string Troop = "{'id':2,'HousingSpace':1,'Category':0,'ProjectileId':-1,'RequieredBastionLevel':1,'order':1,'IconSC':'Icons','IconName':'archer'," +
+            "'Name':'WF_UNIT_NAME_2','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
+
         private const string Quest = "[{'id':7,'Name':'WF_QUEST_7','Progression':4,'Value':5,'ResourcesReward':[5,100,0,0]}]";
 
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -46,6 +53,8 @@ namespace DungeonPark.Tests
             gameData["Data"]["Shop"] = JArray.Parse(Shops);
             gameData["Data"]["Shields"] = JArray.Parse("[{'id':1,'Name':'WF_SHIELD_1','ShortDescription':'WF_SHIELD_SHORTDESC_1','Price':30}]");
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Vault));
+            ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Bastion));
+            ((JArray)gameData["Data"]["Units"]).Add(JObject.Parse(Troop));
             // The gold storage's next level needs a stronger stronghold
             JArray storageLevels = (JArray)gameData["Data"]["Buildings"][1]["Levels"];
             storageLevels[1]["requiredStrongholdLevel"] = 2;
@@ -53,6 +62,7 @@ namespace DungeonPark.Tests
             answers["GetGameDataR"] = gameData.ToString();
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
+            ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':7,'Path':true,'Building':{'Id':4,'Level':1,'EndConstructionTime':0}}"));
             answers["GetSaveGameR"] = saveGame.ToString();
             JObject device = Answer("DeviceAuthenticationRequest");
             // The current cycle ends in 2 days and 3 hours and a half
@@ -231,6 +241,33 @@ namespace DungeonPark.Tests
             int sent = GameSparksServer.Received.Count;
             Click(panel.upgradeButton);
             Assert.Equal(sent, GameSparksServer.Received.Count);
+        }
+
+        [Fact]
+        public void ATroopOrderedAtTheBastionIsSentQueuedAndCancelled()
+        {
+            answers["TrainTroopsR"] = answers["CancelTroopsTrainingR"] = "{'Success':true,'Data':{}}";
+            Block bastion = DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.Bastion][0];
+            bastion.Building.GetComponent<BuildingMainComponent>().Select();
+            Click(((BuildingMenu)Object.FindObjectOfType(typeof(BuildingMenu))).trainButton);
+
+            DG.UI.Panels.BastionProduceTroopsPanelBehaviour panel = Shown<DG.UI.Panels.BastionProduceTroopsPanelBehaviour>();
+            DG.View.ButtonBehaviour.TrainUnitButtonBehaviour troop = Shown<DG.View.ButtonBehaviour.TrainUnitButtonBehaviour>();
+            Assert.Equal("50", troop.priceLbl.text);
+            Click(troop.button);
+
+            Assert.Equal("TrainTroopsR", Sent().Last());
+            Assert.Equal(2L, LastSent("unitId"));
+            Assert.Equal(750, User.GetResource(Resource.Food));
+            // The queue is drawn from the next frame on
+            Host.Step();
+            Assert.Equal("x1", panel.queuedUnits[0].countLabel.text);
+            Assert.Equal("WF_STAT_NAME_3 1/20", panel.capacityLabel.text);
+
+            Click(panel.queuedUnits[0].removeButton);
+            Assert.Equal("CancelTroopsTrainingR", Sent().Last());
+            Assert.Equal(800, User.GetResource(Resource.Food));
+            Assert.Empty(bastion.Building.GetComponent<TrainComponent>().queue);
         }
 
         [Fact]
