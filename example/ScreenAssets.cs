@@ -33,6 +33,7 @@ namespace DungeonPark.Example
             Selectable("Stronghold");
             Selectable("GoldStorage");
             Bastion();
+            HouseBuilding();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
@@ -133,6 +134,24 @@ namespace DungeonPark.Example
             DG.UI.Panels.Components.QueuedUnitComponentBehaviour slot = Part<DG.UI.Panels.Components.QueuedUnitComponentBehaviour>(panel.gameObject, "QueuedUnit2");
             slot.unitId = 2;
             panel.queuedUnits = new[] { slot };
+        }
+
+        // The social building, where the player joins a house, and the house panel's icon that it copies per house
+        private static void HouseBuilding()
+        {
+            GameObject building = Host.NewPrefab("HouseBuilding");
+            Part<tk2dSprite>(Part(building, "Assets"), "MainSprite0");
+            building.AddComponent<BuildingBehaviour>();
+            HouseBuildingComponent house = building.AddComponent<HouseBuildingComponent>();
+            house.houseBanner = Part<tk2dSprite>(building, "HouseBanner");
+            house.houseFlagLeft = Part<tk2dSprite>(building, "HouseFlagLeft");
+            house.houseFlagRight = Part<tk2dSprite>(building, "HouseFlagRight");
+            house.troopRequestIcon = Part<tk2dSprite>(building, "TroopRequestIcon");
+            Host.RegisterAsset("Prefabs/Buildings/HouseBuilding", building);
+            Selectable("HouseBuilding");
+
+            JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
+            panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)

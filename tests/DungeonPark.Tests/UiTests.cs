@@ -38,6 +38,12 @@ namespace DungeonPark.Tests
         private const string Troop = "{'id':2,'HousingSpace':1,'Category':0,'ProjectileId':-1,'RequieredBastionLevel':1,'order':1,'IconSC':'Icons','IconName':'archer'," +
             "'Name':'WF_UNIT_NAME_2','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
 
+        // The social building, and two houses to join
+        private const string HouseBuilding = "{'id':5,'Prefab':'HouseBuilding','Category':5,'ProjectileId':-1,'Size':1,'Name':'WF_BUILDING_NAME_5'," +
+            "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':5,'Cost':[0,0,0,0]}]}";
+
+        private const string Houses = "[{'id':1,'Name':'WF_HOUSE_NAME_1','Description':'WF_HOUSE_DESC_1'},{'id':2,'Name':'WF_HOUSE_NAME_2','Description':'WF_HOUSE_DESC_2'}]";
+
         private const string Quest = "[{'id':7,'Name':'WF_QUEST_7','Progression':4,'Value':5,'ResourcesReward':[5,100,0,0]}]";
 
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -55,6 +61,8 @@ namespace DungeonPark.Tests
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Vault));
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Bastion));
             ((JArray)gameData["Data"]["Units"]).Add(JObject.Parse(Troop));
+            ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(HouseBuilding));
+            gameData["Data"]["Houses"] = JArray.Parse(Houses);
             // The gold storage's next level needs a stronger stronghold
             JArray storageLevels = (JArray)gameData["Data"]["Buildings"][1]["Levels"];
             storageLevels[1]["requiredStrongholdLevel"] = 2;
@@ -63,7 +71,14 @@ namespace DungeonPark.Tests
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
             ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':7,'Path':true,'Building':{'Id':4,'Level':1,'EndConstructionTime':0}}"));
+            ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':6,'Path':true,'Building':{'Id':5,'Level':1,'EndConstructionTime':0}}"));
+            // The workers live in the social building: none here (there is no worker prefab)
+            saveGame["Data"]["Map"]["Workers"] = 0;
             answers["GetSaveGameR"] = saveGame.ToString();
+            // Houses open from the first stronghold level
+            JObject config = Answer("GetGameConfigR");
+            config["Data"]["HouseNeededStrongholdLevel"] = 1;
+            answers["GetGameConfigR"] = config.ToString();
             JObject device = Answer("DeviceAuthenticationRequest");
             // The current cycle ends in 2 days and 3 hours and a half
             device["Data"]["Cycle"] = JObject.Parse("{'Id':3,'EndTime':1700185400,'PlayerRewards':[500],'HouseRewards':[200]}");
@@ -268,6 +283,26 @@ namespace DungeonPark.Tests
             Assert.Equal("CancelTroopsTrainingR", Sent().Last());
             Assert.Equal(800, User.GetResource(Resource.Food));
             Assert.Empty(bastion.Building.GetComponent<TrainComponent>().queue);
+        }
+
+        [Fact]
+        public void AHouseChosenIsClaimedAndShownOnTheHud()
+        {
+            answers["ClaimHouseR"] = "{'Success':true,'Data':{'Resources':[40,1200,800,300]}}";
+
+            Click(Hud.houseButton);
+            DG.UI.Panels.JoinHousePanelBehaviour panel = Shown<DG.UI.Panels.JoinHousePanelBehaviour>();
+            Assert.False(panel.selectButton.gameObject.activeSelf);
+            Click(InTree<DG.UI.Panels.Components.HouseIconBehaviour>(panel.content).Single(icon => icon.vo.id == 2).button);
+            Assert.Equal("WF_HOUSE_NAME_2", panel.nameTextMesh.text);
+            Assert.Equal("WF_HOUSE_DESC_2", panel.description.text);
+            Click(panel.selectButton);
+
+            Assert.Equal("ClaimHouseR", Sent().Last());
+            Assert.Equal(2L, LastSent("houseId"));
+            Assert.Equal(2, User.HouseId);
+            Assert.Null(Popup);
+            Assert.Equal("WF_HOUSE_NAME_2", Hud.playerHouseLabel.text);
         }
 
         [Fact]
