@@ -31,8 +31,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             Language.SwitchLanguage(LanguageCode.EN);
-            // PlayerConfig seeds its PlayerPrefs on first use only, and Host.Reset wiped them: seed them again, as a new install does.
-            typeof(PlayerConfig).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : null;
         }
 
@@ -103,7 +101,7 @@ namespace DungeonPark.Tests
         }
 
         // 1.1: the device authentication of the start path (PreLoading) fills the server model and lets the start go on;
-        // a player already connected is told so; no answer shows the maintenance box, whose button starts the game again.
+        // a player already connected is told so; no answer shows the maintenance box (its button and the other boxes: StartTests).
         [Fact]
         public void DeviceAuthenticationSetsUpTheServerModelOrTellsWhyNot()
         {
@@ -131,14 +129,9 @@ namespace DungeonPark.Tests
             Assert.False(GS.Available);
             Assert.Equal("WF_OS_CONNECTION_6", AndroidMessage.Last.title);
 
-            bool reloaded = false;
-            Host.RegisterScene("DungeonParkPreLoading", () => reloaded = true);
             answers.Clear();
             Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => Assert.Fail("success"), null));
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
-            AndroidMessage.Last.Click();
-            Host.Step();
-            Assert.True(reloaded);
         }
 
         // 1.2: the loading scene's first command keeps the game config (save game and game data: ModelTests).
@@ -255,6 +248,8 @@ namespace DungeonPark.Tests
             Host.RegisterAsset("Languages/EN", new TextAsset("WF_ALERT_NEGATIVE_1=Not enough gems"));
             bool management = false;
             Host.RegisterScene("DungeonParkManagement", () => management = true);
+            // the live server, as PlayerConfig stores it first (Host.Reset cleared the stored settings, not PlayerConfig itself)
+            PlayerConfig.Instance.Server = PlayerConfig.ServerList.PROD;
             UserModel user = LoadUser();
             var messages = new List<string>();
             Model<GameModel>().SystemMessage += (s, e) => messages.Add(e.Type + " " + e.Message);
