@@ -31,6 +31,19 @@ namespace DungeonPark.Tests
         private const string Vault = "{'id':3,'Prefab':'GoldStorage','Category':2,'ResourceId':1,'Size':1,'Name':'WF_BUILDING_NAME_3'," +
             "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':500,'ConstructionTime':60,'Cost':[0,6000,0,0]}]}";
 
+        // A bastion of 20 places, and a troop that it trains for 50 food
+        private const string Bastion = "{'id':4,'Prefab':'Bastion','Category':1,'ProjectileId':-1,'ResourceId':0,'Size':1,'Name':'WF_BUILDING_NAME_4'," +
+            "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':20,'ConstructionTime':60,'Cost':[0,100,0,0]}]}";
+
+        private const string Troop = "{'id':2,'HousingSpace':1,'Category':0,'ProjectileId':-1,'RequieredBastionLevel':1,'order':1,'IconSC':'Icons','IconName':'archer'," +
+            "'Name':'WF_UNIT_NAME_2','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
+
+        // The social building, and two houses to join
+        private const string HouseBuilding = "{'id':5,'Prefab':'HouseBuilding','Category':5,'ProjectileId':-1,'Size':1,'Name':'WF_BUILDING_NAME_5'," +
+            "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':5,'Cost':[0,0,0,0]}]}";
+
+        private const string Houses = "[{'id':1,'Name':'WF_HOUSE_NAME_1','Description':'WF_HOUSE_DESC_1'},{'id':2,'Name':'WF_HOUSE_NAME_2','Description':'WF_HOUSE_DESC_2'}]";
+
         private const string Quest = "[{'id':7,'Name':'WF_QUEST_7','Progression':4,'Value':5,'ResourcesReward':[5,100,0,0]}]";
 
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
@@ -46,6 +59,10 @@ namespace DungeonPark.Tests
             gameData["Data"]["Shop"] = JArray.Parse(Shops);
             gameData["Data"]["Shields"] = JArray.Parse("[{'id':1,'Name':'WF_SHIELD_1','ShortDescription':'WF_SHIELD_SHORTDESC_1','Price':30}]");
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Vault));
+            ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Bastion));
+            ((JArray)gameData["Data"]["Units"]).Add(JObject.Parse(Troop));
+            ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(HouseBuilding));
+            gameData["Data"]["Houses"] = JArray.Parse(Houses);
             // The gold storage's next level needs a stronger stronghold
             JArray storageLevels = (JArray)gameData["Data"]["Buildings"][1]["Levels"];
             storageLevels[1]["requiredStrongholdLevel"] = 2;
@@ -53,10 +70,25 @@ namespace DungeonPark.Tests
             answers["GetGameDataR"] = gameData.ToString();
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
+            ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':7,'Path':true,'Building':{'Id':4,'Level':1,'EndConstructionTime':0}}"));
+            ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':6,'Path':true,'Building':{'Id':5,'Level':1,'EndConstructionTime':0}}"));
+            // The workers live in the social building: none here (there is no worker prefab)
+            saveGame["Data"]["Map"]["Workers"] = 0;
             answers["GetSaveGameR"] = saveGame.ToString();
+            // Houses open from the first stronghold level
+            JObject config = Answer("GetGameConfigR");
+            config["Data"]["HouseNeededStrongholdLevel"] = 1;
+            answers["GetGameConfigR"] = config.ToString();
+            JObject device = Answer("DeviceAuthenticationRequest");
+            // The current cycle ends in 2 days and 3 hours and a half
+            device["Data"]["Cycle"] = JObject.Parse("{'Id':3,'EndTime':1700185400,'PlayerRewards':[500],'HouseRewards':[200]}");
+            answers["DeviceAuthenticationRequest"] = device.ToString();
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
 
             Language.SwitchLanguage(LanguageCode.EN);
+            // Sound and music on, as a new install has them
+            PlayerConfig.Instance.Sound = true;
+            PlayerConfig.Instance.Music = true;
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
         }
@@ -118,6 +150,12 @@ namespace DungeonPark.Tests
         private static T Shown<T>() where T : Component
         {
             return InTree<T>(Popup.transform).Single();
+        }
+
+        // The clips the sound manager plays
+        private static List<AudioClip> Playing()
+        {
+            return SoundManager.i.gameObject.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip).ToList();
         }
 
         private static void Click(tk2dUIItem item)
@@ -221,6 +259,53 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void ATroopOrderedAtTheBastionIsSentQueuedAndCancelled()
+        {
+            answers["TrainTroopsR"] = answers["CancelTroopsTrainingR"] = "{'Success':true,'Data':{}}";
+            Block bastion = DataManager.Instance.Get<MapModel>().BuildingsByCategory[BuildingCategory.Bastion][0];
+            bastion.Building.GetComponent<BuildingMainComponent>().Select();
+            Click(((BuildingMenu)Object.FindObjectOfType(typeof(BuildingMenu))).trainButton);
+
+            DG.UI.Panels.BastionProduceTroopsPanelBehaviour panel = Shown<DG.UI.Panels.BastionProduceTroopsPanelBehaviour>();
+            DG.View.ButtonBehaviour.TrainUnitButtonBehaviour troop = Shown<DG.View.ButtonBehaviour.TrainUnitButtonBehaviour>();
+            Assert.Equal("50", troop.priceLbl.text);
+            Click(troop.button);
+
+            Assert.Equal("TrainTroopsR", Sent().Last());
+            Assert.Equal(2L, LastSent("unitId"));
+            Assert.Equal(750, User.GetResource(Resource.Food));
+            // The queue is drawn from the next frame on
+            Host.Step();
+            Assert.Equal("x1", panel.queuedUnits[0].countLabel.text);
+            Assert.Equal("WF_STAT_NAME_3 1/20", panel.capacityLabel.text);
+
+            Click(panel.queuedUnits[0].removeButton);
+            Assert.Equal("CancelTroopsTrainingR", Sent().Last());
+            Assert.Equal(800, User.GetResource(Resource.Food));
+            Assert.Empty(bastion.Building.GetComponent<TrainComponent>().queue);
+        }
+
+        [Fact]
+        public void AHouseChosenIsClaimedAndShownOnTheHud()
+        {
+            answers["ClaimHouseR"] = "{'Success':true,'Data':{'Resources':[40,1200,800,300]}}";
+
+            Click(Hud.houseButton);
+            DG.UI.Panels.JoinHousePanelBehaviour panel = Shown<DG.UI.Panels.JoinHousePanelBehaviour>();
+            Assert.False(panel.selectButton.gameObject.activeSelf);
+            Click(InTree<DG.UI.Panels.Components.HouseIconBehaviour>(panel.content).Single(icon => icon.vo.id == 2).button);
+            Assert.Equal("WF_HOUSE_NAME_2", panel.nameTextMesh.text);
+            Assert.Equal("WF_HOUSE_DESC_2", panel.description.text);
+            Click(panel.selectButton);
+
+            Assert.Equal("ClaimHouseR", Sent().Last());
+            Assert.Equal(2L, LastSent("houseId"));
+            Assert.Equal(2, User.HouseId);
+            Assert.Null(Popup);
+            Assert.Equal("WF_HOUSE_NAME_2", Hud.playerHouseLabel.text);
+        }
+
+        [Fact]
         public void TheLeaderboardShowsTheRowsTheServerAnswered()
         {
             answers["GetUsersLeaderboardR"] = "{'Success':true,'Data':{" +
@@ -234,6 +319,62 @@ namespace DungeonPark.Tests
             List<string> rows = InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform)
                 .Where(row => row != panel.item).Select(row => row.rank.text + " " + row.playerName.text + " " + row.number.text).ToList();
             Assert.Equal(new[] { "1 Ann 900", "2 Bob 800", "12 Example Keeper 120" }, rows);
+        }
+        [Fact]
+        public void TheHudShowsTheAccountAndPulsesOnTheResourcesEarned()
+        {
+            GameSparksServer.PushScriptMessage("MAP_UPDATE_RESOURCES", "{'Resources':[50,1300,800,300]}");
+            Host.Step();
+
+            Assert.Equal("50", Hud.diamondAmountText.text);
+            Assert.Equal("1 300", Hud.goldBar.currentResourcesAmountTextMesh.text);
+            Assert.Equal("Max: 5 000", Hud.goldBar.maxResourcesAmountTestMesh.text);
+            Assert.Equal(0.26f, Hud.goldBar.progressBar.Value, 3);
+            Assert.Equal("120", Hud.trophiesLabel.text);
+            Assert.Equal("Example Keeper", Hud.playerNameText.text);
+            Assert.Equal("WF_HOUSE_NAME_0", Hud.playerHouseLabel.text);
+            Assert.Equal("WF_GENERAL_UI_20", Hud.shieldValueLabel.text);
+            // The gems and the gold earned pulse, the food kept does not
+            Assert.True(Hud.goldBar.transform.localScale.x > 1f);
+            Assert.True(Hud.diamondAmountText.transform.parent.localScale.x > 1f);
+            Assert.Equal(1f, Hud.foodBar.transform.localScale.x);
+        }
+
+        [Fact]
+        public void TheSettingsSwitchMusicSoundAndLanguage()
+        {
+            Host.RegisterAsset("Languages/FR", new TextAsset("WF_PANEL_TITLE_6=Options"));
+            Assert.Equal(new[] { SoundManager.i.music_manage, SoundManager.i.ambient_loop }, Playing());
+
+            Click(Hud.settingsButton);
+            SettingsPanelBehaviour settings = Shown<SettingsPanelBehaviour>();
+            Assert.True(settings.musicButton.IsOn && settings.soundButton.IsOn);
+            settings.musicButton.IsOn = false;
+            settings.soundButton.IsOn = false;
+            Host.Step();
+
+            Assert.False(PlayerConfig.Instance.Music);
+            Assert.False(PlayerConfig.Instance.Sound);
+            Assert.Empty(Playing());
+
+            settings.soundButton.IsOn = true;
+            Assert.Equal(new[] { SoundManager.i.ambient_loop }, Playing());
+
+            Click(settings.frButton);
+            Click(Hud.settingsButton);
+            Assert.Equal(LanguageCode.FR, Language.CurrentLanguage());
+            Assert.Equal("Options", Popup.GetComponent<PopupBehavior>().titleTextMesh.text);
+        }
+
+        [Fact]
+        public void TheWorldEndShowsTheCycleRewardsAndTimeLeft()
+        {
+            Click(Hud.cycleButton);
+
+            DG.UI.Panels.WorldEndPanelBehaviour panel = Shown<DG.UI.Panels.WorldEndPanelBehaviour>();
+            Assert.Equal("500", panel.playerRewardLabel.text);
+            Assert.Equal("200", panel.houseRewardLabel.text);
+            Assert.Equal("2d 3h", panel.remainingTimeLabel.text);
         }
     }
 }
