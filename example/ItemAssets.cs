@@ -8,6 +8,7 @@ using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.UI;
 using DG.UI.Panels;
+using DG.UI.Panels.Components;
 using UnityEngine;
 
 namespace DungeonPark.Example
@@ -35,6 +36,18 @@ namespace DungeonPark.Example
             RegisterUnit("Swordsman", typeof(SwordmanBehaviour));
             RegisterUnit("Worker", typeof(WorkerBehaviour));
             HomeScene();
+            TrainPanel();
+        }
+
+        // The bastion's troops panel: one queue slot for each troop the bastion trains (unit 1 in the example's data)
+        private static void TrainPanel()
+        {
+            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BastionProduceTroopsPanel");
+            GameObject slot = Child(panel, "QueuedUnit1");
+            AddScripts(slot, new[] { typeof(QueuedUnitComponentBehaviour) });
+            slot.GetComponent<QueuedUnitComponentBehaviour>().unitId = 1;
+            panel.GetComponent<BastionProduceTroopsPanelBehaviour>().queuedUnits = new[] { slot.GetComponent<QueuedUnitComponentBehaviour>() };
+            Host.RegisterAsset("Prefabs/Popups/BastionProduceTroopsPanel", panel);
         }
 
         // The home scene's building menu (the hurry button's graphic, the info label that the pits find by name),

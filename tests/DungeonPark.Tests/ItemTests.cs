@@ -7,6 +7,7 @@ using DG.Gameplay.Items.Units;
 using DG.Model;
 using DG.UI;
 using DG.UI.Panels;
+using DG.View.ButtonBehaviour;
 using DungeonPark.Example;
 using GameSparks;
 using UnityEngine;
@@ -93,6 +94,33 @@ namespace DungeonPark.Tests
             // Levels[1] of the stronghold takes 30 s
             Assert.True(Host.Run(35f, () => stronghold.StatsComponent.level == 2));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+    
+
+        [Fact]
+        public void ATroopTrainedInTheBastionLeavesTheQueueAsAUnit()
+        {
+            StartHome();
+            answers["TrainTroopsR"] = "{\"Success\":true}";
+            UserModel user = DataManager.Instance.Get<UserModel>();
+            Block bastion = Map.GetBlock(5, 9);
+            TrainComponent train = bastion.Building.GetComponent<TrainComponent>();
+
+            bastion.Building.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().trainButton.Click();
+            // the example's data has one bastion troop, the swordsman
+            TrainUnitButtonBehaviour swordsman = (TrainUnitButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(TrainUnitButtonBehaviour));
+            swordsman.button.Click();
+
+            Assert.Single(Assert.Single(train.queue).Queue);
+            Assert.Equal(750, user.GetResource(Resource.Food));
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "TrainTroopsR")));
+            Assert.Empty(bastion.GetAllUnitsOfSpawnBlock(bastion));
+
+            // the swordsman trains in 5 s
+            Assert.True(Host.Run(8f, () => train.queue.Count == 0));
+            Assert.Equal(1, Assert.Single(bastion.GetAllUnitsOfSpawnBlock(bastion)).UnitData.id);
+            Assert.Equal("x1", swordsman.amountLbl.text);
         }
     }
 }
