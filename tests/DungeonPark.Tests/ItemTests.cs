@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.Model;
 using DG.UI;
@@ -95,7 +96,6 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(35f, () => stronghold.StatsComponent.level == 2));
             Assert.Equal(2, units.GetAvailableWorkersCount());
         }
-    
 
         [Fact]
         public void ATroopTrainedInTheBastionLeavesTheQueueAsAUnit()
@@ -121,6 +121,29 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(8f, () => train.queue.Count == 0));
             Assert.Equal(1, Assert.Single(bastion.GetAllUnitsOfSpawnBlock(bastion)).UnitData.id);
             Assert.Equal("x1", swordsman.amountLbl.text);
+        }
+
+        [Fact]
+        public void APitCollectedSendsCollectPitRAndCollectsUntilTheServersEndTime()
+        {
+            StartHome();
+            int now = DataManager.Instance.Get<ServerModel>().UTCTime;
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            PitsComponent pit = Map.GetBlock(1, 7).Pit.GetComponent<PitsComponent>();
+
+            pit.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton.Click();
+
+            Assert.True(Host.Run(2f, () => pit.state == PitsComponent.CollectingState.InProgress));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectPitR");
+            Assert.Equal("1 7", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+            Assert.Equal(1, units.GetAvailableWorkersCount());
+            Assert.InRange(pit.remainingCollectTime, 8, 10);
+
+            // the collecting ends at the server's end time and frees the worker
+            Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
         }
     }
 }
