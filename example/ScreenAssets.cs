@@ -32,8 +32,8 @@ namespace DungeonPark.Example
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             Selectable("Stronghold");
             Selectable("GoldStorage");
-            Bastion();
-            HouseBuilding();
+            BastionPanel();
+            JoinHousePanel();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
@@ -120,36 +120,18 @@ namespace DungeonPark.Example
             prefab.AddComponent<BuildingMainComponent>();
         }
 
-        // A bastion, which trains troops, and its training panel: one queue slot per troop it trains (unit 2)
-        private static void Bastion()
+        // The bastion's training panel: one queue slot per troop it trains (unit 2)
+        private static void BastionPanel()
         {
-            GameObject bastion = Host.NewPrefab("Bastion");
-            Part<tk2dSprite>(Part(bastion, "Assets"), "MainSprite0");
-            bastion.AddComponent<BuildingBehaviour>();
-            bastion.AddComponent<TrainComponent>().unitIcon = Part<tk2dSprite>(bastion, "UnitIcon");
-            Host.RegisterAsset("Prefabs/Buildings/Bastion", bastion);
-            Selectable("Bastion");
-
             BastionProduceTroopsPanelBehaviour panel = Prefab("Prefabs/Popups/BastionProduceTroopsPanel").GetComponent<BastionProduceTroopsPanelBehaviour>();
             DG.UI.Panels.Components.QueuedUnitComponentBehaviour slot = Part<DG.UI.Panels.Components.QueuedUnitComponentBehaviour>(panel.gameObject, "QueuedUnit2");
             slot.unitId = 2;
             panel.queuedUnits = new[] { slot };
         }
 
-        // The social building, where the player joins a house, and the house panel's icon that it copies per house
-        private static void HouseBuilding()
+        // The house panel's icon, which it copies per house
+        private static void JoinHousePanel()
         {
-            GameObject building = Host.NewPrefab("HouseBuilding");
-            Part<tk2dSprite>(Part(building, "Assets"), "MainSprite0");
-            building.AddComponent<BuildingBehaviour>();
-            HouseBuildingComponent house = building.AddComponent<HouseBuildingComponent>();
-            house.houseBanner = Part<tk2dSprite>(building, "HouseBanner");
-            house.houseFlagLeft = Part<tk2dSprite>(building, "HouseFlagLeft");
-            house.houseFlagRight = Part<tk2dSprite>(building, "HouseFlagRight");
-            house.troopRequestIcon = Part<tk2dSprite>(building, "TroopRequestIcon");
-            Host.RegisterAsset("Prefabs/Buildings/HouseBuilding", building);
-            Selectable("HouseBuilding");
-
             JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
             panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
         }

@@ -39,7 +39,7 @@ namespace DungeonPark.Tests
             "'Name':'WF_UNIT_NAME_2','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
 
         // The social building, and two houses to join
-        private const string HouseBuilding = "{'id':5,'Prefab':'HouseBuilding','Category':5,'ProjectileId':-1,'Size':1,'Name':'WF_BUILDING_NAME_5'," +
+        private const string HouseBuilding = "{'id':5,'Prefab':'House','Category':5,'ProjectileId':-1,'Size':1,'Name':'WF_BUILDING_NAME_5'," +
             "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':5,'Cost':[0,0,0,0]}]}";
 
         private const string Houses = "[{'id':1,'Name':'WF_HOUSE_NAME_1','Description':'WF_HOUSE_DESC_1'},{'id':2,'Name':'WF_HOUSE_NAME_2','Description':'WF_HOUSE_DESC_2'}]";
@@ -54,6 +54,7 @@ namespace DungeonPark.Tests
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
             ScreenAssets.Register();
+            ItemAssets.Register();
 
             JObject gameData = Answer("GetGameDataR");
             gameData["Data"]["Shop"] = JArray.Parse(Shops);
@@ -72,7 +73,7 @@ namespace DungeonPark.Tests
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
             ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':7,'Path':true,'Building':{'Id':4,'Level':1,'EndConstructionTime':0}}"));
             ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':6,'Path':true,'Building':{'Id':5,'Level':1,'EndConstructionTime':0}}"));
-            // The workers live in the social building: none here (there is no worker prefab)
+            // The workers live in the social building: none here (the example's data has no worker unit)
             saveGame["Data"]["Map"]["Workers"] = 0;
             answers["GetSaveGameR"] = saveGame.ToString();
             // Houses open from the first stronghold level
