@@ -32,7 +32,6 @@ namespace DungeonPark.Example
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             Selectable("Stronghold");
             Selectable("GoldStorage");
-            BastionPanel();
             JoinHousePanel();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
@@ -118,15 +117,6 @@ namespace DungeonPark.Example
             construction.visualSteps = new GameObject[0];
             construction.progressBar = Part<tk2dUIProgressBar>(prefab, "ProgressBar");
             prefab.AddComponent<BuildingMainComponent>();
-        }
-
-        // The bastion's training panel: one queue slot per troop it trains (unit 2)
-        private static void BastionPanel()
-        {
-            BastionProduceTroopsPanelBehaviour panel = Prefab("Prefabs/Popups/BastionProduceTroopsPanel").GetComponent<BastionProduceTroopsPanelBehaviour>();
-            DG.UI.Panels.Components.QueuedUnitComponentBehaviour slot = Part<DG.UI.Panels.Components.QueuedUnitComponentBehaviour>(panel.gameObject, "QueuedUnit2");
-            slot.unitId = 2;
-            panel.queuedUnits = new[] { slot };
         }
 
         // The house panel's icon, which it copies per house

@@ -35,8 +35,9 @@ namespace DungeonPark.Tests
         private const string Bastion = "{'id':4,'Prefab':'Bastion','Category':1,'ProjectileId':-1,'ResourceId':0,'Size':1,'Name':'WF_BUILDING_NAME_4'," +
             "'ConstructionForStrongholdLevel':[1,1],'Levels':[{'Health':0,'Capacity':0,'Cost':[0,0,0,0]},{'Health':500,'Capacity':20,'ConstructionTime':60,'Cost':[0,100,0,0]}]}";
 
-        private const string Troop = "{'id':2,'HousingSpace':1,'Category':0,'ProjectileId':-1,'RequieredBastionLevel':1,'order':1,'IconSC':'Icons','IconName':'archer'," +
-            "'Name':'WF_UNIT_NAME_2','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
+        // (the example's unit 1, researched to level 1, in place of its own)
+        private const string Troop = "{'id':1,'HousingSpace':1,'Category':0,'ProjectileId':-1,'RequieredBastionLevel':1,'order':1,'IconSC':'Icons','IconName':'swordsman'," +
+            "'PrefabName':'Swordsman','Name':'WF_UNIT_NAME_1','Levels':[{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]},{'Health':80,'TrainingTime':20,'Cost':[0,0,50,0]}]}";
 
         // The social building, and two houses to join
         private const string HouseBuilding = "{'id':5,'Prefab':'House','Category':5,'ProjectileId':-1,'Size':1,'Name':'WF_BUILDING_NAME_5'," +
@@ -61,7 +62,7 @@ namespace DungeonPark.Tests
             gameData["Data"]["Shields"] = JArray.Parse("[{'id':1,'Name':'WF_SHIELD_1','ShortDescription':'WF_SHIELD_SHORTDESC_1','Price':30}]");
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Vault));
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(Bastion));
-            ((JArray)gameData["Data"]["Units"]).Add(JObject.Parse(Troop));
+            gameData["Data"]["Units"][0] = JObject.Parse(Troop);
             ((JArray)gameData["Data"]["Buildings"]).Add(JObject.Parse(HouseBuilding));
             gameData["Data"]["Houses"] = JArray.Parse(Houses);
             // The gold storage's next level needs a stronger stronghold
@@ -273,7 +274,7 @@ namespace DungeonPark.Tests
             Click(troop.button);
 
             Assert.Equal("TrainTroopsR", Sent().Last());
-            Assert.Equal(2L, LastSent("unitId"));
+            Assert.Equal(1L, LastSent("unitId"));
             Assert.Equal(750, User.GetResource(Resource.Food));
             // The queue is drawn from the next frame on
             Host.Step();
