@@ -32,11 +32,24 @@ namespace DungeonPark.Example
             RegisterBuilding("CollectorHouse", typeof(WorkerHouseComponent));
             RegisterPrefab("Prefabs/Buildings/ResourcePit", typeof(PitBehaviour), typeof(PitsComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/VideoBuilding", typeof(VideoBuildingBehaviour), typeof(BuildingMainComponent));
+            RegisterPrefab("Prefabs/Buildings/Rubble", typeof(RubbleBehaviour), typeof(MapPositionComponent), typeof(RubbleComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Projectiles/Arrow", typeof(ProjectileBehaviour));
             RegisterUnit("Swordsman", typeof(SwordmanBehaviour));
             RegisterUnit("Worker", typeof(WorkerBehaviour));
             HomeScene();
             TrainPanel();
+            RubbleMenu();
+        }
+
+        // The building menu's price of a rubble's removal
+        private static void RubbleMenu()
+        {
+            string path = "Scenes/" + StartScenes.ManagementScene + "/BuildingMenu";
+            GameObject menu = (GameObject)Resources.Load(path);
+            GameObject price = Child(menu, "RubblePriceLabel");
+            AddScripts(price, new[] { typeof(PriceLabelWithIconBehaviour) });
+            menu.GetComponent<BuildingMenu>().rubblePriceLabel = price.GetComponent<PriceLabelWithIconBehaviour>();
+            Host.RegisterAsset(path, menu);
         }
 
         // The bastion's troops panel: one queue slot for each troop the bastion trains (unit 1 in the example's data)

@@ -145,5 +145,26 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
             Assert.Equal(2, units.GetAvailableWorkersCount());
         }
+
+        [Fact]
+        public void ARubbleRemovedSendsDestroyRubbleRAndLeavesTheBlockAfterItsDestructionTime()
+        {
+            StartHome();
+            answers["DestroyRubbleR"] = "{\"Success\":true}";
+            Block block = Map.GetBlock(14, 14);
+            RubbleComponent rubble = block.Rubble.GetComponent<RubbleComponent>();
+
+            rubble.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().removeButton.Click();
+
+            Assert.True(Host.Run(2f, () => rubble.state == RubbleComponent.DestructionState.InProgress));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "DestroyRubbleR");
+            Assert.Equal("14 14 1", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"] + " " + request.Data.BaseData["rubbleId"]);
+            Assert.NotNull(block.Rubble);
+
+            // the rubble's DestructionTime is 10 s
+            Assert.True(Host.Run(12f, () => block.Rubble == null));
+            Assert.False(rubble.gameObject.activeSelf);
+        }
     }
 }
