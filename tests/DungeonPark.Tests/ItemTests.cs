@@ -128,15 +128,26 @@ namespace DungeonPark.Tests
         {
             StartHome();
             int now = DataManager.Instance.Get<ServerModel>().UTCTime;
-            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
             UnitModel units = DataManager.Instance.Get<UnitModel>();
             PitsComponent pit = Map.GetBlock(1, 7).Pit.GetComponent<PitsComponent>();
 
             pit.GetComponent<BuildingMainComponent>().Select();
-            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton.Click();
+            tk2dUIItem collect = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton;
 
+            // an answer without the pit (the server did not start it) leaves it ready and the worker free
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{}}";
+            collect.Click();
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "CollectPitR")));
+            Host.Run(0.5f);
+            Assert.Equal(PitsComponent.CollectingState.Ready, pit.state);
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+
+            // the collect deselected the pit: it is selected again
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
+            pit.GetComponent<BuildingMainComponent>().Select();
+            collect.Click();
             Assert.True(Host.Run(2f, () => pit.state == PitsComponent.CollectingState.InProgress));
-            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectPitR");
+            GameSparksServer.Request request = GameSparksServer.Received.FindLast(r => r.Service == "CollectPitR");
             Assert.Equal("1 7", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
             Assert.Equal(1, units.GetAvailableWorkersCount());
             Assert.InRange(pit.remainingCollectTime, 8, 10);
