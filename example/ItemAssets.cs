@@ -39,6 +39,16 @@ namespace DungeonPark.Example
             HomeScene();
             TrainPanel();
             RubbleMenu();
+            ResourceColors();
+        }
+
+        // The colours of the four resources in the game's config (the collect effects' amounts)
+        private static void ResourceColors()
+        {
+            string path = "Scenes/" + StartScenes.ManagementScene + "/DungeonGame";
+            Config config = ((GameObject)Resources.Load(path)).GetComponent<Config>();
+            config.resourceColor = new[] { Color.white, Color.white, Color.white, Color.white };
+            Host.RegisterAsset(path, config.gameObject);
         }
 
         // The building menu's price of a rubble's removal

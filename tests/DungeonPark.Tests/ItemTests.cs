@@ -177,5 +177,23 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(12f, () => block.Rubble == null));
             Assert.False(rubble.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void ATreasureChestCollectedSendsCollectTreasureChestRAndPaysItsGems()
+        {
+            StartHome();
+            answers["CollectTreasureChestR"] = "{\"Success\":true,\"Data\":{\"Resources\":[45,1200,800,300]}}";
+            TreasureChestBehaviour chest = (TreasureChestBehaviour)UnityEngine.Object.FindObjectOfType(typeof(TreasureChestBehaviour));
+            Host.Step();
+
+            chest.button.Click();
+
+            Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) == 45));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectTreasureChestR");
+            Assert.Equal("14 13", request.Data.BaseData["blockX"] + " " + request.Data.BaseData["blockY"]);
+            Assert.True(chest.open.activeSelf);
+            // the chest fades out and goes
+            Assert.True(Host.Run(4f, () => chest == null));
+        }
     }
 }
