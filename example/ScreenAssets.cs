@@ -32,6 +32,7 @@ namespace DungeonPark.Example
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             Selectable("Stronghold");
             Selectable("GoldStorage");
+            JoinHousePanel();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
@@ -118,6 +119,13 @@ namespace DungeonPark.Example
             prefab.AddComponent<BuildingMainComponent>();
         }
 
+        // The house panel's icon, which it copies per house
+        private static void JoinHousePanel()
+        {
+            JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
+            panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
+        }
+
         // The HUD's system messages (the script is internal to the game)
         private static void SystemMessages()
         {
@@ -141,6 +149,10 @@ namespace DungeonPark.Example
             BuildState build = new BuildState();
             build.confirmButton = SceneObject("ConfirmBuildButton").GetComponent<tk2dUIItem>();
             build.cancelButton = SceneObject("CancelBuildButton").GetComponent<tk2dUIItem>();
+            // the buttons' holder in the HUD, to which they go back once the building is placed
+            GameObject holder = SceneObject("BuildButtons");
+            build.confirmButton.transform.SetParent(holder.transform, false);
+            build.cancelButton.transform.SetParent(holder.transform, false);
 
             PlayMakerFSM fsm = GameObject.Find("DungeonGame").GetComponent<PlayMakerFSM>();
             fsm.AddState("BuildState", build);
