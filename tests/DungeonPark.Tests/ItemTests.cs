@@ -128,15 +128,26 @@ namespace DungeonPark.Tests
         {
             StartHome();
             int now = DataManager.Instance.Get<ServerModel>().UTCTime;
-            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
             UnitModel units = DataManager.Instance.Get<UnitModel>();
             PitsComponent pit = Map.GetBlock(1, 7).Pit.GetComponent<PitsComponent>();
 
             pit.GetComponent<BuildingMainComponent>().Select();
-            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton.Click();
+            tk2dUIItem collect = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton;
 
+            // an answer without the pit (the server did not start it) leaves it ready and the worker free
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{}}";
+            collect.Click();
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "CollectPitR")));
+            Host.Run(0.5f);
+            Assert.Equal(PitsComponent.CollectingState.Ready, pit.state);
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+
+            // the collect deselected the pit: it is selected again
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
+            pit.GetComponent<BuildingMainComponent>().Select();
+            collect.Click();
             Assert.True(Host.Run(2f, () => pit.state == PitsComponent.CollectingState.InProgress));
-            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectPitR");
+            GameSparksServer.Request request = GameSparksServer.Received.FindLast(r => r.Service == "CollectPitR");
             Assert.Equal("1 7", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
             Assert.Equal(1, units.GetAvailableWorkersCount());
             Assert.InRange(pit.remainingCollectTime, 8, 10);
@@ -144,6 +155,45 @@ namespace DungeonPark.Tests
             // the collecting ends at the server's end time and frees the worker
             Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
+        public void ARubbleRemovedSendsDestroyRubbleRAndLeavesTheBlockAfterItsDestructionTime()
+        {
+            StartHome();
+            answers["DestroyRubbleR"] = "{\"Success\":true}";
+            Block block = Map.GetBlock(14, 14);
+            RubbleComponent rubble = block.Rubble.GetComponent<RubbleComponent>();
+
+            rubble.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().removeButton.Click();
+
+            Assert.True(Host.Run(2f, () => rubble.state == RubbleComponent.DestructionState.InProgress));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "DestroyRubbleR");
+            Assert.Equal("14 14 1", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"] + " " + request.Data.BaseData["rubbleId"]);
+            Assert.NotNull(block.Rubble);
+
+            // the rubble's DestructionTime is 10 s
+            Assert.True(Host.Run(12f, () => block.Rubble == null));
+            Assert.False(rubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ATreasureChestCollectedSendsCollectTreasureChestRAndPaysItsGems()
+        {
+            StartHome();
+            answers["CollectTreasureChestR"] = "{\"Success\":true,\"Data\":{\"Resources\":[45,1200,800,300]}}";
+            TreasureChestBehaviour chest = (TreasureChestBehaviour)UnityEngine.Object.FindObjectOfType(typeof(TreasureChestBehaviour));
+            Host.Step();
+
+            chest.button.Click();
+
+            Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) == 45));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectTreasureChestR");
+            Assert.Equal("14 13", request.Data.BaseData["blockX"] + " " + request.Data.BaseData["blockY"]);
+            Assert.True(chest.open.activeSelf);
+            // the chest fades out and goes
+            Assert.True(Host.Run(4f, () => chest == null));
         }
     }
 }
