@@ -38,26 +38,7 @@ namespace DungeonPark.Example
         /// </summary>
         public static void BuildBattle()
         {
-            TagCamera(SceneObject<Camera>("GameCamera"), "MainCamera");
-            TagCamera(SceneObject<Camera>("HUDCamera"), "HUDCamera");
-            TagCamera(SceneObject<Camera>("PopupCamera"), "PopupCamera");
-            MapGestures mapGestures = SceneObject<MapGestures>("MapGestures");
-            SceneObject<DungeonMap>("Map", map =>
-            {
-                map.gameObject.tag = "Map";
-                map.layers = new[] { new GridLayer() };
-                map.mapWidth = 20;
-                map.mapHeight = 20;
-                map.blockWidth = 128;
-                map.blockHeight = 64;
-                map.centerTheMap = true;
-                map.margin = 3;
-                map.activeMargin = 1;
-                map.enters = new[] { Directions.Direction.West };
-                map.gameObject.AddComponent<AStarPathFinder>();
-                map.gameObject.AddComponent<HierarchicalAStarPathFinder>();
-                map.gameObject.AddComponent<PathFinderManager>();
-            });
+            MapGestures mapGestures = BuildCamerasAndMap();
 
             SceneObject<BuildingMenu>("BuildingMenu");
 

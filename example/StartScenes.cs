@@ -194,15 +194,14 @@ namespace DungeonPark.Example
         }
 
         /// <summary>
-        /// The home scene: the game object with its FSM (DGGameInit, then GamePlayState), the map, the HUD and the cameras.
+        /// The cameras, the map gestures and the dungeon of the home and battle scenes.
         /// </summary>
-        public static void BuildManagement()
+        private static MapGestures BuildCamerasAndMap()
         {
             TagCamera(SceneObject<Camera>("GameCamera"), "MainCamera");
             TagCamera(SceneObject<Camera>("HUDCamera"), "HUDCamera");
             TagCamera(SceneObject<Camera>("PopupCamera"), "PopupCamera");
 
-            SceneObject<ActionManager>("ActionManager");
             MapGestures mapGestures = SceneObject<MapGestures>("MapGestures");
 
             // The dungeon: 20 x 20 blocks, of which the outer 3 are the margin around the player's 10 x 10 map
@@ -224,6 +223,16 @@ namespace DungeonPark.Example
                 map.gameObject.AddComponent<HierarchicalAStarPathFinder>();
                 map.gameObject.AddComponent<PathFinderManager>();
             });
+            return mapGestures;
+        }
+
+        /// <summary>
+        /// The home scene: the game object with its FSM (DGGameInit, then GamePlayState), the map, the HUD and the cameras.
+        /// </summary>
+        public static void BuildManagement()
+        {
+            SceneObject<ActionManager>("ActionManager");
+            MapGestures mapGestures = BuildCamerasAndMap();
 
             HudMediator hud = SceneObject<HudMediator>("HUD");
             SceneObject<BuildingMenu>("BuildingMenu");
