@@ -8,6 +8,7 @@ using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.UI;
 using DG.UI.Panels;
+using DG.UI.Panels.Components;
 using UnityEngine;
 
 namespace DungeonPark.Example
@@ -31,10 +32,45 @@ namespace DungeonPark.Example
             RegisterBuilding("CollectorHouse", typeof(WorkerHouseComponent));
             RegisterPrefab("Prefabs/Buildings/ResourcePit", typeof(PitBehaviour), typeof(PitsComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/VideoBuilding", typeof(VideoBuildingBehaviour), typeof(BuildingMainComponent));
+            RegisterPrefab("Prefabs/Buildings/Rubble", typeof(RubbleBehaviour), typeof(MapPositionComponent), typeof(RubbleComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Projectiles/Arrow", typeof(ProjectileBehaviour));
             RegisterUnit("Swordsman", typeof(SwordmanBehaviour));
             RegisterUnit("Worker", typeof(WorkerBehaviour));
             HomeScene();
+            TrainPanel();
+            RubbleMenu();
+            ResourceColors();
+        }
+
+        // The colours of the four resources in the game's config (the collect effects' amounts)
+        private static void ResourceColors()
+        {
+            string path = "Scenes/" + StartScenes.ManagementScene + "/DungeonGame";
+            Config config = ((GameObject)Resources.Load(path)).GetComponent<Config>();
+            config.resourceColor = new[] { Color.white, Color.white, Color.white, Color.white };
+            Host.RegisterAsset(path, config.gameObject);
+        }
+
+        // The building menu's price of a rubble's removal
+        private static void RubbleMenu()
+        {
+            string path = "Scenes/" + StartScenes.ManagementScene + "/BuildingMenu";
+            GameObject menu = (GameObject)Resources.Load(path);
+            GameObject price = Child(menu, "RubblePriceLabel");
+            AddScripts(price, new[] { typeof(PriceLabelWithIconBehaviour) });
+            menu.GetComponent<BuildingMenu>().rubblePriceLabel = price.GetComponent<PriceLabelWithIconBehaviour>();
+            Host.RegisterAsset(path, menu);
+        }
+
+        // The bastion's troops panel: one queue slot for each troop the bastion trains (unit 1 in the example's data)
+        private static void TrainPanel()
+        {
+            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BastionProduceTroopsPanel");
+            GameObject slot = Child(panel, "QueuedUnit1");
+            AddScripts(slot, new[] { typeof(QueuedUnitComponentBehaviour) });
+            slot.GetComponent<QueuedUnitComponentBehaviour>().unitId = 1;
+            panel.GetComponent<BastionProduceTroopsPanelBehaviour>().queuedUnits = new[] { slot.GetComponent<QueuedUnitComponentBehaviour>() };
+            Host.RegisterAsset("Prefabs/Popups/BastionProduceTroopsPanel", panel);
         }
 
         // The home scene's building menu (the hurry button's graphic, the info label that the pits find by name),

@@ -32,6 +32,7 @@ namespace DungeonPark.Example
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             Selectable("Stronghold");
             Selectable("GoldStorage");
+            JoinHousePanel();
             Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
@@ -116,6 +117,13 @@ namespace DungeonPark.Example
             construction.visualSteps = new GameObject[0];
             construction.progressBar = Part<tk2dUIProgressBar>(prefab, "ProgressBar");
             prefab.AddComponent<BuildingMainComponent>();
+        }
+
+        // The house panel's icon, which it copies per house
+        private static void JoinHousePanel()
+        {
+            JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
+            panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)

@@ -3,6 +3,7 @@ using System.Reflection;
 using DG.Gameplay;
 using DG.Input;
 using DG.Managers;
+using DG.UI;
 using DG.Utils;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -37,32 +38,26 @@ namespace DungeonPark.Example
         /// </summary>
         public static void BuildBattle()
         {
-            TagCamera(SceneObject<Camera>("GameCamera"), "MainCamera");
-            TagCamera(SceneObject<Camera>("HUDCamera"), "HUDCamera");
-            TagCamera(SceneObject<Camera>("PopupCamera"), "PopupCamera");
-            MapGestures mapGestures = SceneObject<MapGestures>("MapGestures");
-            SceneObject<DungeonMap>("Map", map =>
-            {
-                map.gameObject.tag = "Map";
-                map.layers = new[] { new GridLayer() };
-                map.mapWidth = 20;
-                map.mapHeight = 20;
-                map.blockWidth = 128;
-                map.blockHeight = 64;
-                map.centerTheMap = true;
-                map.margin = 3;
-                map.activeMargin = 1;
-                map.enters = new[] { Directions.Direction.West };
-                map.gameObject.AddComponent<AStarPathFinder>();
-                map.gameObject.AddComponent<HierarchicalAStarPathFinder>();
-                map.gameObject.AddComponent<PathFinderManager>();
-            });
+            MapGestures mapGestures = BuildCamerasAndMap();
+
+            SceneObject<BuildingMenu>("BuildingMenu");
 
             // The battle HUD's unit level box: its icon, level and count labels
             GameObject unitLevelBox = Host.NewPrefab("UnitLevelBox");
             unitLevelBox.AddComponent<tk2dSprite>();
             Child(unitLevelBox, "Label").AddComponent<tk2dTextMesh>();
             Child(unitLevelBox, "Count").AddComponent<tk2dTextMesh>();
+
+            // The barbarians' result screen: its four rewards (gems, gold, food, mana)
+            GameObject barbarianResult = Host.NewPrefab("BarbarianResultScreen");
+            BarbarianResultScreenBehaviour resultScreen = barbarianResult.AddComponent<BarbarianResultScreenBehaviour>();
+            PrefabFields(barbarianResult);
+            resultScreen.rewards = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                resultScreen.rewards[i] = Child(barbarianResult, "Reward" + i);
+            }
+            Host.RegisterAsset("Prefabs/Popups/BarbarianResultScreen", barbarianResult);
 
             GameObject hud = new GameObject("BattleHUD");
             SceneObject<DungeonGame>("DungeonGame", game =>

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.Model;
 using DG.UI;
 using DG.UI.Panels;
+using DG.View.ButtonBehaviour;
 using DungeonPark.Example;
 using GameSparks;
 using UnityEngine;
@@ -93,6 +95,105 @@ namespace DungeonPark.Tests
             // Levels[1] of the stronghold takes 30 s
             Assert.True(Host.Run(35f, () => stronghold.StatsComponent.level == 2));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
+        public void ATroopTrainedInTheBastionLeavesTheQueueAsAUnit()
+        {
+            StartHome();
+            answers["TrainTroopsR"] = "{\"Success\":true}";
+            UserModel user = DataManager.Instance.Get<UserModel>();
+            Block bastion = Map.GetBlock(5, 9);
+            TrainComponent train = bastion.Building.GetComponent<TrainComponent>();
+
+            bastion.Building.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().trainButton.Click();
+            // the example's data has one bastion troop, the swordsman
+            TrainUnitButtonBehaviour swordsman = (TrainUnitButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(TrainUnitButtonBehaviour));
+            swordsman.button.Click();
+
+            Assert.Single(Assert.Single(train.queue).Queue);
+            Assert.Equal(750, user.GetResource(Resource.Food));
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "TrainTroopsR")));
+            Assert.Empty(bastion.GetAllUnitsOfSpawnBlock(bastion));
+
+            // the swordsman trains in 5 s
+            Assert.True(Host.Run(8f, () => train.queue.Count == 0));
+            Assert.Equal(1, Assert.Single(bastion.GetAllUnitsOfSpawnBlock(bastion)).UnitData.id);
+            Assert.Equal("x1", swordsman.amountLbl.text);
+        }
+
+        [Fact]
+        public void APitCollectedSendsCollectPitRAndCollectsUntilTheServersEndTime()
+        {
+            StartHome();
+            int now = DataManager.Instance.Get<ServerModel>().UTCTime;
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            PitsComponent pit = Map.GetBlock(1, 7).Pit.GetComponent<PitsComponent>();
+
+            pit.GetComponent<BuildingMainComponent>().Select();
+            tk2dUIItem collect = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().collectButton;
+
+            // an answer without the pit (the server did not start it) leaves it ready and the worker free
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{}}";
+            collect.Click();
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "CollectPitR")));
+            Host.Run(0.5f);
+            Assert.Equal(PitsComponent.CollectingState.Ready, pit.state);
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+
+            // the collect deselected the pit: it is selected again
+            answers["CollectPitR"] = "{\"Success\":true,\"Data\":{\"Pit\":{\"Id\":1,\"Time\":60,\"StartCollectingTime\":" + now + ",\"EndCollectingTime\":" + (now + 10) + "}}}";
+            pit.GetComponent<BuildingMainComponent>().Select();
+            collect.Click();
+            Assert.True(Host.Run(2f, () => pit.state == PitsComponent.CollectingState.InProgress));
+            GameSparksServer.Request request = GameSparksServer.Received.FindLast(r => r.Service == "CollectPitR");
+            Assert.Equal("1 7", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+            Assert.Equal(1, units.GetAvailableWorkersCount());
+            Assert.InRange(pit.remainingCollectTime, 8, 10);
+
+            // the collecting ends at the server's end time and frees the worker
+            Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
+        public void ARubbleRemovedSendsDestroyRubbleRAndLeavesTheBlockAfterItsDestructionTime()
+        {
+            StartHome();
+            answers["DestroyRubbleR"] = "{\"Success\":true}";
+            Block block = Map.GetBlock(14, 14);
+            RubbleComponent rubble = block.Rubble.GetComponent<RubbleComponent>();
+
+            rubble.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().removeButton.Click();
+
+            Assert.True(Host.Run(2f, () => rubble.state == RubbleComponent.DestructionState.InProgress));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "DestroyRubbleR");
+            Assert.Equal("14 14 1", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"] + " " + request.Data.BaseData["rubbleId"]);
+            Assert.NotNull(block.Rubble);
+
+            // the rubble's DestructionTime is 10 s
+            Assert.True(Host.Run(12f, () => block.Rubble == null));
+            Assert.False(rubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ATreasureChestCollectedSendsCollectTreasureChestRAndPaysItsGems()
+        {
+            StartHome();
+            answers["CollectTreasureChestR"] = "{\"Success\":true,\"Data\":{\"Resources\":[45,1200,800,300]}}";
+            TreasureChestBehaviour chest = (TreasureChestBehaviour)UnityEngine.Object.FindObjectOfType(typeof(TreasureChestBehaviour));
+            Host.Step();
+
+            chest.button.Click();
+
+            Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) == 45));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CollectTreasureChestR");
+            Assert.Equal("14 13", request.Data.BaseData["blockX"] + " " + request.Data.BaseData["blockY"]);
+            Assert.True(chest.open.activeSelf);
+            // the chest fades out and goes
+            Assert.True(Host.Run(4f, () => chest == null));
         }
     }
 }
