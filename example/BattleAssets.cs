@@ -10,8 +10,8 @@ namespace DungeonPark.Example
     /// <summary>
     /// The battle graphs of the items' FSMs, as the FSM assets had them: a troop's attack behaviour and a tower's defence.
     /// Each state is named after its action and each transition after the event that the action sends.
-    /// Also the battle scene's building menu and the result screen's inner objects.
-    /// Call after StartScenes.Register and ItemAssets.Register, whose scene and prefabs they add to.
+    /// Also the result screen's inner objects.
+    /// Call after ItemAssets.Register, whose prefabs they go on.
     /// </summary>
     public static class BattleAssets
     {
@@ -19,12 +19,6 @@ namespace DungeonPark.Example
         {
             AttackBehaviour((GameObject)Resources.Load("Prefabs/Units/Swordsman"));
             TowerBehaviour((GameObject)Resources.Load("Prefabs/Buildings/Tower"));
-            Host.RegisterScene(StartScenes.BattleScene, () =>
-            {
-                StartScenes.BuildBattle();
-                // the building menu that every building's info and construction look up, as in the home scene
-                Object.Instantiate(Resources.Load("Scenes/" + StartScenes.ManagementScene + "/BuildingMenu")).name = "BuildingMenu";
-            });
             ResultScreen();
         }
 
