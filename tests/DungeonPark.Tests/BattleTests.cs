@@ -66,6 +66,10 @@ namespace DungeonPark.Tests
             answers["InitBattleR"] = "{\"Success\":true,\"Data\":{\"AttackerUserId\":\"example-user\",\"TargetUserId\":\"rival\",\"TargetUserName\":\"Rival\","
                 + "\"BattleId\":\"battle-1\",\"BattleTime\":180,\"LootableResources\":[0,300,200,0],\"Units\":[{\"Id\":1,\"Count\":" + swordsmen + "}],"
                 + "\"Resources\":[40,1150,800,300],\"Map\":" + MapJson(buildings) + "}}";
+            answers["StartBattleR"] = answers["UpdateReplayR"] = "{\"Success\":true,\"Data\":{}}";
+            // the server's result of a won battle
+            answers["EndBattleR"] = "{\"Success\":true,\"Data\":{\"Result\":{\"BattleId\":\"battle-1\",\"IsVictory\":true,\"AttackerEarnedTrophies\":12,"
+                + "\"AttackerLootedResources\":[0,300,200,0],\"AttackerUnits\":[],\"DefenserUnits\":[]}}}";
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
@@ -133,8 +137,6 @@ namespace DungeonPark.Tests
         {
             // the stronghold alone, at blocks (12, 9) to (14, 11), before the spawn point; three swordsmen
             StartBattle(3, new[] { 1, 9, 6 });
-            answers["EndBattleR"] = "{\"Success\":true,\"Data\":{\"Result\":{\"BattleId\":\"battle-1\",\"IsVictory\":true,\"AttackerEarnedTrophies\":12,"
-                + "\"AttackerLootedResources\":[0,300,200,0],\"AttackerUnits\":[],\"DefenserUnits\":[]}}}";
             BuildingBehaviour stronghold = Map.GetBlock(12, 9).Building;
 
             DropTroops(3);
