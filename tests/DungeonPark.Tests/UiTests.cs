@@ -215,6 +215,7 @@ namespace DungeonPark.Tests
             answers["ClaimQuestR"] = "{'Success':true,'Data':{'NewQuests':[]}}";
             GameSparksServer.PushScriptMessage("QUEST_UPDATE", "{'id':7,'Progression':5,'Value':5,'Completed':true}");
             Host.Step();
+            Assert.True(User.Quests[0].Completed);
             DG.UI.Panels.ClaimQuestPanelBehaviour claim = (DG.UI.Panels.ClaimQuestPanelBehaviour)Object.FindObjectOfType(typeof(DG.UI.Panels.ClaimQuestPanelBehaviour));
 
             Click(claim.button);
