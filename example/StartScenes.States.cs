@@ -85,6 +85,9 @@ namespace DungeonPark.Example
                 fsm.AddTransition("BattleGameState", "OnBattleFinish", "BattleFinishGameState");
                 fsm.AddTransition("BattleRetreatGameState", "OnBattleFinish", "BattleFinishGameState");
                 fsm.AddTransition("AutoAttackGameState", "OnBattleFinish", "BattleFinishGameState");
+                fsm.AddState("BackHome", new LoadLevel { levelName = ManagementScene });
+                fsm.AddTransition("BattleFinishGameState", "OnBattleModeEnd", "BackHome");
+                fsm.AddTransition("VisitGameState", "OnVisitModeEnd", "BackHome");
                 fsm.StartState = "DPGBattleInit";
             });
         }

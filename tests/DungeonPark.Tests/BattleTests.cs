@@ -185,6 +185,8 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(5f, () => DungeonGame.FSM.ActiveStateName == "BattleFinishGameState"));
             Assert.Equal(BuildingBehaviour.BuildingState.Destroyed, stronghold.State);
             Assert.Equal(endBattles, GameSparksServer.Received.Count(r => r.Service == "EndBattleR"));
+            // the finished replay closes itself and the game goes back home
+            Assert.True(Host.Run(10f, StartScenes.HomeStateReached));
         }
     }
 }
