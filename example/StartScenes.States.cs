@@ -21,7 +21,7 @@ namespace DungeonPark.Example
         public const string BattleScene = "DungeonParkBattle";
 
         // Home: a tap on a building moves it, the edit button edits the corridors; each comes back to GamePlayState
-        // (the shop's build mode is in ScreenAssets)
+        // (the shop's build mode is in ScreenAssets). A battle chosen (battle panel, HUD, reports, camps) loads the battle scene
         private static void AddHomeStates(PlayMakerFSM fsm)
         {
             fsm.AddState("EditState", new EditState());
@@ -30,6 +30,8 @@ namespace DungeonPark.Example
             fsm.AddTransition("GamePlayState", "OnEditButtonClicked", "EditState2");
             fsm.AddTransition("EditState", "OnEditModeExit", "GamePlayState");
             fsm.AddTransition("EditState2", "OnEditModeExit", "GamePlayState");
+            fsm.AddState("GoToBattle", new LoadLevel { levelName = BattleScene });
+            fsm.AddTransition("GamePlayState", BattleState.OnBattleMenuButtonClicked, "GoToBattle");
         }
 
         /// <summary>

@@ -166,7 +166,8 @@ namespace DungeonPark.Tests
             battleModel.BarbarianCoords = new TwoDPoint(9, 5);
             // a short battle
             DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime = 10;
-            GameManager.Instance.LoadBattle();
+            // as the battle panel, the HUD and the camps choose a battle
+            DungeonGame.FSM.SendEvent(BattleState.OnBattleMenuButtonClicked);
         }
 
         private static bool RunUntilState(string state, float seconds)
