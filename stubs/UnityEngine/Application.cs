@@ -16,16 +16,12 @@ namespace UnityEngine
 
     public enum NetworkReachability
     {
-        NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
     public enum DeviceType
     {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
         Desktop = 3
     }
 
@@ -194,8 +190,6 @@ namespace UnityEngine
 
     public enum NPOTSupport
     {
-        None = 0,
-        Restricted = 1,
         Full = 2
     }
 

@@ -29,8 +29,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer

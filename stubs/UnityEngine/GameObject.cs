@@ -110,12 +110,10 @@ namespace UnityEngine
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                Type required = require.m_Type0;
+                if (required != null && FindComponent(required) == null && !required.IsAbstract)
                 {
-                    if (required != null && FindComponent(required) == null && !required.IsAbstract)
-                    {
-                        AddComponent(required, blankDepth);
-                    }
+                    AddComponent(required, blankDepth);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);

@@ -313,7 +313,7 @@ namespace UnityEngine
                     Sync(mb);
                     if (!active)
                     {
-                        StopCoroutines(mb, null);
+                        StopCoroutines(mb);
                     }
                 }
             }
@@ -476,7 +476,7 @@ namespace UnityEngine
         private static void Forget(MonoBehaviour mb)
         {
             Invokes.RemoveAll(i => i.Target == (object)mb);
-            StopCoroutines(mb, null);
+            StopCoroutines(mb);
         }
 
         public static IEnumerable<Object> FindObjectsOfType(Type type)
@@ -630,11 +630,11 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public static void StopCoroutines(MonoBehaviour mb, IEnumerator routine)
+        public static void StopCoroutines(MonoBehaviour mb)
         {
             foreach (Coroutine c in Coroutines)
             {
-                if (c.Owner == (object)mb && (routine == null || c.Routine == routine))
+                if (c.Owner == (object)mb)
                 {
                     c.Done = true;
                 }

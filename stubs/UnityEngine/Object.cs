@@ -150,11 +150,6 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public Component[] GetComponents(Type type)
         {
             return _gameObject.GetComponents(type);

@@ -22,10 +22,6 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, WWWForm form) : this(url, form.data)
-        {
-        }
-
         public WWW(string url, byte[] postData)
         {
             lock (InFlight)
