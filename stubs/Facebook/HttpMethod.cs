@@ -1,7 +1,5 @@
 // Stands in for the Facebook SDK's HttpMethod (the verb of a Graph API call).
 public enum HttpMethod
 {
-    GET,
-    POST,
-    DELETE
+    GET
 }

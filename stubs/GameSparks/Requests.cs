@@ -76,17 +76,5 @@ namespace GameSparks.Api.Requests
         public DeviceAuthenticationRequest() : base(".DeviceAuthenticationRequest")
         {
         }
-
-        public DeviceAuthenticationRequest SetDeviceId(string deviceId)
-        {
-            request.AddString("deviceId", deviceId);
-            return this;
-        }
-
-        public DeviceAuthenticationRequest SetDeviceOS(string deviceOS)
-        {
-            request.AddString("deviceOS", deviceOS);
-            return this;
-        }
     }
 }

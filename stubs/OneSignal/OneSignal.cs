@@ -6,13 +6,6 @@ public class OneSignal
 {
     public enum LOG_LEVEL
     {
-        NONE,
-        FATAL,
-        ERROR,
-        WARN,
-        INFO,
-        DEBUG,
-        VERBOSE
     }
 
     public delegate void NotificationReceived(string message, Dictionary<string, object> additionalData, bool isActive);

@@ -1,6 +1,6 @@
 // Stand-in for PlayMaker's Fsm (HutongGames.PlayMaker): the state machine run by a PlayMakerFSM.
 // The graph (states, actions, transitions) came from FSM assets that are not in the source: the host adds it
-// through PlayMakerFSM.AddState/AddTransition/AddGlobalTransition.
+// through PlayMakerFSM.AddState/AddTransition.
 // Entering a state calls OnEnter of its actions in order; an event sent while entering leaves the state at once
 // (the remaining actions are not entered). When every action of the active state has called Finish(), the
 // FINISHED event is sent. Leaving a state calls OnExit of the actions that were entered.
@@ -15,7 +15,6 @@ namespace HutongGames.PlayMaker
     public class Fsm
     {
         private readonly Dictionary<string, FsmState> states = new Dictionary<string, FsmState>();
-        private readonly Dictionary<string, string> globalTransitions = new Dictionary<string, string>();
         private readonly List<string> heldEvents = new List<string>();
         private FsmState enteringState;
         private int switchCount;
@@ -62,11 +61,6 @@ namespace HutongGames.PlayMaker
             states[fromState].Transitions[eventName] = toState;
         }
 
-        public void AddGlobalTransition(string eventName, string toState)
-        {
-            globalTransitions[eventName] = toState;
-        }
-
         public void Event(FsmEvent fsmEvent)
         {
             if (fsmEvent != null)
@@ -86,7 +80,7 @@ namespace HutongGames.PlayMaker
                 return;
             }
             string target;
-            if (!ActiveState.Transitions.TryGetValue(eventName, out target) && !globalTransitions.TryGetValue(eventName, out target))
+            if (!ActiveState.Transitions.TryGetValue(eventName, out target))
             {
                 return;
             }
@@ -161,10 +155,6 @@ namespace HutongGames.PlayMaker
                 {
                     copy.AddTransition(state.Name, transition.Key, transition.Value);
                 }
-            }
-            foreach (KeyValuePair<string, string> transition in globalTransitions)
-            {
-                copy.AddGlobalTransition(transition.Key, transition.Value);
             }
             return copy;
         }

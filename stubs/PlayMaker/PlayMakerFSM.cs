@@ -1,5 +1,5 @@
 // Stand-in for PlayMaker's PlayMakerFSM component (global namespace): runs an Fsm on its GameObject.
-// The host builds the graph in code (AddState, AddTransition, AddGlobalTransition, StartState), as the FSM asset did.
+// The host builds the graph in code (AddState, AddTransition, StartState), as the FSM asset did.
 // Start enters the start state; each frame the unfinished actions of the active state get OnUpdate;
 // disabling the component leaves the active state (OnExit), enabling it again restarts from the start state.
 // An instantiated clone gets its own copy of the graph and of its actions.
@@ -42,11 +42,6 @@ public class PlayMakerFSM : MonoBehaviour
     public void AddTransition(string fromState, string eventName, string toState)
     {
         Fsm.AddTransition(fromState, eventName, toState);
-    }
-
-    public void AddGlobalTransition(string eventName, string toState)
-    {
-        Fsm.AddGlobalTransition(eventName, toState);
     }
 
     public void SendEvent(string eventName)

@@ -6,7 +6,6 @@ public class tk2dStaticSpriteBatcher : MonoBehaviour
 {
     public enum Flags
     {
-        None = 0,
         GenerateCollider = 1
     }
 
