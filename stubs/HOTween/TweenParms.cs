@@ -13,7 +13,6 @@ namespace Holoville.HOTween
         internal float delay;
         internal TweenDelegate.TweenCallback onComplete;
         internal TweenDelegate.TweenCallbackWParms onCompleteWParms;
-        internal object[] onCompleteParms;
 
         public TweenParms Prop(string p_propName, object p_endVal)
         {
@@ -56,7 +55,6 @@ namespace Holoville.HOTween
         public TweenParms OnComplete(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
         {
             onCompleteWParms = p_function;
-            onCompleteParms = p_funcParms;
             onComplete = null;
             return this;
         }

@@ -20,7 +20,6 @@ namespace Holoville.HOTween
         private readonly EaseType easeType;
         private readonly TweenDelegate.TweenCallback onComplete;
         private readonly TweenDelegate.TweenCallbackWParms onCompleteWParms;
-        private readonly object[] onCompleteParms;
         private float delayLeft;
         private float elapsed;
         private int completedLoops;
@@ -38,7 +37,6 @@ namespace Holoville.HOTween
             easeType = parms.easeType;
             onComplete = parms.onComplete;
             onCompleteWParms = parms.onCompleteWParms;
-            onCompleteParms = parms.onCompleteParms;
             foreach (KeyValuePair<string, object> prop in parms.props)
             {
                 properties.Add(new PropertyTween(target, prop.Key, prop.Value));
@@ -124,7 +122,7 @@ namespace Holoville.HOTween
             }
             if (onCompleteWParms != null)
             {
-                onCompleteWParms(new TweenEvent(target, onCompleteParms));
+                onCompleteWParms(new TweenEvent());
             }
         }
 

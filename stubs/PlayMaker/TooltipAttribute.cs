@@ -9,9 +9,6 @@ namespace HutongGames.PlayMaker
     {
         public TooltipAttribute(string text)
         {
-            Text = text;
         }
-
-        public string Text { get; private set; }
     }
 }

@@ -47,8 +47,6 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static string loadedLevelName { get; private set; } = "";
-
         public static NetworkReachability internetReachability
         {
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
@@ -74,11 +72,6 @@ namespace UnityEngine
             Engine.QuitRequested = true;
         }
 
-        internal static void SetLoadedLevel(string name)
-        {
-            loadedLevelName = name;
-        }
-
         internal static void Log(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;
@@ -91,7 +84,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             logMessageReceived = null;
-            loadedLevelName = "";
         }
     }
 

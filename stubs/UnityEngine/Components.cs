@@ -39,9 +39,6 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        private string _state = "";
-        private int _trigger;
-
         public static int StringToHash(string name)
         {
             // A stable hash of the name, as Unity's is.
@@ -55,12 +52,12 @@ namespace UnityEngine
 
         public void Play(string stateName)
         {
-            _state = stateName;
+            // Headless: nothing is animated.
         }
 
         public void SetTrigger(int id)
         {
-            _trigger = id;
+            // Headless: nothing is animated.
         }
     }
 

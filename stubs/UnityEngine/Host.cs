@@ -775,7 +775,6 @@ namespace UnityEngine
                     DestroyNow(go);
                 }
             }
-            Application.SetLoadedLevel(name);
             Time.timeSinceLevelLoad = 0f;
             Suspend();
             try

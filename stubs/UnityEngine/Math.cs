@@ -196,15 +196,9 @@ namespace UnityEngine
 
     public struct Matrix4x4
     {
-        private Vector3 _position;
-        private Quaternion _rotation;
-        private Vector3 _scale;
-
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
         {
-            _position = pos;
-            _rotation = q;
-            _scale = s;
+            // Headless: nothing is drawn with the matrix.
         }
     }
 
