@@ -1,7 +1,6 @@
 // Stands in for GameSparks.Core.GSRequest/GSTypedRequest of the GameSparks Unity SDK: a request is JSON-shaped data
 // ("@class" plus its fields) handed to the in-process server stand-in (GameSparksServer); the answer comes on a later frame.
 using System;
-using GameSparks.Core;
 
 namespace GameSparks.Core
 {

@@ -1,6 +1,5 @@
 // Stands in for Unity's engine (UnityEngine): the built-in components the scripts use (Camera, Renderer,
 // SpriteRenderer, Animator, ParticleSystem) and Android's Java bridge; they keep their state, nothing is drawn or played.
-using System;
 using System.Linq;
 
 namespace UnityEngine
