@@ -1,9 +1,5 @@
 // Stand-in for TouchScript's TouchScript.Gestures namespace: BuildingUpgradePanelBehaviour imports it but uses none
-// of its gestures (touch goes through the project's DG.Input.MapGestures); a namespace cannot be declared empty,
-// so it holds this placeholder.
+// of its gestures (touch goes through the project's DG.Input.MapGestures), so it is declared empty.
 namespace TouchScript.Gestures
 {
-    internal static class GesturesNamespace
-    {
-    }
 }

@@ -1,7 +1,4 @@
 // Stands in for Unity's engine (UnityEngine.UI): CUDLR imports the namespace and uses none of its types.
 namespace UnityEngine.UI
 {
-    internal static class Namespace
-    {
-    }
 }

@@ -1,8 +1,5 @@
 // Stand-in for 2D Toolkit's tk2dRuntime.TileMap namespace (tile maps): three UI files import it but use none of its
-// types; a namespace cannot be declared empty, so it holds this placeholder.
+// types, so it is declared empty.
 namespace tk2dRuntime.TileMap
 {
-    internal static class TileMapNamespace
-    {
-    }
 }

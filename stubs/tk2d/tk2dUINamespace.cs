@@ -1,8 +1,5 @@
-// Stand-in for 2D Toolkit's tk2dUI namespace: three UI files import it but use none of its types; a namespace
-// cannot be declared empty, so it holds this placeholder.
+// Stand-in for 2D Toolkit's tk2dUI namespace: three UI files import it but use none of its types, so it is
+// declared empty.
 namespace tk2dUI
 {
-    internal static class tk2dUINamespace
-    {
-    }
 }
