@@ -1,5 +1,5 @@
 // Stand-in for 2D Toolkit's tk2dStaticSpriteBatcher: draws many sprites as one mesh. Headless it keeps its
-// batched sprites and flags; there is no mesh (nor collider) to build.
+// batched sprites; there is no mesh (nor collider) to build.
 using UnityEngine;
 
 public class tk2dStaticSpriteBatcher : MonoBehaviour
@@ -11,11 +11,9 @@ public class tk2dStaticSpriteBatcher : MonoBehaviour
 
     public tk2dBatchedSprite[] batchedSprites;
 
-    private Flags flags;
-
     public void SetFlag(Flags flag, bool value)
     {
-        flags = value ? flags | flag : flags & ~flag;
+        // Headless: there is no mesh (nor collider) for the flags to shape.
     }
 
     public void Build()
