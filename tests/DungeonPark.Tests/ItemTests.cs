@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items.BuildingComponent;
 using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.Model;
@@ -95,6 +96,35 @@ namespace DungeonPark.Tests
             // Levels[1] of the stronghold takes 30 s
             Assert.True(Host.Run(35f, () => stronghold.StatsComponent.level == 2));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
+        public void AnUpgradeCancelledSendsCancelBuildingUpgradeRGivesTheResourcesBackAndFreesTheWorker()
+        {
+            StartHome();
+            answers["BuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300]}}";
+            answers["CancelBuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1200,800,300]}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            BuildingBehaviour stronghold = Map.GetBlock(5, 5).Building;
+            ConstructionComponent construction = stronghold.GetComponent<ConstructionComponent>();
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            stronghold.GetComponent<BuildingMainComponent>().Select();
+            menu.upgradeButton.Click();
+            ((BuildingUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(BuildingUpgradePanelBehaviour))).upgradeButton.Click();
+            Assert.True(Host.Run(2f, () => construction.state == ConstructionComponent.ConstructionState.InProgress));
+
+            // the upgrade's answer selected the stronghold again: its menu shows the cancel button
+            menu.cancelButton.Click();
+            Host.Step();
+            ((CancelConstructionContentBehaviour)UnityEngine.Object.FindObjectOfType(typeof(CancelConstructionContentBehaviour))).okButton.Click();
+
+            Assert.True(Host.Run(2f, () => construction.state == ConstructionComponent.ConstructionState.Ready));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CancelBuildingUpgradeR");
+            Assert.Equal("5 5", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+            Assert.Equal(1200, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+            Assert.Equal(1, stronghold.StatsComponent.level);
         }
 
         [Fact]
