@@ -9,6 +9,7 @@ using DG.Gameplay.Items.Units;
 using DG.UI;
 using DG.UI.Panels;
 using DG.UI.Panels.Components;
+using DG.View.ButtonBehaviour;
 using UnityEngine;
 
 namespace DungeonPark.Example
@@ -30,6 +31,8 @@ namespace DungeonPark.Example
             RegisterBuilding("Tower", typeof(TowerComponent), typeof(OffensiveComponent));
             RegisterBuilding("House", typeof(HouseBuildingComponent));
             RegisterBuilding("CollectorHouse", typeof(WorkerHouseComponent));
+            RegisterBuilding("Academy", typeof(ResearchComponent));
+            RegisterBuilding("Hatchery", typeof(HatcheryComponent));
             RegisterPrefab("Prefabs/Buildings/ResourcePit", typeof(PitBehaviour), typeof(PitsComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/VideoBuilding", typeof(VideoBuildingBehaviour), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/Rubble", typeof(RubbleBehaviour), typeof(MapPositionComponent), typeof(RubbleComponent), typeof(BuildingMainComponent));
@@ -39,6 +42,7 @@ namespace DungeonPark.Example
             HomeScene();
             TrainPanel();
             RubbleMenu();
+            ExpeditionPanel();
             ResourceColors();
         }
 
@@ -49,6 +53,19 @@ namespace DungeonPark.Example
             Config config = ((GameObject)Resources.Load(path)).GetComponent<Config>();
             config.resourceColor = new[] { Color.white, Color.white, Color.white, Color.white };
             Host.RegisterAsset(path, config.gameObject);
+        }
+
+        // The hatchery's expedition panel: the prefabs of its expedition buttons and of its reward (dragon) buttons
+        private static void ExpeditionPanel()
+        {
+            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/ExpeditionPanel");
+            GameObject button = Host.NewPrefab("ExpeditionButton");
+            AddScripts(button, new[] { typeof(ExpeditionButtonBehaviour) });
+            GameObject dragon = Host.NewPrefab("DragonButton");
+            AddScripts(dragon, new[] { typeof(DragonButtonBehaviour) });
+            panel.GetComponent<ExpeditionPanelBehaviour>().buttonPrefab = button.GetComponent<ExpeditionButtonBehaviour>();
+            panel.GetComponent<ExpeditionPanelBehaviour>().dragonButtonPrefab = dragon.GetComponent<DragonButtonBehaviour>();
+            Host.RegisterAsset("Prefabs/Popups/ExpeditionPanel", panel);
         }
 
         // The building menu's price of a rubble's removal

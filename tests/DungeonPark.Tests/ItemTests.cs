@@ -33,7 +33,8 @@ namespace DungeonPark.Tests
             get { return DataManager.Instance.Get<MapModel>(); }
         }
 
-        private void StartHome()
+        // buildingId: a building placed at map (0, 7), block (5, 12), for this test
+        private void StartHome(int buildingId = 0)
         {
             Host.Reset();
             GameSparksServer.Reset();
@@ -41,7 +42,8 @@ namespace DungeonPark.Tests
             ScreenAssets.Register();
             ItemAssets.Register();
             answers["GetGameDataR"] = Data("GetGameDataR");
-            answers["GetSaveGameR"] = Data("GetSaveGameR");
+            answers["GetSaveGameR"] = buildingId == 0 ? Data("GetSaveGameR") : Data("GetSaveGameR").Replace("{\"X\":0,\"Y\":7,\"Path\":true}",
+                "{\"X\":0,\"Y\":7,\"Path\":true,\"Building\":{\"Id\":" + buildingId + ",\"Level\":1}}");
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
@@ -151,6 +153,58 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(8f, () => train.queue.Count == 0));
             Assert.Equal(1, Assert.Single(bastion.GetAllUnitsOfSpawnBlock(bastion)).UnitData.id);
             Assert.Equal("x1", swordsman.amountLbl.text);
+        }
+
+        [Fact]
+        public void AUnitResearchedInTheAcademySendsUpgradeTroopRAndRaisesTheUnitsLevelWhenItEnds()
+        {
+            StartHome(7);
+            answers["UpgradeTroopR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1200,800,200]}}";
+            UserModel user = DataManager.Instance.Get<UserModel>();
+            ResearchComponent academy = Map.GetBlock(5, 12).Building.GetComponent<ResearchComponent>();
+
+            academy.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().researchButton.Click();
+            // the swordsman (level 1 of 0, 1, 2) is researched to level 2
+            ((ResearchUnitButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResearchUnitButtonBehaviour))).button.Click();
+            ((UnitUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(UnitUpgradePanelBehaviour))).upgradeButton.Click();
+
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "UpgradeTroopR")));
+            Assert.Equal("1", GameSparksServer.Received.Find(r => r.Service == "UpgradeTroopR").Data.BaseData["unitId"].ToString());
+            Assert.Equal(200, user.GetResource(Resource.Mana));
+            Assert.Equal(1, user.GetUnitLevel(1));
+
+            // Levels[1] of the swordsman researches in 10 s
+            Assert.True(Host.Run(12f, () => user.GetUnitLevel(1) == 2));
+            Assert.Equal(0, academy.remainingTime);
+        }
+
+        [Fact]
+        public void AHatcheryExpeditionSendsStartExpeditionRAndItsEggHatchesTheRewardUnit()
+        {
+            StartHome(8);
+            answers["StartExpeditionR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300],\"Expedition\":{\"Id\":1,\"Reward\":{\"UnitId\":1}}}}";
+            answers["HatchEggR"] = "{\"Success\":true,\"Data\":{\"UnitId\":1}}";
+            Block block = Map.GetBlock(5, 12);
+            HatcheryComponent hatchery = block.Building.GetComponent<HatcheryComponent>();
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            hatchery.GetComponent<BuildingMainComponent>().Select();
+            menu.expeditionButton.Click();
+            ((ExpeditionButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionButtonBehaviour))).button.Click();
+            ((ExpeditionPanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionPanelBehaviour))).startExpeditionButton.Click();
+
+            Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold) == 1100));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "StartExpeditionR");
+            Assert.Equal("5 12 1", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"] + " " + request.Data.BaseData["expeditionId"]);
+
+            // the expedition takes 10 s; then the selected hatchery's menu offers to hatch its egg
+            Assert.True(Host.Run(12f, () => menu.hatchButton.gameObject.activeSelf));
+            Assert.Empty(block.GetAllUnitsOfSpawnBlock(block));
+            menu.hatchButton.Click();
+
+            Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
+            Assert.Equal(1, block.GetAllUnitsOfSpawnBlock(block)[0].UnitData.id);
         }
 
         [Fact]
