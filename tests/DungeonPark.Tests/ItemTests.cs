@@ -33,8 +33,8 @@ namespace DungeonPark.Tests
             get { return DataManager.Instance.Get<MapModel>(); }
         }
 
-        // buildingId: a building placed at map (0, 7), block (5, 12), for this test
-        private void StartHome(int buildingId = 0)
+        // building: a map building placed at map (0, 7), block (5, 12), for this test
+        private void StartHome(string building = null)
         {
             Host.Reset();
             GameSparksServer.Reset();
@@ -42,8 +42,8 @@ namespace DungeonPark.Tests
             ScreenAssets.Register();
             ItemAssets.Register();
             answers["GetGameDataR"] = Data("GetGameDataR");
-            answers["GetSaveGameR"] = buildingId == 0 ? Data("GetSaveGameR") : Data("GetSaveGameR").Replace("{\"X\":0,\"Y\":7,\"Path\":true}",
-                "{\"X\":0,\"Y\":7,\"Path\":true,\"Building\":{\"Id\":" + buildingId + ",\"Level\":1}}");
+            answers["GetSaveGameR"] = building == null ? Data("GetSaveGameR") : Data("GetSaveGameR").Replace("{\"X\":0,\"Y\":7,\"Path\":true}",
+                "{\"X\":0,\"Y\":7,\"Path\":true,\"Building\":" + building + "}");
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
@@ -130,6 +130,29 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void ANewBuildingsConstructionCancelledTakesItOffTheMapAndFreesTheWorker()
+        {
+            // an academy whose construction (level 0) ends 100 s after the server's time (DeviceAuthenticationRequest's UTCTime)
+            StartHome("{\"Id\":7,\"Level\":0,\"EndConstructionTime\":1700000100}");
+            answers["CancelBuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1300,800,300]}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            Block block = Map.GetBlock(5, 12);
+            BuildingBehaviour academy = block.Building;
+            Assert.Equal(1, units.GetAvailableWorkersCount());
+
+            academy.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().cancelButton.Click();
+            Host.Step();
+            ((CancelConstructionContentBehaviour)UnityEngine.Object.FindObjectOfType(typeof(CancelConstructionContentBehaviour))).okButton.Click();
+
+            Assert.True(Host.Run(2f, () => academy == null));
+            Assert.Null(block.Building);
+            Assert.Empty(Map.FindBlocksByBuildingId(7));
+            Assert.Equal(1300, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
         public void ATroopTrainedInTheBastionLeavesTheQueueAsAUnit()
         {
             StartHome();
@@ -158,7 +181,7 @@ namespace DungeonPark.Tests
         [Fact]
         public void AUnitResearchedInTheAcademySendsUpgradeTroopRAndRaisesTheUnitsLevelWhenItEnds()
         {
-            StartHome(7);
+            StartHome("{\"Id\":7,\"Level\":1}");
             answers["UpgradeTroopR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1200,800,200]}}";
             UserModel user = DataManager.Instance.Get<UserModel>();
             ResearchComponent academy = Map.GetBlock(5, 12).Building.GetComponent<ResearchComponent>();
@@ -182,7 +205,7 @@ namespace DungeonPark.Tests
         [Fact]
         public void AHatcheryExpeditionSendsStartExpeditionRAndItsEggHatchesTheRewardUnit()
         {
-            StartHome(8);
+            StartHome("{\"Id\":8,\"Level\":1}");
             answers["StartExpeditionR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300],\"Expedition\":{\"Id\":1,\"Reward\":{\"UnitId\":1}}}}";
             answers["HatchEggR"] = "{\"Success\":true,\"Data\":{\"UnitId\":1}}";
             Block block = Map.GetBlock(5, 12);
