@@ -231,6 +231,23 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void AnExpeditionThatEndedWhileAwayLeavesItsEggToHatch()
+        {
+            StartHome("{\"Id\":8,\"Level\":1,\"Expedition\":{\"Id\":1,\"EndExpeditionTime\":1699999000,\"Reward\":{\"UnitId\":1}}}");
+            answers["HatchEggR"] = "{\"Success\":true,\"Data\":{\"UnitId\":1}}";
+            Block block = Map.GetBlock(5, 12);
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            block.Building.GetComponent<BuildingMainComponent>().Select();
+            Assert.False(menu.expeditionButton.gameObject.activeSelf);
+            menu.hatchButton.Click();
+
+            Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "HatchEggR");
+            Assert.Equal("5 12", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+        }
+
+        [Fact]
         public void APitCollectedSendsCollectPitRAndCollectsUntilTheServersEndTime()
         {
             StartHome();
