@@ -6,7 +6,6 @@ namespace DG.Core
 	public class FacebookFriend
 	{
 		public string Id { get; set; }
-		public string Name { get; set; }
 		public bool Installed { get; set; }
 	}
 }

@@ -48,7 +48,6 @@ namespace DG.Core
 				{
 					FacebookFriend friend = new FacebookFriend();
 					friend.Id = (string)data["id"];
-					friend.Name = (string)data["name"];
 					friend.Installed = data["installed"] != null && (bool)data["installed"];
 					friends.Add(friend);
 				}

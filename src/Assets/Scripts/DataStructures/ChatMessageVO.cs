@@ -3,7 +3,7 @@ using System;
 namespace DG.DataStructures
 {
 	/// <summary>
-	/// A chat message: who sent it, from which house, and whether it went to the house only.
+	/// A chat message: who sent it and what it says.
 	/// </summary>
 	[Serializable()]
 	public class ChatMessageVO
@@ -11,8 +11,6 @@ namespace DG.DataStructures
 		public ChatMessageVO() : base() {}
 
 		public string PlayerName { get; set; }
-		public int PlayerHouse { get; set; }
 		public string Message { get; set; }
-		public bool IsHouse { get; set; }
 	}
 }

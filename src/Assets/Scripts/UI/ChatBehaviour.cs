@@ -9,7 +9,6 @@ using UnityEngine;
 
 using Zenrorel.Commands;
 using Zenrorel.IO;
-using Zenrorel.Commands;
 
 namespace DG.UI
 {
@@ -93,9 +92,7 @@ namespace DG.UI
 
 			ChatMessageVO sent = new ChatMessageVO();
 			sent.PlayerName = userModel.DisplayName;
-			sent.PlayerHouse = userModel.HouseId;
 			sent.Message = message;
-			sent.IsHouse = isHouse;
 			(isHouse ? houseMessages : globalMessages).Add(sent);
 
 			messageInput.Text = string.Empty;

@@ -1,7 +1,6 @@
 #region
 
 using System;
-using System.Collections.Generic;
 
 #endregion
 
@@ -13,8 +12,6 @@ namespace Zenrorel.Net
 	public interface IServerRequest<TSelf, TResponse> where TResponse : IServerResponse
 	{
 		string ServiceId { get; set; }
-
-		IDictionary<string, object> Data { get; }
 
 		void Send(Action<TResponse> response);
 	}
