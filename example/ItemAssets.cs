@@ -56,7 +56,7 @@ namespace DungeonPark.Example
         {
             string path = "Scenes/" + StartScenes.ManagementScene + "/BuildingMenu";
             GameObject menu = (GameObject)Resources.Load(path);
-            GameObject price = Child(menu, "RubblePriceLabel");
+            GameObject price = StartScenes.Child(menu, "RubblePriceLabel");
             AddScripts(price, new[] { typeof(PriceLabelWithIconBehaviour) });
             menu.GetComponent<BuildingMenu>().rubblePriceLabel = price.GetComponent<PriceLabelWithIconBehaviour>();
             Host.RegisterAsset(path, menu);
@@ -66,7 +66,7 @@ namespace DungeonPark.Example
         private static void TrainPanel()
         {
             GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BastionProduceTroopsPanel");
-            GameObject slot = Child(panel, "QueuedUnit1");
+            GameObject slot = StartScenes.Child(panel, "QueuedUnit1");
             AddScripts(slot, new[] { typeof(QueuedUnitComponentBehaviour) });
             slot.GetComponent<QueuedUnitComponentBehaviour>().unitId = 1;
             panel.GetComponent<BastionProduceTroopsPanelBehaviour>().queuedUnits = new[] { slot.GetComponent<QueuedUnitComponentBehaviour>() };
@@ -79,21 +79,21 @@ namespace DungeonPark.Example
         {
             string scenePath = "Scenes/" + StartScenes.ManagementScene + "/";
             GameObject menu = (GameObject)Resources.Load(scenePath + "BuildingMenu");
-            Child(menu.GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
-            Child(menu, "InfoLabel").AddComponent<tk2dTextMesh>();
+            StartScenes.Child(menu.GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            StartScenes.Child(menu, "InfoLabel").AddComponent<tk2dTextMesh>();
             Host.RegisterAsset(scenePath + "BuildingMenu", menu);
 
             Config config = ((GameObject)Resources.Load(scenePath + "DungeonGame")).GetComponent<Config>();
             config.resourceFill = new tk2dClippedSprite[4];
             for (int i = 0; i < 4; i++)
             {
-                config.resourceFill[i] = Child(config.gameObject, "ResourceFill" + i).AddComponent<tk2dClippedSprite>();
+                config.resourceFill[i] = StartScenes.Child(config.gameObject, "ResourceFill" + i).AddComponent<tk2dClippedSprite>();
             }
             Host.RegisterAsset(scenePath + "DungeonGame", config.gameObject);
 
             // The upgrade panel's button graphic, which blinks while the upgrade is affordable
             GameObject upgradePanel = (GameObject)Resources.Load("Prefabs/Popups/BuildingUpgradePanel");
-            Child(upgradePanel.GetComponent<BuildingUpgradePanelBehaviour>().upgradeButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            StartScenes.Child(upgradePanel.GetComponent<BuildingUpgradePanelBehaviour>().upgradeButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
             Host.RegisterAsset("Prefabs/Popups/BuildingUpgradePanel", upgradePanel);
         }
 
@@ -118,8 +118,8 @@ namespace DungeonPark.Example
             GameObject prefab = RegisterPrefab("Prefabs/Units/" + name, behaviour, typeof(GridMovementComponent), typeof(DetectionComponent), typeof(OffensiveComponent),
                 typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(PlayMakerFSM));
             prefab.GetComponent<PlayMakerFSM>().AddState("Idle");
-            Child(prefab, "Shadow");
-            Child(prefab, "DebugText").AddComponent<tk2dTextMesh>();
+            StartScenes.Child(prefab, "Shadow");
+            StartScenes.Child(prefab, "DebugText").AddComponent<tk2dTextMesh>();
             Host.RegisterAsset("Prefabs/Units/" + name, prefab);
             return prefab;
         }
@@ -130,13 +130,13 @@ namespace DungeonPark.Example
         public static GameObject RegisterPrefab(string path, params Type[] scripts)
         {
             GameObject prefab = Host.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
-            Child(Child(prefab, "Assets"), "MainSprite0").AddComponent<tk2dSprite>();
+            StartScenes.Child(StartScenes.Child(prefab, "Assets"), "MainSprite0").AddComponent<tk2dSprite>();
             AddScripts(prefab, scripts);
             Host.RegisterAsset(path, prefab);
             return prefab;
         }
 
-        private static void AddScripts(GameObject prefab, Type[] scripts)
+        internal static void AddScripts(GameObject prefab, Type[] scripts)
         {
             foreach (Type script in scripts)
             {
@@ -165,15 +165,15 @@ namespace DungeonPark.Example
                     Type fieldType = field.FieldType;
                     if (fieldType == typeof(GameObject))
                     {
-                        field.SetValue(component, Child(component.gameObject, field.Name));
+                        field.SetValue(component, StartScenes.Child(component.gameObject, field.Name));
                     }
                     else if (fieldType == typeof(Transform))
                     {
-                        field.SetValue(component, Child(component.gameObject, field.Name).transform);
+                        field.SetValue(component, StartScenes.Child(component.gameObject, field.Name).transform);
                     }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && IsPlugIn(fieldType))
                     {
-                        field.SetValue(component, Child(component.gameObject, field.Name).AddComponent(fieldType));
+                        field.SetValue(component, StartScenes.Child(component.gameObject, field.Name).AddComponent(fieldType));
                     }
                     else if (fieldType.IsArray && fieldType.GetElementType() == typeof(GameObject))
                     {
@@ -186,13 +186,6 @@ namespace DungeonPark.Example
         private static bool IsPlugIn(Type type)
         {
             return type.Namespace == null ? type.Name.StartsWith("tk2d") : type.Namespace.StartsWith("UnityEngine");
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
         }
     }
 }

@@ -52,8 +52,8 @@ namespace DungeonPark.Example
 
             // The barbarians' result screen: its four rewards (gems, gold, food, mana)
             GameObject barbarianResult = Host.NewPrefab("BarbarianResultScreen");
-            BarbarianResultScreenBehaviour resultScreen = barbarianResult.AddComponent<BarbarianResultScreenBehaviour>();
-            PrefabFields(barbarianResult);
+            ItemAssets.AddScripts(barbarianResult, new[] { typeof(BarbarianResultScreenBehaviour) });
+            BarbarianResultScreenBehaviour resultScreen = barbarianResult.GetComponent<BarbarianResultScreenBehaviour>();
             resultScreen.rewards = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {

@@ -68,61 +68,21 @@ namespace DungeonPark.Example
             Host.RegisterAsset("Prefabs/Paths/Path", path);
 
             // The buildings of the start's save game
-            BuildingPrefab("Stronghold");
-            BuildingPrefab("GoldStorage");
+            ItemAssets.RegisterPrefab("Prefabs/Buildings/Stronghold", typeof(BuildingBehaviour));
+            ItemAssets.RegisterPrefab("Prefabs/Buildings/GoldStorage", typeof(BuildingBehaviour));
 
             // The video building, in the map's margin
             GameObject videoBuilding = Host.NewPrefab("VideoBuilding");
-            videoBuilding.AddComponent<VideoBuildingBehaviour>();
-            PrefabFields(videoBuilding);
+            ItemAssets.AddScripts(videoBuilding, new[] { typeof(VideoBuildingBehaviour) });
             Host.RegisterAsset("Prefabs/Buildings/VideoBuilding", videoBuilding);
 
             // The popup content of a cycle that prevents connections
             GameObject preventCycleConnection = Host.NewPrefab("PopupPreventCycleConnectionContent");
-            preventCycleConnection.AddComponent<PreventCycleConnectionContentBehaviour>();
-            PrefabFields(preventCycleConnection);
+            ItemAssets.AddScripts(preventCycleConnection, new[] { typeof(PreventCycleConnectionContentBehaviour) });
             Host.RegisterAsset("Prefabs/Popups/PopupPreventCycleConnectionContent", preventCycleConnection);
         }
 
-        // A building: its main sprite under Assets, its behaviour and the components that behaviour requires
-        private static void BuildingPrefab(string name)
-        {
-            GameObject building = Host.NewPrefab(name);
-            Child(Child(building, "Assets"), "MainSprite0").AddComponent<tk2dSprite>();
-            building.AddComponent<BuildingBehaviour>();
-            PrefabFields(building);
-            Host.RegisterAsset("Prefabs/Buildings/" + name, building);
-        }
-
-        // The prefab's own objects in its scripts' fields of engine and plug-in types (anchors, labels, sprites)
-        private static void PrefabFields(GameObject prefab)
-        {
-            foreach (MonoBehaviour script in prefab.GetComponents<MonoBehaviour>())
-            {
-                foreach (FieldInfo field in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    Type type = field.FieldType;
-                    if (field.GetValue(script) != null)
-                    {
-                        continue;
-                    }
-                    if (type == typeof(GameObject))
-                    {
-                        field.SetValue(script, Child(prefab, field.Name));
-                    }
-                    else if (type == typeof(Transform))
-                    {
-                        field.SetValue(script, Child(prefab, field.Name).transform);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsProjectType(type))
-                    {
-                        field.SetValue(script, Child(prefab, field.Name).AddComponent(type));
-                    }
-                }
-            }
-        }
-
-        private static GameObject Child(GameObject parent, string name)
+        internal static GameObject Child(GameObject parent, string name)
         {
             GameObject child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
