@@ -30,8 +30,7 @@ namespace DungeonPark.Example
             screen.rewards = new GameObject[5];
             for (int i = 0; i < screen.rewards.Length; i++)
             {
-                screen.rewards[i] = new GameObject("Reward" + i);
-                screen.rewards[i].transform.SetParent(prefab.transform, false);
+                screen.rewards[i] = StartScenes.Child(prefab, "Reward" + i);
             }
             screen.bannerSprites = new tk2dClippedSprite[0];
             screen.unitIcon = ((GameObject)Resources.Load("Prefabs/UI/UnitInfoIcon")).GetComponent<UnitInfoIconBehaviour>();
