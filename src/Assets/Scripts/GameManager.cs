@@ -7,12 +7,13 @@ using DG.VO;
 using GameSparks;
 using GameSparks.Api.Messages;
 using UnionAssets.FLE;
+using Zenrorel.Core;
 
 /// <summary>
 /// Keeps the game's state between scenes: it registers the models, holds the authentication result and the start flags,
 /// relays the server's messages to the models and loads the game's scenes.
 /// </summary>
-public class GameManager : MonoBehaviour
+public class GameManager : Singleton<GameManager>
 {
     public delegate void ServiceMessageHandler(object sender, ServiceMessageEventArgs args);
 
@@ -23,8 +24,6 @@ public class GameManager : MonoBehaviour
 
     private const string ManagementScene = "DungeonParkManagement";
     private const string BattleScene = "DungeonParkBattle";
-
-    private static GameManager instance;
 
     private float lastActivityTime;
 
@@ -43,27 +42,8 @@ public class GameManager : MonoBehaviour
     public bool checkforIdle;
     public bool shouldGameReloadOnResume = true;
 
-    public static GameManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType(typeof(GameManager)) as GameManager;
-
-                if (instance == null)
-                {
-                    GameObject gameManager = new GameObject("GameManager");
-                    instance = gameManager.AddComponent<GameManager>();
-                }
-            }
-            return instance;
-        }
-    }
-
     private void Awake()
     {
-        instance = this;
         DontDestroyOnLoad(gameObject);
         ScriptMessage.Listener += OnScriptMessage;
     }
