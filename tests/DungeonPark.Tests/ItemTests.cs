@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Core;
 using DG.Gameplay;
+using DG.Gameplay.Items.BuildingComponent;
 using DG.Gameplay.Items.Pits;
 using DG.Gameplay.Items.Units;
 using DG.Model;
@@ -32,7 +33,8 @@ namespace DungeonPark.Tests
             get { return DataManager.Instance.Get<MapModel>(); }
         }
 
-        private void StartHome()
+        // building: a map building placed at map (0, 7), block (5, 12), for this test
+        private void StartHome(string building = null)
         {
             Host.Reset();
             GameSparksServer.Reset();
@@ -40,7 +42,8 @@ namespace DungeonPark.Tests
             ScreenAssets.Register();
             ItemAssets.Register();
             answers["GetGameDataR"] = Data("GetGameDataR");
-            answers["GetSaveGameR"] = Data("GetSaveGameR");
+            answers["GetSaveGameR"] = building == null ? Data("GetSaveGameR") : Data("GetSaveGameR").Replace("{\"X\":0,\"Y\":7,\"Path\":true}",
+                "{\"X\":0,\"Y\":7,\"Path\":true,\"Building\":" + building + "}");
             GameSparksServer.Responder = r => answers.ContainsKey(r.Service) ? answers[r.Service] : GameSparksServer.ReadAnswerFile(r);
             StartScenes.Start();
             Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
@@ -98,6 +101,58 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void AnUpgradeCancelledSendsCancelBuildingUpgradeRGivesTheResourcesBackAndFreesTheWorker()
+        {
+            StartHome();
+            answers["BuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300]}}";
+            answers["CancelBuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1200,800,300]}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            BuildingBehaviour stronghold = Map.GetBlock(5, 5).Building;
+            ConstructionComponent construction = stronghold.GetComponent<ConstructionComponent>();
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            stronghold.GetComponent<BuildingMainComponent>().Select();
+            menu.upgradeButton.Click();
+            ((BuildingUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(BuildingUpgradePanelBehaviour))).upgradeButton.Click();
+            Assert.True(Host.Run(2f, () => construction.state == ConstructionComponent.ConstructionState.InProgress));
+
+            // the upgrade's answer selected the stronghold again: its menu shows the cancel button
+            menu.cancelButton.Click();
+            Host.Step();
+            ((CancelConstructionContentBehaviour)UnityEngine.Object.FindObjectOfType(typeof(CancelConstructionContentBehaviour))).okButton.Click();
+
+            Assert.True(Host.Run(2f, () => construction.state == ConstructionComponent.ConstructionState.Ready));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "CancelBuildingUpgradeR");
+            Assert.Equal("5 5", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+            Assert.Equal(1200, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+            Assert.Equal(1, stronghold.StatsComponent.level);
+        }
+
+        [Fact]
+        public void ANewBuildingsConstructionCancelledTakesItOffTheMapAndFreesTheWorker()
+        {
+            // an academy whose construction (level 0) ends 100 s after the server's time (DeviceAuthenticationRequest's UTCTime)
+            StartHome("{\"Id\":7,\"Level\":0,\"EndConstructionTime\":1700000100}");
+            answers["CancelBuildingUpgradeR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1300,800,300]}}";
+            UnitModel units = DataManager.Instance.Get<UnitModel>();
+            Block block = Map.GetBlock(5, 12);
+            BuildingBehaviour academy = block.Building;
+            Assert.Equal(1, units.GetAvailableWorkersCount());
+
+            academy.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().cancelButton.Click();
+            Host.Step();
+            ((CancelConstructionContentBehaviour)UnityEngine.Object.FindObjectOfType(typeof(CancelConstructionContentBehaviour))).okButton.Click();
+
+            Assert.True(Host.Run(2f, () => academy == null));
+            Assert.Null(block.Building);
+            Assert.Empty(Map.FindBlocksByBuildingId(7));
+            Assert.Equal(1300, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
+            Assert.Equal(2, units.GetAvailableWorkersCount());
+        }
+
+        [Fact]
         public void ATroopTrainedInTheBastionLeavesTheQueueAsAUnit()
         {
             StartHome();
@@ -121,6 +176,75 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(8f, () => train.queue.Count == 0));
             Assert.Equal(1, Assert.Single(bastion.GetAllUnitsOfSpawnBlock(bastion)).UnitData.id);
             Assert.Equal("x1", swordsman.amountLbl.text);
+        }
+
+        [Fact]
+        public void AUnitResearchedInTheAcademySendsUpgradeTroopRAndRaisesTheUnitsLevelWhenItEnds()
+        {
+            StartHome("{\"Id\":7,\"Level\":1}");
+            answers["UpgradeTroopR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1200,800,200]}}";
+            UserModel user = DataManager.Instance.Get<UserModel>();
+            ResearchComponent academy = Map.GetBlock(5, 12).Building.GetComponent<ResearchComponent>();
+
+            academy.GetComponent<BuildingMainComponent>().Select();
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().researchButton.Click();
+            // the swordsman (level 1 of 0, 1, 2) is researched to level 2
+            ((ResearchUnitButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResearchUnitButtonBehaviour))).button.Click();
+            ((UnitUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(UnitUpgradePanelBehaviour))).upgradeButton.Click();
+
+            Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "UpgradeTroopR")));
+            Assert.Equal("1", GameSparksServer.Received.Find(r => r.Service == "UpgradeTroopR").Data.BaseData["unitId"].ToString());
+            Assert.Equal(200, user.GetResource(Resource.Mana));
+            Assert.Equal(1, user.GetUnitLevel(1));
+
+            // Levels[1] of the swordsman researches in 10 s
+            Assert.True(Host.Run(12f, () => user.GetUnitLevel(1) == 2));
+            Assert.Equal(0, academy.remainingTime);
+        }
+
+        [Fact]
+        public void AHatcheryExpeditionSendsStartExpeditionRAndItsEggHatchesTheRewardUnit()
+        {
+            StartHome("{\"Id\":8,\"Level\":1}");
+            answers["StartExpeditionR"] = "{\"Success\":true,\"Data\":{\"Resources\":[40,1100,800,300],\"Expedition\":{\"Id\":1,\"Reward\":{\"UnitId\":1}}}}";
+            answers["HatchEggR"] = "{\"Success\":true,\"Data\":{\"UnitId\":1}}";
+            Block block = Map.GetBlock(5, 12);
+            HatcheryComponent hatchery = block.Building.GetComponent<HatcheryComponent>();
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            hatchery.GetComponent<BuildingMainComponent>().Select();
+            menu.expeditionButton.Click();
+            ((ExpeditionButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionButtonBehaviour))).button.Click();
+            ((ExpeditionPanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionPanelBehaviour))).startExpeditionButton.Click();
+
+            Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold) == 1100));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "StartExpeditionR");
+            Assert.Equal("5 12 1", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"] + " " + request.Data.BaseData["expeditionId"]);
+
+            // the expedition takes 10 s; then the selected hatchery's menu offers to hatch its egg
+            Assert.True(Host.Run(12f, () => menu.hatchButton.gameObject.activeSelf));
+            Assert.Empty(block.GetAllUnitsOfSpawnBlock(block));
+            menu.hatchButton.Click();
+
+            Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
+            Assert.Equal(1, block.GetAllUnitsOfSpawnBlock(block)[0].UnitData.id);
+        }
+
+        [Fact]
+        public void AnExpeditionThatEndedWhileAwayLeavesItsEggToHatch()
+        {
+            StartHome("{\"Id\":8,\"Level\":1,\"Expedition\":{\"Id\":1,\"EndExpeditionTime\":1699999000,\"Reward\":{\"UnitId\":1}}}");
+            answers["HatchEggR"] = "{\"Success\":true,\"Data\":{\"UnitId\":1}}";
+            Block block = Map.GetBlock(5, 12);
+            BuildingMenu menu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+
+            block.Building.GetComponent<BuildingMainComponent>().Select();
+            Assert.False(menu.expeditionButton.gameObject.activeSelf);
+            menu.hatchButton.Click();
+
+            Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
+            GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "HatchEggR");
+            Assert.Equal("5 12", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
         }
 
         [Fact]
