@@ -6,6 +6,7 @@ using DG.DataStructures;
 using DG.Model;
 using DG.Stats;
 using DG.VO;
+using DungeonPark.Example;
 using GameSparks;
 using GameSparks.Core;
 using UnityEngine;
@@ -100,16 +101,18 @@ namespace DungeonPark.Tests
             Assert.Equal("{\"Logged\":[1,2]}", result.OriginalData);
         }
 
-        // 1.1: the device authentication of the start path (PreLoading) fills the server model and lets the start go on;
-        // a player already connected is told so; no answer shows the maintenance box (its button and the other boxes: StartTests).
+        // 1.1, 1.2: on the start path (the example's scenes, answered from example/server) the device authentication fills
+        // the server model and lets the start go on; the loading scene's first command keeps the game config
+        // (its save game and game data: ModelTests).
         [Fact]
-        public void DeviceAuthenticationSetsUpTheServerModelOrTellsWhyNot()
+        public void StartPathAuthenticatesTheDeviceThenKeepsTheGameConfig()
         {
-            GameManager.Instance.Init();
-            Answer("DeviceAuthenticationRequest", "{'Type':'PROD','UTCTime':1700000000,'IsCycle':true,'IsCycleInitialized':true,"
-                + "'Cycle':{'Id':3},'DeviceId':'d1','DeviceOS':'ANDROID'}");
-            var request = Run(new DeviceAuthenticationCommand(GS.GSPlatform.DeviceId, GS.GSPlatform.DeviceOS, r => { }, null));
+            GameSparksServer.Responder = GameSparksServer.ReadAnswerFile;
+            StartScenes.Register(StartScenes.DefaultServerFolder);
+            StartScenes.Start();
+            Assert.True(Host.Run(10f, () => GameSparksServer.Received.Exists(r => r.Service == "GetGameDataR")));
 
+            var request = GameSparksServer.Received[0];
             Assert.Equal("DeviceAuthenticationRequest", request.Service);
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, request.Data.GetString("deviceId"));
             Assert.Equal("ANDROID", request.Data.GetString("deviceOS"));
@@ -118,11 +121,18 @@ namespace DungeonPark.Tests
             Assert.Equal(32, scriptData.GetObject("DeviceInfos").BaseData.Count);
             ServerModel server = Model<ServerModel>();
             Assert.Equal("PROD", server.Type);
-            Assert.Equal(3, server.Cycle.Id);
-            Assert.True(server.IsCycle);
+            Assert.Equal(1700000000, server.UTCTime);
             Assert.True(GameManager.Instance.AuthSucess);
-            Assert.Equal("d1", GameManager.Instance.DeviceId);
+            Assert.Equal("example-device", GameManager.Instance.DeviceId);
+            AssertSent(GameSparksServer.Received[1], "GetGameConfigR", "{}");
+            Assert.Equal(new[] { 50, 1000, 1000, 500 }, Model<ConfigModel>().GameConfig.InitialResources);
+        }
 
+        // A player already connected is told so; no answer shows the maintenance box (its button and the other boxes: StartTests).
+        [Fact]
+        public void DeviceAuthenticationTellsAConnectedPlayerOrShowsMaintenance()
+        {
+            GameManager.Instance.Init();
             Answer("DeviceAuthenticationRequest", "{'IsAlreadyConnected':true}");
             Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => { }, null));
             Assert.False(GameManager.Instance.AuthSucess);
@@ -132,18 +142,6 @@ namespace DungeonPark.Tests
             answers.Clear();
             Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => Assert.Fail("success"), null));
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
-        }
-
-        // 1.2: the loading scene's first command keeps the game config (save game and game data: ModelTests).
-        [Fact]
-        public void GameConfigIsKept()
-        {
-            GameManager.Instance.Init();
-            Answer("GetGameConfigR", "{'GameVersion':'1.15.41','BattleTime':180,'InitialResources':[50,500,500,0]}");
-            AssertSent(Run(new GetGameConfigCommand()), "GetGameConfigR", "{}");
-            GameConfig config = Model<ConfigModel>().GameConfig;
-            Assert.Equal(180, config.BattleTime);
-            Assert.Equal(new[] { 50, 500, 500, 0 }, config.InitialResources);
         }
 
         // 1.3, 1.4, 1.5, 1.8, 1.9, 1.11: commands whose answer holds the player's resources [gems, gold, food, mana].
