@@ -11,7 +11,7 @@ namespace DungeonPark.Example
     /// The battle graphs of the items' FSMs, as the FSM assets had them: a troop's attack behaviour and a tower's defence.
     /// Each state is named after its action and each transition after the event that the action sends.
     /// Also the result screen's inner objects.
-    /// Call after ItemAssets.Register, whose prefabs they go on.
+    /// Registered after ItemAssets, whose prefabs they go on.
     /// </summary>
     public static class BattleAssets
     {

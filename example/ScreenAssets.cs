@@ -24,32 +24,18 @@ namespace DungeonPark.Example
         /// </summary>
         public static void Register()
         {
-            Popups();
             ResourceIcons();
             Shop();
             QuestClaim();
             Leaderboard();
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
-            Selectable("Stronghold");
-            Selectable("GoldStorage");
             JoinHousePanel();
-            Part<tk2dSlicedSprite>(Prefab(ScenePath + "BuildingMenu").GetComponent<BuildingMenu>().hurryButton.gameObject, "ButtonGraphic");
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
                 SystemMessages();
                 BuildMode();
             });
-        }
-
-        // The popup frames: the OK button's label
-        private static void Popups()
-        {
-            foreach (string popup in new[] { "LightPopup", "LargePopup" })
-            {
-                PopupBehavior frame = Prefab(ScenePath + popup).GetComponent<PopupBehavior>();
-                Part<tk2dTextMesh>(Part(frame.okButton.gameObject, "ButtonGraphic"), "Text");
-            }
         }
 
         // The config's icons of the four resources (gems, gold, food, mana)
@@ -104,19 +90,6 @@ namespace DungeonPark.Example
                     Part<tk2dSlicedSprite>(tab.gameObject, "ButtonGraphic");
                 }
             }
-        }
-
-        // A building of the start, as the player selects it: its construction (upgrade, cancel, hurry) and its menu
-        private static void Selectable(string building)
-        {
-            GameObject prefab = Prefab("Prefabs/Buildings/" + building);
-            ConstructionComponent construction = prefab.AddComponent<ConstructionComponent>();
-            construction.constructionOverlay = Part(prefab, "ConstructionOverlay");
-            construction.LabelPosition = Part(prefab, "LabelPosition").transform;
-            construction.timeLabel = Part<tk2dTextMesh>(prefab, "TimeLabel");
-            construction.visualSteps = new GameObject[0];
-            construction.progressBar = Part<tk2dUIProgressBar>(prefab, "ProgressBar");
-            prefab.AddComponent<BuildingMainComponent>();
         }
 
         // The house panel's icon, which it copies per house

@@ -28,6 +28,7 @@ namespace DungeonPark.Example
         public const string LoadingScene = "DungeonParkLoading";
         public const string CleanScene = "DungeonParkCleanScene";
         public const string ManagementScene = "DungeonParkManagement";
+        public const string CycleCompleteScene = "DungeonParkCycleComplete";
 
         /// <summary>
         /// The start's server answers, copied beside the program (and beside the tests that reference it).
@@ -38,7 +39,8 @@ namespace DungeonPark.Example
         }
 
         /// <summary>
-        /// Registers the scenes of the start and points the server stand-in at the answers' folder.
+        /// Registers every scene and prefab of the game (the start's, the screens', the items' and the battle's)
+        /// and points the server stand-in at the answers' folder.
         /// </summary>
         public static void Register(string serverFolder)
         {
@@ -49,14 +51,18 @@ namespace DungeonPark.Example
             Host.RegisterScene(CleanScene, BuildCleanScene);
             Host.RegisterScene(ManagementScene, BuildManagement);
             Host.RegisterScene(BattleScene, BuildBattle);
+            Host.RegisterScene(CycleCompleteScene, BuildCycleComplete);
 
             RegisterAssets();
+            ItemAssets.Register();
+            ScreenAssets.Register();
+            BattleAssets.Register();
         }
 
         /// <summary>
         /// The prefabs of the start whose inner objects the code looks up by name.
         /// </summary>
-        public static void RegisterAssets()
+        private static void RegisterAssets()
         {
             // A path block: its main sprite, its two faces and its ground
             GameObject path = Host.NewPrefab("Path");
@@ -66,15 +72,6 @@ namespace DungeonPark.Example
                 Child(assets, sprite).AddComponent<tk2dSprite>();
             }
             Host.RegisterAsset("Prefabs/Paths/Path", path);
-
-            // The buildings of the start's save game
-            ItemAssets.RegisterPrefab("Prefabs/Buildings/Stronghold", typeof(BuildingBehaviour));
-            ItemAssets.RegisterPrefab("Prefabs/Buildings/GoldStorage", typeof(BuildingBehaviour));
-
-            // The video building, in the map's margin
-            GameObject videoBuilding = Host.NewPrefab("VideoBuilding");
-            ItemAssets.AddScripts(videoBuilding, new[] { typeof(VideoBuildingBehaviour) });
-            Host.RegisterAsset("Prefabs/Buildings/VideoBuilding", videoBuilding);
 
             // The popup content of a cycle that prevents connections
             GameObject preventCycleConnection = Host.NewPrefab("PopupPreventCycleConnectionContent");
@@ -151,6 +148,14 @@ namespace DungeonPark.Example
         public static void BuildCleanScene()
         {
             new GameObject("CleanScene").AddComponent<DungeonParkCleanScene>();
+        }
+
+        /// <summary>
+        /// DungeonParkCycleComplete: the end-of-cycle game, which shows the cycle's results.
+        /// </summary>
+        public static void BuildCycleComplete()
+        {
+            new GameObject("CycleCompleteGame").AddComponent<CycleCompleteGame>();
         }
 
         /// <summary>

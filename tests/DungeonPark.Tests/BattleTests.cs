@@ -57,9 +57,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
-            ScreenAssets.Register();
-            ItemAssets.Register();
-            BattleAssets.Register();
             // the items' game data, its troops walking a block a second and the arrows flying ten blocks a second
             answers["GetGameDataR"] = Data("GetGameDataR").Replace("\"Speed\":20,", "\"Speed\":1280,").Replace("\"Speed\":2,", "\"Speed\":128,");
             answers["GetSaveGameR"] = Data("GetSaveGameR");

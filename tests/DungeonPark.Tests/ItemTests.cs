@@ -39,8 +39,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
-            ScreenAssets.Register();
-            ItemAssets.Register();
             answers["GetGameDataR"] = Data("GetGameDataR");
             answers["GetSaveGameR"] = building == null ? Data("GetSaveGameR") : Data("GetSaveGameR").Replace("{\"X\":0,\"Y\":7,\"Path\":true}",
                 "{\"X\":0,\"Y\":7,\"Path\":true,\"Building\":" + building + "}");

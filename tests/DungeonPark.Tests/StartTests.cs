@@ -144,15 +144,23 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
-        public void ACycleBeingProcessedGoesThroughTheCleanSceneToTheSceneAsked()
+        public void ACycleBeingProcessedGoesThroughTheCleanSceneToTheCycleResults()
         {
-            bool cycleSceneBuilt = false;
-            StartGame(request => request.Service == "DeviceAuthenticationRequest"
-                ? "{\"Success\": true, \"Data\": {\"IsCycle\": true, \"IsCycleInitialized\": true, \"IsCycleProcessing\": true}}" : null);
-            Host.RegisterScene("DungeonParkCycleComplete", () => cycleSceneBuilt = true);
+            StartGame(request => request.Service == "DeviceAuthenticationRequest" && GameSparksServer.Received.Count == 1
+                ? "{\"Success\": true, \"Data\": {\"IsCycle\": true, \"IsCycleInitialized\": true, \"IsCycleProcessing\": true}}"
+                : request.Service == "GetCycleCompleteInfosR"
+                ? "{\"Success\": true, \"Data\": {\"RemainingTime\": 2, \"Resources\": [75, 0, 0, 0], \"PVEsCount\": 3}}" : null);
 
-            Assert.True(Host.Run(10f, () => cycleSceneBuilt));
+            Assert.True(Host.Run(10f, () => PopupManager.Instance.CurrentPopup != null));
             Assert.Equal("DungeonParkCycleComplete", GameManager.Instance.NextSceneToLoad);
+            DG.UI.Panels.CycleCompletePanelBehaviour panel = (DG.UI.Panels.CycleCompletePanelBehaviour)Object.FindObjectOfType(typeof(DG.UI.Panels.CycleCompletePanelBehaviour));
+            Assert.Equal("WFC_GENERAL_UI_9", panel.carryOverGemsLabel.text);
+            Assert.False(panel.startButton.gameObject.activeSelf);
+
+            // once the next cycle starts, the start button reloads the game
+            Host.Run(3f);
+            panel.startButton.Click();
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
         }
 
         [Fact]

@@ -28,8 +28,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
-            ScreenAssets.Register();
-            ItemAssets.Register();
             GameSparksServer.Responder = request => (answers != null ? answers(request) : null) ?? ItemData(request.Service)
                 ?? GameSparksServer.ReadAnswerFile(request) ?? Ok;
             StartScenes.Start();

@@ -54,8 +54,6 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
-            ScreenAssets.Register();
-            ItemAssets.Register();
 
             JObject gameData = Answer("GetGameDataR");
             gameData["Data"]["Shop"] = JArray.Parse(Shops);
