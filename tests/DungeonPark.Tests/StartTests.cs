@@ -215,27 +215,26 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
-        public void ATutorialStepWaitsForTheInputItAsksFor()
+        public void ATutorialStepShowsItsInfoThenWaitsForTheInputItAsksFor()
         {
-            Host.Reset();
-            ActionManager actionManager = new GameObject("ActionManager").AddComponent<ActionManager>();
-            int completed = 0;
-            actionManager.ActionsCompleted += (sender, e) => completed++;
+            // A step: an info popup, a build to confirm, the production of unit 3, then the step saved
+            string tutorial = "[{\"id\": 1, \"name\": \"First\", \"Actions\": [{\"Type\": 3, \"Params\": [\"WF_TUTO_TITLE\", \"WF_TUTO_TEXT\"]}, "
+                + "{\"Type\": 5, \"Params\": [\"ConfirmBuild\"]}, {\"Type\": 5, \"Params\": [\"UnitProduced\", \"3\"]}, {\"Type\": 10, \"Params\": [\"1\"]}]}]";
+            StartGame(request => request.Service == "GetSaveGameR"
+                ? GameSparksServer.ReadAnswerFile(request).Replace("\"Tutorial\": []", "\"Tutorial\": " + tutorial) : null);
+            Assert.True(Host.Run(60f, StartScenes.HomeStateReached));
+            Assert.Equal("WF_TUTO_TEXT", PopupManager.Instance.CurrentPopup.GetComponentInChildren<TextContentBehaviour>().text.text);
 
-            actionManager.ProcessActions(new[]
-            {
-                new ActionVO { Type = SystemAction.WaitInput, Params = new[] { "ConfirmBuild" } },
-                new ActionVO { Type = SystemAction.WaitInput, Params = new[] { "UnitProduced", "3" } }
-            });
-            actionManager.OnBlockAdded();
-            actionManager.UnitProduced(3);
-            Assert.Equal(0, completed);
+            PopupManager.Instance.CurrentPopup.okButton.Click();
+            ActionManager.i.OnBlockAdded();
+            ActionManager.i.UnitProduced(3);
+            ActionManager.i.ConfirmBuildClicked();
+            ActionManager.i.UnitProduced(2);
+            Host.Run(1f);
+            Assert.DoesNotContain("UpdateTutorialStepR", Services());
 
-            actionManager.ConfirmBuildClicked();
-            actionManager.UnitProduced(2);
-            Assert.Equal(0, completed);
-            actionManager.UnitProduced(3);
-            Assert.Equal(1, completed);
+            ActionManager.i.UnitProduced(3);
+            Assert.True(Host.Run(1f, () => Services().Contains("UpdateTutorialStepR")));
         }
     }
 }

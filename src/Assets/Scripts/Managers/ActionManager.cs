@@ -209,7 +209,7 @@ public class ActionManager : MonoBehaviour
                 return true;
 
             case SystemAction.ShowInfo:
-                PopupManager.Instance.Closed += OnPopupClosed;
+                PopupManager.Instance.OkClicked += OnPopupOkClicked;
                 PopupHelper.DisplayText(PopupManager.PopupButton.Ok, Language.Get(action.Params[1]), Language.Get(action.Params[0]));
                 return false;
 
@@ -288,9 +288,9 @@ public class ActionManager : MonoBehaviour
         ActionCompleted();
     }
 
-    private void OnPopupClosed(object sender, EventArgs e)
+    private void OnPopupOkClicked(object sender, EventArgs e)
     {
-        PopupManager.Instance.Closed -= OnPopupClosed;
+        PopupManager.Instance.OkClicked -= OnPopupOkClicked;
         ActionCompleted();
     }
 
