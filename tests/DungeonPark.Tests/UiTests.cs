@@ -320,6 +320,14 @@ namespace DungeonPark.Tests
             List<string> rows = InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform)
                 .Where(row => row != panel.item).Select(row => row.rank.text + " " + row.playerName.text + " " + row.number.text).ToList();
             Assert.Equal(new[] { "1 Ann 900", "2 Bob 800", "12 Example Keeper 120" }, rows);
+
+            // A past cycle whose best player has no house shows the cycle's best house
+            answers["GetCyclesLeaderboardR"] = "{'Success':true,'Data':{'Cycles':[{'CycleId':3,'BestPlayerName':'Ann','BestPlayerHouseId':1,'BestHouseId':1}," +
+                "{'CycleId':2,'BestPlayerName':'Cid','BestPlayerHouseId':0,'BestHouseId':2}]}}";
+            Click(panel.topCyclesButton);
+            Assert.True(Host.Run(1f, () => InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform).Any(row => row.playerName.text == "Cid")));
+            DG.UI.Panels.Components.LeaderboardPanelItemBehaviour cycle = InTree<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(Popup.transform).Single(row => row.playerName.text == "Cid");
+            Assert.Equal("WF_HOUSE_NAME_2", cycle.cycleHouseName.text);
         }
         [Fact]
         public void TheHudShowsTheAccountAndPulsesOnTheResourcesEarned()

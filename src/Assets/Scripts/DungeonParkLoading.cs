@@ -5,6 +5,7 @@ using DG.Commands.Game;
 using DG.Commands.Net;
 using DG.Core;
 using DG.Model;
+using DG.Shop;
 
 /// <summary>
 /// Script of the DungeonParkLoading scene: loads the game config, the game data, the resources and the save game
@@ -33,6 +34,9 @@ public class DungeonParkLoading : MonoBehaviour
     private void OnLoadingComplete(object sender, EventArgs e)
     {
         commandStack.Complete -= OnLoadingComplete;
+
+        // The shop (its starter pack and the gem packs sold through billing) starts once, from the game data
+        ShopManager.Instance.Init();
 
         // The home scene starts from the save game loaded here
         GameManager.Instance.isSavegameNeeded = false;

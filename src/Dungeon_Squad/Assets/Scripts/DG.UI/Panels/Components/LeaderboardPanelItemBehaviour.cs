@@ -146,7 +146,7 @@ namespace DG.UI.Panels.Components
 			this.cycleHouseSprite.gameObject.SetActive(true);
 			this.cycleHouseName.gameObject.SetActive(true);
 
-			if(vo.BestPlayerHouseId > 0)
+			if(vo.BestHouseId > 0)
 			{
 				this.cycleHouseSprite.SetSprite("house_"+vo.BestHouseId);
 				HouseVO houseVO = DataManager.Instance.Get<GameModel>().Get<HouseVO>(vo.BestHouseId);
