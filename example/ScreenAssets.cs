@@ -26,7 +26,11 @@ namespace DungeonPark.Example
         {
             ResourceIcons();
             Shop();
+            QuestsPanel();
             QuestClaim();
+            TroopsPanel();
+            TutorialPopup();
+            OnBoarding();
             Leaderboard();
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             JoinHousePanel();
@@ -50,7 +54,8 @@ namespace DungeonPark.Example
             }
         }
 
-        // The shop: its main menu and content areas, the main buttons (icon, glass, notification box), the items' area
+        // The shop: its main menu and content areas, the main buttons (icon, glass, notification box), the items' area,
+        // the workers' content (their count, their buttons' area) and the "no room left" popup's text
         private static void Shop()
         {
             GameObject content = Prefab("Prefabs/Popups/ShopPopupContent");
@@ -65,6 +70,24 @@ namespace DungeonPark.Example
             Part<NotificationBoxBehaviour>(mainButton, "NotificationBox");
 
             Part(Prefab("Prefabs/Shop/ShopItemScrollableArea"), "Content");
+
+            GameObject workers = Prefab("Prefabs/Shop/ShopWorkersContent");
+            Part<tk2dTextMesh>(workers, "WorkersCount");
+            Part(workers, "Content");
+
+            Part<tk2dTextMesh>(Prefab("Prefabs/Popups/CreateMoreBlocksInfo"), "InfoLabel");
+        }
+
+        // The quests panel: the row it copies per quest, with the row's four rewards (gems, gold, food, mana)
+        private static void QuestsPanel()
+        {
+            QuestsPanelBehaviour panel = Prefab("Prefabs/Popups/QuestPanel").GetComponent<QuestsPanelBehaviour>();
+            panel.item = Part<DG.UI.Panels.Components.QuestPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.rewards = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                panel.item.rewards[i] = Part(panel.item.gameObject, "Reward" + i);
+            }
         }
 
         // The quest claim: its four rewards (gems, gold, food, mana)
@@ -76,6 +99,42 @@ namespace DungeonPark.Example
             {
                 panel.rewards[i] = Part(panel.gameObject, "Reward" + i);
             }
+        }
+
+        // The troops panel: the row it copies per bastion, with the row's unit icon, which it copies per unit
+        private static void TroopsPanel()
+        {
+            TroopsPanelBehaviour panel = Prefab("Prefabs/Popups/TroopsPanel").GetComponent<TroopsPanelBehaviour>();
+            panel.item = Part<DG.UI.Panels.Components.TroopsPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.unitIcon = Part<DG.UI.Panels.Components.UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
+        }
+
+        // The help's tutorial popup: its three slides (the script is internal to the game)
+        private static void TutorialPopup()
+        {
+            Type script = typeof(PopupManager).Assembly.GetType("DG.UI.TutorialPopupBehaviour");
+            Component popup = Prefab("Prefabs/Popups/TutorialPopup").GetComponent(script);
+            GameObject[] steps = new GameObject[3];
+            for (int i = 0; i < steps.Length; i++)
+            {
+                steps[i] = Part(popup.gameObject, "Step" + i);
+            }
+            script.GetField("steps").SetValue(popup, steps);
+        }
+
+        // The tutorial's onboarding: its six slides (arrival, smoke, message, villain, rebuild, traditions), each with its
+        // "tap to continue" label (the script is internal to the game)
+        private static void OnBoarding()
+        {
+            Type script = typeof(PopupManager).Assembly.GetType("DG.UI.OnBoardingContentBehaviour");
+            Component onBoarding = Prefab("Prefabs/Popups/OnBoarding").GetComponent(script);
+            GameObject[] steps = new GameObject[6];
+            for (int i = 0; i < steps.Length; i++)
+            {
+                steps[i] = Part(onBoarding.gameObject, "Step" + i);
+                Part<tk2dTextMesh>(steps[i], "TapTocontinueLabel");
+            }
+            script.GetField("steps").SetValue(onBoarding, steps);
         }
 
         // The leaderboard: the row it copies, and its tabs' graphics

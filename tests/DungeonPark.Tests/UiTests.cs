@@ -25,6 +25,7 @@ namespace DungeonPark.Tests
             "{'id':1,'Category':1,'Name':'WF_SHOP_1','Items':[" +
             "{'BuildingId':2,'SpriteCollection':'Icons','Sprites':['gold_storage_1'],'SpriteScale':1}," +
             "{'BuildingId':3,'SpriteCollection':'Icons','Sprites':['vault_1'],'SpriteScale':1}]}," +
+            "{'id':2,'Category':2,'Name':'WF_SHOP_2','Items':[{'Name':'WF_WORKER_NAME_1','Cost':100},{'Name':'WF_WORKER_NAME_2','Cost':250}]}," +
             "{'id':3,'Category':3,'Name':'WF_SHOP_3','Items':[{'ShieldId':1,'SpriteCollection':'Icons','Sprites':['shield_1'],'SpriteScale':1}]}]";
 
         // A vault dearer than the gold storage holds
@@ -211,6 +212,11 @@ namespace DungeonPark.Tests
         public void ACompletedQuestIsClaimedAndPaysItsReward()
         {
             answers["ClaimQuestR"] = "{'Success':true,'Data':{'NewQuests':[]}}";
+            answers["QuestsViewedR"] = "{'Success':true,'Data':{}}";
+            Click(Hud.questsButton);
+            DG.UI.Panels.Components.QuestPanelItemBehaviour row = InTree<DG.UI.Panels.Components.QuestPanelItemBehaviour>(Shown<DG.UI.Panels.QuestsPanelBehaviour>().content).Single();
+            Assert.Equal("WF_QUEST_7 4 / 5", row.title.text + " " + row.progressLabel.text);
+
             GameSparksServer.PushScriptMessage("QUEST_UPDATE", "{'id':7,'Progression':5,'Value':5,'Completed':true}");
             Host.Step();
             Assert.True(User.Quests[0].Completed);
