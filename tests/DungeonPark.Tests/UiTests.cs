@@ -21,7 +21,8 @@ namespace DungeonPark.Tests
     public class UiTests
     {
         private const string Shops = "[" +
-            "{'id':0,'Category':0,'Name':'WF_SHOP_0','Items':[{'Name':'WF_PACK_1','PackId':'gems_pack_1','Amount':500,'Price':'4.99','Sprites':['gems_1']}]}," +
+            "{'id':0,'Category':0,'Name':'WF_SHOP_0','Items':[{'Name':'WF_PACK_1','PackId':'gems_pack_1','Amount':500,'Price':'4.99','Sprites':['gems_1']}," +
+            "{'Name':'WF_PACK_STARTER','PackId':'starter_pack','Amount':250,'Bonus':50,'Price':'1.99','IsStarterPack':true}]}," +
             "{'id':1,'Category':1,'Name':'WF_SHOP_1','Items':[" +
             "{'BuildingId':2,'SpriteCollection':'Icons','Sprites':['gold_storage_1'],'SpriteScale':1}," +
             "{'BuildingId':3,'SpriteCollection':'Icons','Sprites':['vault_1'],'SpriteScale':1}]}," +
@@ -71,6 +72,8 @@ namespace DungeonPark.Tests
             answers["GetGameDataR"] = gameData.ToString();
             JObject saveGame = Answer("GetSaveGameR");
             saveGame["Data"]["Quests"] = JArray.Parse(Quest);
+            // The starter pack is offered when the workers' shop closes
+            saveGame["Data"]["Offers"] = JArray.Parse("[{'id':0,'Active':true,'Triggers':[1]}]");
             ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':7,'Path':true,'Building':{'Id':4,'Level':1,'EndConstructionTime':0}}"));
             ((JArray)saveGame["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{'X':5,'Y':6,'Path':true,'Building':{'Id':5,'Level':1,'EndConstructionTime':0}}"));
             // The workers live in the social building: none here (the example's data has no worker unit)
@@ -181,6 +184,20 @@ namespace DungeonPark.Tests
             Assert.Equal("BuildState", DungeonGame.FSM.ActiveStateName);
         }
     
+        [Fact]
+        public void ClosingTheWorkersShopOffersTheStarterPack()
+        {
+            Click(Hud.shopButton);
+            Click(Find<tk2dUIItem>("ShopMainMenuButton2"));
+            Assert.Equal("WF_PANEL_CONTENT_69 0 / " + DataManager.Instance.Get<ConfigModel>().GameConfig.MaxWorkersCount, Find<tk2dTextMesh>("WorkersCount").text);
+
+            Click(Popup.GetComponent<PopupBehavior>().closeButton);
+
+            StarterPackContentBehaviour offer = Shown<StarterPackContentBehaviour>();
+            Assert.Equal("250", offer.gemsLbl.text);
+            Assert.Equal("50%", offer.bonusLbl.text);
+        }
+
         [Fact]
         public void AShieldBoughtWithGemsIsSentToTheServer()
         {
