@@ -4,6 +4,7 @@ using DG.Gameplay;
 using DG.Gameplay.Items.BuildingComponent;
 using DG.UI;
 using DG.UI.Panels;
+using DG.UI.Panels.Components;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -30,6 +31,10 @@ namespace DungeonPark.Example
             Leaderboard();
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             JoinHousePanel();
+            Reports();
+            ShareTroops();
+            Friends();
+            Troops();
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
@@ -97,6 +102,50 @@ namespace DungeonPark.Example
         {
             JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
             panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
+        }
+
+        // The reports panel: the defense report it copies (its rewards and the icon it copies per attacking unit),
+        // the row of a like or a house gift, and its tabs' graphics
+        private static void Reports()
+        {
+            ReportsPanelBehaviour panel = Prefab("Prefabs/Popups/ReportsPanel").GetComponent<ReportsPanelBehaviour>();
+            panel.reportItem = Part<ReportsPanelItemBehaviour>(panel.gameObject, "ReportItem");
+            panel.reportItem.unitIcon = Part<UnitInfoIconBehaviour>(panel.reportItem.gameObject, "UnitIcon");
+            panel.reportItem.rewards = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                panel.reportItem.rewards[i] = Part(panel.reportItem.gameObject, "Reward" + i);
+            }
+            panel.likeAndTroopItem = Part<ReportsLikeAndTroopPanelItemBehaviour>(panel.gameObject, "LikeAndTroopItem");
+            foreach (tk2dUIItem tab in new[] { panel.battlesButton, panel.likesButton, panel.troopsButton })
+            {
+                Part<tk2dSlicedSprite>(tab.gameObject, "ButtonGraphic");
+            }
+        }
+
+        // The share-troops panel: the request row it copies, whose sent-troops label sits in a box that the player's own row
+        // hides, and whose "requested" mark is hidden until it is the player's own row
+        private static void ShareTroops()
+        {
+            ShareTroopsPanelBehaviour panel = Prefab("Prefabs/Popups/ShareTroopsPanel").GetComponent<ShareTroopsPanelBehaviour>();
+            panel.item = Part<ShareTroopsPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.troopsSentLabel = Part<tk2dTextMesh>(Part(panel.item.gameObject, "TroopsSent"), "TroopsSentLabel");
+            panel.item.requested.SetActive(false);
+        }
+
+        // The friends panel's row, which it copies per friend
+        private static void Friends()
+        {
+            FriendsPanelBehaviour panel = Prefab("Prefabs/Popups/FriendsPanel").GetComponent<FriendsPanelBehaviour>();
+            panel.item = Part<FriendsPanelItemBehaviour>(panel.gameObject, "Item");
+        }
+
+        // The troops panel: the bastion row it copies, with the unit icon that the row copies per unit
+        private static void Troops()
+        {
+            TroopsPanelBehaviour panel = Prefab("Prefabs/Popups/TroopsPanel").GetComponent<TroopsPanelBehaviour>();
+            panel.item = Part<TroopsPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.unitIcon = Part<UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)
