@@ -38,7 +38,6 @@ namespace DungeonPark.Example
             Reports();
             ShareTroops();
             Friends();
-            Troops();
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
@@ -87,7 +86,7 @@ namespace DungeonPark.Example
         private static void QuestsPanel()
         {
             QuestsPanelBehaviour panel = Prefab("Prefabs/Popups/QuestPanel").GetComponent<QuestsPanelBehaviour>();
-            panel.item = Part<DG.UI.Panels.Components.QuestPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item = Part<QuestPanelItemBehaviour>(panel.gameObject, "Item");
             panel.item.rewards = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {
@@ -110,8 +109,8 @@ namespace DungeonPark.Example
         private static void TroopsPanel()
         {
             TroopsPanelBehaviour panel = Prefab("Prefabs/Popups/TroopsPanel").GetComponent<TroopsPanelBehaviour>();
-            panel.item = Part<DG.UI.Panels.Components.TroopsPanelItemBehaviour>(panel.gameObject, "Item");
-            panel.item.unitIcon = Part<DG.UI.Panels.Components.UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
+            panel.item = Part<TroopsPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.unitIcon = Part<UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
         }
 
         // The help's tutorial popup: its three slides (the script is internal to the game)
@@ -148,7 +147,7 @@ namespace DungeonPark.Example
             foreach (string prefab in new[] { "LeaderboardPanel", "LeaderboardCyclePanel" })
             {
                 LeaderboardPanelBehaviour panel = Prefab("Prefabs/Popups/" + prefab).GetComponent<LeaderboardPanelBehaviour>();
-                panel.item = Part<DG.UI.Panels.Components.LeaderboardPanelItemBehaviour>(panel.gameObject, "Item");
+                panel.item = Part<LeaderboardPanelItemBehaviour>(panel.gameObject, "Item");
                 foreach (tk2dUIItem tab in new[] { panel.topPlayersButton, panel.topLikesButton, panel.topAlliancesButton, panel.topCyclesButton })
                 {
                     Part<tk2dSlicedSprite>(tab.gameObject, "ButtonGraphic");
@@ -160,7 +159,7 @@ namespace DungeonPark.Example
         private static void JoinHousePanel()
         {
             JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
-            panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
+            panel.houseIcon = Part<HouseIconBehaviour>(panel.gameObject, "HouseIcon");
         }
 
         // The reports panel: the defense report it copies (its rewards and the icon it copies per attacking unit),
@@ -197,14 +196,6 @@ namespace DungeonPark.Example
         {
             FriendsPanelBehaviour panel = Prefab("Prefabs/Popups/FriendsPanel").GetComponent<FriendsPanelBehaviour>();
             panel.item = Part<FriendsPanelItemBehaviour>(panel.gameObject, "Item");
-        }
-
-        // The troops panel: the bastion row it copies, with the unit icon that the row copies per unit
-        private static void Troops()
-        {
-            TroopsPanelBehaviour panel = Prefab("Prefabs/Popups/TroopsPanel").GetComponent<TroopsPanelBehaviour>();
-            panel.item = Part<TroopsPanelItemBehaviour>(panel.gameObject, "Item");
-            panel.item.unitIcon = Part<UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)
