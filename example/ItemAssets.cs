@@ -43,6 +43,7 @@ namespace DungeonPark.Example
             TrainPanel();
             RubbleMenu();
             ExpeditionPanel();
+            UpgradePanel();
             ResourceColors();
         }
 
@@ -66,6 +67,19 @@ namespace DungeonPark.Example
             panel.GetComponent<ExpeditionPanelBehaviour>().buttonPrefab = button.GetComponent<ExpeditionButtonBehaviour>();
             panel.GetComponent<ExpeditionPanelBehaviour>().dragonButtonPrefab = dragon.GetComponent<DragonButtonBehaviour>();
             Host.RegisterAsset("Prefabs/Popups/ExpeditionPanel", panel);
+        }
+
+        // The building upgrade panel: the icons that it copies for the units and buildings that the next level unlocks
+        private static void UpgradePanel()
+        {
+            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BuildingUpgradePanel");
+            GameObject unitIcon = StartScenes.Child(panel, "UnitIcon");
+            AddScripts(unitIcon, new[] { typeof(UnitInfoIconBehaviour) });
+            GameObject buildingIcon = StartScenes.Child(panel, "BuildingIcon");
+            AddScripts(buildingIcon, new[] { typeof(BuildingInfoIconBehaviour) });
+            panel.GetComponent<BuildingUpgradePanelBehaviour>().unitIcon = unitIcon.GetComponent<UnitInfoIconBehaviour>();
+            panel.GetComponent<BuildingUpgradePanelBehaviour>().buildingIcon = buildingIcon.GetComponent<BuildingInfoIconBehaviour>();
+            Host.RegisterAsset("Prefabs/Popups/BuildingUpgradePanel", panel);
         }
 
         // The building menu's price of a rubble's removal

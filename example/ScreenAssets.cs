@@ -30,6 +30,8 @@ namespace DungeonPark.Example
             Leaderboard();
             Prefab("Prefabs/Popups/SettingsPanel").GetComponent<SettingsPanelBehaviour>();
             JoinHousePanel();
+            BuildingInfoPanel();
+            TroopsPanel();
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
@@ -97,6 +99,21 @@ namespace DungeonPark.Example
         {
             JoinHousePanelBehaviour panel = Prefab("Prefabs/Popups/JoinHousePanel").GetComponent<JoinHousePanelBehaviour>();
             panel.houseIcon = Part<DG.UI.Panels.Components.HouseIconBehaviour>(panel.gameObject, "HouseIcon");
+        }
+
+        // The building info panel: the unit icon that it copies for each kind of troop in a bastion
+        private static void BuildingInfoPanel()
+        {
+            BuildingInfoPanelBehaviour panel = Prefab("Prefabs/Popups/BuildingInfoPanel").GetComponent<BuildingInfoPanelBehaviour>();
+            panel.unitIcon = Part<DG.UI.Panels.Components.UnitInfoIconBehaviour>(panel.gameObject, "UnitIcon");
+        }
+
+        // The troops panel: the row it copies per bastion, and the unit icon that the row copies per kind of troop
+        private static void TroopsPanel()
+        {
+            TroopsPanelBehaviour panel = Prefab("Prefabs/Popups/TroopsPanel").GetComponent<TroopsPanelBehaviour>();
+            panel.item = Part<DG.UI.Panels.Components.TroopsPanelItemBehaviour>(panel.gameObject, "Item");
+            panel.item.unitIcon = Part<DG.UI.Panels.Components.UnitInfoIconBehaviour>(panel.item.gameObject, "UnitIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)
