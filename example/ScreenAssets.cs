@@ -38,6 +38,7 @@ namespace DungeonPark.Example
             Reports();
             ShareTroops();
             Friends();
+            BuildingInfoPanel();
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
@@ -196,6 +197,13 @@ namespace DungeonPark.Example
         {
             FriendsPanelBehaviour panel = Prefab("Prefabs/Popups/FriendsPanel").GetComponent<FriendsPanelBehaviour>();
             panel.item = Part<FriendsPanelItemBehaviour>(panel.gameObject, "Item");
+        }
+
+        // The building info panel: the unit icon that it copies for each kind of troop in a bastion
+        private static void BuildingInfoPanel()
+        {
+            BuildingInfoPanelBehaviour panel = Prefab("Prefabs/Popups/BuildingInfoPanel").GetComponent<BuildingInfoPanelBehaviour>();
+            panel.unitIcon = Part<UnitInfoIconBehaviour>(panel.gameObject, "UnitIcon");
         }
 
         // The HUD's system messages (the script is internal to the game)
