@@ -583,7 +583,8 @@ namespace UnityEngine
         {
             foreach (InvokeEntry entry in Invokes.Where(i => i.Time <= Time.time).OrderBy(i => i.Time).ToList())
             {
-                if (!Invokes.Contains(entry))
+                // a script waiting for its Start (added during this frame's Start calls) is invoked once started, as in Unity
+                if (!Invokes.Contains(entry) || (entry.Target._enableCalled && !entry.Target._started))
                 {
                     continue;
                 }
