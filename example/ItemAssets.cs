@@ -35,6 +35,7 @@ namespace DungeonPark.Example
             RegisterBuilding("Hatchery", typeof(HatcheryComponent));
             RegisterPrefab("Prefabs/Buildings/ResourcePit", typeof(PitBehaviour), typeof(PitsComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/VideoBuilding", typeof(VideoBuildingBehaviour), typeof(BuildingMainComponent));
+            RegisterPrefab("Prefabs/Buildings/BarbarianCamp", typeof(BarbarianCampBehaviour), typeof(BarbarianCampComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Buildings/Rubble", typeof(RubbleBehaviour), typeof(MapPositionComponent), typeof(RubbleComponent), typeof(BuildingMainComponent));
             RegisterPrefab("Prefabs/Projectiles/Arrow", typeof(ProjectileBehaviour));
             RegisterUnit("Swordsman", typeof(SwordmanBehaviour));
@@ -79,14 +80,20 @@ namespace DungeonPark.Example
             Host.RegisterAsset(path, menu);
         }
 
-        // The bastion's troops panel: one queue slot for each troop the bastion trains (unit 1 in the example's data)
+        // The bastion's troops panel: one queue slot for each troop the bastion trains (units 1 to 5: swordsman, archer,
+        // beast, thief and wraith, as UnitBehaviour names them), each slot the parent of its remove button
         private static void TrainPanel()
         {
             GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BastionProduceTroopsPanel");
-            GameObject slot = StartScenes.Child(panel, "QueuedUnit1");
-            AddScripts(slot, new[] { typeof(QueuedUnitComponentBehaviour) });
-            slot.GetComponent<QueuedUnitComponentBehaviour>().unitId = 1;
-            panel.GetComponent<BastionProduceTroopsPanelBehaviour>().queuedUnits = new[] { slot.GetComponent<QueuedUnitComponentBehaviour>() };
+            QueuedUnitComponentBehaviour[] slots = new QueuedUnitComponentBehaviour[5];
+            for (int i = 0; i < slots.Length; i++)
+            {
+                GameObject slot = StartScenes.Child(panel, "QueuedUnit" + (i + 1));
+                AddScripts(slot, new[] { typeof(QueuedUnitComponentBehaviour) });
+                slots[i] = slot.GetComponent<QueuedUnitComponentBehaviour>();
+                slots[i].unitId = i + 1;
+            }
+            panel.GetComponent<BastionProduceTroopsPanelBehaviour>().queuedUnits = slots;
             Host.RegisterAsset("Prefabs/Popups/BastionProduceTroopsPanel", panel);
         }
 

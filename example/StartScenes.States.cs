@@ -77,7 +77,8 @@ namespace DungeonPark.Example
                 fsm.AddState("BattleGameState", ActionFields(battle, hud));
                 fsm.AddState("VisitGameState", ActionFields(new VisitGameState(), hud));
                 fsm.AddState("AutoAttackGameState", ActionFields(autoAttack, hud));
-                fsm.AddState("BattleRetreatGameState", new BattleRetreatGameState());
+                // the retreat state passes the retreat on to the troops' FSMs
+                fsm.AddState("BattleRetreatGameState", new BattleRetreatGameState(), new BroadcastEvent { broadcastEvent = "OnBattleRetreat" });
                 fsm.AddState("BattleFinishGameState", ActionFields(new BattleFinishGameState(), hud));
                 fsm.AddTransition("DPGBattleInit", battleInit.battleInitializedEvent.Name, "BattleGameState");
                 fsm.AddTransition("DPGBattleInit", battleInit.visitInitializedEvent.Name, "VisitGameState");

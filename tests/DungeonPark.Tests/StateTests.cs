@@ -5,13 +5,14 @@ using System.Linq;
 using DG.Core;
 using DG.Gameplay;
 using DG.Model;
+using DG.UI;
+using DG.UI.ResultScreen;
 using DungeonPark.Example;
 using GameSparks;
 using GameSparks.Core;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using Newtonsoft.Json.Linq;
-using PridaTor.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -145,11 +146,11 @@ namespace DungeonPark.Tests
             Assert.True(block.GetBoolean("Value"));
         }
 
-        // The items' dungeon as a map to fight on, the attacker's troops and the other data that the service names
-        private static string BattleAnswer(object data)
+        // The items' dungeon (or the save given) as a map to fight on, the attacker's troops and the other data that the service names
+        private static string BattleAnswer(object data, JObject save = null)
         {
             JObject answer = JObject.FromObject(data);
-            answer["Map"] = JObject.Parse(ItemData("GetSaveGameR"))["Data"]["Map"];
+            answer["Map"] = (save ?? JObject.Parse(ItemData("GetSaveGameR")))["Data"]["Map"];
             return new JObject { ["Success"] = true, ["Data"] = answer }.ToString();
         }
 
@@ -160,8 +161,6 @@ namespace DungeonPark.Tests
             battleModel.ResetModel();
             battleModel.Type = type;
             battleModel.MapId = "1";
-            // where barbarians come from: a block of 3 x 3 (the house), as their camp is
-            battleModel.BarbarianCoords = new TwoDPoint(9, 5);
             // a short battle
             DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime = 10;
             // as the battle panel, the HUD and the camps choose a battle
@@ -188,7 +187,7 @@ namespace DungeonPark.Tests
             {
                 AttackerUserId = "example-user", TargetUserId = "pve-1", BattleId = "battle-1", LootableResources = new[] { 0, 100, 100, 100 },
                 Units = new[] { new { Id = 1, Count = 3 } }, Resources = new[] { 40, 1200, 800, 300 }
-            }) : null);
+            }) : request.Service == "EndBattleR" ? "{\"Success\": true, \"Data\": {\"Result\": {\"BattleId\": \"battle-1\", \"AttackerLootedResources\": [0, 0, 0, 0]}}}" : null);
 
             Assert.True(RunUntilState("BattleGameState", 5f));
             GSData sent = Sent("InitBattleR");
@@ -200,7 +199,14 @@ namespace DungeonPark.Tests
             Assert.Equal(new[] { spawnPoint.Coords.X, spawnPoint.Coords.Y }, new[] { unit.MapPositionComponent.NodeCoords.X, unit.MapPositionComponent.NodeCoords.Y });
             Assert.Contains("StartBattleR", GameSparksServer.Received.Select(request => request.Service));
 
-            Assert.True(RunUntilState("BattleRetreatGameState", DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime + 1));
+            // when the time runs out the troop retreats to the exit, which ends the battle, lost, on the result screen
+            Assert.True(RunUntilState("BattleFinishGameState", DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime + 5));
+            BattleModel battle = DataManager.Instance.Get<BattleModel>();
+            Assert.Equal(1, battle.BattleResult.AttackerUnitsSet.Single().Retreated);
+            Assert.Equal(BattleModel.BattleStatus.Loose, battle.Status);
+            Host.Run(5f);
+            ResultScreenBehaviour result = (ResultScreenBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResultScreenBehaviour));
+            Assert.True(result.donebutton.gameObject.activeInHierarchy);
         }
 
         [Fact]
@@ -225,18 +231,34 @@ namespace DungeonPark.Tests
         [Fact]
         public void ABarbarianChallengeSpawnsBarbariansAndEndsWithTheTime()
         {
-            StartBattle(BattleModel.BattleType.AutoAttack, request => request.Service == "StartBarbarianChallengeR" ? BattleAnswer(new
-            {
-                ChallengeId = "challenge-1", Level = 1, Reward = new[] { 10, 0, 0, 0 }, AttackerUserId = "barbarians", TargetUserId = "example-user",
-                Troops = new[] { new { Id = 1, Count = 4 } }
-            }) : null);
+            // the items' dungeon with a barbarian camp at map (7, -4): blocks (12, 1) to (16, 5), beside the house; troops walking
+            // two blocks a second
+            JObject save = JObject.Parse(ItemData("GetSaveGameR"));
+            ((JArray)save["Data"]["Map"]["Blocks"]).Add(JObject.Parse("{\"X\": 7, \"Y\": -4, \"Barbarian\": {\"Reward\": [10, 0, 0, 0], \"Level\": 1}}"));
+            StartHome(request => request.Service == "GetSaveGameR" ? save.ToString()
+                : request.Service == "GetGameDataR" ? ItemData("GetGameDataR").Replace("\"Speed\":2,", "\"Speed\":128,")
+                : request.Service == "StartBarbarianChallengeR" ? BattleAnswer(new
+                {
+                    ChallengeId = "challenge-1", Level = 1, Reward = new[] { 10, 0, 0, 0 }, AttackerUserId = "barbarians", TargetUserId = "example-user",
+                    Troops = new[] { new { Id = 1, Count = 4 } }
+                }, save) : null);
+            DataManager.Instance.Get<ConfigModel>().GameConfig.BattleTime = 10;
+
+            // the camp's challenge button, then the popup's attack button
+            Tap(12, 1);
+            GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().challengeButton.Click();
+            Host.Step();
+            ((BarbarianContentBehaviour)UnityEngine.Object.FindObjectOfType(typeof(BarbarianContentBehaviour))).AttackButton.Click();
 
             Assert.True(RunUntilState("AutoAttackGameState", 5f));
+            Assert.Equal(new[] { 12, 1 }, new[] { "blockX", "blockY" }.Select(key => Number(Sent("StartBarbarianChallengeR"), key)));
             UnitModel units = DataManager.Instance.Get<UnitModel>();
-            // half of them at once, beside the camp
+            // half of them at once, beside the camp; they hit the house
             Assert.Equal(2, units.GetUserUnits("barbarians").Count);
+            BuildingBehaviour house = Map.GetBlock(9, 5).Building;
             Host.Run(4f);
             Assert.True(units.GetUserUnits("barbarians").Count > 2);
+            Assert.True(house.StatsComponent.health < house.StatsComponent.maxHealth);
 
             Assert.True(RunUntilState("BattleFinishGameState", 11f));
             Host.Step();
