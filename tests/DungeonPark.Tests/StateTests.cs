@@ -253,12 +253,13 @@ namespace DungeonPark.Tests
             Assert.True(RunUntilState("AutoAttackGameState", 5f));
             Assert.Equal(new[] { 12, 1 }, new[] { "blockX", "blockY" }.Select(key => Number(Sent("StartBarbarianChallengeR"), key)));
             UnitModel units = DataManager.Instance.Get<UnitModel>();
-            // half of them at once, beside the camp; they hit the house
+            // half of them at once, beside the camp, the others later
             Assert.Equal(2, units.GetUserUnits("barbarians").Count);
-            BuildingBehaviour house = Map.GetBlock(9, 5).Building;
             Host.Run(4f);
             Assert.True(units.GetUserUnits("barbarians").Count > 2);
-            Assert.True(house.StatsComponent.health < house.StatsComponent.maxHealth);
+            // those of the camp hit the house beside it, after any workers they meet there
+            BuildingBehaviour house = Map.GetBlock(9, 5).Building;
+            Assert.True(Host.Run(5f, () => house.StatsComponent.health < house.StatsComponent.maxHealth));
 
             Assert.True(RunUntilState("BattleFinishGameState", 11f));
             Host.Step();
