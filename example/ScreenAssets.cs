@@ -5,6 +5,7 @@ using DG.Gameplay.Items.BuildingComponent;
 using DG.UI;
 using DG.UI.Panels;
 using DG.UI.Panels.Components;
+using DG.View.ButtonBehaviour;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -75,6 +76,10 @@ namespace DungeonPark.Example
             Part<NotificationBoxBehaviour>(mainButton, "NotificationBox");
 
             Part(Prefab("Prefabs/Shop/ShopItemScrollableArea"), "Content");
+
+            // a building's price sits in a box, hidden while the building cannot be built
+            ShopItemButtonBehaviour item = Prefab("Prefabs/Shop/ShopItemButton").GetComponent<ShopItemButtonBehaviour>();
+            item.buildingPriceLabel.transform.SetParent(Part(item.gameObject, "PriceBox").transform, false);
 
             GameObject workers = Prefab("Prefabs/Shop/ShopWorkersContent");
             Part<tk2dTextMesh>(workers, "WorkersCount");
