@@ -1,12 +1,10 @@
 using System.Reflection;
-using DG.UI;
 using DG.UI.Panels;
 using DG.UI.Panels.Components;
 using DG.UI.ResultScreen;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace DungeonPark.Example
 {
@@ -29,7 +27,7 @@ namespace DungeonPark.Example
             Host.RegisterScene(StartScenes.BattleScene, () =>
             {
                 StartScenes.BuildBattle();
-                SystemMessages();
+                ScreenAssets.SystemMessages(StartScenes.BattleScene);
             });
         }
 
@@ -84,14 +82,6 @@ namespace DungeonPark.Example
                 StartScenes.Child(button, "ButtonGraphic").AddComponent<tk2dSprite>();
                 Host.RegisterAsset(path, button);
             }
-        }
-
-        // The battle HUD's system messages (the script is internal to the game)
-        private static void SystemMessages()
-        {
-            GameObject messages = (GameObject)Object.Instantiate(Resources.Load("Scenes/" + StartScenes.BattleScene + "/SystemMessage"));
-            messages.name = "SystemMessage";
-            messages.GetComponent(typeof(PopupManager).Assembly.GetType("DG.UI.SystemMessageBehaviour"));
         }
 
         // A troop sent in by the attacker: it finds the closest building, waits its turn beside it and attacks;

@@ -44,7 +44,6 @@ namespace DungeonPark.Example
             TrainPanel();
             RubbleMenu();
             ExpeditionPanel();
-            UpgradePanel();
             ResourceColors();
         }
 
@@ -68,19 +67,6 @@ namespace DungeonPark.Example
             panel.GetComponent<ExpeditionPanelBehaviour>().buttonPrefab = button.GetComponent<ExpeditionButtonBehaviour>();
             panel.GetComponent<ExpeditionPanelBehaviour>().dragonButtonPrefab = dragon.GetComponent<DragonButtonBehaviour>();
             Host.RegisterAsset("Prefabs/Popups/ExpeditionPanel", panel);
-        }
-
-        // The building upgrade panel: the icons that it copies for the units and buildings that the next level unlocks
-        private static void UpgradePanel()
-        {
-            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/BuildingUpgradePanel");
-            GameObject unitIcon = StartScenes.Child(panel, "UnitIcon");
-            AddScripts(unitIcon, new[] { typeof(UnitInfoIconBehaviour) });
-            GameObject buildingIcon = StartScenes.Child(panel, "BuildingIcon");
-            AddScripts(buildingIcon, new[] { typeof(BuildingInfoIconBehaviour) });
-            panel.GetComponent<BuildingUpgradePanelBehaviour>().unitIcon = unitIcon.GetComponent<UnitInfoIconBehaviour>();
-            panel.GetComponent<BuildingUpgradePanelBehaviour>().buildingIcon = buildingIcon.GetComponent<BuildingInfoIconBehaviour>();
-            Host.RegisterAsset("Prefabs/Popups/BuildingUpgradePanel", panel);
         }
 
         // The building menu's price of a rubble's removal
@@ -129,9 +115,17 @@ namespace DungeonPark.Example
             }
             Host.RegisterAsset(scenePath + "DungeonGame", config.gameObject);
 
-            // The upgrade panel's button graphic, which blinks while the upgrade is affordable
+            // The upgrade panel's button graphic, which blinks while the upgrade is affordable, and the icons that it copies
+            // for the units and buildings that the next level unlocks
             GameObject upgradePanel = (GameObject)Resources.Load("Prefabs/Popups/BuildingUpgradePanel");
-            StartScenes.Child(upgradePanel.GetComponent<BuildingUpgradePanelBehaviour>().upgradeButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            BuildingUpgradePanelBehaviour upgrade = upgradePanel.GetComponent<BuildingUpgradePanelBehaviour>();
+            StartScenes.Child(upgrade.upgradeButton.gameObject, "ButtonGraphic").AddComponent<tk2dSlicedSprite>();
+            GameObject unitIcon = StartScenes.Child(upgradePanel, "UnitIcon");
+            AddScripts(unitIcon, new[] { typeof(UnitInfoIconBehaviour) });
+            upgrade.unitIcon = unitIcon.GetComponent<UnitInfoIconBehaviour>();
+            GameObject buildingIcon = StartScenes.Child(upgradePanel, "BuildingIcon");
+            AddScripts(buildingIcon, new[] { typeof(BuildingInfoIconBehaviour) });
+            upgrade.buildingIcon = buildingIcon.GetComponent<BuildingInfoIconBehaviour>();
             Host.RegisterAsset("Prefabs/Popups/BuildingUpgradePanel", upgradePanel);
         }
 

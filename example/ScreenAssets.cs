@@ -43,7 +43,7 @@ namespace DungeonPark.Example
             Host.RegisterScene(StartScenes.ManagementScene, () =>
             {
                 StartScenes.BuildManagement();
-                SystemMessages();
+                SystemMessages(StartScenes.ManagementScene);
                 BuildMode();
             });
         }
@@ -93,22 +93,14 @@ namespace DungeonPark.Example
         {
             QuestsPanelBehaviour panel = Prefab("Prefabs/Popups/QuestPanel").GetComponent<QuestsPanelBehaviour>();
             panel.item = Part<QuestPanelItemBehaviour>(panel.gameObject, "Item");
-            panel.item.rewards = new GameObject[4];
-            for (int i = 0; i < 4; i++)
-            {
-                panel.item.rewards[i] = Part(panel.item.gameObject, "Reward" + i);
-            }
+            panel.item.rewards = Parts(panel.item.gameObject, "Reward", 4);
         }
 
         // The quest claim: its four rewards (gems, gold, food, mana)
         private static void QuestClaim()
         {
             ClaimQuestPanelBehaviour panel = Prefab("Prefabs/Popups/ClaimQuestPanel").GetComponent<ClaimQuestPanelBehaviour>();
-            panel.rewards = new GameObject[4];
-            for (int i = 0; i < 4; i++)
-            {
-                panel.rewards[i] = Part(panel.gameObject, "Reward" + i);
-            }
+            panel.rewards = Parts(panel.gameObject, "Reward", 4);
         }
 
         // The troops panel: the row it copies per bastion, with the row's unit icon, which it copies per unit
@@ -124,12 +116,7 @@ namespace DungeonPark.Example
         {
             Type script = typeof(PopupManager).Assembly.GetType("DG.UI.TutorialPopupBehaviour");
             Component popup = Prefab("Prefabs/Popups/TutorialPopup").GetComponent(script);
-            GameObject[] steps = new GameObject[3];
-            for (int i = 0; i < steps.Length; i++)
-            {
-                steps[i] = Part(popup.gameObject, "Step" + i);
-            }
-            script.GetField("steps").SetValue(popup, steps);
+            script.GetField("steps").SetValue(popup, Parts(popup.gameObject, "Step", 3));
         }
 
         // The tutorial's onboarding: its six slides (arrival, smoke, message, villain, rebuild, traditions), each with its
@@ -138,11 +125,10 @@ namespace DungeonPark.Example
         {
             Type script = typeof(PopupManager).Assembly.GetType("DG.UI.OnBoardingContentBehaviour");
             Component onBoarding = Prefab("Prefabs/Popups/OnBoarding").GetComponent(script);
-            GameObject[] steps = new GameObject[6];
-            for (int i = 0; i < steps.Length; i++)
+            GameObject[] steps = Parts(onBoarding.gameObject, "Step", 6);
+            foreach (GameObject step in steps)
             {
-                steps[i] = Part(onBoarding.gameObject, "Step" + i);
-                Part<tk2dTextMesh>(steps[i], "TapTocontinueLabel");
+                Part<tk2dTextMesh>(step, "TapTocontinueLabel");
             }
             script.GetField("steps").SetValue(onBoarding, steps);
         }
@@ -175,11 +161,7 @@ namespace DungeonPark.Example
             ReportsPanelBehaviour panel = Prefab("Prefabs/Popups/ReportsPanel").GetComponent<ReportsPanelBehaviour>();
             panel.reportItem = Part<ReportsPanelItemBehaviour>(panel.gameObject, "ReportItem");
             panel.reportItem.unitIcon = Part<UnitInfoIconBehaviour>(panel.reportItem.gameObject, "UnitIcon");
-            panel.reportItem.rewards = new GameObject[4];
-            for (int i = 0; i < 4; i++)
-            {
-                panel.reportItem.rewards[i] = Part(panel.reportItem.gameObject, "Reward" + i);
-            }
+            panel.reportItem.rewards = Parts(panel.reportItem.gameObject, "Reward", 4);
             panel.likeAndTroopItem = Part<ReportsLikeAndTroopPanelItemBehaviour>(panel.gameObject, "LikeAndTroopItem");
             foreach (tk2dUIItem tab in new[] { panel.battlesButton, panel.likesButton, panel.troopsButton })
             {
@@ -211,10 +193,14 @@ namespace DungeonPark.Example
             panel.unitIcon = Part<UnitInfoIconBehaviour>(panel.gameObject, "UnitIcon");
         }
 
-        // The HUD's system messages (the script is internal to the game)
-        private static void SystemMessages()
+        /// <summary>
+        /// The HUD's system messages in a scene (the script is internal to the game).
+        /// </summary>
+        internal static void SystemMessages(string scene)
         {
-            SceneObject("SystemMessage").GetComponent(typeof(PopupManager).Assembly.GetType("DG.UI.SystemMessageBehaviour"));
+            GameObject messages = (GameObject)Object.Instantiate(Resources.Load("Scenes/" + scene + "/SystemMessage"));
+            messages.name = "SystemMessage";
+            messages.GetComponent(typeof(PopupManager).Assembly.GetType("DG.UI.SystemMessageBehaviour"));
         }
 
         // The game's build mode, entered from the shop: the new building with its confirm and cancel buttons
@@ -264,6 +250,17 @@ namespace DungeonPark.Example
             part.name = name;
             part.transform.SetParent(parent.transform, false);
             return part;
+        }
+
+        // Inner objects named after their index (Reward0, Reward1...)
+        private static GameObject[] Parts(GameObject parent, string name, int count)
+        {
+            GameObject[] parts = new GameObject[count];
+            for (int i = 0; i < count; i++)
+            {
+                parts[i] = Part(parent, name + i);
+            }
+            return parts;
         }
 
         private static T Part<T>(GameObject parent, string name) where T : Component
