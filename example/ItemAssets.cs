@@ -44,6 +44,7 @@ namespace DungeonPark.Example
             TrainPanel();
             RubbleMenu();
             ExpeditionPanel();
+            ResearchPanel();
             ResourceColors();
         }
 
@@ -56,7 +57,9 @@ namespace DungeonPark.Example
             Host.RegisterAsset(path, config.gameObject);
         }
 
-        // The hatchery's expedition panel: the prefabs of its expedition buttons and of its reward (dragon) buttons
+        // The hatchery's expedition panel: the prefabs of its expedition buttons and of its reward (dragon) buttons; the list
+        // holds the expedition buttons, the details (shown once one is picked) its price, time, picture, rewards and start button,
+        // and the box of a running expedition (hidden, "none" shown, until one runs) its time and hurry button
         private static void ExpeditionPanel()
         {
             GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/ExpeditionPanel");
@@ -64,9 +67,37 @@ namespace DungeonPark.Example
             AddScripts(button, new[] { typeof(ExpeditionButtonBehaviour) });
             GameObject dragon = Host.NewPrefab("DragonButton");
             AddScripts(dragon, new[] { typeof(DragonButtonBehaviour) });
-            panel.GetComponent<ExpeditionPanelBehaviour>().buttonPrefab = button.GetComponent<ExpeditionButtonBehaviour>();
-            panel.GetComponent<ExpeditionPanelBehaviour>().dragonButtonPrefab = dragon.GetComponent<DragonButtonBehaviour>();
+            ExpeditionPanelBehaviour expedition = panel.GetComponent<ExpeditionPanelBehaviour>();
+            expedition.buttonPrefab = button.GetComponent<ExpeditionButtonBehaviour>();
+            expedition.dragonButtonPrefab = dragon.GetComponent<DragonButtonBehaviour>();
+            Into(expedition.expeditionListContent.transform, expedition.content);
+            Into(expedition.expeditionDetailsContent.transform, expedition.priceIcon, expedition.priceLabel, expedition.timerLabel,
+                expedition.iconSprite, expedition.unitContent, expedition.startExpeditionButton);
+            Into(expedition.box, expedition.remainingTimeLabel, expedition.hurryButton, expedition.hurryGemsLabel);
+            expedition.box.gameObject.SetActive(false);
             Host.RegisterAsset("Prefabs/Popups/ExpeditionPanel", panel);
+        }
+
+        // The academy's research panel: the troops' buttons in the train content (hidden while a troop's info or upgrade shows),
+        // and the box of a running research (hidden, "none" shown, until one runs) with its troop's levels, time and hurry button
+        private static void ResearchPanel()
+        {
+            GameObject panel = (GameObject)Resources.Load("Prefabs/Popups/ResearchPanel");
+            ResearchPanelBehaviour research = panel.GetComponent<ResearchPanelBehaviour>();
+            Into(research.trainContent, research.trainUnitButtonsAnchor);
+            Into(research.promotionBox, research.fromIcon, research.toIcon, research.fromLabel, research.toLabel,
+                research.remainingTimeLabel, research.hurryButton, research.hurryGemsLabel);
+            research.promotionBox.gameObject.SetActive(false);
+            Host.RegisterAsset("Prefabs/Popups/ResearchPanel", panel);
+        }
+
+        // Puts the parts in the box that shows and hides them
+        private static void Into(Transform box, params Component[] parts)
+        {
+            foreach (Component part in parts)
+            {
+                part.transform.SetParent(box, false);
+            }
         }
 
         // The building menu's price of a rubble's removal

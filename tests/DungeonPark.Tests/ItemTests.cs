@@ -186,9 +186,14 @@ namespace DungeonPark.Tests
 
             academy.GetComponent<BuildingMainComponent>().Select();
             GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().researchButton.Click();
+            ResearchPanelBehaviour panel = (ResearchPanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResearchPanelBehaviour));
+            // nothing researching: "none" and no hurry button
+            Assert.True(panel.noPromotionLabel.activeInHierarchy);
+            Assert.False(panel.hurryButton.gameObject.activeInHierarchy);
             // the swordsman (level 1 of 0, 1, 2) is researched to level 2
             ((ResearchUnitButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResearchUnitButtonBehaviour))).button.Click();
             ((UnitUpgradePanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(UnitUpgradePanelBehaviour))).upgradeButton.Click();
+            Assert.True(panel.hurryButton.gameObject.activeInHierarchy);
 
             Assert.True(Host.Run(2f, () => GameSparksServer.Received.Exists(r => r.Service == "UpgradeTroopR")));
             Assert.Equal("1", GameSparksServer.Received.Find(r => r.Service == "UpgradeTroopR").Data.BaseData["unitId"].ToString());
@@ -212,8 +217,13 @@ namespace DungeonPark.Tests
 
             hatchery.GetComponent<BuildingMainComponent>().Select();
             menu.expeditionButton.Click();
+            ExpeditionPanelBehaviour panel = (ExpeditionPanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionPanelBehaviour));
+            // nothing picked nor running: "none", and no start or hurry button
+            Assert.True(panel.noLabel.activeInHierarchy);
+            Assert.False(panel.startExpeditionButton.gameObject.activeInHierarchy || panel.hurryButton.gameObject.activeInHierarchy);
             ((ExpeditionButtonBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionButtonBehaviour))).button.Click();
-            ((ExpeditionPanelBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ExpeditionPanelBehaviour))).startExpeditionButton.Click();
+            panel.startExpeditionButton.Click();
+            Assert.True(panel.hurryButton.gameObject.activeInHierarchy);
 
             Assert.True(Host.Run(2f, () => DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold) == 1100));
             GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "StartExpeditionR");

@@ -21,7 +21,7 @@ namespace DungeonPark.Tests
     public class UiTests
     {
         private const string Shops = "[" +
-            "{'id':0,'Category':0,'Name':'WF_SHOP_0','Items':[{'Name':'WF_PACK_1','PackId':'gems_pack_1','Amount':500,'Price':'4.99','Sprites':['gems_1']}," +
+            "{'id':100,'Category':0,'Name':'WF_SHOP_0','Items':[{'Name':'WF_PACK_1','PackId':'gems_pack_1','Amount':500,'Price':'4.99','Sprites':['gems_1']}," +
             "{'Name':'WF_PACK_STARTER','PackId':'starter_pack','Amount':250,'Bonus':50,'Price':'1.99','IsStarterPack':true}]}," +
             "{'id':1,'Category':1,'Name':'WF_SHOP_1','Items':[" +
             "{'BuildingId':2,'SpriteCollection':'Icons','Sprites':['gold_storage_1'],'SpriteScale':1}," +
