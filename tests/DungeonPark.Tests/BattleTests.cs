@@ -78,12 +78,12 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(10f, () => DungeonGame.FSM != null && DungeonGame.FSM.ActiveStateName == "BattleGameState"));
         }
 
-        // Taps on the spawn point, as the player's finger drops each troop
-        private static void DropTroops(int count)
+        // Taps on the spawn point (or the block given), as the player's finger drops each troop
+        private static void DropTroops(int count, int x = 17, int y = 10)
         {
             Camera camera = Camera.main;
             float pixelsPerUnit = Screen.height / (2f * camera.orthographicSize);
-            Vector3 offset = (Map.GetBlockPosition(17, 10, 1) - camera.transform.position) * pixelsPerUnit;
+            Vector3 offset = (Map.GetBlockPosition(x, y, 1) - camera.transform.position) * pixelsPerUnit;
             for (int i = 0; i < count; i++)
             {
                 Input.PointerDown(new Vector3(offset.x + Screen.width / 2f, offset.y + Screen.height / 2f, 0));
@@ -112,6 +112,16 @@ namespace DungeonPark.Tests
             Assert.True(tower.StatsComponent.health > 0);
             // its only troop dead, the attacker has lost
             Assert.Equal(BattleModel.BattleStatus.Loose, Battle.Status);
+        }
+
+        [Fact]
+        public void ATapBesideTheSpawnPointDropsTheTroopOnIt()
+        {
+            StartBattle(1, new[] { 1, 0, 0 });
+            // block (19, 7): of the 2 x 2 blocks from it, (19, 8) lies in the spawn point's area, (20, 7) and (20, 8) beyond the dungeon
+            DropTroops(1, 19, 7);
+            UnitBehaviour swordsman = Assert.Single(Troops);
+            Assert.Equal(new[] { 17, 10 }, new[] { swordsman.MapPositionComponent.NodeCoords.X, swordsman.MapPositionComponent.NodeCoords.Y });
         }
 
         [Fact]

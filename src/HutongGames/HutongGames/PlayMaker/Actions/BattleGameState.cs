@@ -637,6 +637,10 @@ namespace HutongGames.PlayMaker.Actions
 							break;
 						}
 					}
+					if (block != null && block.IsSpawnPoint)
+					{
+						break;
+					}
 				}
 			}
 			
@@ -975,10 +979,8 @@ namespace HutongGames.PlayMaker.Actions
 					break;
 			}
 			
-			if (battleModel.Type == BattleModel.BattleType.PVP)
-			{
-				nextButton.OnClick -= OnNextClicked;
-			}
+			nextButton.OnClick -= OnNextClicked;
+			likeButton.OnClick -= OnLikeClicked;
 			
 			if (buyResourcesContent != null) {
 				buyResourcesContent.OnClick -= BuyResourcesPopupClicked;
