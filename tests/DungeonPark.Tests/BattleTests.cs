@@ -20,6 +20,7 @@ namespace DungeonPark.Tests
     public class BattleTests
     {
         private readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+        private string arrowSpeed = "1280";
 
         private static BattleModel Battle
         {
@@ -57,8 +58,8 @@ namespace DungeonPark.Tests
             Host.Reset();
             GameSparksServer.Reset();
             StartScenes.Register(StartScenes.DefaultServerFolder);
-            // the items' game data, its troops walking a block a second and the arrows flying ten blocks a second
-            answers["GetGameDataR"] = Data("GetGameDataR").Replace("\"Speed\":20,", "\"Speed\":1280,").Replace("\"Speed\":2,", "\"Speed\":128,");
+            // the items' game data, its troops walking a block a second and the arrows flying ten blocks a second (or at the test's arrowSpeed)
+            answers["GetGameDataR"] = Data("GetGameDataR").Replace("\"Speed\":20,", "\"Speed\":" + arrowSpeed + ",").Replace("\"Speed\":2,", "\"Speed\":128,");
             answers["GetSaveGameR"] = Data("GetSaveGameR");
             answers["InitBattleR"] = "{\"Success\":true,\"Data\":{\"AttackerUserId\":\"example-user\",\"TargetUserId\":\"rival\",\"TargetUserName\":\"Rival\","
                 + "\"BattleId\":\"battle-1\",\"BattleTime\":180,\"LootableResources\":[0,300,200,0],\"Units\":[{\"Id\":1,\"Count\":" + swordsmen + "}],"
@@ -112,6 +113,25 @@ namespace DungeonPark.Tests
             Assert.True(tower.StatsComponent.health > 0);
             // its only troop dead, the attacker has lost
             Assert.Equal(BattleModel.BattleStatus.Loose, Battle.Status);
+        }
+
+        [Fact]
+        public void AnArrowInFlightWhenItsTroopDiesHitsNoOtherTroop()
+        {
+            // arrows so slow that the tower shoots again before the last one lands; the tower as above, two swordsmen
+            arrowSpeed = "100";
+            StartBattle(2, new[] { 4, 10, 5 }, new[] { 1, 0, 0 });
+            OffensiveComponent tower = Map.GetBlock(13, 8).Building.OffensiveComponent;
+            DropTroops(2);
+            List<UnitBehaviour> troops = Troops;
+            Assert.True(Host.Run(20f, () => troops.Exists(troop => troop.State == UnitBehaviour.UnitState.Destroyed)));
+            UnitBehaviour other = troops.Single(troop => troop.State != UnitBehaviour.UnitState.Destroyed);
+
+            // the tower's first arrow at the other troop takes over a second to reach it; the arrow shot at the dead one hits nobody
+            bool shot = false;
+            tower.AttackLaunched += (sender, e) => shot |= tower.Target == other;
+            Assert.True(Host.Run(5f, () => shot));
+            Assert.False(Host.Run(0.5f, () => other.StatsComponent.health < other.StatsComponent.maxHealth));
         }
 
         [Fact]

@@ -411,6 +411,11 @@ namespace DG.Gameplay
                 IsAttacking = false;
                 if (IsInvoking("LaunchAttack"))
                 { CancelInvoke("LaunchAttack"); }
+                if (cancelDamageApplying)
+                {
+                    CancelInvoke("AttackTarget");
+                    CancelInvoke("ApplyDamageToTarget");
+                }
             }
         }
 
