@@ -128,8 +128,11 @@ namespace DungeonPark.Tests
 
             Path<INode> first = manager.FindCachedPath(start, end, false);
             Walk(first);
+            // the caller's own offset on its path (as a troop spreading around its block) stays out of the cache
+            first.AddOffset(first.Count - 1, new Vector3(10, 5, 0));
             Path<INode> second = manager.FindCachedPath(start, end, false);
             Assert.Equal(first.Count, Walk(second).Count);
+            Assert.Equal(Vector3.zero, second.CurrentNode.offset);
 
             // The row is walled but the cache still answers, until it is cleared
             Wall(grid, 10, 0, 19, 19);

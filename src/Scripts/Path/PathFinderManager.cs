@@ -118,7 +118,7 @@ namespace DG.Managers
 
                 if (path != null)
                 {
-                    cachedPaths.Add(pathTuple, path);
+                    cachedPaths.Add(pathTuple, new Path<INode>(path));
                 }
             }
 
