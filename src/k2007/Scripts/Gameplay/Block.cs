@@ -484,6 +484,10 @@ namespace DG.Gameplay
             State = BlockState.Deactivated;
             ResetColor();
             ParentNode = this;
+            if (Building != null)
+            {
+                Building.DefensiveComponent.Destroyed -= BuildingDefensiveComponentDestroyed;
+            }
             Building = null;
             Parent = null;
             Size = 1;
@@ -611,7 +615,7 @@ namespace DG.Gameplay
                     else if (isEast && IsOuterBuildingBlockOffset(x - spreadIndexByDirections[3], y, parent.Size) && lastSpreadDirection != Direction.East)
                     {
                         xFin = x - spreadIndexByDirections[3];
-                        lastSpreadDirection = Direction.West;
+                        lastSpreadDirection = Direction.East;
                         spreadIndexByDirections[3]++;
                         if (x - spreadIndexByDirections[3] < 0)
                         {
@@ -681,7 +685,7 @@ namespace DG.Gameplay
                     float length = (float)spreadOffsetIndexByDirections[3] / (float)MAX_SPREAD_OFFSET_SIZE;
                     xOffset = xSpreadBlockSize * length;
                     yOffset = ySpreadBlockSize * length;
-                    lastSpreadOffsetDirection = Direction.West;
+                    lastSpreadOffsetDirection = Direction.East;
                     spreadOffsetIndexByDirections[3]++;
                 }
                 if (lastSpreadOffsetDirection == Direction.None)
@@ -823,7 +827,7 @@ namespace DG.Gameplay
 						{
                             for (int y = gridTopLeftCornerOffsetCoordinate; y < x; ++y)
 							{
-                                centerBlocks.Add(Dependencies[y * Size + i - 1]);
+                                centerBlocks.Add(i == 0 && y == 0 ? this : Dependencies[y * Size + i - 1]);
 							}
 						}
 					}
