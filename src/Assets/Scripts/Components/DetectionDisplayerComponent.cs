@@ -224,7 +224,7 @@ namespace DG.Gameplay
                 detectionRangeRenderedInstance.transform.parent = building.transform;
             }
 
-            if (showDebug && detectionRangeDebugRenderAssetInstance != null)
+            if (building != null && showDebug && detectionRangeDebugRenderAssetInstance != null)
             {
                 detectionRangeDebugRenderAssetInstance.transform.parent = building.transform;
             }
@@ -234,12 +234,12 @@ namespace DG.Gameplay
         {
             if (building != null && detectionRangeRenderedInstance != null)
             {
-                detectionRangeRenderedInstance.transform.parent = detectionRangeRenderedInstance.transform;
+                detectionRangeRenderedInstance.transform.parent = this.transform;
             }
 
             if (showDebug && detectionRangeDebugRenderAssetInstance != null)
             {
-                detectionRangeDebugRenderAssetInstance.transform.parent = detectionRangeDebugRenderAssetInstance.transform;
+                detectionRangeDebugRenderAssetInstance.transform.parent = null;
             }
         }
 
