@@ -100,6 +100,10 @@ namespace DG.Gameplay
 			{
 				if(state == UnitState.Destroyed || state == UnitState.TobeCleared)
 				{
+					if(value == UnitState.TobeCleared)
+					{
+						state = value;
+					}
 					return;
 				}
 				if(state != value)
