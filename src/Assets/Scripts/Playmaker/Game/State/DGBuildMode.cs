@@ -64,7 +64,7 @@ namespace HutongGames.PlayMaker.Actions
                 buildingMoved = true;
 				int deltaX = e.Block.X - startX;
 				int deltaY = e.Block.Y - startY;
-				if(currentX != e.Block.X || currentY != e.Block.Y)
+				if(startX != e.Block.X || startY != e.Block.Y)
 				{
 					if (MoveBuilding(deltaX,deltaY)) {
                         SoundManager.i.PlaySound(SoundManager.i.sfx_building_move);
