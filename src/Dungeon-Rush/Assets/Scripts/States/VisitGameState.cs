@@ -94,7 +94,6 @@ namespace HutongGames.PlayMaker.Actions
 
         private void OnAttackClicked()
         {
-            AnalyticsManager.i.LogGemsSpent("AttackFromVisit", configModel.GameConfig.PvPGemsCost);
             int[] priceForFight = new int[]{ configModel.GameConfig.PvPGemsCost, 0, 0, 0};
             Debug.Log(userModel.GetResource(Resource.Gold));
             if (userModel.HasEnoughResources(priceForFight) == 1)
@@ -147,6 +146,7 @@ namespace HutongGames.PlayMaker.Actions
 
         private void LoadBattle(bool useGems)
         {
+            AnalyticsManager.i.LogGemsSpent("AttackFromVisit", configModel.GameConfig.PvPGemsCost);
             string id = Singleton<DataManager>.Instance.Get<BattleModel>().TargetUserId;
             Singleton<DataManager>.Instance.Get<BattleModel>().ResetModel();
             Singleton<DataManager>.Instance.Get<BattleModel>().Type = BattleModel.BattleType.PVP;
