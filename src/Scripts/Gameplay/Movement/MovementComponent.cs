@@ -140,7 +140,7 @@ namespace DG.Gameplay
 				Transform shadowContainer = transform.Find("Shadow");
 				if(shadowContainer != null) { shadow = shadowContainer.gameObject.GetComponent<tk2dSprite>(); }
 			}
-			else
+			if(shadow != null)
 			{ shadow.SortingOrder = (int)(10000f - toPosition.y)+1; }
 			
 			fromPosition.z = 0;
