@@ -161,7 +161,7 @@ namespace DG.Gameplay
                 {
                     blockX = blockX + offsetX;
                     blockY = blockY + offsetY;
-                    block = (Block)blocks[blockX + offsetX, blockY + offsetY];
+                    block = (Block)blocks[blockX, blockY];
                 }
                 if (isWayPoint)
                 {
