@@ -120,8 +120,8 @@ namespace PridaTor.AI.PathFinding
             position.x /= (this.blockWidth / 2);
             position.y /= (this.blockHeight / 2);
 
-            blockX = (int)(-(position.x + position.y) / 2);
-            blockY = (int)((position.x - position.y) / 2);
+            blockX = (int)Mathf.Floor(-(position.x + position.y) / 2);
+            blockY = (int)Mathf.Floor((position.x - position.y) / 2);
 
             return this.NodeExists(blockX, blockY);
         }
