@@ -42,6 +42,7 @@ namespace DG.Gameplay
         void OnDestroy()
         {
             HOTween.Kill(this.spawnPointEffect);
+            HOTween.Kill(this.flag);
         }
 
         public void PlayHighlight()
