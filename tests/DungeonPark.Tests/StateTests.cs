@@ -260,6 +260,9 @@ namespace DungeonPark.Tests
             // those of the camp hit the house beside it, after any workers they meet there
             BuildingBehaviour house = Map.GetBlock(9, 5).Building;
             Assert.True(Host.Run(5f, () => house.StatsComponent.health < house.StatsComponent.maxHealth));
+            // the workers they killed are gone from all the units too
+            Assert.True(Host.Run(5f, () => units.Workers.Count < 2));
+            Assert.Equal(units.Workers.Count, units.Units.OfType<DG.Gameplay.Items.Units.WorkerBehaviour>().Count());
 
             Assert.True(RunUntilState("BattleFinishGameState", 11f));
             Host.Step();

@@ -131,6 +131,7 @@ namespace DG.Model
                     this.enemyUnits.Remove(unit);
                 }
 
+                this.Units.Remove(unit);
                 this.OnWorkerRemoved();
             }
             else
@@ -139,6 +140,7 @@ namespace DG.Model
                 {
                     this.userTroops.Remove(unit);
                     this.userUnits.Remove(unit);
+                    this.HouseTroops.Remove(unit);
                 }
                 else
                 {
