@@ -253,6 +253,11 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
             GameSparksServer.Request request = GameSparksServer.Received.Find(r => r.Service == "HatchEggR");
             Assert.Equal("5 12", request.Data.BaseData["buildingX"] + " " + request.Data.BaseData["buildingY"]);
+
+            // home again: the hatchery is the one of the new scene alone
+            GameManager.Instance.LoadManagement();
+            Assert.True(Host.Run(10f, StartScenes.HomeStateReached));
+            Assert.Same(Map.GetBlock(5, 12), Assert.Single(Map.BuildingsByCategory[BuildingCategory.Hatchery]));
         }
 
         [Fact]

@@ -1095,7 +1095,7 @@ namespace DG.Model
         {
             Map = null;
 
-            for (int i = -1, max = 9; i < max; ++i)
+            for (int i = -1, max = 10; i < max; ++i)
                 BuildingsByCategory[(BuildingCategory)i].Clear();
 
             Pits.Clear();
