@@ -144,6 +144,17 @@ namespace DungeonPark.Tests
             Assert.Equal("WF_OS_MAINTENANCE_1", AndroidMessage.Last.title);
         }
 
+        // Data added to the command goes with the device authentication request, beside the device's own fields.
+        [Fact]
+        public void DeviceAuthenticationSendsTheDataAddedToTheCommand()
+        {
+            GameManager.Instance.Init();
+            Answer("DeviceAuthenticationRequest", "{}");
+            GSData sent = Run(new DeviceAuthenticationCommand("d1", "ANDROID", r => { }, null).AddStringData("displayName", "Keeper")).Data;
+            Assert.Equal("Keeper", sent.GetString("displayName"));
+            Assert.Equal("d1", sent.GetString("deviceId"));
+        }
+
         // 1.3, 1.4, 1.5, 1.8, 1.9, 1.11: commands whose answer holds the player's resources [gems, gold, food, mana].
         [Fact]
         public void BuildingResourceTroopExpeditionHouseAndRateAnswersSetTheResources()

@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Collections.Generic;
 
 #endregion
 
@@ -12,6 +13,8 @@ namespace Zenrorel.Net
 	public interface IServerRequest<TSelf, TResponse> where TResponse : IServerResponse
 	{
 		string ServiceId { get; set; }
+
+		IDictionary<string, object> Data { get; }
 
 		void Send(Action<TResponse> response);
 	}

@@ -148,6 +148,10 @@ namespace Zenrorel.Commands
 		
 		public void Execute()
 		{
+			foreach (System.Collections.Generic.KeyValuePair<string, object> pair in GameSparksServerRequest.ToGSRequestData(this.commandData).BaseData)
+			{
+				this.serverRequest.Data[pair.Key] = pair.Value;
+			}
 			this.serverRequest.Send(this.OnCommandResult);
 		}
 		
