@@ -23,6 +23,7 @@ namespace Zenrorel.Net
 		public GameSparksServerRequest(string serviceId)
 			: this()
 		{
+			ServiceId = serviceId;
 		}
 
 		public override IDictionary<string, object> Data
