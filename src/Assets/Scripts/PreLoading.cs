@@ -246,39 +246,46 @@ public class PreLoading : MonoBehaviour
         if (www.error == null)
         {
             Debug.Log("WWW Ok!");
-            ServerVersionResponse r = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
-            if (r.success)
+            try
             {
-                ServerVersionResult data = r.data;
-
-                int serverId = Int32.Parse(data.server);
-
-
-                PlayerConfig.Instance.Server = (PlayerConfig.ServerList)serverId;
-                string apiSecret = Encryption.DESDecrypt(data.token, Config.ENCRYPTION_KEY);
-
-
-                GameSparksSettings.ApiKey = data.api_key;
-                GameSparksSettings.ApiSecret = apiSecret;
-
-                switch (PlayerConfig.Instance.Server)
+                ServerVersionResponse r = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
+                if (r.success)
                 {
-                    case PlayerConfig.ServerList.DEV:
-                    case PlayerConfig.ServerList.QA:
-                        GameSparksSettings.DebugBuild = true;
-                        GameSparksSettings.PreviewBuild = true;
-                        break;
+                    ServerVersionResult data = r.data;
 
-                    case PlayerConfig.ServerList.STAGING:
-                        GameSparksSettings.DebugBuild = false;
-                        GameSparksSettings.PreviewBuild = true;
-                        break;
+                    int serverId = Int32.Parse(data.server);
 
-                    case PlayerConfig.ServerList.PROD:
-                        GameSparksSettings.DebugBuild = false;
-                        GameSparksSettings.PreviewBuild = false;
-                        break;
+
+                    PlayerConfig.Instance.Server = (PlayerConfig.ServerList)serverId;
+                    string apiSecret = Encryption.DESDecrypt(data.token, Config.ENCRYPTION_KEY);
+
+
+                    GameSparksSettings.ApiKey = data.api_key;
+                    GameSparksSettings.ApiSecret = apiSecret;
+
+                    switch (PlayerConfig.Instance.Server)
+                    {
+                        case PlayerConfig.ServerList.DEV:
+                        case PlayerConfig.ServerList.QA:
+                            GameSparksSettings.DebugBuild = true;
+                            GameSparksSettings.PreviewBuild = true;
+                            break;
+
+                        case PlayerConfig.ServerList.STAGING:
+                            GameSparksSettings.DebugBuild = false;
+                            GameSparksSettings.PreviewBuild = true;
+                            break;
+
+                        case PlayerConfig.ServerList.PROD:
+                            GameSparksSettings.DebugBuild = false;
+                            GameSparksSettings.PreviewBuild = false;
+                            break;
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Server version error: " + e.Message);
             }
         }
         else
