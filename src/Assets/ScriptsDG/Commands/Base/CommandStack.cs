@@ -22,7 +22,7 @@ namespace DG.Commands.Base
 
 		public float CompleteRatio()
 		{
-			return (float)commandsToCall.Count/(float)initialQueueSize;
+			return initialQueueSize > 0 ? (float)(initialQueueSize - commandsToCall.Count - (currentCommand != null ? 1 : 0))/(float)initialQueueSize : 0f;
 		}
 		public void Add( ICommand command )
 		{
