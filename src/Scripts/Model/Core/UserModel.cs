@@ -804,6 +804,7 @@ namespace DG.Model
         public void ProcessTutorial()
         {
             Debug.Log("ProcessTutorial");
+            ActionManager.i.ActionsCompleted -= OnActionsCompleted;
             ActionManager.i.ActionsCompleted += OnActionsCompleted;
             this.ProcessNextTutorialStep();
         }
@@ -829,6 +830,7 @@ namespace DG.Model
             else
             {
                 Debug.Log("UserModel - Tutorial Complete");
+                ActionManager.i.ActionsCompleted -= OnActionsCompleted;
                 GameObject.Find("MapGestures").GetComponent<Input.MapGestures>().Unlock();
                 this.OnTutorialCompleted();
                 this.OnAccountChanged();
