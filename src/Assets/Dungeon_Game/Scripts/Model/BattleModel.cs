@@ -1520,6 +1520,7 @@ namespace DG.Model
 					if (buildings[i].IsAttackable)
 					{
 						buildings[i].Building.DefensiveComponent.Destroyed -= BuildingDefensiveComponentDestroyed;
+						buildings[i].Building.DefensiveComponent.Attacked -= BuildingDefensiveComponentAttacked;
 					}
 				}
 				buildings.Clear();
