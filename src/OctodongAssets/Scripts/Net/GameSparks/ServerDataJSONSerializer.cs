@@ -99,7 +99,7 @@ namespace Zenrorel.Net
 			{
 				var c = s[i];
 
-				if (c != '\t' && c != '\n' && c != '\r' && c != '"' && c != '\\')
+				if (c >= ' ' && c != '"' && c != '\\')
 				{
 					if (runIndex == -1)
 						runIndex = i;
@@ -124,7 +124,7 @@ namespace Zenrorel.Net
 						serializedObject.Append(c);
 						break;
 					default:
-						serializedObject.Append(c);
+						serializedObject.Append("\\u").Append(((int)c).ToString("x4", NumberFormatInfo.InvariantInfo));
 						break;
 				}
 			}
