@@ -51,7 +51,7 @@ namespace PridaTor.Utils.Pooling
         {
             RemoveDestroyed();
             GameObject instance;
-            if (despawned.Count > 0)
+            if (despawned.Count > 0 && !(limitInstances && spawned.Count >= limitAmount))
             {
                 instance = despawned[despawned.Count - 1];
                 despawned.RemoveAt(despawned.Count - 1);
