@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         private static readonly List<Task> InFlight = new List<Task>();
@@ -87,6 +87,11 @@ namespace UnityEngine
         public Texture texture
         {
             get { return new Texture(); }
+        }
+
+        // Unity releases the native request here; the stand-in holds none.
+        public void Dispose()
+        {
         }
 
         private async Task Fetch(string url, byte[] postData)

@@ -28,6 +28,7 @@ namespace DG.Core
 			{
 				onLoaded(facebookId, www.texture);
 			}
+			www.Dispose();
 		}
 	}
 }
