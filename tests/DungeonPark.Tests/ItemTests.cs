@@ -236,6 +236,12 @@ namespace DungeonPark.Tests
 
             Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
             Assert.Equal(1, block.GetAllUnitsOfSpawnBlock(block)[0].UnitData.id);
+
+            // the hatched unit dies: selected again, the hatchery offers a new expedition
+            block.GetAllUnitsOfSpawnBlock(block)[0].DefensiveComponent.Destroy();
+            hatchery.GetComponent<BuildingMainComponent>().Select();
+            Assert.True(menu.expeditionButton.gameObject.activeSelf);
+            Assert.False(menu.hatchButton.gameObject.activeSelf);
         }
 
         [Fact]

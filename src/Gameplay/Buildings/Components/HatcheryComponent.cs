@@ -76,6 +76,10 @@ namespace DG.Gameplay
                 hasUnit = true;
                
             }
+            else if (!eggPending)
+            {
+                hasUnit = false;
+            }
 
             isSelected = true;
 
@@ -146,6 +150,7 @@ namespace DG.Gameplay
         {
             SoundManager.i.PlaySound(SoundManager.i.sfx_hatch);
             eggIcon.SetSprite("Hatchery_egg_open");
+            eggPending = false;
 
             HatchResult result = StringSerializationAPI.Deserialize<HatchResult>(response.OriginalData);
 
