@@ -293,6 +293,7 @@ namespace DungeonPark.Tests
             // the collecting ends at the server's end time and frees the worker
             Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+            Assert.Equal(0, pit.remainingCollectTime);
         }
 
         [Fact]

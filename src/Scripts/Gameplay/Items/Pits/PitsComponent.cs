@@ -276,8 +276,6 @@ namespace DG.Gameplay.Items.Pits
 			state = CollectingState.Ready;
 			if(affectedWorker) unitModel.ReleaseWorker(affectedWorker);
 
-			remainingCollectTime -= serverModel.UTCTime - startCollectingTime;
-
 			progressBar.gameObject.SetActive(false);
 
 		}
