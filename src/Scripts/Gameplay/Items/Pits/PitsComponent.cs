@@ -456,6 +456,8 @@ namespace DG.Gameplay.Items.Pits
 			}
 			
 			if (tResultBlock == null) {
+				pitToStoragePath = null;
+				storageToPitPath = null;
 				return false;
 			}
 
