@@ -275,6 +275,7 @@ namespace DG.Gameplay.Items.Pits
 			
 			state = CollectingState.Ready;
 			if(affectedWorker) unitModel.ReleaseWorker(affectedWorker);
+			affectedWorker = null;
 
 			progressBar.gameObject.SetActive(false);
 
