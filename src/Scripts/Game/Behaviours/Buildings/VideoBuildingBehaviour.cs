@@ -45,6 +45,7 @@ namespace DG.Gameplay.Items.Pits {
             if (Singleton<AdsManager>.Instance.VideoAdsIsAvailable ()) {
                 SoundManager.i.StopMusic ();
                 GameManager.Instance.shouldGameReloadOnResume = false;
+                Singleton<AdsManager>.Instance.RewardedAdsComplete -= OnVideoCompleted;
                 Singleton<AdsManager>.Instance.RewardedAdsComplete += OnVideoCompleted;
                 Singleton<AdsManager>.Instance.ShowVideoAds ();
             } else {
