@@ -69,10 +69,13 @@ namespace DG.Gameplay.Items.Pits {
         }
 
         void OnDestroy() {
+            UnRegisterEvents();
         }
 
         private void UnRegisterEvents()
         {
+            showVideoButton.OnClick -= OnShowVideo;
+            Singleton<AdsManager>.Instance.RewardedAdsComplete -= OnVideoCompleted;
         }
 
         public void Destroy() {
