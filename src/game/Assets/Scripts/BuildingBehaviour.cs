@@ -264,7 +264,7 @@ namespace DG.Gameplay
                 Transform assetSpriteTransform = assets.Find("MainSprite" + childIndex);
                 if (assetSpriteTransform != null) 
                     assetSpriteTransform.gameObject.GetComponent<tk2dSprite>().SortingOrder = buildingDepth + childIndex;
-                if (childIndex > 0)
+                if (childIndex > 0 && assetSpriteTransform != null)
                     assetSpriteTransform.gameObject.GetComponent<tk2dSprite>().SortingOrder = assetSpriteTransform.gameObject.GetComponent<tk2dSprite>().SortingOrder + hidableAssets;
             }
             Transform overlayTransform = gameObject.transform.Find("ConstructionOverlay");
