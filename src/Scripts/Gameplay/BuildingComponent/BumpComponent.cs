@@ -18,11 +18,11 @@ namespace DG.Gameplay
 
         public void BounceUp()
         {
-            gameObject.transform.localScale = new Vector3(1, 1, 1);
+            bumpContent.transform.localScale = new Vector3(1, 1, 1);
             TweenParms parms = new TweenParms();
             parms.Prop("localScale",
-                       new Vector3(gameObject.transform.localScale.x + 0.1f,
-                                   gameObject.transform.localScale.y + 0.1f,
+                       new Vector3(bumpContent.transform.localScale.x + 0.1f,
+                                   bumpContent.transform.localScale.y + 0.1f,
                                    bumpContent.transform.localScale.z));
             parms.Loops(2, LoopType.Yoyo);
             parms.Ease(EaseType.EaseInOutSine);
