@@ -104,6 +104,7 @@ namespace DG.Gameplay.Items.BuildingComponent
 
 			timeLabel = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/Label/BuildingNameLabel"))).GetComponent<tk2dTextMesh>();
 			timeLabel.text = string.Empty;
+			timeLabel.SortingOrder = 12000;
 			
 
 			if (LabelPosition) {
