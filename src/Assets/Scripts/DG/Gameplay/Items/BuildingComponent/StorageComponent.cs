@@ -302,6 +302,7 @@ namespace DG
                 userModel.AccountChanged -= UpdateFilling;
                 buildingBehaviour.StatsComponent.LevelUpped -= OnLevelUp;
                 userModel.AccountChanged -= OnAccountChanged;
+                Destroy(effect);
             }
 
             public void AddPit(PitsComponent pit)
