@@ -144,6 +144,7 @@ public class TrainComponent : DGBehaviour {
 				unitIcon.gameObject.SetActive(false);
 			}
 		} else {
+			totalTrainingTime = 0;
 			if (constructionComponent.state == Items.BuildingComponent.ConstructionComponent.ConstructionState.Ready) {
 				constructionComponent.timeLabel.gameObject.SetActive(false);
 				constructionComponent.progressBar.gameObject.SetActive(false);
