@@ -91,7 +91,7 @@ public class TrainComponent : DGBehaviour {
 			troopTrainingTime = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId).Levels[0].TrainingTime;
 			totalTrainingTime -=  (troopTrainingTime - currentTroopRemainingTime);
 			
-			if (currentTroopRemainingTime < 0) {
+			if (currentTroopRemainingTime <= 0) {
 				SoundManager.i.PlaySound(SoundManager.i.sfx_troop_complete);
 
 				UnitVO troopFirstInQueueVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId);
