@@ -146,6 +146,8 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(2f, () => academy == null));
             Assert.Null(block.Building);
             Assert.Empty(Map.FindBlocksByBuildingId(7));
+            Assert.DoesNotContain(block, Map.BuildingsByCategory[BuildingCategory.None]);
+            Assert.DoesNotContain(block, Map.BuildingsByCategory[BuildingCategory.Academy]);
             Assert.Equal(1300, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
             Assert.Equal(2, units.GetAvailableWorkersCount());
         }

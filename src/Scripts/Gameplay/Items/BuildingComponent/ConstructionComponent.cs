@@ -589,6 +589,8 @@ namespace DG.Gameplay.Items.BuildingComponent
 				buildingBehaviour.State = BuildingBehaviour.BuildingState.Destroyed;
 				Block block = DataManager.Instance.Get<MapModel> ().GetBlock (buildingBehaviour.MapPositionComponent.NodeCoords.X, buildingBehaviour.MapPositionComponent.NodeCoords.Y);
 				block.DetachBuilding ();
+				DataManager.Instance.Get<MapModel> ().BuildingsByCategory[BuildingCategory.None].Remove (block);
+				DataManager.Instance.Get<MapModel> ().BuildingsByCategory[buildingBehaviour.BuildingData.Category].Remove (block);
 
 				GameObject.Destroy (buildingBehaviour.gameObject);
 
