@@ -146,6 +146,8 @@ namespace DungeonPark.Tests
             Assert.True(Host.Run(2f, () => academy == null));
             Assert.Null(block.Building);
             Assert.Empty(Map.FindBlocksByBuildingId(7));
+            Assert.DoesNotContain(block, Map.BuildingsByCategory[BuildingCategory.None]);
+            Assert.DoesNotContain(block, Map.BuildingsByCategory[BuildingCategory.Academy]);
             Assert.Equal(1300, DataManager.Instance.Get<UserModel>().GetResource(Resource.Gold));
             Assert.Equal(2, units.GetAvailableWorkersCount());
         }
@@ -236,6 +238,12 @@ namespace DungeonPark.Tests
 
             Assert.True(Host.Run(2f, () => block.GetAllUnitsOfSpawnBlock(block).Count == 1));
             Assert.Equal(1, block.GetAllUnitsOfSpawnBlock(block)[0].UnitData.id);
+
+            // the hatched unit dies: selected again, the hatchery offers a new expedition
+            block.GetAllUnitsOfSpawnBlock(block)[0].DefensiveComponent.Destroy();
+            hatchery.GetComponent<BuildingMainComponent>().Select();
+            Assert.True(menu.expeditionButton.gameObject.activeSelf);
+            Assert.False(menu.hatchButton.gameObject.activeSelf);
         }
 
         [Fact]
@@ -292,6 +300,7 @@ namespace DungeonPark.Tests
             // the collecting ends at the server's end time and frees the worker
             Assert.True(Host.Run(12f, () => pit.state == PitsComponent.CollectingState.Ready));
             Assert.Equal(2, units.GetAvailableWorkersCount());
+            Assert.Equal(0, pit.remainingCollectTime);
         }
 
         [Fact]

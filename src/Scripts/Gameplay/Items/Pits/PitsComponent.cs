@@ -275,8 +275,7 @@ namespace DG.Gameplay.Items.Pits
 			
 			state = CollectingState.Ready;
 			if(affectedWorker) unitModel.ReleaseWorker(affectedWorker);
-
-			remainingCollectTime -= serverModel.UTCTime - startCollectingTime;
+			affectedWorker = null;
 
 			progressBar.gameObject.SetActive(false);
 
@@ -458,6 +457,8 @@ namespace DG.Gameplay.Items.Pits
 			}
 			
 			if (tResultBlock == null) {
+				pitToStoragePath = null;
+				storageToPitPath = null;
 				return false;
 			}
 
