@@ -296,6 +296,8 @@ namespace DG.UI.ResultScreen
         }
         
         private void OnReviveNext() {
+            this.reviveNextButton.OnClick -= OnReviveNext;
+            this.nextButton.OnClick -= OnReviveNext;
             ProcessRevive();
         }
         
@@ -387,7 +389,7 @@ namespace DG.UI.ResultScreen
                 if(hasCasulties){
                     reviveNextButton.gameObject.SetActive(false);
                     nextButton.gameObject.SetActive(true);
-                    nextButton.OnClick += OnNext;
+                    nextButton.OnClick += FadeOut;
                 }else{
                     FadeOut();
                 }
@@ -408,6 +410,7 @@ namespace DG.UI.ResultScreen
             OnDone = null;
             this.donebutton.OnClick -= ProcessClick;
             this.nextButton.OnClick -= OnNext;
+            this.nextButton.OnClick -= FadeOut;
             this.reviveNextButton.OnClick -= OnReviveNext;
 
             if (buyResourcesContent != null) {

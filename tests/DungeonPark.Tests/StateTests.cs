@@ -210,6 +210,36 @@ namespace DungeonPark.Tests
         }
 
         [Fact]
+        public void APveBattleWithCasualtiesIsRevivedOnceThenGoesOnFree()
+        {
+            // a player with less gold than a PVP scout costs, whose only troop the tower kills (troops walking two blocks a
+            // second, arrows flying twenty)
+            StartBattle(BattleModel.BattleType.PVE, request => request.Service == "InitBattleR" ? BattleAnswer(new
+            {
+                AttackerUserId = "example-user", TargetUserId = "pve-1", BattleId = "battle-1", LootableResources = new[] { 0, 100, 100, 100 },
+                Units = new[] { new { Id = 1, Count = 1 } }, Resources = new[] { 40, 10, 800, 300 }
+            }) : request.Service == "GetGameDataR" ? ItemData("GetGameDataR").Replace("\"Speed\":20,", "\"Speed\":1280,").Replace("\"Speed\":2,", "\"Speed\":128,")
+            : request.Service == "AfterBattleR" ? "{\"Success\": true, \"Data\": {\"NextPVE\": \"2\"}}" : null);
+            Assert.True(RunUntilState("BattleGameState", 5f));
+            Block spawnPoint = Enumerable.Range(0, 20).SelectMany(x => Enumerable.Range(0, 20).Select(y => Map.GetBlock(x, y))).First(b => b.IsSpawnPoint);
+            Tap(spawnPoint.Coords.X, spawnPoint.Coords.Y);
+            Assert.True(RunUntilState("BattleFinishGameState", 10f));
+            Host.Run(5f);
+            ResultScreenBehaviour result = (ResultScreenBehaviour)UnityEngine.Object.FindObjectOfType(typeof(ResultScreenBehaviour));
+
+            // the revive tapped twice before the server answers is sent once
+            result.reviveNextButton.Click();
+            result.reviveNextButton.Click();
+            Host.Run(1f);
+            Assert.Single(GameSparksServer.Received, request => request.Service == "AfterBattleR");
+
+            // then the next battle is free
+            result.nextButton.Click();
+            Assert.Null(PopupManager.Instance.CurrentPopup);
+            Assert.True(Host.Run(5f, () => Sent("InitBattleR").GetString("mapId") == "2"));
+        }
+
+        [Fact]
         public void ALikeOnAVisitIsSent()
         {
             StartBattle(BattleModel.BattleType.Visit, request => request.Service == "VisitAFriendR" ? BattleAnswer(new
