@@ -315,7 +315,7 @@ namespace DG.UI.ResultScreen
             };
 
             if ( userModel.HasEnoughResources( amounts ) == 1 ) {
-                AnalyticsManager.i.LogRevive(battleModel.Type, battleResult.IsVictory, reviveCostLabel.text, AnalyticsManagerEvents.BATTLE_Next);
+                AnalyticsManager.i.LogRevive(battleModel.Type, battleResult.IsVictory, amounts[1].ToString(), AnalyticsManagerEvents.BATTLE_Next);
                 FadeOut();
             } else {
                 buyResourcesContent = PopupHelper.DisplayBuyResourcesPopup( amounts, "BattleNext" );
