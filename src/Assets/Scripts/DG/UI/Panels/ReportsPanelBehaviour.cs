@@ -197,7 +197,7 @@ namespace DG.UI.Panels
       }
       int position = 0;
       gameObject.GetComponent<tk2dUIScrollableArea>().ContentLength = 0.0f;
-      foreach (BattleResult result in battles)
+      foreach (BattleResult result in battles ?? new List<BattleResult>())
       {
         result.IsDefenderNew = false;
         GameObject instance = GameObject.Instantiate(reportItem.gameObject) as GameObject;
