@@ -22,7 +22,7 @@ namespace DG.UI.Panels.Components
 			UnitInfoIconBehaviour icon;
 			int i = 0;
 
-			foreach(KeyValuePair<UnitVO,int> pair in b)
+			foreach(KeyValuePair<UnitVO,int> pair in b ?? new Dictionary<UnitVO,int>())
 			{
 				GameObject go = Instantiate(unitIcon.gameObject);
 				go.transform.parent = content.transform;
