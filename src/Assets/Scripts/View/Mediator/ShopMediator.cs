@@ -246,6 +246,9 @@ namespace DG.View.Mediator {
             IDictionary<int, IItemVO> shopData = DataManager.Instance.Get<GameModel>().Get<ShopVO>();
 
             ShopVO shopVO;
+            buildingButtonList.Clear();
+            shieldButtonList.Clear();
+
             foreach (KeyValuePair<int, IItemVO> item in shopData) {
                 shopVO = (ShopVO) item.Value;
 
@@ -298,9 +301,6 @@ namespace DG.View.Mediator {
                 buttonLabel.text = shopVO.LocalizedName();
 
                 ShopItem shopItemData;
-
-                buildingButtonList.Clear();
-                shieldButtonList.Clear();
 
                 switch (category) {
                     #region BUILDING
