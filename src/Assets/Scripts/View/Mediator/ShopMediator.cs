@@ -85,6 +85,7 @@ namespace DG.View.Mediator {
             shopMainMenu.localPosition = Vector3.zero;
             selectedShopCategoryContent.MoveOut();
             backButton.gameObject.SetActive(false);
+            selectedShopCategory = -1;
         }
         #endregion
 
