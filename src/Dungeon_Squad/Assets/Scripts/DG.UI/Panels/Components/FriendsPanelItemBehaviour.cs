@@ -159,6 +159,7 @@ namespace DG.UI.Panels.Components
 
 		private void OnPictureError(string error)
 		{
+			this.isInitialized = true;
 			this.OnInitialized();
 		}
 
