@@ -175,7 +175,7 @@ namespace DG.UI.Panels
 		{
 			
 			Logger.Log(this + " GetUsersData " + externalPlatform);
-			var command = new GetUserDatasFromExternalIdsCommand(externalPlatform, platformFriends, OnGetUserDatasFromExternalIdsSuccess, null);
+			var command = new GetUserDatasFromExternalIdsCommand(externalPlatform, platformFriends, OnGetUserDatasFromExternalIdsSuccess, error => SetInitialized(externalPlatform));
 			command.Execute();
 		}
 		
