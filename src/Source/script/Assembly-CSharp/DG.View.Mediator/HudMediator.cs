@@ -319,7 +319,6 @@ namespace DG.View.Mediator
 
 			Debug.Log(this + " " + this.userModel.TutorialSteps.Count);
 			if (this.userModel.TutorialSteps.Count > 0) {
-				this.userModel.TutorialCompleted += this.OnTutorialCompleted;
 				this.ToggleButtons(false);
 			} else {
 				this.ToggleButtons(true);
@@ -354,6 +353,7 @@ namespace DG.View.Mediator
 		/// Raises the enable event.
 		/// </summary>
 		private void OnEnable() {
+			this.userModel.TutorialCompleted += this.OnTutorialCompleted;
 			this.userModel.AccountChanged+= this.OnAccountDataChange;
 			this.userModel.ResourceEarned += this.OnResourceEarned;
 			this.userModel.ImmunityUpdated += this.OnImmunityUpdated;
