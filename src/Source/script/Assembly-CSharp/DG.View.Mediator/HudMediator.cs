@@ -862,7 +862,7 @@ namespace DG.View.Mediator
 					if (this.currentHouse > 0)
 					{
 						this.cyclePlayerHouseLabel.text = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
-						this.cyclePlayerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
+						this.cyclePlayerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).Name;
 						GameObject flags = GameObject.Find("Flags");
 						if (flags != null)
 						{
@@ -888,7 +888,7 @@ namespace DG.View.Mediator
 					if (this.currentHouse > 0)
 					{
 						this.playerHouseLabel.text = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
-						this.playerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
+						this.playerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).Name;
 						playerHouseIcon.SetSprite("house_" + this.currentHouse);
 
 						GameObject flags = GameObject.Find("Flags");
