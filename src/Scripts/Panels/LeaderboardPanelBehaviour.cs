@@ -211,6 +211,8 @@ namespace DG.UI.Panels
 
             int hhousesLenght = housesLeaderboard.Houses.Length;
 
+            scrollableArea.ContentLength = 0;
+
             for (int i = 0; i < hhousesLenght; i++)
             {
                 GameObject houseItem = (GameObject)GameObject.Instantiate(item.gameObject);
