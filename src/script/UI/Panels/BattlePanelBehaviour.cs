@@ -64,13 +64,13 @@ namespace DG.UI.Panels
                 PVPOverlayText.maxChars = PVPOverlayText.text.Length;
             }
 
-            backButton.OnClick += OnBack;
             backButton.gameObject.SetActive(false);
             content.gameObject.SetActive(false);
             homeContent.gameObject.SetActive(true);
 
             if (!isInit)
             {
+                backButton.OnClick += OnBack;
                 PVPButton.OnClick += SelectHouse;
                 PVEButton.OnClick += OnPVE;
                 StartPVPButton.OnClick += OnPVP;
@@ -259,6 +259,7 @@ namespace DG.UI.Panels
         void OnDestroy()
         {
             closeButton.OnClick -= OnClose;
+            backButton.OnClick -= OnBack;
             PVPButton.OnClick -= SelectHouse;
             PVEButton.OnClick -= OnPVE;
             StartPVPButton.OnClick -= OnPVP;
