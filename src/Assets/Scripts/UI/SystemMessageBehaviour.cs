@@ -68,7 +68,7 @@ namespace DG.UI
 		{
 			TweenParms p = new TweenParms();
 			p.Delay(delay);
-			p.Prop("color", new Color(255.0f, 0.0f, 0.0f, 0.0f));
+			p.Prop("color", new Color(message.color.r, message.color.g, message.color.b, 0.0f));
 			p.Ease(EaseType.Linear);
 			p.OnComplete(OnHideComplete, new object[0]);
 
