@@ -109,6 +109,9 @@ namespace DG.View.ButtonBehaviour
 		{
 			infoLabel.gameObject.SetActive(false);
 			button.OnClick += OnAddTroop;
+			image.color = Color.white;
+			imageBarLeft.color = Color.white;
+			imageBarRight.color = Color.white;
 		}
 
 		void OnTroopNotAvailable()
