@@ -85,6 +85,7 @@ namespace DG.View.Mediator {
             shopMainMenu.localPosition = Vector3.zero;
             selectedShopCategoryContent.MoveOut();
             backButton.gameObject.SetActive(false);
+            selectedShopCategory = -1;
         }
         #endregion
 
@@ -246,6 +247,9 @@ namespace DG.View.Mediator {
             IDictionary<int, IItemVO> shopData = DataManager.Instance.Get<GameModel>().Get<ShopVO>();
 
             ShopVO shopVO;
+            buildingButtonList.Clear();
+            shieldButtonList.Clear();
+
             foreach (KeyValuePair<int, IItemVO> item in shopData) {
                 shopVO = (ShopVO) item.Value;
 
@@ -298,9 +302,6 @@ namespace DG.View.Mediator {
                 buttonLabel.text = shopVO.LocalizedName();
 
                 ShopItem shopItemData;
-
-                buildingButtonList.Clear();
-                shieldButtonList.Clear();
 
                 switch (category) {
                     #region BUILDING

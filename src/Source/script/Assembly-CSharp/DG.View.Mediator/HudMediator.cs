@@ -319,7 +319,6 @@ namespace DG.View.Mediator
 
 			Debug.Log(this + " " + this.userModel.TutorialSteps.Count);
 			if (this.userModel.TutorialSteps.Count > 0) {
-				this.userModel.TutorialCompleted += this.OnTutorialCompleted;
 				this.ToggleButtons(false);
 			} else {
 				this.ToggleButtons(true);
@@ -354,6 +353,7 @@ namespace DG.View.Mediator
 		/// Raises the enable event.
 		/// </summary>
 		private void OnEnable() {
+			this.userModel.TutorialCompleted += this.OnTutorialCompleted;
 			this.userModel.AccountChanged+= this.OnAccountDataChange;
 			this.userModel.ResourceEarned += this.OnResourceEarned;
 			this.userModel.ImmunityUpdated += this.OnImmunityUpdated;
@@ -862,7 +862,7 @@ namespace DG.View.Mediator
 					if (this.currentHouse > 0)
 					{
 						this.cyclePlayerHouseLabel.text = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
-						this.cyclePlayerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
+						this.cyclePlayerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).Name;
 						GameObject flags = GameObject.Find("Flags");
 						if (flags != null)
 						{
@@ -888,7 +888,7 @@ namespace DG.View.Mediator
 					if (this.currentHouse > 0)
 					{
 						this.playerHouseLabel.text = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
-						this.playerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).LocalizedName();
+						this.playerHouseLabel.gameObject.GetComponent<Localizedtk2dTextMesh>().keyValue = this.gameModel.Get<HouseVO>(this.currentHouse).Name;
 						playerHouseIcon.SetSprite("house_" + this.currentHouse);
 
 						GameObject flags = GameObject.Find("Flags");
