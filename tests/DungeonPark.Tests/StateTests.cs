@@ -285,9 +285,15 @@ namespace DungeonPark.Tests
             UnitModel units = DataManager.Instance.Get<UnitModel>();
             // half of them at once, beside the camp, the others later
             Assert.Equal(2, units.GetUserUnits("barbarians").Count);
+            // the workers stand about the house at random: both in the first barbarian's way
+            foreach (UnitBehaviour worker in units.Workers)
+            {
+                worker.transform.position = units.GetUserUnits("barbarians")[0].transform.position;
+                worker.MapPositionComponent.NodeCoords = units.GetUserUnits("barbarians")[0].MapPositionComponent.NodeCoords;
+            }
             Host.Run(4f);
             Assert.True(units.GetUserUnits("barbarians").Count > 2);
-            // those of the camp hit the house beside it, after any workers they meet there
+            // those of the camp hit the house beside it, after the workers they meet
             BuildingBehaviour house = Map.GetBlock(9, 5).Building;
             Assert.True(Host.Run(5f, () => house.StatsComponent.health < house.StatsComponent.maxHealth));
             // the workers they killed are gone from all the units too
