@@ -17,7 +17,7 @@ using Zenrorel.Net;
 
 namespace DungeonPark.Tests
 {
-    // The game's server calls (gaps/net.md section 1): each command built as its caller builds it, frames stepped,
+    // The game's server calls: each command built as its caller builds it, frames stepped,
     // the answer given through the server stand-in, then the request the server received and what the command did with the answer.
     public class ServerTests : System.IDisposable
     {
@@ -101,7 +101,7 @@ namespace DungeonPark.Tests
             Assert.Equal("{\"Logged\":[1,2]}", result.OriginalData);
         }
 
-        // 1.1, 1.2: on the start path (the example's scenes, answered from example/server) the device authentication fills
+        // On the start path (the example's scenes, answered from example/server) the device authentication fills
         // the server model and lets the start go on; the loading scene's first command keeps the game config
         // (its save game and game data: ModelTests).
         [Fact]
@@ -155,7 +155,7 @@ namespace DungeonPark.Tests
             Assert.Equal("d1", sent.GetString("deviceId"));
         }
 
-        // 1.3, 1.4, 1.5, 1.8, 1.9, 1.11: commands whose answer holds the player's resources [gems, gold, food, mana].
+        // Commands whose answer holds the player's resources [gems, gold, food, mana].
         [Fact]
         public void BuildingResourceTroopExpeditionHouseAndRateAnswersSetTheResources()
         {
@@ -191,7 +191,7 @@ namespace DungeonPark.Tests
             Assert.Equal(9, expeditionUnit);
         }
 
-        // 1.6: a PVE battle is set up from the server's battle, its result is updated at the end, and the next PVE follows.
+        // A PVE battle is set up from the server's battle, its result is updated at the end, and the next PVE follows.
         [Fact]
         public void BattleIsSetUpEndedAndFollowedByTheNextPve()
         {
@@ -229,7 +229,7 @@ namespace DungeonPark.Tests
             Assert.Empty(battle.Units);
         }
 
-        // 1.7: a barbarian challenge sets up an auto attack on the camp's block.
+        // A barbarian challenge sets up an auto attack on the camp's block.
         [Fact]
         public void BarbarianChallengeSetsUpTheBattle()
         {
@@ -273,7 +273,7 @@ namespace DungeonPark.Tests
             Assert.Equal(new[] { "Negative Not enough gems", "Negative StartBarbarianChallengeR has no answer" }, messages);
         }
 
-        // 1.11, 1.12: a shield gives immunity and takes its price; a claimed quest is completed, its reward added, the new quests listed.
+        // A shield gives immunity and takes its price; a claimed quest is completed, its reward added, the new quests listed.
         [Fact]
         public void ShieldGivesImmunityAndClaimedQuestGivesItsReward()
         {
@@ -297,7 +297,7 @@ namespace DungeonPark.Tests
             Assert.Equal(8, user.Quests[2].id);
         }
 
-        // 1.9, 1.10, 1.13, 1.14: troop sharing, likes, friends, tutorial and leaderboards send their keys; the answers are read as their callers read them.
+        // Troop sharing, likes, friends, tutorial and leaderboards send their keys; the answers are read as their callers read them.
         [Fact]
         public void HouseSocialTutorialAndLeaderboardRequests()
         {
@@ -332,8 +332,8 @@ namespace DungeonPark.Tests
             Assert.Equal(1, Assert.Single(houses.Houses).HouseId);
         }
 
-        // 1.15 and the older processor chain (1.1): error logs go as events (user tags: ModelTests); user details and push registration
-        // go as the SDK's own requests, and the new name is kept once the server has it.
+        // Error logs go as events (user tags: ModelTests); user details and push registration go through the older processor chain
+        // as the SDK's own requests, and the new name is kept once the server has it.
         [Fact]
         public void LogUserDetailsAndPushRegistrationReachTheServer()
         {
