@@ -162,10 +162,10 @@ namespace Holoville.HOTween
 
             public void Increment()
             {
-                object change = Lerp(from, to, 1f);
-                object step = Lerp(from, to, 2f);
-                from = change;
-                to = step;
+                object nextFrom = Lerp(from, to, 1f);
+                object nextTo = Lerp(from, to, 2f);
+                from = nextFrom;
+                to = nextTo;
             }
 
             public void Apply(float position)
