@@ -29,16 +29,16 @@ namespace Zenrorel.Net
 			else if (o is IList)
 			{
 				serializedObject.Append('[');
-				var flag = false;
+				var needsComma = false;
 				var enumerable = o as IList;
 				for (var i = 0; i < enumerable.Count; i++)
 				{
-					if (flag)
+					if (needsComma)
 					{
 						serializedObject.Append(',');
 					}
 					WriteValue(enumerable[i]);
-					flag = true;
+					needsComma = true;
 				}
 				serializedObject.Append(']');
 			}
@@ -72,9 +72,8 @@ namespace Zenrorel.Net
 			}
 		}
 
-		private void WriteDateTime(DateTime dateTime)
+		private void WriteDateTime(DateTime dateTimeValue)
 		{
-			var dateTimeValue = dateTime;
 			serializedObject.Append('"');
 			serializedObject.Append(dateTimeValue.Year.ToString("0000", NumberFormatInfo.InvariantInfo));
 			serializedObject.Append('-');
@@ -141,16 +140,15 @@ namespace Zenrorel.Net
 		{
 			serializedObject.Append('{');
 
-			var flag = false;
+			var needsComma = false;
 			foreach (DictionaryEntry entry in dic)
 			{
-				if (flag)
+				if (needsComma)
 				{
 					serializedObject.Append(',');
 				}
-				var key = (string)entry.Key;
-				WritePair(key, entry.Value);
-				flag = true;
+				WritePair((string)entry.Key, entry.Value);
+				needsComma = true;
 			}
 			serializedObject.Append('}');
 		}
@@ -175,10 +173,10 @@ namespace Zenrorel.Net
 
 			if (data.Data.Count > 0)
 			{
-				var flag = false;
+				var needsComma = false;
 				foreach (var current in data.Data)
 				{
-					if (flag)
+					if (needsComma)
 					{
 						serializedObject.Append(',');
 					}
@@ -187,7 +185,7 @@ namespace Zenrorel.Net
 					serializedObject.Append('"');
 					serializedObject.Append(':');
 					WriteValue(current.Value);
-					flag = true;
+					needsComma = true;
 				}
 			}
 
