@@ -92,16 +92,16 @@ namespace Zenrorel.Net
 		private static GSRequestData ParseServerData(IServerData serverRequestData)
 		{
 			var gsRequestData = new GSRequestData();
-			foreach (var key in serverRequestData.Data)
+			foreach (var pair in serverRequestData.Data)
 			{
-				var data = key.Value as IServerData;
+				var data = pair.Value as IServerData;
 				if (data != null)
 				{
-					gsRequestData.AddObject(key.Key, ParseServerData(data));
+					gsRequestData.AddObject(pair.Key, ParseServerData(data));
 				}
 				else
 				{
-					gsRequestData.Add(key.Key, key.Value);
+					gsRequestData.Add(pair.Key, pair.Value);
 				}
 			}
 
@@ -116,16 +116,16 @@ namespace Zenrorel.Net
 		private static IServerRequestData ParseGSServerData(GSData gsRequestData)
 		{
 			IServerRequestData serverRequestData = new ServerRequestData();
-			foreach (var key in gsRequestData.BaseData)
+			foreach (var pair in gsRequestData.BaseData)
 			{
-				var data = key.Value as GSData;
+				var data = pair.Value as GSData;
 				if (data != null)
 				{
-					serverRequestData.AddObject(key.Key, ParseGSServerData(data));
+					serverRequestData.AddObject(pair.Key, ParseGSServerData(data));
 				}
 				else
 				{
-					serverRequestData.Add(key.Key, key.Value);
+					serverRequestData.Add(pair.Key, pair.Value);
 				}
 			}
 
