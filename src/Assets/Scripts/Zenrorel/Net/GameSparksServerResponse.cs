@@ -30,7 +30,7 @@ namespace Zenrorel.Net
 			{
 				requestId = response.BaseData.GetString("requestId");
 				var gsSuccess = response.ScriptData.GetBoolean("Success");
-				success = gsSuccess == true && gsSuccess.HasValue;
+				success = gsSuccess == true;
 				originalData = response.JSONString;
 				var gsData = response.ScriptData.GetObject("Data");
 				if (gsData != null)
