@@ -27,7 +27,7 @@ namespace Zenrorel.Commands
 
 		public ServerRequestCommand(string serviceName, CommandSuccessHandler successHandler, CommandErrorHandler errorHandler)
 		{
-			this.serverRequest = (default(T) != null) ? default(T) : new T();
+			this.serverRequest = new T();
 			this.serverRequest.ServiceId = serviceName;
 
 			this.commandData = new ServerRequestData();
