@@ -21,9 +21,9 @@ namespace Zenrorel.Commands
 			this.serverRequest.SetDeviceId(deviceId);
 		}
 
-		public void AddDeviceOS(string deviceIOS)
+		public void AddDeviceOS(string deviceOS)
 		{
-			this.serverRequest.SetDeviceOS(deviceIOS);
+			this.serverRequest.SetDeviceOS(deviceOS);
 		}
 
 		public void AddScriptData(IServerRequestData value)
