@@ -306,7 +306,7 @@ namespace DungeonPark.Tests
             var troops = new GetTroopsRequestsCommand();
             AssertSent(Run(troops), "GetTroopsRequestsR", "{}");
             Assert.Equal(2, troops.GiveableTroopsCount);
-            Assert.Equal("Ann", Assert.Single(troops.list).Name);
+            Assert.Equal("Ann", Assert.Single(troops.troopsRequests).Name);
             Assert.Equal(9, troops.topPlayer.GivenTroops);
 
             foreach (string service in new[] { "SendTroopGiftR", "LikeAUserR", "UpdateTutorialStepR" })

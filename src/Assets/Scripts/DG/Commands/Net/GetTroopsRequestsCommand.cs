@@ -10,7 +10,7 @@ namespace DG.Commands.Net
         {
         }
 
-        public List<GetTroopsRequestData> list { get; private set; }
+        public List<GetTroopsRequestData> troopsRequests { get; private set; }
 
         public TopPlayerData topPlayer { get; private set; }
 
@@ -26,7 +26,7 @@ namespace DG.Commands.Net
                     response.OriginalData);
             }
             
-            list = new List<GetTroopsRequestData>(dataResult.TroopsRequests);
+            troopsRequests = new List<GetTroopsRequestData>(dataResult.TroopsRequests);
             topPlayer = dataResult.TopPlayerData;
             GiveableTroopsCount = dataResult.GiveableTroopsCount;
 

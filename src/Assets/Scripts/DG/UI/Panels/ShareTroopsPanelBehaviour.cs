@@ -51,7 +51,7 @@ namespace DG.UI.Panels
     {
       GetTroopsRequestsCommand cmd = sender as GetTroopsRequestsCommand;
       cmd.Completed -= OnGetTroopsRequestsCompleted;
-      List<GetTroopsRequestData> list = cmd.list;
+      List<GetTroopsRequestData> list = cmd.troopsRequests;
       givableTroopsCount = cmd.GiveableTroopsCount;
       TopPlayerData topPlayer = cmd.topPlayer;
       if (topPlayer != null && topPlayer.HouseId > 0)
