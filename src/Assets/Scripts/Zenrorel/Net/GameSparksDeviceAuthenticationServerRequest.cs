@@ -43,10 +43,10 @@ namespace Zenrorel.Net
 			return this;
 		}
 
-		public void Send(System.Action<GameSparksServerResponse> response)
+		public void Send(System.Action<GameSparksServerResponse> callback)
 		{
 			deviceAuthenticationRequest.Send(gameSparksResponse => {
-				response(new GameSparksServerResponse(gameSparksResponse)); 
+				callback(new GameSparksServerResponse(gameSparksResponse)); 
 				}, 30);
 		}
 	}

@@ -132,9 +132,9 @@ namespace Zenrorel.Net
 			return serverRequestData;
 		}
 
-		public override void Send(System.Action<GameSparksServerResponse> response)
+		public override void Send(System.Action<GameSparksServerResponse> callback)
 		{
-			logEventRequest.Send(gameSparksResponse => response(new GameSparksServerResponse(gameSparksResponse)), 30);
+			logEventRequest.Send(gameSparksResponse => callback(new GameSparksServerResponse(gameSparksResponse)), 30);
 		}
 	}
 }

@@ -16,6 +16,6 @@ namespace Zenrorel.Net
 
 		IDictionary<string, object> Data { get; }
 
-		void Send(Action<TResponse> response);
+		void Send(Action<TResponse> callback);
 	}
 }

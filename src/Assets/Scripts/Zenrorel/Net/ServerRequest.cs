@@ -32,6 +32,6 @@ namespace Zenrorel.Net
 
 		public abstract TSelf SetAttribute(string key, string value);
 
-		public abstract void Send(Action<TResponse> response);
+		public abstract void Send(Action<TResponse> callback);
 	}
 }
