@@ -21,10 +21,10 @@ namespace DG.Commands.Net
 			MapModel mapModel = Singleton<DataManager>.Instance.Get<MapModel> ();
 			UnitModel unitModel = Singleton<DataManager>.Instance.Get<UnitModel> ();
 
-			Block b = mapModel.BuildingsByCategory [BuildingCategory.CollectorHouse] [0];
+			Block collectorHouse = mapModel.BuildingsByCategory [BuildingCategory.CollectorHouse] [0];
 			
-			GameObject go = b.AddUnit (200, user.UserId, true, false);
-			unitModel.AddUnit (go.GetComponent<DG.Gameplay.Items.Units.WorkerBehaviour> ());
+			GameObject worker = collectorHouse.AddUnit (200, user.UserId, true, false);
+			unitModel.AddUnit (worker.GetComponent<DG.Gameplay.Items.Units.WorkerBehaviour> ());
 
 			ResourceData resourceData = StringSerializationAPI.Deserialize<ResourceData>(response.OriginalData);
 			Singleton<DataManager>.Instance.Get<UserModel>().SetResources(resourceData.Resources);
