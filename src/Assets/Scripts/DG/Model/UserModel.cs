@@ -175,11 +175,11 @@ namespace DG.Model
             }
             else
             {
-                UnitResearchVO VO = new UnitResearchVO();
-                VO.Id = unitId;
-                VO.Level = 1;
+                UnitResearchVO research = new UnitResearchVO();
+                research.Id = unitId;
+                research.Level = 1;
 
-                UnitResearch.Add(unitId, VO);
+                UnitResearch.Add(unitId, research);
             }
         }
 
@@ -410,16 +410,16 @@ namespace DG.Model
 
             this.DefenseReports.AddRange(savegame.DefenseReports);
             List<BattleResult> nullReportList = new List<BattleResult>();
-            foreach (BattleResult br in this.DefenseReports)
+            foreach (BattleResult report in this.DefenseReports)
             {
-                if (br != null)
+                if (report != null)
                     continue;
 
-                nullReportList.Add(br);
+                nullReportList.Add(report);
             }
 
-            foreach (BattleResult br in nullReportList)
-                this.DefenseReports.Remove(br);
+            foreach (BattleResult report in nullReportList)
+                this.DefenseReports.Remove(report);
 
 			this.Quests.AddRange(savegame.Quests);
             this.PveBattles.AddRange(savegame.PVEs);
@@ -565,9 +565,9 @@ namespace DG.Model
         /// Retrieves the specified resources
         /// </summary>
         /// <param name="resource">Resource.</param>
-        public int GetResource(Resource r)
+        public int GetResource(Resource resource)
         {
-            return this.resources[(int)r];
+            return this.resources[(int)resource];
         }
 
         /// <summary>
@@ -577,15 +577,15 @@ namespace DG.Model
         /// <param name="value">Value.</param>
 	    public void UpdateResource(Resource resource, int value)
 	    {
-            int r = (int)resource;
-            int newVal = Mathf.Clamp(this.resources[r] + value, 0, maxResources[r]);
+            int index = (int)resource;
+            int newVal = Mathf.Clamp(this.resources[index] + value, 0, maxResources[index]);
 
-            if (newVal > this.resources[r])
+            if (newVal > this.resources[index])
             {
                 this.OnResourceEarned(resource);
             }
 
-            this.resources[r] = newVal;
+            this.resources[index] = newVal;
 
             this.OnAccountChanged();
 	    }
@@ -593,15 +593,15 @@ namespace DG.Model
         /// <summary>
         /// Increase/Decrease user resources of the specified values
         /// </summary>
-        /// <param name="r">R.</param>
-        public void IncreaseResources(int[] r)
+        /// <param name="amounts">The amount of each resource.</param>
+        public void IncreaseResources(int[] amounts)
         {
-            this.UpdateResources(r, 1);
+            this.UpdateResources(amounts, 1);
         }
 
-        public void DecreaseResources(int[] r)
+        public void DecreaseResources(int[] amounts)
         {
-            this.UpdateResources(r, -1);
+            this.UpdateResources(amounts, -1);
         }
 
         private void UpdateResources(int[] resourcesToAdd, int sign)
@@ -624,10 +624,10 @@ namespace DG.Model
         /// <summary>
         /// Updates the immunity.
         /// </summary>
-        /// <param name="p">The immunity in second.</param>
-	    public void UpdateImunity(int p)
+        /// <param name="immunity">The immunity in second.</param>
+	    public void UpdateImunity(int immunity)
 	    {
-            this.Immunity = p;
+            this.Immunity = immunity;
             this.OnImmunityUpdated();
 	    }
 
@@ -793,8 +793,8 @@ namespace DG.Model
 
             if (!string.IsNullOrEmpty(quest.AndroidId))
             {
-				var ext = Singleton<ExternalAuthentication>.Instance;
-                ext.UnlockAchievement(ExternalPlatform.GooglePlayGameServices, progress, quest.AndroidId);
+				var externalAuthentication = Singleton<ExternalAuthentication>.Instance;
+                externalAuthentication.UnlockAchievement(ExternalPlatform.GooglePlayGameServices, progress, quest.AndroidId);
             }
         }
 
@@ -843,10 +843,10 @@ namespace DG.Model
         /// <summary>
         /// Sets the house identifier.
         /// </summary>
-        /// <param name="p">The new house Id to the house</param>
-        public void SetHouseId(int p)
+        /// <param name="houseId">The new house Id to the house</param>
+        public void SetHouseId(int houseId)
         {
-            this.HouseId = p;
+            this.HouseId = houseId;
             this.OnAccountChanged();
         }
         
@@ -863,15 +863,15 @@ namespace DG.Model
         {
             offer = Offer.StarterPack;
 
-            foreach (var offer2 in this.displayableOffers)
+            foreach (var displayableOffer in this.displayableOffers)
             {
-                if(offer2.Value.Active)
+                if(displayableOffer.Value.Active)
                 {
-                    for (int i = 0, count = offer2.Value.Triggers.Length; i < count; i++)
+                    for (int i = 0, count = displayableOffer.Value.Triggers.Length; i < count; i++)
                     {
-                        if (offer2.Value.Triggers[i] == (int) trigger)
+                        if (displayableOffer.Value.Triggers[i] == (int) trigger)
                         {
-                            offer = offer2.Key;
+                            offer = displayableOffer.Key;
                             return true;
                         }
                     }
