@@ -113,7 +113,7 @@ namespace DG.Model
 		/// <summary>
 		/// The list of enemy items  (PVE Only)
 		/// </summary>
-		private static Dictionary<string, int> vc;//enemy items.. 
+		private static Dictionary<string, int> enemyItems;//enemy items.. 
 		#endregion
 
 		#endregion
@@ -387,12 +387,12 @@ namespace DG.Model
 		/// <summary>
 		/// Updates the result of one battle and prepares to process it.
 		/// </summary>
-		/// <param name="b">B.</param>
-		public void UpdateBattleResult(BattleResult b)
+		/// <param name="result">The result of the battle.</param>
+		public void UpdateBattleResult(BattleResult result)
 		{
-			b.AttackerUnitsSet = BattleResult.AttackerUnitsSet;
-			b.DefenserUnitsSet = BattleResult.DefenserUnitsSet;
-			BattleResult = b;
+			result.AttackerUnitsSet = BattleResult.AttackerUnitsSet;
+			result.DefenserUnitsSet = BattleResult.DefenserUnitsSet;
+			BattleResult = result;
 		}
 
 		/// <summary>
@@ -450,17 +450,17 @@ namespace DG.Model
 				Replay.StartTime = Time.timeSinceLevelLoad;
 				break;
 				case BattleType.Replay:
-				foreach (ReplayItemActions rp in Replay.DefenderBuildingActions)
+				foreach (ReplayItemActions itemActions in Replay.DefenderBuildingActions)
 				{
-					StartCoroutine(OnBattleReplayDefenderBuildingActivated(rp));
+					StartCoroutine(OnBattleReplayDefenderBuildingActivated(itemActions));
 				}
-				foreach (ReplayItemActions rp in Replay.DefenderUnitActions)
+				foreach (ReplayItemActions itemActions in Replay.DefenderUnitActions)
 				{
-					StartCoroutine(OnBattleReplayDefenderUnitSpawned(rp));
+					StartCoroutine(OnBattleReplayDefenderUnitSpawned(itemActions));
 				}
-				foreach (ReplayItemActions rp in Replay.AttackerUnitActions)
+				foreach (ReplayItemActions itemActions in Replay.AttackerUnitActions)
 				{
-					StartCoroutine(OnBattleReplayUnitSpawned(rp));
+					StartCoroutine(OnBattleReplayUnitSpawned(itemActions));
 				}
 				StartCoroutine(OnBattleReplayRetreat(Replay));
 				StartCoroutine(OnBattleReplayEnd(Replay));
@@ -485,11 +485,11 @@ namespace DG.Model
 				switch (Type)
 				{
 					case BattleType.Replay:
-					foreach (ReplayItemActions rp in Replay.DefenderUnitActions)
+					foreach (ReplayItemActions itemActions in Replay.DefenderUnitActions)
 					{
-						if (rp.ItemUniqId == uniqId)
+						if (itemActions.ItemUniqId == uniqId)
 						{
-							initialBlock = mapModel.GetBlock(rp.ItemSpawnBlock.X, rp.ItemSpawnBlock.Y);
+							initialBlock = mapModel.GetBlock(itemActions.ItemSpawnBlock.X, itemActions.ItemSpawnBlock.Y);
 							break;
 						}
 					}
@@ -673,13 +673,13 @@ namespace DG.Model
 			});
 
 			entersSpawnPoints = new List<Block>(spawnsCount);
-			Block b;
+			Block enterBlock;
 			int margin = (mapModel.Map.margin - mapModel.Map.activeMargin) / 2;
 			for (int i = 0; i < spawnsCount; i++)
 			{
 				int offsetMultiplierX = 0;
 				int offsetMultiplierY = 0;
-				b = mapModel.ComputeEnterBlock(mapModel.Map.enters[i]);
+				enterBlock = mapModel.ComputeEnterBlock(mapModel.Map.enters[i]);
 				switch (mapModel.Map.enters[i])
 				{
 					case Direction.West:
@@ -699,8 +699,8 @@ namespace DG.Model
 					offsetMultiplierY = -1;
 					break;
 				}
-				int spawnPointNodeX = b.Coords.X + offsetMultiplierX * margin;
-				int spawnPointNodeY = b.Coords.Y + offsetMultiplierY * margin;
+				int spawnPointNodeX = enterBlock.Coords.X + offsetMultiplierX * margin;
+				int spawnPointNodeY = enterBlock.Coords.Y + offsetMultiplierY * margin;
 				Block spawnPointBlock = mapModel.GetBlock(spawnPointNodeX, spawnPointNodeY);
 				// To ensure there is a route during the tutorial only the West spawn point is enabled
 				if (DataManager.Instance.Get<UserModel>().TutorialSteps.Count > 0 && mapModel.Map.enters[i] != Direction.West)
@@ -771,7 +771,7 @@ namespace DG.Model
 
 			building.DefensiveComponent.Destroyed += BuildingDefensiveComponentDestroyed;
 			building.DefensiveComponent.Attacked += BuildingDefensiveComponentAttacked;
-			BattleItems.Add(buildingUniqId, building as ItemBehaviour);
+			BattleItems.Add(buildingUniqId, building);
 		}
 
 		private void BuildingDefensiveComponentAttacked(object sender, ItemEventArgs e)
@@ -780,8 +780,8 @@ namespace DG.Model
 			if (building.BuildingData.Category == BuildingCategory.Storage)
 			{
 				float destructionPercentage = 1 - building.StatsComponent.health / building.BuildingData.Levels[building.StatsComponent.level].Health;
-				int att = (int)Mathf.Floor(LootableResources[(int)building.StatsComponent.resourceId] * destructionPercentage);
-				BattleResult.AttackerLootedResources[(int)building.StatsComponent.resourceId] = att;
+				int looted = (int)Mathf.Floor(LootableResources[(int)building.StatsComponent.resourceId] * destructionPercentage);
+				BattleResult.AttackerLootedResources[(int)building.StatsComponent.resourceId] = looted;
 				OnLootedResourcesUpdate();
 			}
 		}
@@ -1033,18 +1033,18 @@ namespace DG.Model
 				}
 
 				i = 0;
-				foreach (KeyValuePair<int, ReplayItemActions> aBuildingAction in defenserUnitActions)
+				foreach (KeyValuePair<int, ReplayItemActions> aUnitAction in defenserUnitActions)
 				{
-					Replay.DefenderUnitActions[i] = aBuildingAction.Value;
-					Replay.DefenderUnitActions[i].Actions = BattleItems[aBuildingAction.Key].Recording.ToArray();
+					Replay.DefenderUnitActions[i] = aUnitAction.Value;
+					Replay.DefenderUnitActions[i].Actions = BattleItems[aUnitAction.Key].Recording.ToArray();
 					i++;
 				}
 
 				i = 0;
-				foreach (KeyValuePair<int, ReplayItemActions> aBuildingAction in attackerUnitActions)
+				foreach (KeyValuePair<int, ReplayItemActions> aUnitAction in attackerUnitActions)
 				{
-					Replay.AttackerUnitActions[i] = aBuildingAction.Value;
-					Replay.AttackerUnitActions[i].Actions = BattleItems[aBuildingAction.Key].Recording.ToArray();
+					Replay.AttackerUnitActions[i] = aUnitAction.Value;
+					Replay.AttackerUnitActions[i].Actions = BattleItems[aUnitAction.Key].Recording.ToArray();
 					i++;
 				}
 
@@ -1099,7 +1099,7 @@ namespace DG.Model
 						break;
 					}
 					spawnedUnit.DefensiveComponent.Destroyed += OnDefenserUnitDestroyed;
-					BattleItems.Add(unitUniqId, spawnedUnit as ItemBehaviour);
+					BattleItems.Add(unitUniqId, spawnedUnit);
 					break;
 				}
 			}
@@ -1145,7 +1145,7 @@ namespace DG.Model
 
 					spawnedUnit.DefensiveComponent.Destroyed += OnAttackerUnitDestroyed;
 					attackerUnitSpawned.Add(spawnedUnit);
-					BattleItems.Add(unitUniqId, spawnedUnit as ItemBehaviour);
+					BattleItems.Add(unitUniqId, spawnedUnit);
 					break;
 				}
 			}
