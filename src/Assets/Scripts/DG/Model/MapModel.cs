@@ -616,7 +616,7 @@ namespace DG.Model
             block.AttachBuilding(building);
 
             BuildingsByCategory[BuildingCategory.None].Add(block);
-            BuildingsByCategory[(BuildingCategory)buildingData.Category].Add(block);
+            BuildingsByCategory[buildingData.Category].Add(block);
 
             OnBuildingAdded(building);
         }
@@ -633,11 +633,11 @@ namespace DG.Model
             UpdateNeighbours(block.Coords.X, block.Coords.Y, directions);
         }
 
-        public void SetTreasureChest(MapBlock b, int x, int y)
+        public void SetTreasureChest(MapBlock mapBlock, int x, int y)
         {
-            var obj = (GameObject.Instantiate(Resources.Load("Prefabs/TreasureChest")) as GameObject);
-            obj.transform.localPosition = GetBlockPosition(x, y, 1);
-            obj.GetComponent<TreasureChestBehaviour>().Init(b, x, y);
+            var chest = (GameObject.Instantiate(Resources.Load("Prefabs/TreasureChest")) as GameObject);
+            chest.transform.localPosition = GetBlockPosition(x, y, 1);
+            chest.GetComponent<TreasureChestBehaviour>().Init(mapBlock, x, y);
         }
 
 
@@ -706,11 +706,11 @@ namespace DG.Model
             RubbleVO rubbleData = DataManager.Instance.Get<GameModel>().Get<RubbleVO>(rubble.Id);
 
             Block block = GetBlock(x, y);
-            ObjectsPool poolManager = PoolManager.Get("Rubbles");
+            ObjectsPool rubblesPool = PoolManager.Get("Rubbles");
             var rubblePrefab = DataManager.Instance.Get<PrefabModel>().RubblePrefabs[1];
             RubbleBehaviour rubbleBehaviour;
 
-            rubbleBehaviour = poolManager.Spawn(rubblePrefab).GetComponent<RubbleBehaviour>();
+            rubbleBehaviour = rubblesPool.Spawn(rubblePrefab).GetComponent<RubbleBehaviour>();
             rubbleBehaviour.Init(rubbleData, ownerId, block, rubble);
             block.AttachRubble(rubbleBehaviour);
 
@@ -1080,10 +1080,10 @@ namespace DG.Model
             {
                 for (int y = Map.margin; y < Map.mapHeight - Map.margin; y++)
                 {
-                    Block b = GetBlock(x, y);
-                    if (b.Building && b.Building.BuildingData.id == buildingId)
+                    Block block = GetBlock(x, y);
+                    if (block.Building && block.Building.BuildingData.id == buildingId)
                     {
-                        blocks.Add(b);
+                        blocks.Add(block);
                     }
                 }
             }
