@@ -17,7 +17,6 @@ using UnityEngine;
 using UnionAssets.FLE;
 using DG.Authentication;
 using GameSparks.Core;
-using GameSparksUtils = GameSparks.Core.GS;
 using Logger = DG.Utils.Logger;
 
 
@@ -248,10 +247,10 @@ public class PreLoading : MonoBehaviour
             Debug.Log("WWW Ok!");
             try
             {
-                ServerVersionResponse r = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
-                if (r.success)
+                ServerVersionResponse response = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
+                if (response.success)
                 {
-                    ServerVersionResult data = r.data;
+                    ServerVersionResult data = response.data;
 
                     int serverId = Int32.Parse(data.server);
 
@@ -362,12 +361,12 @@ public class PreLoading : MonoBehaviour
         DG.Utils.Logger.Log("" + this + "  AuthenticateToGamesparks");
 
         string deviceId = string.Empty;
-        string deviceOS = GameSparksUtils.GSPlatform.DeviceOS;
+        string deviceOS = GS.GSPlatform.DeviceOS;
 
 
         if (PlayerConfig.Instance.DeviceId == null || PlayerConfig.Instance.DeviceId == string.Empty)
         {
-            PlayerConfig.Instance.DeviceId = GameSparksUtils.GSPlatform.DeviceId;
+            PlayerConfig.Instance.DeviceId = GS.GSPlatform.DeviceId;
         }
         deviceId = PlayerConfig.Instance.DeviceId;
 
