@@ -45,7 +45,7 @@ namespace DG
             {
                 if (resourceAnimation != null)
                 {
-                    resourceAnimationInstance = (tk2dSpriteAnimator) Instantiate(resourceAnimation);
+                    resourceAnimationInstance = Instantiate(resourceAnimation);
                     resourceAnimationInstance.name = "ResourceAnimation";
                     resourceAnimationInstance.transform.parent = transform;
                     if (resourceAnimationAnchor != null)
@@ -230,8 +230,8 @@ namespace DG
                 {
                     try
                     {
-                        List<PitsComponent> pittsBeingCollected = new List<PitsComponent>(collectingPits);
-                        foreach (PitsComponent pitsComponent in pittsBeingCollected)
+                        List<PitsComponent> pitsBeingCollected = new List<PitsComponent>(collectingPits);
+                        foreach (PitsComponent pitsComponent in pitsBeingCollected)
                         {
                             pitsComponent.StopCollect(false, false);
                         }
