@@ -13,9 +13,9 @@ namespace DG.DataStructures
 	{
 		public BattleResult() : base()
 		{
-			AttackerLootedResources = new int[4];
-			DefenserLootedResources = new int[4];
-			LootableResources = new int[4];
+			AttackerLootedResources = new int[(int)Resource.NumberOfEnums];
+			DefenserLootedResources = new int[(int)Resource.NumberOfEnums];
+			LootableResources = new int[(int)Resource.NumberOfEnums];
 			AttackerUnitsSet = new List<BattleResultUnit>();
 			DefenserUnitsSet = new List<BattleResultUnit>();
 		}
@@ -50,9 +50,9 @@ namespace DG.DataStructures
 			DefenserUnitsSet.Clear();
 			AttackerUnits = null;
 			DefenserUnits = null;
-			AttackerLootedResources = new int[4];
-			DefenserLootedResources = new int[4];
-			LootableResources = new int[4];
+			AttackerLootedResources = new int[(int)Resource.NumberOfEnums];
+			DefenserLootedResources = new int[(int)Resource.NumberOfEnums];
+			LootableResources = new int[(int)Resource.NumberOfEnums];
 			AttackerEarnedTrophies = 0;
 			DefenderEarnedTrophies = 0;
 			IsVictory = false;

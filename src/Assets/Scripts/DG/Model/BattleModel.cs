@@ -412,8 +412,8 @@ namespace DG.Model
 			TargetUserId = string.Empty;
 			MapId = string.Empty;
 			TargetUserName = string.Empty;
-			LootableResources = new int[4];
-			ChallengeReward = new int[4];
+			LootableResources = new int[(int)Resource.NumberOfEnums];
+			ChallengeReward = new int[(int)Resource.NumberOfEnums];
 			TargetUserHouseId = -1;
 			TargetUserIsLiked = false;
 			TargetUserLikes = 0;
@@ -1510,8 +1510,8 @@ namespace DG.Model
 		/// </summary>
 		public override void ResetModel()
 		{
-			LootableResources = new int[4];
-			ChallengeReward = new int[4];
+			LootableResources = new int[(int)Resource.NumberOfEnums];
+			ChallengeReward = new int[(int)Resource.NumberOfEnums];
 			if (buildings != null)
 			{
 				int buildingsCount = buildings.Count;

@@ -277,8 +277,8 @@ namespace DG.Model
         public override void InitModel()
         {
             this.isInitialized = false;
-            this.resources = new int[4];
-            this.maxResources = new int[4];
+            this.resources = new int[(int)Resource.NumberOfEnums];
+            this.maxResources = new int[(int)Resource.NumberOfEnums];
             this.UserId = string.Empty;
 
             this.displayableOffers = new Dictionary<Offer, OfferVO>();
@@ -350,7 +350,7 @@ namespace DG.Model
                 Debug.Log(args);
                 UpdateResourcesMessageContent content = StringSerializationAPI.Deserialize<UpdateResourcesMessageContent>(args.Message.Data.ToString());
                 
-                int diff = content.Resources[0] - this.resources[0];
+                int diff = content.Resources[(int)Resource.Diamond] - this.resources[(int)Resource.Diamond];
                 if(content.Source != null && content.Source != string.Empty)
                     AnalyticsManager.i.LogGemsReceived(diff.ToString(),content.Source);
                 else
@@ -916,8 +916,8 @@ namespace DG.Model
         public override void ResetModel()
         {
             this.isInitialized = false;
-            this.resources = new int[4];
-            this.maxResources = new int[4];
+            this.resources = new int[(int)Resource.NumberOfEnums];
+            this.maxResources = new int[(int)Resource.NumberOfEnums];
             this.UserId = string.Empty;
             this.DisplayName = string.Empty;
             this.Trophies = 0;

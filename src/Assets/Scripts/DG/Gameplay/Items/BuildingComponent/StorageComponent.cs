@@ -122,7 +122,7 @@ namespace DG
                     if (defensiveComponent != null)
                     {
                         BattleModel battleModel = DataManager.Instance.Get<BattleModel>();
-                        if (battleModel.LootableResources != null && battleModel.LootableResources.Length == 4)
+                        if (battleModel.LootableResources != null && battleModel.LootableResources.Length == (int) Resource.NumberOfEnums)
                         {
                             if (battleModel.LootableResources[(int) buildingBehaviour.StatsComponent.resourceId] >
                                 0)
