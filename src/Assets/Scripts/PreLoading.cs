@@ -58,7 +58,7 @@ public class PreLoading : MonoBehaviour
 
             if (cudlr == null)
             {
-                cudlr = Instantiate(CUDLR) as GameObject;
+                cudlr = Instantiate(CUDLR);
                 cudlr.name = "CUDLR";
                 DontDestroyOnLoad(cudlr);
             }
@@ -73,14 +73,14 @@ public class PreLoading : MonoBehaviour
             GameObject.Find("ExternalAuthenticationManager");
         if (externalAuthenticationManager == null)
         {
-            externalAuthenticationManager = (GameObject)Instantiate(ExternalAuthenticationManagerPrefab);
+            externalAuthenticationManager = Instantiate(ExternalAuthenticationManagerPrefab);
             externalAuthenticationManager.name = "ExternalAuthenticationManager";
         }  
      
         GameObject soundManager = GameObject.Find("SoundManager");
         if (soundManager == null)
         {
-            soundManager = (GameObject)Instantiate(SoundManagerPrefab);
+            soundManager = Instantiate(SoundManagerPrefab);
             soundManager.name = "SoundManager";
         }
         SoundManager.i.PlaySound(SoundManager.i.sfx_jingle_logo_company);
@@ -88,35 +88,35 @@ public class PreLoading : MonoBehaviour
         GameObject upsightHelper = GameObject.Find("UpsightHelper");
         if(upsightHelper == null)
         {
-            upsightHelper = (GameObject)Instantiate(UpsightHelperPrefab);
+            upsightHelper = Instantiate(UpsightHelperPrefab);
             upsightHelper.name = "UpsightHelper";
         }
 
         GameObject adjust = GameObject.Find("Adjust");
         if (adjust==null)
         {
-            adjust = (GameObject)Instantiate(AdjustPrefab);
+            adjust = Instantiate(AdjustPrefab);
             adjust.name = "Adjust";
         }
 
         GameObject adColonyHelper = GameObject.Find("AdColonyHelper");
         if(adColonyHelper == null)
         {
-            adColonyHelper = (GameObject)Instantiate(AdColonyHelperPrefab);
+            adColonyHelper = Instantiate(AdColonyHelperPrefab);
             adColonyHelper.name = "AdColonyHelper";
         }
 
         GameObject analyticsManager = GameObject.Find("AnalyticsManager");
         if(analyticsManager == null)
         {
-            analyticsManager = (GameObject)Instantiate(AnalyticsManagerPrefab);
+            analyticsManager = Instantiate(AnalyticsManagerPrefab);
             analyticsManager.name = "AnalyticsManager";
         }
 
         GameObject gameManager = GameObject.Find("GameManager");
         if (gameManager == null)
         {
-            gameManager = (GameObject)Instantiate(GameManagerPrefab);
+            gameManager = Instantiate(GameManagerPrefab);
             gameManager.name = "GameManager";
         }
 
@@ -299,7 +299,7 @@ public class PreLoading : MonoBehaviour
         GameObject gameSparksManager = GameObject.Find("GameSparksManager");
         if (gameSparksManager == null)
         {
-            gameSparksManager = (GameObject)Instantiate(GameSparksManager);
+            gameSparksManager = Instantiate(GameSparksManager);
             gameSparksManager.name = "GameSparksManager";
         }
         else
