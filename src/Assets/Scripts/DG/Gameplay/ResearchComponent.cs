@@ -61,16 +61,16 @@ namespace DG
             {
                 currentUnitUpgrade = vo;
                 level = userModel.GetUnitLevel(currentUnitUpgrade.id);
-                int value = DataManager.Instance.Get<UserModel>().HasEnoughResources(currentUnitUpgrade.Levels[level].UpgradeCost);
+                int hasEnoughResources = DataManager.Instance.Get<UserModel>().HasEnoughResources(currentUnitUpgrade.Levels[level].UpgradeCost);
 
-                if (value == 1)
+                if (hasEnoughResources == 1)
                 {
                     UpgradeTroopCommand command = new UpgradeTroopCommand(currentUnitUpgrade.id, false);
                     command.Execute();
                     StartResearch();
                     return true;
                 }
-                if (value == 0)
+                if (hasEnoughResources == 0)
                 {
                     ShowBuyResourcesPopup();
                     return false;
