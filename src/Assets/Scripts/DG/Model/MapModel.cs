@@ -338,9 +338,7 @@ namespace DG.Model
             if (Map == null)
                 return null;
 
-            Block block = Map.GetNode(x, y) as Block;
-
-            return block;
+            return Map.GetNode(x, y) as Block;
         }
 
 

@@ -906,9 +906,7 @@ namespace DG.Model
 		{
 			get
 			{
-				int utcTimestamp = serverModel.UTCTime;
-
-				return this.Immunity > utcTimestamp;
+				return this.Immunity > serverModel.UTCTime;
 			}
 		}
 

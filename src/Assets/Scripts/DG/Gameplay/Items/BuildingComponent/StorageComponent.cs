@@ -36,9 +36,8 @@ namespace DG
                 float localY = Mathf.Clamp(
                     baseFillingPosition + deltaFillingPosition * fillingRatio,
                     baseFillingPosition, baseFillingPosition + deltaFillingPosition);
-                Vector3 lPosition = new Vector3(fillingAsset.transform.localPosition.x, localY,
+                fillingAsset.transform.localPosition = new Vector3(fillingAsset.transform.localPosition.x, localY,
                     fillingAsset.transform.localPosition.z);
-                fillingAsset.transform.localPosition = lPosition;
             }
 
             private void Awake()
