@@ -206,7 +206,7 @@ namespace DG.Model
                 }
             }
 
-            Block tmpBlock;
+            Block enterBlock;
             int xMult, yMult;
 
 
@@ -219,7 +219,7 @@ namespace DG.Model
                 xMult = 0;
                 yMult = 0;
 
-                tmpBlock = ComputeEnterBlock(Map.enters[i]);
+                enterBlock = ComputeEnterBlock(Map.enters[i]);
 
                 switch (Map.enters[i])
                 {
@@ -243,8 +243,8 @@ namespace DG.Model
 
                 for (int j = 1; j < blockToActivateCount; ++j)
                 {
-                    var enterBlock = GetBlock(tmpBlock.Coords.X + (j * xMult), tmpBlock.Coords.Y + (j * yMult));
-                    enterBlock.Activate();
+                    var blockToActivate = GetBlock(enterBlock.Coords.X + (j * xMult), enterBlock.Coords.Y + (j * yMult));
+                    blockToActivate.Activate();
                 }
             }
 
