@@ -529,9 +529,9 @@ namespace DG.Model
         {
             // convert int to 1, 2, 4 or 8 (enum Direction) (binary)
             bool northDir = (1 & (int)blocksLinks[x, y]) == 1;
-            bool eastDir = (2 & (int)blocksLinks[x, y]) == 2;
+            bool westDir = (2 & (int)blocksLinks[x, y]) == 2;
             bool southDir = (4 & (int)blocksLinks[x, y]) == 4;
-            bool westDir = (8 & (int)blocksLinks[x, y]) == 8;
+            bool eastDir = (8 & (int)blocksLinks[x, y]) == 8;
 
             int newX, newY;
 
@@ -544,9 +544,9 @@ namespace DG.Model
                 IsLinkedToEnter(x, newY, ref buildingsLinked);
             }
 
-            // check East
+            // check West
             newX = x + 1;
-            if (!eastDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
+            if (!westDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
             {
                 blocksLinks[x, y] |= Direction.West;
                 blocksLinks[newX, y] |= Direction.East;
@@ -562,9 +562,9 @@ namespace DG.Model
                 IsLinkedToEnter(x, newY, ref buildingsLinked);
             }
 
-            // check West
+            // check East
             newX = x - 1;
-            if (!westDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
+            if (!eastDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
             {
                 blocksLinks[x, y] |= Direction.East;
                 blocksLinks[newX, y] |= Direction.West;
@@ -722,20 +722,20 @@ namespace DG.Model
             {
                 // convert int to 1, 2, 4 or 8 (enum Direction) (binary)
                 bool northDir = (1 & (int)directions) == 1;
-                bool eastDir = (2 & (int)directions) == 2;
+                bool westDir = (2 & (int)directions) == 2;
                 bool southDir = (4 & (int)directions) == 4;
-                bool westDir = (8 & (int)directions) == 8;
+                bool eastDir = (8 & (int)directions) == 8;
 
                 if (northDir)
                     UpdateBlock(x, y - 1);
 
-                if (eastDir)
+                if (westDir)
                     UpdateBlock(x + 1, y);
 
                 if (southDir)
                     UpdateBlock(x, y + 1);
 
-                if (westDir)
+                if (eastDir)
                     UpdateBlock(x - 1, y);
             }
         }
