@@ -17,7 +17,6 @@ using UnityEngine;
 using UnionAssets.FLE;
 using DG.Authentication;
 using GameSparks.Core;
-using GameSparksUtils = GameSparks.Core.GS;
 using Logger = DG.Utils.Logger;
 
 
@@ -59,7 +58,7 @@ public class PreLoading : MonoBehaviour
 
             if (cudlr == null)
             {
-                cudlr = Instantiate(CUDLR) as GameObject;
+                cudlr = Instantiate(CUDLR);
                 cudlr.name = "CUDLR";
                 DontDestroyOnLoad(cudlr);
             }
@@ -74,14 +73,14 @@ public class PreLoading : MonoBehaviour
             GameObject.Find("ExternalAuthenticationManager");
         if (externalAuthenticationManager == null)
         {
-            externalAuthenticationManager = (GameObject)Instantiate(ExternalAuthenticationManagerPrefab);
+            externalAuthenticationManager = Instantiate(ExternalAuthenticationManagerPrefab);
             externalAuthenticationManager.name = "ExternalAuthenticationManager";
         }  
      
         GameObject soundManager = GameObject.Find("SoundManager");
         if (soundManager == null)
         {
-            soundManager = (GameObject)Instantiate(SoundManagerPrefab);
+            soundManager = Instantiate(SoundManagerPrefab);
             soundManager.name = "SoundManager";
         }
         SoundManager.i.PlaySound(SoundManager.i.sfx_jingle_logo_company);
@@ -89,35 +88,35 @@ public class PreLoading : MonoBehaviour
         GameObject upsightHelper = GameObject.Find("UpsightHelper");
         if(upsightHelper == null)
         {
-            upsightHelper = (GameObject)Instantiate(UpsightHelperPrefab);
+            upsightHelper = Instantiate(UpsightHelperPrefab);
             upsightHelper.name = "UpsightHelper";
         }
 
         GameObject adjust = GameObject.Find("Adjust");
         if (adjust==null)
         {
-            adjust = (GameObject)Instantiate(AdjustPrefab);
+            adjust = Instantiate(AdjustPrefab);
             adjust.name = "Adjust";
         }
 
         GameObject adColonyHelper = GameObject.Find("AdColonyHelper");
         if(adColonyHelper == null)
         {
-            adColonyHelper = (GameObject)Instantiate(AdColonyHelperPrefab);
+            adColonyHelper = Instantiate(AdColonyHelperPrefab);
             adColonyHelper.name = "AdColonyHelper";
         }
 
         GameObject analyticsManager = GameObject.Find("AnalyticsManager");
         if(analyticsManager == null)
         {
-            analyticsManager = (GameObject)Instantiate(AnalyticsManagerPrefab);
+            analyticsManager = Instantiate(AnalyticsManagerPrefab);
             analyticsManager.name = "AnalyticsManager";
         }
 
         GameObject gameManager = GameObject.Find("GameManager");
         if (gameManager == null)
         {
-            gameManager = (GameObject)Instantiate(GameManagerPrefab);
+            gameManager = Instantiate(GameManagerPrefab);
             gameManager.name = "GameManager";
         }
 
@@ -248,10 +247,10 @@ public class PreLoading : MonoBehaviour
             Debug.Log("WWW Ok!");
             try
             {
-                ServerVersionResponse r = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
-                if (r.success)
+                ServerVersionResponse response = SimpleJson.SimpleJson.DeserializeObject<ServerVersionResponse>(www.text);
+                if (response.success)
                 {
-                    ServerVersionResult data = r.data;
+                    ServerVersionResult data = response.data;
 
                     int serverId = Int32.Parse(data.server);
 
@@ -300,7 +299,7 @@ public class PreLoading : MonoBehaviour
         GameObject gameSparksManager = GameObject.Find("GameSparksManager");
         if (gameSparksManager == null)
         {
-            gameSparksManager = (GameObject)Instantiate(GameSparksManager);
+            gameSparksManager = Instantiate(GameSparksManager);
             gameSparksManager.name = "GameSparksManager";
         }
         else
@@ -362,12 +361,12 @@ public class PreLoading : MonoBehaviour
         DG.Utils.Logger.Log("" + this + "  AuthenticateToGamesparks");
 
         string deviceId = string.Empty;
-        string deviceOS = GameSparksUtils.GSPlatform.DeviceOS;
+        string deviceOS = GS.GSPlatform.DeviceOS;
 
 
         if (PlayerConfig.Instance.DeviceId == null || PlayerConfig.Instance.DeviceId == string.Empty)
         {
-            PlayerConfig.Instance.DeviceId = GameSparksUtils.GSPlatform.DeviceId;
+            PlayerConfig.Instance.DeviceId = GS.GSPlatform.DeviceId;
         }
         deviceId = PlayerConfig.Instance.DeviceId;
 

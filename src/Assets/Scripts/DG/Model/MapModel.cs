@@ -206,7 +206,7 @@ namespace DG.Model
                 }
             }
 
-            Block tmpBlock;
+            Block enterBlock;
             int xMult, yMult;
 
 
@@ -219,7 +219,7 @@ namespace DG.Model
                 xMult = 0;
                 yMult = 0;
 
-                tmpBlock = ComputeEnterBlock(Map.enters[i]);
+                enterBlock = ComputeEnterBlock(Map.enters[i]);
 
                 switch (Map.enters[i])
                 {
@@ -243,8 +243,8 @@ namespace DG.Model
 
                 for (int j = 1; j < blockToActivateCount; ++j)
                 {
-                    var enterBlock = GetBlock(tmpBlock.Coords.X + (j * xMult), tmpBlock.Coords.Y + (j * yMult));
-                    enterBlock.Activate();
+                    var blockToActivate = GetBlock(enterBlock.Coords.X + (j * xMult), enterBlock.Coords.Y + (j * yMult));
+                    blockToActivate.Activate();
                 }
             }
 
@@ -338,9 +338,7 @@ namespace DG.Model
             if (Map == null)
                 return null;
 
-            Block block = Map.GetNode(x, y) as Block;
-
-            return block;
+            return Map.GetNode(x, y) as Block;
         }
 
 
@@ -531,9 +529,9 @@ namespace DG.Model
         {
             // convert int to 1, 2, 4 or 8 (enum Direction) (binary)
             bool northDir = (1 & (int)blocksLinks[x, y]) == 1;
-            bool eastDir = (2 & (int)blocksLinks[x, y]) == 2;
+            bool westDir = (2 & (int)blocksLinks[x, y]) == 2;
             bool southDir = (4 & (int)blocksLinks[x, y]) == 4;
-            bool westDir = (8 & (int)blocksLinks[x, y]) == 8;
+            bool eastDir = (8 & (int)blocksLinks[x, y]) == 8;
 
             int newX, newY;
 
@@ -546,9 +544,9 @@ namespace DG.Model
                 IsLinkedToEnter(x, newY, ref buildingsLinked);
             }
 
-            // check East
+            // check West
             newX = x + 1;
-            if (!eastDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
+            if (!westDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
             {
                 blocksLinks[x, y] |= Direction.West;
                 blocksLinks[newX, y] |= Direction.East;
@@ -564,9 +562,9 @@ namespace DG.Model
                 IsLinkedToEnter(x, newY, ref buildingsLinked);
             }
 
-            // check West
+            // check East
             newX = x - 1;
-            if (!westDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
+            if (!eastDir && newX >= Map.margin && newX < Map.mapWidth - Map.margin && Map.NodeExists(newX, y) && GetBlock(newX, y).State == Block.BlockState.Activated)
             {
                 blocksLinks[x, y] |= Direction.East;
                 blocksLinks[newX, y] |= Direction.West;
@@ -616,7 +614,7 @@ namespace DG.Model
             block.AttachBuilding(building);
 
             BuildingsByCategory[BuildingCategory.None].Add(block);
-            BuildingsByCategory[(BuildingCategory)buildingData.Category].Add(block);
+            BuildingsByCategory[buildingData.Category].Add(block);
 
             OnBuildingAdded(building);
         }
@@ -633,11 +631,11 @@ namespace DG.Model
             UpdateNeighbours(block.Coords.X, block.Coords.Y, directions);
         }
 
-        public void SetTreasureChest(MapBlock b, int x, int y)
+        public void SetTreasureChest(MapBlock mapBlock, int x, int y)
         {
-            var obj = (GameObject.Instantiate(Resources.Load("Prefabs/TreasureChest")) as GameObject);
-            obj.transform.localPosition = GetBlockPosition(x, y, 1);
-            obj.GetComponent<TreasureChestBehaviour>().Init(b, x, y);
+            var chest = (GameObject.Instantiate(Resources.Load("Prefabs/TreasureChest")) as GameObject);
+            chest.transform.localPosition = GetBlockPosition(x, y, 1);
+            chest.GetComponent<TreasureChestBehaviour>().Init(mapBlock, x, y);
         }
 
 
@@ -706,11 +704,11 @@ namespace DG.Model
             RubbleVO rubbleData = DataManager.Instance.Get<GameModel>().Get<RubbleVO>(rubble.Id);
 
             Block block = GetBlock(x, y);
-            ObjectsPool poolManager = PoolManager.Get("Rubbles");
+            ObjectsPool rubblesPool = PoolManager.Get("Rubbles");
             var rubblePrefab = DataManager.Instance.Get<PrefabModel>().RubblePrefabs[1];
             RubbleBehaviour rubbleBehaviour;
 
-            rubbleBehaviour = poolManager.Spawn(rubblePrefab).GetComponent<RubbleBehaviour>();
+            rubbleBehaviour = rubblesPool.Spawn(rubblePrefab).GetComponent<RubbleBehaviour>();
             rubbleBehaviour.Init(rubbleData, ownerId, block, rubble);
             block.AttachRubble(rubbleBehaviour);
 
@@ -724,20 +722,20 @@ namespace DG.Model
             {
                 // convert int to 1, 2, 4 or 8 (enum Direction) (binary)
                 bool northDir = (1 & (int)directions) == 1;
-                bool eastDir = (2 & (int)directions) == 2;
+                bool westDir = (2 & (int)directions) == 2;
                 bool southDir = (4 & (int)directions) == 4;
-                bool westDir = (8 & (int)directions) == 8;
+                bool eastDir = (8 & (int)directions) == 8;
 
                 if (northDir)
                     UpdateBlock(x, y - 1);
 
-                if (eastDir)
+                if (westDir)
                     UpdateBlock(x + 1, y);
 
                 if (southDir)
                     UpdateBlock(x, y + 1);
 
-                if (westDir)
+                if (eastDir)
                     UpdateBlock(x - 1, y);
             }
         }
@@ -1080,10 +1078,10 @@ namespace DG.Model
             {
                 for (int y = Map.margin; y < Map.mapHeight - Map.margin; y++)
                 {
-                    Block b = GetBlock(x, y);
-                    if (b.Building && b.Building.BuildingData.id == buildingId)
+                    Block block = GetBlock(x, y);
+                    if (block.Building && block.Building.BuildingData.id == buildingId)
                     {
-                        blocks.Add(b);
+                        blocks.Add(block);
                     }
                 }
             }

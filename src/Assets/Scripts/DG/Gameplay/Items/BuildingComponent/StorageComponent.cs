@@ -36,16 +36,15 @@ namespace DG
                 float localY = Mathf.Clamp(
                     baseFillingPosition + deltaFillingPosition * fillingRatio,
                     baseFillingPosition, baseFillingPosition + deltaFillingPosition);
-                Vector3 lPosition = new Vector3(fillingAsset.transform.localPosition.x, localY,
+                fillingAsset.transform.localPosition = new Vector3(fillingAsset.transform.localPosition.x, localY,
                     fillingAsset.transform.localPosition.z);
-                fillingAsset.transform.localPosition = lPosition;
             }
 
             private void Awake()
             {
                 if (resourceAnimation != null)
                 {
-                    resourceAnimationInstance = (tk2dSpriteAnimator) Instantiate(resourceAnimation);
+                    resourceAnimationInstance = Instantiate(resourceAnimation);
                     resourceAnimationInstance.name = "ResourceAnimation";
                     resourceAnimationInstance.transform.parent = transform;
                     if (resourceAnimationAnchor != null)
@@ -122,7 +121,7 @@ namespace DG
                     if (defensiveComponent != null)
                     {
                         BattleModel battleModel = DataManager.Instance.Get<BattleModel>();
-                        if (battleModel.LootableResources != null && battleModel.LootableResources.Length == 4)
+                        if (battleModel.LootableResources != null && battleModel.LootableResources.Length == (int) Resource.NumberOfEnums)
                         {
                             if (battleModel.LootableResources[(int) buildingBehaviour.StatsComponent.resourceId] >
                                 0)
@@ -230,8 +229,8 @@ namespace DG
                 {
                     try
                     {
-                        List<PitsComponent> pittsBeingCollected = new List<PitsComponent>(collectingPits);
-                        foreach (PitsComponent pitsComponent in pittsBeingCollected)
+                        List<PitsComponent> pitsBeingCollected = new List<PitsComponent>(collectingPits);
+                        foreach (PitsComponent pitsComponent in pitsBeingCollected)
                         {
                             pitsComponent.StopCollect(false, false);
                         }
