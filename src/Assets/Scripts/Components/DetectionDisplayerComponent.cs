@@ -45,7 +45,7 @@ namespace DG.Gameplay
 
             if (detectionAlertRangeEnterIcon != null)
             {
-                this.detectionRangeEnterIconInstance = GameObject.Instantiate(detectionAlertRangeEnterIcon) as tk2dSprite;
+                this.detectionRangeEnterIconInstance = GameObject.Instantiate(detectionAlertRangeEnterIcon);
                 this.detectionRangeEnterIconInstance.name = "DetectionRangeEnterIcon";
                 this.detectionRangeEnterIconInstance.transform.parent = this.transform;
 
@@ -59,13 +59,13 @@ namespace DG.Gameplay
 
             if (detectionRangeRenderAsset != null)
             {
-                detectionRangeRenderedInstance = GameObject.Instantiate(detectionRangeRenderAsset) as tk2dSprite;
+                detectionRangeRenderedInstance = GameObject.Instantiate(detectionRangeRenderAsset);
                 detectionRangeRenderedInstance.name = "DetectionRange";
                 detectionRangeRenderedInstance.transform.parent = this.transform;
                 detectionRangeRenderedInstance.transform.localPosition = new Vector3(0, 0, -10);
                 detectionRangeRenderedInstance.gameObject.SetActive(false);
 
-                detectionRangeRenderedBlindRangeInstance = GameObject.Instantiate(detectionRangeRenderAsset) as tk2dSprite;
+                detectionRangeRenderedBlindRangeInstance = GameObject.Instantiate(detectionRangeRenderAsset);
                 detectionRangeRenderedBlindRangeInstance.name = "BindRange";
                 detectionRangeRenderedBlindRangeInstance.transform.parent = this.transform;
                 detectionRangeRenderedBlindRangeInstance.transform.localPosition = new Vector3(0, 0, -10);
@@ -82,7 +82,7 @@ namespace DG.Gameplay
 
             if (detectionAlertRangeStayIcon != null)
             {
-                this.detectionRangeStayIconInstance = GameObject.Instantiate(detectionAlertRangeStayIcon) as tk2dSprite;
+                this.detectionRangeStayIconInstance = GameObject.Instantiate(detectionAlertRangeStayIcon);
                 this.detectionRangeStayIconInstance.name = "DetectionRangeStayIcon";
                 this.detectionRangeStayIconInstance.transform.parent = this.transform;
 
@@ -107,7 +107,7 @@ namespace DG.Gameplay
 
             if (detectionAlertRangeExitIcon != null)
             {
-                this.detectionRangeExitIconInstance = GameObject.Instantiate(detectionAlertRangeExitIcon) as tk2dSprite;
+                this.detectionRangeExitIconInstance = GameObject.Instantiate(detectionAlertRangeExitIcon);
                 this.detectionRangeExitIconInstance.name = "DetectionRangeExitIcon";
                 this.detectionRangeExitIconInstance.transform.parent = this.transform;
 

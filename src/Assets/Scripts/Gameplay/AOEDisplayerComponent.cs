@@ -22,7 +22,7 @@ namespace DG.Gameplay
             
             if(AOEEffect != null)
             {
-                AOEEffectInstance = (tk2dSprite)UnityEngine.Object.Instantiate(AOEEffect);
+                AOEEffectInstance = UnityEngine.Object.Instantiate(AOEEffect);
                 AOEEffectInstance.name = "AOE Effect";
                 AOEEffectInstance.transform.parent = transform;
                 AOEEffectInstance.gameObject.SetActive(false);

@@ -231,7 +231,7 @@ namespace DG.Gameplay
                 }
                 Building = buildingInstance;
                 // Updated the building's count
-                mapModel.UpdateBuildingCategories((BuildingCategory)Building.BuildingData.Category, block , this);
+                mapModel.UpdateBuildingCategories(Building.BuildingData.Category, block , this);
                 Building.DefensiveComponent.Destroyed += BuildingDefensiveComponentDestroyed;
             }
         }

@@ -58,7 +58,7 @@ namespace DG.Gameplay
 
             if (effect != null)
             {
-                effectInstance = (tk2dSprite)Instantiate(effect);
+                effectInstance = Instantiate(effect);
                 effectInstance.name = "effect";
                 effectInstance.transform.parent = transform;
                 

@@ -85,7 +85,7 @@ public class TrainComponent : DGBehaviour {
 				UnitVO unitVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(troopFirstInQueue.UnitId);
 				int trainingTime = unitVO.Levels[0].TrainingTime;
 				totalTrainingTime += trainingTime * troopFirstInQueue.Queue.Length;
-				actualUnitsSize += ((unitVO as UnitVO).HousingSpace) * troopFirstInQueue.Queue.Length;
+				actualUnitsSize += unitVO.HousingSpace * troopFirstInQueue.Queue.Length;
 			}
 
 			troopTrainingTime = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId).Levels[0].TrainingTime;

@@ -163,7 +163,7 @@ namespace DG.Gameplay
 
 			if(detectionRangeIcon != null)
 			{
-				detectionRangeIconInstance=(tk2dSprite) Instantiate(detectionRangeIcon);
+				detectionRangeIconInstance=Instantiate(detectionRangeIcon);
 				detectionRangeIconInstance.name = "InterogativeIcon";
 				detectionRangeIconInstance.transform.parent = transform;
 				if(detectionIconAnchor !=null)
@@ -185,7 +185,7 @@ namespace DG.Gameplay
 
 			if(interogativeIcon != null)
 			{
-				interogativeIconInstance =(tk2dSprite) Instantiate(interogativeIcon);
+				interogativeIconInstance =Instantiate(interogativeIcon);
 				interogativeIconInstance.name = "InterogativeIcon";
 				interogativeIconInstance.transform.parent = transform;
 				if(interogativeIconAnchor !=null)

@@ -336,12 +336,12 @@ namespace DG.Gameplay.Items.BuildingComponent
 					hurryLabel.text = string.Empty;
 				}
 
-				Color color = new Color (((float)0)/255f, ((float)0) / 255f, ((float)0) / 255f);
+				Color color = new Color (0/255f, 0 / 255f, 0 / 255f);
 				hurryBGSprite.color = color;
 
 				HOTween.Kill(hurryBGSprite);
 				TweenParms parms = new TweenParms();
-				parms.Prop("color", new Color (((float)0)/255f, 0.15f, ((float)0) / 255f));
+				parms.Prop("color", new Color (0/255f, 0.15f, 0 / 255f));
 				
 				parms.Loops(-1, LoopType.Yoyo);
 				HOTween.To (hurryBGSprite, 0.7f, parms);
@@ -368,7 +368,7 @@ namespace DG.Gameplay.Items.BuildingComponent
             upgradeButton.OnClick -= ShowUpgradePopup;
 
 			HOTween.Kill(hurryBGSprite);
-			Color color = new Color (((float)0)/255f, ((float)0) / 255f, ((float)0) / 255f);
+			Color color = new Color (0/255f, 0 / 255f, 0 / 255f);
 			hurryBGSprite.color = color;
 
 			if (originalHurrySpriteId!=0)
@@ -459,7 +459,7 @@ namespace DG.Gameplay.Items.BuildingComponent
 
 		private void ShowBuyResourcesPopup ()
 		{
-			buyResourcesContent = (GemsPopupContentBehaviour)((GameObject)Instantiate (Resources.Load ("Prefabs/Popups/FinishNowContent"))).GetComponent<GemsPopupContentBehaviour> ();
+			buyResourcesContent = ((GameObject)Instantiate (Resources.Load ("Prefabs/Popups/FinishNowContent"))).GetComponent<GemsPopupContentBehaviour> ();
             buyResourcesContent.ComputeMissingResources(buildingBehaviour.BuildingData.Levels [buildingBehaviour.StatsComponent.level].Cost, "UpgradeBuilding");
 			buyResourcesContent.OnClick += BuyResourcesPopupClicked;
 			

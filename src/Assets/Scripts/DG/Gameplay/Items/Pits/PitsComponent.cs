@@ -68,7 +68,7 @@ namespace DG.Gameplay.Items.Pits
 			{
 				if (pitToStoragePath != null && storageToPitPath != null) {
 					float tDist = Mathf.Clamp (pitToStoragePath.Count + storageToPitPath.Count, 25, 150);
-					float tResult = 600 - (tDist * 4f) + (float)workerCapacity;
+					float tResult = 600 - (tDist * 4f) + workerCapacity;
 					return tResult;
 				}
 				return 0;
@@ -127,7 +127,7 @@ namespace DG.Gameplay.Items.Pits
 				progressBar.transform.localPosition = new Vector3(0,-280,-5);
 
 				if(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill.Length>0)
-					progressBar.slicedSpriteBar.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill[(int)PitBehaviour.PitData.ResourceId].spriteId);
+					progressBar.slicedSpriteBar.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill[PitBehaviour.PitData.ResourceId].spriteId);
 			}
 			
 			remainingCollectTime = remainingTime;
@@ -148,7 +148,7 @@ namespace DG.Gameplay.Items.Pits
 					int collectorLevel = tStorages [0].Building.StatsComponent.level;
 
 					if (tWorkers [0].UnitData.Levels.Length > collectorLevel) {
-						workerCapacity = (int)tWorkers [0].UnitData.Levels [collectorLevel].Capacity;
+						workerCapacity = tWorkers [0].UnitData.Levels [collectorLevel].Capacity;
 					} else {
 						throw new Exception ("Worker level " + collectorLevel + " nor available");
 					}
@@ -409,7 +409,7 @@ namespace DG.Gameplay.Items.Pits
 
 				storageComponent.AddPit(this);
 
-				InvokeRepeating("UpdateCollectPool", .001f, (float)collectionUpdateDelay);
+				InvokeRepeating("UpdateCollectPool", .001f, collectionUpdateDelay);
 			}
 		}
 
@@ -474,7 +474,7 @@ namespace DG.Gameplay.Items.Pits
 
 				remainingCollectTime--;
 
-				TimeSpan t = TimeSpan.FromSeconds((double)remainingCollectTime);
+				TimeSpan t = TimeSpan.FromSeconds(remainingCollectTime);
 
 				timeLabel.text = t.FormatTimeSpan();
 
@@ -502,7 +502,7 @@ namespace DG.Gameplay.Items.Pits
 			buildingLabel.text = data;
 			infoLabel.text = infodata;
 
-			var t = TimeSpan.FromSeconds((double)remainingCollectTime);
+			var t = TimeSpan.FromSeconds(remainingCollectTime);
 			timeLabel.text = t.FormatTimeSpan();
 			
 			timeLabel.gameObject.SetActive(true);
