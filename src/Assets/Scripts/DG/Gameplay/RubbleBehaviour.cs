@@ -46,7 +46,7 @@ namespace DG.Gameplay
             RubbleData = rubbleData;
             MapPositionComponent.NodeCoords = node.Coords;
             
-            gameObject.GetComponent<RubbleComponent>().StartContruction(-1);
+            gameObject.GetComponent<RubbleComponent>().StartDestruction(-1);
             ResetColor();
         }
 

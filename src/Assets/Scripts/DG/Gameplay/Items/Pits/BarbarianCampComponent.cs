@@ -23,7 +23,7 @@ namespace DG.Gameplay.Items.Pits
 		// PRIVATE
 		// ///////////////////////////////////
 		private BuildingMainComponent mainComponent;
-		private tk2dUIItem attactButton;
+		private tk2dUIItem attackButton;
 		private tk2dTextMesh buildingLabel;
 		private tk2dTextMesh infoLabel;
 		
@@ -45,7 +45,7 @@ namespace DG.Gameplay.Items.Pits
 			mapModel = DataManager.Instance.Get<MapModel>();
 			mainComponent = gameObject.GetComponent<BuildingMainComponent>();
 			behaviour = gameObject.GetComponent<BarbarianCampBehaviour>();
-			attactButton = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().challengeButton;
+			attackButton = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().challengeButton;
 			infoLabel = GameObject.Find("InfoLabel").GetComponent<tk2dTextMesh>();
 
 			buildingLabel = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/Label/BuildingNameLabel"))).GetComponent<tk2dTextMesh>();
@@ -60,18 +60,18 @@ namespace DG.Gameplay.Items.Pits
 
 		public void Enable(){
 			SoundManager.i.PlaySound(SoundManager.i.sfx_select_barbarian);
-			string downgradingText = Language.Get("WF_PIT_NAME_17") + "\n(" + Language.Get("WF_STAT_NAME_1") + " " + level + ")";
+			string buildingText = Language.Get("WF_PIT_NAME_17") + "\n(" + Language.Get("WF_STAT_NAME_1") + " " + level + ")";
 			string infoText = Language.Get("WF_PIT_NAME_17") + " (" + Language.Get("WF_STAT_NAME_1") + " " + level + ")";
-			buildingLabel.text = downgradingText;
+			buildingLabel.text = buildingText;
 			infoLabel.text = infoText;
 			buildingLabel.gameObject.SetActive(true);
-			attactButton.gameObject.SetActive(true);
-			attactButton.OnClick += OnAttackClicked;
+			attackButton.gameObject.SetActive(true);
+			attackButton.OnClick += OnAttackClicked;
 		}
 		public void Disable(){
 			buildingLabel.gameObject.SetActive(false);
-			attactButton.gameObject.SetActive(false);
-			attactButton.OnClick -= OnAttackClicked;
+			attackButton.gameObject.SetActive(false);
+			attackButton.OnClick -= OnAttackClicked;
 		}
 
 		private void OnAttackClicked() {

@@ -87,17 +87,17 @@ namespace DG.Gameplay.Items.Pits
 			PitBehaviour = gameObject.GetComponent<PitBehaviour>();
             mainComponent = gameObject.GetComponent<BuildingMainComponent>();
 			
-			BuildingMenu bM = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+			BuildingMenu buildingMenu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
 			
-			collectButton = bM.collectButton;
-			collectLabel = bM.collectLabel;
+			collectButton = buildingMenu.collectButton;
+			collectLabel = buildingMenu.collectLabel;
 			
-			cancelButton = bM.cancelButton;
-			cancelLabel = bM.cancelLabel;
+			cancelButton = buildingMenu.cancelButton;
+			cancelLabel = buildingMenu.cancelLabel;
 
-			hurryButton = bM.hurryButton;
-			hurryLabel = bM.hurryLabel;
-			hurrySprite = bM.hurrySprite;
+			hurryButton = buildingMenu.hurryButton;
+			hurryLabel = buildingMenu.hurryLabel;
+			hurrySprite = buildingMenu.hurrySprite;
 
 			infoLabel = GameObject.Find ("InfoLabel").GetComponent<tk2dTextMesh> ();
 			

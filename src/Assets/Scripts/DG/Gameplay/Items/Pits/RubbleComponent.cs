@@ -43,7 +43,7 @@ namespace DG.Gameplay.Items.Pits
 		/// <summary>
 		/// Starts the removal of the rubble for the given duration in seconds (none when the duration is not positive).
 		/// </summary>
-		public void StartContruction(int duration)
+		public void StartDestruction(int duration)
 		{
 			destructionDuration = duration;
 			CancelInvoke("CheckState");
@@ -188,7 +188,7 @@ namespace DG.Gameplay.Items.Pits
 		{
 			((DestroyRubbleCommand)sender).Completed -= OnDestroyRubbleComplete;
 
-			StartContruction(rubbleBehaviour.RubbleData.DestructionTime);
+			StartDestruction(rubbleBehaviour.RubbleData.DestructionTime);
 			mainComponent.Select();
 		}
 
@@ -236,7 +236,7 @@ namespace DG.Gameplay.Items.Pits
 		{
 			((StopDestroyRubbleCommand)sender).Completed -= OnCancelComplete;
 
-			StartContruction(-1);
+			StartDestruction(-1);
 			timeLabel.gameObject.SetActive(false);
 			mainComponent.Select();
 		}

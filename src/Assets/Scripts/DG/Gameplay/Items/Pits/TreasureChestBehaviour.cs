@@ -34,9 +34,9 @@ namespace DG.Gameplay.Items.Pits
 
 		private int Y;
 
-		public void Init(MapBlock b, int x, int y)
+		public void Init(MapBlock block, int x, int y)
 		{
-			gems = b.Treasure.Reward[0];
+			gems = block.Treasure.Reward[0];
 			X = x;
 			Y = y;
 		}
