@@ -34,7 +34,7 @@ namespace DG.Gameplay
 
         public int remainingTime { get; private set; }
 
-        private tk2dUIItem expeditonButton;
+        private tk2dUIItem expeditionButton;
         private tk2dUIItem hatchButton;
         
         
@@ -57,7 +57,7 @@ namespace DG.Gameplay
             expeditionList = DataManager.Instance.Get<GameModel>().Get<ExpeditionVO>();
             buildingBehaviour = gameObject.GetComponent<BuildingBehaviour>();
             constructionComponent = gameObject.GetComponent<ConstructionComponent>();
-            expeditonButton = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().expeditionButton;
+            expeditionButton = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().expeditionButton;
             hatchButton = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>().hatchButton;
           
             mapModel = DataManager.Instance.Get<MapModel>();
@@ -92,8 +92,8 @@ namespace DG.Gameplay
                 }
                 else
                 {
-                    expeditonButton.gameObject.SetActive(true);
-                    expeditonButton.OnClick += ShowExpeditionPanel;
+                    expeditionButton.gameObject.SetActive(true);
+                    expeditionButton.OnClick += ShowExpeditionPanel;
                 }
             }
         }
@@ -102,10 +102,10 @@ namespace DG.Gameplay
         {
             isSelected = false;
 
-            if (expeditonButton != null)
+            if (expeditionButton != null)
             {
-                expeditonButton.gameObject.SetActive(false);
-                expeditonButton.OnClick -= ShowExpeditionPanel;
+                expeditionButton.gameObject.SetActive(false);
+                expeditionButton.OnClick -= ShowExpeditionPanel;
             }
 
             if (hatchButton != null)

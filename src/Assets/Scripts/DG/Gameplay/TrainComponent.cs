@@ -81,11 +81,11 @@ public class TrainComponent : DGBehaviour {
 			currentTroopRemainingTime--;
 			totalTrainingTime = 0;
 
-			foreach (TroopTraining troopFirstInQueue in queue) {
-				UnitVO unitVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(troopFirstInQueue.UnitId);
+			foreach (TroopTraining troopTraining in queue) {
+				UnitVO unitVO = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(troopTraining.UnitId);
 				int trainingTime = unitVO.Levels[0].TrainingTime;
-				totalTrainingTime += trainingTime * troopFirstInQueue.Queue.Length;
-				actualUnitsSize += unitVO.HousingSpace * troopFirstInQueue.Queue.Length;
+				totalTrainingTime += trainingTime * troopTraining.Queue.Length;
+				actualUnitsSize += unitVO.HousingSpace * troopTraining.Queue.Length;
 			}
 
 			troopTrainingTime = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId).Levels[0].TrainingTime;
@@ -167,21 +167,21 @@ public class TrainComponent : DGBehaviour {
 		originalUnitsSize = 0;
 		mainBlock = mapModel.GetMainBlock(buildingBehaviour.MapPositionComponent.NodeCoords.X, buildingBehaviour.MapPositionComponent.NodeCoords.Y);
 		List<UnitBehaviour> troops = mainBlock.GetAllUnitsOfSpawnBlock(mainBlock);
-		IDictionary<UnitVO, int> tmp;
-		tmp = new Dictionary<UnitVO, int>();
+		IDictionary<UnitVO, int> unitCounts;
+		unitCounts = new Dictionary<UnitVO, int>();
 		
 		foreach (UnitBehaviour item in troops) {
 			originalUnitsSize += item.UnitData.HousingSpace;	
 			
-			if (!tmp.ContainsKey(item.UnitData)) {
-				tmp.Add(item.UnitData, 1);
+			if (!unitCounts.ContainsKey(item.UnitData)) {
+				unitCounts.Add(item.UnitData, 1);
 			} else {
-				tmp[item.UnitData]++;
+				unitCounts[item.UnitData]++;
 			}
 		}       
 		
 		actualUnitsSize = originalUnitsSize;
-		return tmp;
+		return unitCounts;
 	}
 	
 	public void Disable () {

@@ -233,16 +233,16 @@ namespace DG.Gameplay.Items.BuildingComponent
 					level--;
 				}
 
-				int step1 = level % 5;
+				int stepCount = level % 5;
 
 				if (level == 15)
 				{
-					step1 = 4;
+					stepCount = 4;
 				}
 
-				if (step1 != 0)
+				if (stepCount != 0)
 				{
-					for (int i = 0; i < step1; i++)
+					for (int i = 0; i < stepCount; i++)
 					{
 						visualSteps [i].SetActive (true);
 
