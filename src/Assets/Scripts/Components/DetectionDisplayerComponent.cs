@@ -132,8 +132,8 @@ namespace DG.Gameplay
 
         private void UpdateDetectionRange()
         {
-            var hlafNodeWidth = mapModel.Map.blockWidth / 2;
-            var hlafNodeHeight = mapModel.Map.blockHeight / 2;
+            var halfNodeWidth = mapModel.Map.blockWidth / 2;
+            var halfNodeHeight = mapModel.Map.blockHeight / 2;
             batchedSprites.Clear();
 
             var minIndex = -statsComponent.detectionRange;
@@ -147,7 +147,7 @@ namespace DG.Gameplay
                 {
                     int x = rangeShapeVO.Blocks[i].X + minIndex;
                     int y = rangeShapeVO.Blocks[i].Y + minIndex;
-                    ConstructRange(x, y, hlafNodeWidth, hlafNodeHeight);
+                    ConstructRange(x, y, halfNodeWidth, halfNodeHeight);
                 }
             }
             else
@@ -156,7 +156,7 @@ namespace DG.Gameplay
                 {
                     for (var y = minIndex; y < maxIndex; y++)
                     {
-                        ConstructRange(x, y, hlafNodeWidth, hlafNodeHeight);
+                        ConstructRange(x, y, halfNodeWidth, halfNodeHeight);
 
                     }
                 }

@@ -80,30 +80,30 @@ namespace DG.Gameplay
 
         private void Shake()
         {
-            var nextFloorTransform = gameObject.transform.Find("Assets");
-            if (nextFloorTransform != null)
+            var assetsTransform = gameObject.transform.Find("Assets");
+            if (assetsTransform != null)
             {
-                if(!HOTween.IsTweening(nextFloorTransform))
+                if(!HOTween.IsTweening(assetsTransform))
                 {
                         Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms();
 
-                        parms.Prop("localPosition", nextFloorTransform.localPosition+new Vector3(5, 5, 0));
+                        parms.Prop("localPosition", assetsTransform.localPosition+new Vector3(5, 5, 0));
                         parms.Loops(2);
                         parms.Ease(Holoville.HOTween.EaseType.EaseInOutSine);
-                        HOTween.Shake(nextFloorTransform, 0.2f, parms, 5, 0.3f);
+                        HOTween.Shake(assetsTransform, 0.2f, parms, 5, 0.3f);
                 }
             }
-            var firstUpTransform = gameObject.transform.Find("Upgrades");
-            if (firstUpTransform  != null)
+            var upgradesTransform = gameObject.transform.Find("Upgrades");
+            if (upgradesTransform  != null)
             {
-                if(!HOTween.IsTweening(firstUpTransform))
+                if(!HOTween.IsTweening(upgradesTransform))
                 {
                         Holoville.HOTween.TweenParms parmsUpgrade = new Holoville.HOTween.TweenParms();
                         
-                        parmsUpgrade.Prop("localPosition", firstUpTransform.localPosition+new Vector3(5, 5, 0));
+                        parmsUpgrade.Prop("localPosition", upgradesTransform.localPosition+new Vector3(5, 5, 0));
                         parmsUpgrade.Loops(2);
                         parmsUpgrade.Ease(Holoville.HOTween.EaseType.EaseInOutSine);
-                        HOTween.Shake(firstUpTransform, 0.2f, parmsUpgrade, 5, 0.3f);
+                        HOTween.Shake(upgradesTransform, 0.2f, parmsUpgrade, 5, 0.3f);
                 }
             }
         }
