@@ -154,7 +154,7 @@ namespace DG.Gameplay
                     AnalyticsManager.i.LogEventWithStrongHoldLevel(AnalyticsManagerEvents.CITY_HouseBuildingClaimed);
                 }
 
-                int amount = gemCost[0];
+                int amount = gemCost[(int)Resource.Diamond];
                 if (user.HouseId <= 0)
                 {
                     amount = 0;
@@ -180,7 +180,7 @@ namespace DG.Gameplay
             else
             {
                 GameObject panel = (GameObject)Instantiate(Resources.Load("Prefabs/Popups/BuyGemsContent"));
-                int missingResources = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - gemCost[0]);
+                int missingResources = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - gemCost[(int)Resource.Diamond]);
                 panel.GetComponent<BuyGemsContentBehaviour>().Init("Change house", missingResources);
                 PopupManager.Instance.ShowPopup("LightPopup", PopupManager.PopupButton.Close, Language.Get("WF_POPUP_TITLE_5"), panel, new Color());
             }

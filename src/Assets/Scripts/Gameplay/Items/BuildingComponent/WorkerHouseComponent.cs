@@ -31,7 +31,7 @@ namespace Assets.Scripts.Gameplay.Items.BuildingComponent
             foreach (var shopVO in shopVOs)
             {
                 var shop = shopVO.Value as ShopVO;
-                if (shop.Category == 2)
+                if (shop.Category == (int)ShopCategory.Worker)
                 {
                     workerShopID = shop.id;
                     break;

@@ -572,7 +572,7 @@ namespace DG.Gameplay.Items.Pits
 			
 			originalHurrySpriteId = hurrySprite.spriteId;
 			
-			hurrySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[0].spriteId);
+			hurrySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[(int)Resource.Diamond].spriteId);
 			
 			hurryButton.OnClick += HurryUpPit;
 			
@@ -601,14 +601,14 @@ namespace DG.Gameplay.Items.Pits
 
 				storageComponent.ShowCollectIcon();
 
-				AnalyticsManager.i.LogGemsSpent("HurryPit",iCosts[0]);
+				AnalyticsManager.i.LogGemsSpent("HurryPit",iCosts[(int)Resource.Diamond]);
 
 			}
 			else
 			{
 				var content = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/BuyGemsContent"));
 				
-				var gemsMissing = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - iCosts[0]);
+				var gemsMissing = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - iCosts[(int)Resource.Diamond]);
 
 				content.GetComponent<BuyGemsContentBehaviour>().Init("Hurry pit id: " + PitBehaviour.PitData.id, gemsMissing);
 				PopupManager.Instance.ShowPopup("LightPopup", 

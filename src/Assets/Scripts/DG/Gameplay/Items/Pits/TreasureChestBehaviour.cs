@@ -76,9 +76,9 @@ namespace DG.Gameplay.Items.Pits
 			
 			go.GetComponent<CollectResourcesEffectBehaviour>().Play(
 				transform,
-				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[0].spriteId, 
+				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[(int)Resource.Diamond].spriteId, 
 				gems,
-				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceColor[0],
+				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceColor[(int)Resource.Diamond],
 				new Vector3(-60,30,-12.5f)
 				);
 
