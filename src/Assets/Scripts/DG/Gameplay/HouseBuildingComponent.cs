@@ -75,8 +75,7 @@ namespace DG.Gameplay
                 Transform towerAssets = gameObject.transform.Find("Assets/MainSprite0");
                 tk2dSprite assetSprite = towerAssets.gameObject.GetComponent<tk2dSprite>();
 
-                string newSpriteName = "Social_building_lvl1";
-                assetSprite.SetSprite(newSpriteName);
+                assetSprite.SetSprite("Social_building_lvl1");
 
         }
         

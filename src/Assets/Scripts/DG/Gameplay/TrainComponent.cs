@@ -111,8 +111,7 @@ public class TrainComponent : DGBehaviour {
 				}
 				
 				if (queue.Count > 0) {
-					UnitVO temp = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId);
-					currentTroopRemainingTime = temp.Levels[0].TrainingTime;
+					currentTroopRemainingTime = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(queue[0].UnitId).Levels[0].TrainingTime;
 				}
 				
 				// Tell to everybody we added a unit
