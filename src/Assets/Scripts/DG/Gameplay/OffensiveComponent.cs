@@ -243,10 +243,10 @@ namespace DG.Gameplay
                 currentTarget = Target;
                 float currTime = Time.timeSinceLevelLoad;
                 float difTime =currTime - lastAttackTime;
-                float repeatRateTime = 1e-07f;
+                float firstLaunchDelay = 1e-07f;
                 if (difTime < statsComponent.rate) {
-                    repeatRateTime = statsComponent.rate - difTime; }
-                InvokeRepeating("LaunchAttack", repeatRateTime, statsComponent.rate);
+                    firstLaunchDelay = statsComponent.rate - difTime; }
+                InvokeRepeating("LaunchAttack", firstLaunchDelay, statsComponent.rate);
             }
         }
         

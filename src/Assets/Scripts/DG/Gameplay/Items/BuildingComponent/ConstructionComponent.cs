@@ -380,16 +380,16 @@ namespace DG.Gameplay.Items.BuildingComponent
 		private void ShowUpgradePopup ()
 		{
 			GameObject popupContent = (GameObject)GameObject.Instantiate (Resources.Load ("Prefabs/Popups/BuildingUpgradePanel"));
-			BuildingUpgradePanelBehaviour editor = popupContent.GetComponent<BuildingUpgradePanelBehaviour> ();
-			editor.OnUpgrade += OnUpgradeButtonClick;
+			BuildingUpgradePanelBehaviour upgradePanel = popupContent.GetComponent<BuildingUpgradePanelBehaviour> ();
+			upgradePanel.OnUpgrade += OnUpgradeButtonClick;
 
 			Transform imageBelow = gameObject.transform.Find ("Assets").Find ("MainSprite0");
 			tk2dSprite sprite =  imageBelow .GetComponent<tk2dSprite> ();
 
-			editor.setData (buildingBehaviour, statsComponent.level, sprite.spriteId);
+			upgradePanel.setData (buildingBehaviour, statsComponent.level, sprite.spriteId);
 
 			string title =  string.Format (Language.Get ("WF_PANEL_TITLE_1"), buildingBehaviour.BuildingData.LocalizedName (), buildingBehaviour.StatsComponent.level + 1);
-			PopupManager.Instance.ShowPopup ("LargePopup", PopupManager.PopupButton.Close, title, editor.gameObject);
+			PopupManager.Instance.ShowPopup ("LargePopup", PopupManager.PopupButton.Close, title, upgradePanel.gameObject);
 		}
 
         private void OnUpgradeButtonClick()
