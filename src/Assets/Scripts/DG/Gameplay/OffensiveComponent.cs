@@ -445,7 +445,7 @@ namespace DG.Gameplay
 			projectiles = new List<ProjectileBehaviour>(count);
             for (int i = 0; i < count; i++)
             {
-				ProjectileBehaviour projectile = (Instantiate(DataManager.Instance.Get<PrefabModel>().ProjectilePrefabs[projectileData.id]) as GameObject).GetComponent<ProjectileBehaviour>();
+				ProjectileBehaviour projectile = Instantiate(DataManager.Instance.Get<PrefabModel>().ProjectilePrefabs[projectileData.id]).GetComponent<ProjectileBehaviour>();
 				projectile.gameObject.SetActive(false);
 				projectile.transform.parent = transform;
 				projectile.Init(projectileData, ownerId, (projectileAnchorNorth != null) ? projectileAnchorNorth.transform.position : Vector3.zero);
