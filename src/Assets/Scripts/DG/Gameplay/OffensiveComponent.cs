@@ -243,10 +243,10 @@ namespace DG.Gameplay
                 currentTarget = Target;
                 float currTime = Time.timeSinceLevelLoad;
                 float difTime =currTime - lastAttackTime;
-                float repeatRateTime = 1e-07f;
+                float firstLaunchDelay = 1e-07f;
                 if (difTime < statsComponent.rate) {
-                    repeatRateTime = statsComponent.rate - difTime; }
-                InvokeRepeating("LaunchAttack", repeatRateTime, statsComponent.rate);
+                    firstLaunchDelay = statsComponent.rate - difTime; }
+                InvokeRepeating("LaunchAttack", firstLaunchDelay, statsComponent.rate);
             }
         }
         
@@ -445,7 +445,7 @@ namespace DG.Gameplay
 			projectiles = new List<ProjectileBehaviour>(count);
             for (int i = 0; i < count; i++)
             {
-				ProjectileBehaviour projectile = (Instantiate(DataManager.Instance.Get<PrefabModel>().ProjectilePrefabs[projectileData.id]) as GameObject).GetComponent<ProjectileBehaviour>();
+				ProjectileBehaviour projectile = Instantiate(DataManager.Instance.Get<PrefabModel>().ProjectilePrefabs[projectileData.id]).GetComponent<ProjectileBehaviour>();
 				projectile.gameObject.SetActive(false);
 				projectile.transform.parent = transform;
 				projectile.Init(projectileData, ownerId, (projectileAnchorNorth != null) ? projectileAnchorNorth.transform.position : Vector3.zero);

@@ -233,16 +233,16 @@ namespace DG.Gameplay.Items.BuildingComponent
 					level--;
 				}
 
-				int step1 = level % 5;
+				int stepCount = level % 5;
 
 				if (level == 15)
 				{
-					step1 = 4;
+					stepCount = 4;
 				}
 
-				if (step1 != 0)
+				if (stepCount != 0)
 				{
-					for (int i = 0; i < step1; i++)
+					for (int i = 0; i < stepCount; i++)
 					{
 						visualSteps [i].SetActive (true);
 
@@ -336,12 +336,12 @@ namespace DG.Gameplay.Items.BuildingComponent
 					hurryLabel.text = string.Empty;
 				}
 
-				Color color = new Color (((float)0)/255f, ((float)0) / 255f, ((float)0) / 255f);
+				Color color = new Color (0/255f, 0 / 255f, 0 / 255f);
 				hurryBGSprite.color = color;
 
 				HOTween.Kill(hurryBGSprite);
 				TweenParms parms = new TweenParms();
-				parms.Prop("color", new Color (((float)0)/255f, 0.15f, ((float)0) / 255f));
+				parms.Prop("color", new Color (0/255f, 0.15f, 0 / 255f));
 				
 				parms.Loops(-1, LoopType.Yoyo);
 				HOTween.To (hurryBGSprite, 0.7f, parms);
@@ -368,7 +368,7 @@ namespace DG.Gameplay.Items.BuildingComponent
             upgradeButton.OnClick -= ShowUpgradePopup;
 
 			HOTween.Kill(hurryBGSprite);
-			Color color = new Color (((float)0)/255f, ((float)0) / 255f, ((float)0) / 255f);
+			Color color = new Color (0/255f, 0 / 255f, 0 / 255f);
 			hurryBGSprite.color = color;
 
 			if (originalHurrySpriteId!=0)
@@ -380,16 +380,16 @@ namespace DG.Gameplay.Items.BuildingComponent
 		private void ShowUpgradePopup ()
 		{
 			GameObject popupContent = (GameObject)GameObject.Instantiate (Resources.Load ("Prefabs/Popups/BuildingUpgradePanel"));
-			BuildingUpgradePanelBehaviour editor = popupContent.GetComponent<BuildingUpgradePanelBehaviour> ();
-			editor.OnUpgrade += OnUpgradeButtonClick;
+			BuildingUpgradePanelBehaviour upgradePanel = popupContent.GetComponent<BuildingUpgradePanelBehaviour> ();
+			upgradePanel.OnUpgrade += OnUpgradeButtonClick;
 
 			Transform imageBelow = gameObject.transform.Find ("Assets").Find ("MainSprite0");
 			tk2dSprite sprite =  imageBelow .GetComponent<tk2dSprite> ();
 
-			editor.setData (buildingBehaviour, statsComponent.level, sprite.spriteId);
+			upgradePanel.setData (buildingBehaviour, statsComponent.level, sprite.spriteId);
 
 			string title =  string.Format (Language.Get ("WF_PANEL_TITLE_1"), buildingBehaviour.BuildingData.LocalizedName (), buildingBehaviour.StatsComponent.level + 1);
-			PopupManager.Instance.ShowPopup ("LargePopup", PopupManager.PopupButton.Close, title, editor.gameObject);
+			PopupManager.Instance.ShowPopup ("LargePopup", PopupManager.PopupButton.Close, title, upgradePanel.gameObject);
 		}
 
         private void OnUpgradeButtonClick()
@@ -459,7 +459,7 @@ namespace DG.Gameplay.Items.BuildingComponent
 
 		private void ShowBuyResourcesPopup ()
 		{
-			buyResourcesContent = (GemsPopupContentBehaviour)((GameObject)Instantiate (Resources.Load ("Prefabs/Popups/FinishNowContent"))).GetComponent<GemsPopupContentBehaviour> ();
+			buyResourcesContent = ((GameObject)Instantiate (Resources.Load ("Prefabs/Popups/FinishNowContent"))).GetComponent<GemsPopupContentBehaviour> ();
             buyResourcesContent.ComputeMissingResources(buildingBehaviour.BuildingData.Levels [buildingBehaviour.StatsComponent.level].Cost, "UpgradeBuilding");
 			buyResourcesContent.OnClick += BuyResourcesPopupClicked;
 			

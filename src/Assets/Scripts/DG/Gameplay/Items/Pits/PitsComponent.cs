@@ -68,7 +68,7 @@ namespace DG.Gameplay.Items.Pits
 			{
 				if (pitToStoragePath != null && storageToPitPath != null) {
 					float tDist = Mathf.Clamp (pitToStoragePath.Count + storageToPitPath.Count, 25, 150);
-					float tResult = 600 - (tDist * 4f) + (float)workerCapacity;
+					float tResult = 600 - (tDist * 4f) + workerCapacity;
 					return tResult;
 				}
 				return 0;
@@ -87,17 +87,17 @@ namespace DG.Gameplay.Items.Pits
 			PitBehaviour = gameObject.GetComponent<PitBehaviour>();
             mainComponent = gameObject.GetComponent<BuildingMainComponent>();
 			
-			BuildingMenu bM = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
+			BuildingMenu buildingMenu = GameObject.Find("BuildingMenu").GetComponent<BuildingMenu>();
 			
-			collectButton = bM.collectButton;
-			collectLabel = bM.collectLabel;
+			collectButton = buildingMenu.collectButton;
+			collectLabel = buildingMenu.collectLabel;
 			
-			cancelButton = bM.cancelButton;
-			cancelLabel = bM.cancelLabel;
+			cancelButton = buildingMenu.cancelButton;
+			cancelLabel = buildingMenu.cancelLabel;
 
-			hurryButton = bM.hurryButton;
-			hurryLabel = bM.hurryLabel;
-			hurrySprite = bM.hurrySprite;
+			hurryButton = buildingMenu.hurryButton;
+			hurryLabel = buildingMenu.hurryLabel;
+			hurrySprite = buildingMenu.hurrySprite;
 
 			infoLabel = GameObject.Find ("InfoLabel").GetComponent<tk2dTextMesh> ();
 			
@@ -127,7 +127,7 @@ namespace DG.Gameplay.Items.Pits
 				progressBar.transform.localPosition = new Vector3(0,-280,-5);
 
 				if(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill.Length>0)
-					progressBar.slicedSpriteBar.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill[(int)PitBehaviour.PitData.ResourceId].spriteId);
+					progressBar.slicedSpriteBar.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceFill[PitBehaviour.PitData.ResourceId].spriteId);
 			}
 			
 			remainingCollectTime = remainingTime;
@@ -148,7 +148,7 @@ namespace DG.Gameplay.Items.Pits
 					int collectorLevel = tStorages [0].Building.StatsComponent.level;
 
 					if (tWorkers [0].UnitData.Levels.Length > collectorLevel) {
-						workerCapacity = (int)tWorkers [0].UnitData.Levels [collectorLevel].Capacity;
+						workerCapacity = tWorkers [0].UnitData.Levels [collectorLevel].Capacity;
 					} else {
 						throw new Exception ("Worker level " + collectorLevel + " nor available");
 					}
@@ -409,7 +409,7 @@ namespace DG.Gameplay.Items.Pits
 
 				storageComponent.AddPit(this);
 
-				InvokeRepeating("UpdateCollectPool", .001f, (float)collectionUpdateDelay);
+				InvokeRepeating("UpdateCollectPool", .001f, collectionUpdateDelay);
 			}
 		}
 
@@ -474,7 +474,7 @@ namespace DG.Gameplay.Items.Pits
 
 				remainingCollectTime--;
 
-				TimeSpan t = TimeSpan.FromSeconds((double)remainingCollectTime);
+				TimeSpan t = TimeSpan.FromSeconds(remainingCollectTime);
 
 				timeLabel.text = t.FormatTimeSpan();
 
@@ -502,7 +502,7 @@ namespace DG.Gameplay.Items.Pits
 			buildingLabel.text = data;
 			infoLabel.text = infodata;
 
-			var t = TimeSpan.FromSeconds((double)remainingCollectTime);
+			var t = TimeSpan.FromSeconds(remainingCollectTime);
 			timeLabel.text = t.FormatTimeSpan();
 			
 			timeLabel.gameObject.SetActive(true);
@@ -572,7 +572,7 @@ namespace DG.Gameplay.Items.Pits
 			
 			originalHurrySpriteId = hurrySprite.spriteId;
 			
-			hurrySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[0].spriteId);
+			hurrySprite.SetSprite(DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[(int)Resource.Diamond].spriteId);
 			
 			hurryButton.OnClick += HurryUpPit;
 			
@@ -601,14 +601,14 @@ namespace DG.Gameplay.Items.Pits
 
 				storageComponent.ShowCollectIcon();
 
-				AnalyticsManager.i.LogGemsSpent("HurryPit",iCosts[0]);
+				AnalyticsManager.i.LogGemsSpent("HurryPit",iCosts[(int)Resource.Diamond]);
 
 			}
 			else
 			{
 				var content = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/BuyGemsContent"));
 				
-				var gemsMissing = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - iCosts[0]);
+				var gemsMissing = Mathf.Abs(DataManager.Instance.Get<UserModel>().GetResource(Resource.Diamond) - iCosts[(int)Resource.Diamond]);
 
 				content.GetComponent<BuyGemsContentBehaviour>().Init("Hurry pit id: " + PitBehaviour.PitData.id, gemsMissing);
 				PopupManager.Instance.ShowPopup("LightPopup", 

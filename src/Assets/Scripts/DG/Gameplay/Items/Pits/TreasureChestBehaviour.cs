@@ -34,9 +34,9 @@ namespace DG.Gameplay.Items.Pits
 
 		private int Y;
 
-		public void Init(MapBlock b, int x, int y)
+		public void Init(MapBlock block, int x, int y)
 		{
-			gems = b.Treasure.Reward[0];
+			gems = block.Treasure.Reward[0];
 			X = x;
 			Y = y;
 		}
@@ -76,9 +76,9 @@ namespace DG.Gameplay.Items.Pits
 			
 			go.GetComponent<CollectResourcesEffectBehaviour>().Play(
 				transform,
-				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[0].spriteId, 
+				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceIcons[(int)Resource.Diamond].spriteId, 
 				gems,
-				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceColor[0],
+				DataManager.Instance.Get<ConfigModel>().AppConfig.resourceColor[(int)Resource.Diamond],
 				new Vector3(-60,30,-12.5f)
 				);
 
