@@ -197,8 +197,8 @@ namespace HutongGames.PlayMaker.Actions
 					mapHouseIcon.SetSprite("house_barbarians");
 					mapHouseIcon.scale = new Vector3(1f, 1f, 1f);
 					
-					GameObject g3 = GameObject.Find("Flags");
-					if (g3 != null) g3.GetComponent<FlagsMediator>()
+					GameObject flags = GameObject.Find("Flags");
+					if (flags != null) flags.GetComponent<FlagsMediator>()
 						.SetHouse(0);
 					
 					likeButton.gameObject.SetActive(false);
@@ -219,9 +219,9 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			else
 			{
-				goldLootLabel.text = "0" + string.Empty;
-				foodLootLabel.text = "0" + string.Empty;
-				manaLootLabel.text = "0" + string.Empty;
+				goldLootLabel.text = "0";
+				foodLootLabel.text = "0";
+				manaLootLabel.text = "0";
 			}
 			
 			nextButton.OnClick += OnNextClicked;
@@ -292,16 +292,16 @@ namespace HutongGames.PlayMaker.Actions
 				mapHouseNameLabel.text = vo.LocalizedName();
 				mapHouseIcon.SetSprite("house_" + vo.id);
 				
-				GameObject g2 = GameObject.Find("Flags");
-				if (g2 != null) g2.GetComponent<FlagsMediator>()
+				GameObject flags = GameObject.Find("Flags");
+				if (flags != null) flags.GetComponent<FlagsMediator>()
 					.SetHouse(vo.id);
 			}
 			else
 			{
 				mapHouseNameLabel.text = Language.Get("WF_HOUSE_NAME_0");
 				
-				GameObject g2 = GameObject.Find("Flags");
-				if (g2 != null) g2.GetComponent<FlagsMediator>()
+				GameObject flags = GameObject.Find("Flags");
+				if (flags != null) flags.GetComponent<FlagsMediator>()
 					.SetHouse(9);
 			}
 		}
@@ -338,12 +338,12 @@ namespace HutongGames.PlayMaker.Actions
 				foreach (var unit in units)
 				{
 					int level = battleModel.GetDefenderUnitLevel(unit.id);
-					var g = UnityEngine.Object.Instantiate(UnitLevelBoxPrefab.gameObject);
-					g.GetComponent<tk2dSprite>().SetSprite(unit.IconName);
-					g.transform.Find("Label").GetComponent<tk2dTextMesh>().text = string.Format(Language.Get("WF_PANEL_CONTENT_59"), (level + 1));
-					g.transform.Find("Count").GetComponent<tk2dTextMesh>().text = "x" + unitCount[unit.id];
-					g.transform.parent = troopLevelBox.transform;
-					g.transform.localPosition = new Vector3(120, -25 + (i * -45), -1);
+					var unitBox = UnityEngine.Object.Instantiate(UnitLevelBoxPrefab.gameObject);
+					unitBox.GetComponent<tk2dSprite>().SetSprite(unit.IconName);
+					unitBox.transform.Find("Label").GetComponent<tk2dTextMesh>().text = string.Format(Language.Get("WF_PANEL_CONTENT_59"), (level + 1));
+					unitBox.transform.Find("Count").GetComponent<tk2dTextMesh>().text = "x" + unitCount[unit.id];
+					unitBox.transform.parent = troopLevelBox.transform;
+					unitBox.transform.localPosition = new Vector3(120, -25 + (i * -45), -1);
 					i++;
 				}
 			}
@@ -530,15 +530,15 @@ namespace HutongGames.PlayMaker.Actions
 			
 			var allUnits = DataManager.Instance.Get<BattleModel>().Units;
 			
-			int cnt = 0; // for ground units
-			int cnt2 = 0; // for flying units
+			int groundCount = 0; // for ground units
+			int flyingCount = 0; // for flying units
 			foreach (KeyValuePair<int, int> unit in allUnits)
 			{
 				if (unit.Value > 0)
 				{
 					availableUnits.Add(unit.Key, unit.Value);
 					
-					if (cnt == 0)
+					if (groundCount == 0)
 					{
 						selectedUnitId = unit.Key;
 					}
@@ -549,17 +549,17 @@ namespace HutongGames.PlayMaker.Actions
 					{
 						button = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/BattleMenu/DragonButton"))).GetComponent<UnitButtonBehaviour>();
 						button.transform.parent = unitButtonHolderRight;
-						button.transform.localPosition = new Vector3(cnt2 * -120, 0, -1);
-						button.unitIcon.color = new Color((float)unitVO.eggColor[0] / 255, (float)unitVO.eggColor[1] / 255, (float)unitVO.eggColor[2] / 255);
-						cnt2++;
+						button.transform.localPosition = new Vector3(flyingCount * -120, 0, -1);
+						button.unitIcon.color = new Color(unitVO.eggColor[0] / 255, unitVO.eggColor[1] / 255, unitVO.eggColor[2] / 255);
+						flyingCount++;
 					}
 					else
 					{
 						button = UnityEngine.Object.Instantiate(unitButtonPrefab.gameObject).GetComponent<UnitButtonBehaviour>();
 						button.transform.parent = unitButtonHolder;
-						button.transform.localPosition = new Vector3(cnt * 120, 0, -1);
+						button.transform.localPosition = new Vector3(groundCount * 120, 0, -1);
 						button.unitIcon.SetSprite(unitVO.IconName);
-						cnt++;
+						groundCount++;
 					}
 					button.countLabel.text = "x" + unit.Value;
 					button.levelLabel.text = string.Format(Language.Get("WF_PANEL_CONTENT_59"), battleModel.GetAttackerUnitLevel(unitVO.id) + 1);
@@ -810,11 +810,11 @@ namespace HutongGames.PlayMaker.Actions
 			archerTutorial.Deactivate();
 			GameArrow.SetActive(true);
 			
-			GameObject girlRes2 = (GameObject) MonoBehaviour.Instantiate(Resources.Load("Prefabs/Popups/GirlInfoPanel"));
-			girlRes2.transform.position = new Vector3(-10000, 0, -40);
+			GameObject girlRes = (GameObject) MonoBehaviour.Instantiate(Resources.Load("Prefabs/Popups/GirlInfoPanel"));
+			girlRes.transform.position = new Vector3(-10000, 0, -40);
 
-			girlRes2.GetComponent<GirlInfoPanelBehaviour>().InitWithoutAnims(Language.Get("WF_SLIDE_CONTENT_21"), 0);
-			girlRes2.GetComponent<GirlInfoPanelBehaviour>().OnClick += OnSpawnPointHintClicked;
+			girlRes.GetComponent<GirlInfoPanelBehaviour>().InitWithoutAnims(Language.Get("WF_SLIDE_CONTENT_21"), 0);
+			girlRes.GetComponent<GirlInfoPanelBehaviour>().OnClick += OnSpawnPointHintClicked;
 			
 			AnalyticsManager.i.LogEvent(AnalyticsManagerEvents.TUTO_SecondTextCompleted);
 			
