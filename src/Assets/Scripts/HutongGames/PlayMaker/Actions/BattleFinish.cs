@@ -37,11 +37,11 @@ namespace HutongGames.PlayMaker.Actions
                 resultScreen.BattleResult(battleModel.BattleResult.IsVictory, battleModel.BattleResult);
                 break;
             case BattleModel.BattleType.AutoAttack:
-                GameObject o = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Popups/BarbarianResultScreen"));
-                o.GetComponent<BarbarianResultScreenBehaviour>().Init(!battleModel.BattleResult.IsVictory, battleModel.ChallengeReward);
-                o.GetComponent<BarbarianResultScreenBehaviour>().OnClick += CloseBattle;
+                GameObject barbarianResultScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Popups/BarbarianResultScreen"));
+                barbarianResultScreen.GetComponent<BarbarianResultScreenBehaviour>().Init(!battleModel.BattleResult.IsVictory, battleModel.ChallengeReward);
+                barbarianResultScreen.GetComponent<BarbarianResultScreenBehaviour>().OnClick += CloseBattle;
                 string description = battleModel.BattleResult.IsVictory? Language.Get("WF_POPUP_TITLE_24"): Language.Get("WF_POPUP_TITLE_23");
-                PopupManager.Instance.ShowPopup("LightPopup",PopupManager.PopupButton.None, description, o, new Color());
+                PopupManager.Instance.ShowPopup("LightPopup",PopupManager.PopupButton.None, description, barbarianResultScreen, new Color());
                 break;
             case BattleModel.BattleType.Replay:
                 CloseBattle();
