@@ -57,9 +57,9 @@ namespace HutongGames.PlayMaker.Actions
                 attackButtonPriceLabel.text = configModel.GameConfig.PvPGemsCost.ToString();
                 attackButton.gameObject.SetActive(true);
             }
-            foreach (GameObject gm in ObjectsToHide)
+            foreach (GameObject objectToHide in ObjectsToHide)
             {
-                gm.SetActive(false);
+                objectToHide.SetActive(false);
             }
             DungeonGame.HUDCamera.transform.position = Singleton<DataManager>.Instance.Get<ConfigModel>().AppConfig.hudCameraPosition;
             if (battleModel.TargetUserHouseId > 0)

@@ -102,8 +102,8 @@ namespace HutongGames.PlayMaker.Actions
 
 			AnalyticsManager.i.LogEventWithStrongHoldLevel (AnalyticsManagerEvents.BATTLE_Barbarians_Start);
 
-			foreach (GameObject g in ObjectsToHide) {
-				g.SetActive (false);
+			foreach (GameObject objectToHide in ObjectsToHide) {
+				objectToHide.SetActive (false);
 			}
 
             DungeonGame.HUDCamera.transform.position = Singleton<DataManager>.Instance.Get<ConfigModel>().AppConfig.hudCameraPosition;
