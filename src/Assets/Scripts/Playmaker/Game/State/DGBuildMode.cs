@@ -105,12 +105,12 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if (buildingObject != null) 
 			{
-				Transform aux = buildingObject.gameObject.transform.Find ("Assets");
+				Transform assets = buildingObject.gameObject.transform.Find ("Assets");
 				for (int j = 0; j < 3; j++) {
-					if (aux != null) {
-						Transform auxChild = aux.Find ("MainSprite" + j);
-						if (auxChild != null) {
-							tk2dSprite sprite = auxChild.GetComponent<tk2dSprite> ();
+					if (assets != null) {
+						Transform mainSprite = assets.Find ("MainSprite" + j);
+						if (mainSprite != null) {
+							tk2dSprite sprite = mainSprite.GetComponent<tk2dSprite> ();
                             if (doStop) 
 							{
 								AssetsColoration.Colortk2dSprite (sprite, Color.white, false );
