@@ -56,15 +56,15 @@ namespace HutongGames.PlayMaker.Actions
 					SoundManager.i.PlaySound(SoundManager.i.sfx_select_workshop);
 					break;
 				case BuildingVO.BuildingCategory.Storage:
-					if (selectedBlock.Building.BuildingData.ResourceId == 1)
+					if (selectedBlock.Building.BuildingData.ResourceId == (int)Resource.Gold)
 					{
 						SoundManager.i.PlaySound(SoundManager.i.sfx_select_gold_storage);
 					}
-					else if (selectedBlock.Building.BuildingData.ResourceId == 2)
+					else if (selectedBlock.Building.BuildingData.ResourceId == (int)Resource.Food)
 					{
 						SoundManager.i.PlaySound(SoundManager.i.sfx_select_food_storage);
 					}
-					else if (selectedBlock.Building.BuildingData.ResourceId == 3)
+					else if (selectedBlock.Building.BuildingData.ResourceId == (int)Resource.Mana)
 					{
 						SoundManager.i.PlaySound(SoundManager.i.sfx_select_mana_storage);
 					}
