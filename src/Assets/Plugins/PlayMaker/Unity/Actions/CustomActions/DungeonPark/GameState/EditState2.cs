@@ -209,12 +209,12 @@ namespace HutongGames.PlayMaker.Actions
 			}
 		}
 
-		private void LogBlock(bool p, Block block)
+		private void LogBlock(bool added, Block block)
 		{
 			MapBlock coordMap = new MapBlock();
 			coordMap.X = block.Coords.X;
 			coordMap.Y = block.Coords.Y;
-			mapBlocks.Add(coordMap,p);
+			mapBlocks.Add(coordMap,added);
 		}
 		
 		public override void OnExit()
