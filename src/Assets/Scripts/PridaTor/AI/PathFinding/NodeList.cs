@@ -79,17 +79,17 @@ namespace PridaTor.AI.PathFinding
         public void AddDichotomic(T node)
         {
             int low = 0;
-            int height = this.Count - 1;
+            int high = this.Count - 1;
 
             int mid = 0;
 
-            while (low <= height)
+            while (low <= high)
             {
-                mid = (low + height) / 2;
+                mid = (low + high) / 2;
 
                 if (node.F < this.list[mid].F)
                 {
-                    height = mid - 1;
+                    high = mid - 1;
                 }
                 else if (node.F > this.list[mid].F)
                 {
