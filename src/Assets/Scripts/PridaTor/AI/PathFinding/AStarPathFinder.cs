@@ -237,14 +237,14 @@ namespace PridaTor.AI.PathFinding
                 signY = 1;
             }
 
-            for (int twoDeltaX = 0; twoDeltaX <= dX; ++twoDeltaX)
+            for (int stepX = 0; stepX <= dX; ++stepX)
             {
-                int iX = twoDeltaX * signX;
+                int iX = stepX * signX;
                 int x = node1.Coords.X + iX;
 
-                for (int twoDeltaY = 0; twoDeltaY <= dY; ++twoDeltaY)
+                for (int stepY = 0; stepY <= dY; ++stepY)
                 {
-                    int iY = twoDeltaY * signY;
+                    int iY = stepY * signY;
                     int y = node1.Coords.Y + iY;
 
                     //A block is considered void if this is outside the area
