@@ -208,7 +208,7 @@ namespace HutongGames.PlayMaker.Actions
 
 				foreach (UnitVO unit in unitslist) {
 					int level = battleModel.GetDefenderUnitLevel (unit.id);
-					GameObject unitBox = GameObject.Instantiate(UnitLevelBoxPrefab.gameObject) as GameObject;
+					GameObject unitBox = GameObject.Instantiate(UnitLevelBoxPrefab.gameObject);
 					unitBox.GetComponent <tk2dSprite> ().SetSprite (unit.IconName);
 					unitBox.transform.Find ("Label").GetComponent <tk2dTextMesh> ().text = string.Format(Language.Get("WF_PANEL_CONTENT_59"), level + 1);
 					unitBox.transform.Find ("Count").GetComponent <tk2dTextMesh> ().text = "x"+units[unit.id];

@@ -64,7 +64,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			mapModel.GetNextBlockToBuild(buildingData.Size, out currentX, out currentY);
 			
-			buildingObject = ((GameObject)GameObject.Instantiate(Singleton<DataManager>.Instance.Get<PrefabModel>().BuildingPrefabs[buildingData.id])).GetComponent<BuildingBehaviour>();
+			buildingObject = GameObject.Instantiate(Singleton<DataManager>.Instance.Get<PrefabModel>().BuildingPrefabs[buildingData.id]).GetComponent<BuildingBehaviour>();
 			buildingObject.Init(BuildingBehaviour.BuildingBehaviourType.Defense, buildingData, 0, 0, Singleton<DataManager>.Instance.Get<UserModel>().UserId, mapModel.GetBlock(currentX, currentY));
 			
 			// Set position
