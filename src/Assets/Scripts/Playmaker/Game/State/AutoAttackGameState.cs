@@ -102,8 +102,8 @@ namespace HutongGames.PlayMaker.Actions
 
 			AnalyticsManager.i.LogEventWithStrongHoldLevel (AnalyticsManagerEvents.BATTLE_Barbarians_Start);
 
-			foreach (GameObject g in ObjectsToHide) {
-				g.SetActive (false);
+			foreach (GameObject objectToHide in ObjectsToHide) {
+				objectToHide.SetActive (false);
 			}
 
             DungeonGame.HUDCamera.transform.position = Singleton<DataManager>.Instance.Get<ConfigModel>().AppConfig.hudCameraPosition;
@@ -208,7 +208,7 @@ namespace HutongGames.PlayMaker.Actions
 
 				foreach (UnitVO unit in unitslist) {
 					int level = battleModel.GetDefenderUnitLevel (unit.id);
-					GameObject unitBox = GameObject.Instantiate(UnitLevelBoxPrefab.gameObject) as GameObject;
+					GameObject unitBox = GameObject.Instantiate(UnitLevelBoxPrefab.gameObject);
 					unitBox.GetComponent <tk2dSprite> ().SetSprite (unit.IconName);
 					unitBox.transform.Find ("Label").GetComponent <tk2dTextMesh> ().text = string.Format(Language.Get("WF_PANEL_CONTENT_59"), level + 1);
 					unitBox.transform.Find ("Count").GetComponent <tk2dTextMesh> ().text = "x"+units[unit.id];
