@@ -33,7 +33,7 @@ namespace DG.UI
 
 		public void DisplayMessage(string text, Color c)
 		{
-			GameObject obj = (GameObject)Instantiate(messageLabel.gameObject);
+			GameObject obj = Instantiate(messageLabel.gameObject);
 			if (obj != null)
 			{
 				tk2dTextMesh msg = obj.GetComponent<tk2dTextMesh>();

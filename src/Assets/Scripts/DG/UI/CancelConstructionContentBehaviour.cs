@@ -100,7 +100,7 @@ namespace DG.UI
 			BuildingVO buildingVo = building.BuildingData;
 
 			Transform goAssetsTransform = building.gameObject.transform.Find ("Assets");
-			GameObject goAssetsInstance = (GameObject)Instantiate (goAssetsTransform.gameObject);
+			GameObject goAssetsInstance = Instantiate (goAssetsTransform.gameObject);
 			goAssetsInstance.transform.parent = buildingIconHolder;
 			goAssetsInstance.transform.localPosition = new Vector3 (0f, 0f, 0f);
 			goAssetsInstance.transform.localScale = new Vector3 (0.4f, 0.4f, 1f);
@@ -113,7 +113,7 @@ namespace DG.UI
 			if (goUpgradeTransform != null)
 			{
 				Vector3 lp = goUpgradeTransform.localPosition;
-				GameObject goUpgradeInstance = (GameObject)Instantiate (goUpgradeTransform.gameObject);
+				GameObject goUpgradeInstance = Instantiate (goUpgradeTransform.gameObject);
 				goUpgradeInstance.transform.parent = goAssetsInstance.transform;
 				goUpgradeInstance.transform.localPosition = new Vector3 (0f, 0f, 0f);
 				goUpgradeInstance.transform.localScale = new Vector3 (1f, 1f, 1f);
@@ -123,7 +123,7 @@ namespace DG.UI
 			if (goConstructionTransform != null)
 			{
 				Vector3 lp = goConstructionTransform.localPosition;
-				GameObject goConstructioInstance = (GameObject)Instantiate (goConstructionTransform.gameObject);
+				GameObject goConstructioInstance = Instantiate (goConstructionTransform.gameObject);
 				goConstructioInstance.transform.parent = goAssetsInstance.transform;
 				goConstructioInstance.transform.localPosition = new Vector3 (0f, 0f, -1f);
 				goConstructioInstance.transform.localScale = new Vector3 (1f, 1f, 1f);
@@ -136,7 +136,7 @@ namespace DG.UI
 			Transform subBuildingTransform = building.gameObject.transform.Find ("HouseItems");
 			if (subBuildingTransform != null)
 			{
-				GameObject subBuildingInstance = (GameObject)Instantiate (subBuildingTransform.gameObject);
+				GameObject subBuildingInstance = Instantiate (subBuildingTransform.gameObject);
 				subBuildingInstance.transform.parent = buildingIconHolder;
 				subBuildingInstance.transform.localPosition = new Vector3 (0f, 0f, 0f);
 				subBuildingInstance.transform.localScale = new Vector3 (0.4f, 0.4f, 1f);

@@ -258,7 +258,7 @@ namespace DG.View.Mediator {
                     continue;
                 }
 
-                GameObject mainButton = (GameObject) Instantiate(shopButtonPrefab);
+                GameObject mainButton = Instantiate(shopButtonPrefab);
                 mainButton.name = "ShopMainMenuButton" + shopVO.id;
                 mainButton.transform.parent = shopMainMenu;
                 tk2dUIItem mainButtonItem = mainButton.GetComponent<tk2dUIItem>();
@@ -318,7 +318,7 @@ namespace DG.View.Mediator {
 
                                 itemsContent.GetComponent<tk2dUIScrollableArea>().ContentLength += configModel.AppConfig.ShopItemButtonSpacingX;
 
-                                GameObject shopItem = (GameObject) Instantiate(itemPrefab);
+                                GameObject shopItem = Instantiate(itemPrefab);
                                 shopItem.name = "ShopItemButton" + shopVO.id + "_" + j;
                                 shopItem.transform.parent = content.transform;
 
@@ -379,7 +379,7 @@ namespace DG.View.Mediator {
 
                                 itemsContent.GetComponent<tk2dUIScrollableArea>().ContentLength += configModel.AppConfig.ShopItemButtonSpacingX;
 
-                                GameObject shopItem = (GameObject) Instantiate(itemPrefab);
+                                GameObject shopItem = Instantiate(itemPrefab);
                                 shopItem.name = "ShopItemButton" + shopVO.id + "_" + j;
                                 shopItem.transform.parent = content.transform;
 
@@ -434,7 +434,7 @@ namespace DG.View.Mediator {
                                     highlight = false;
                                     enoughCoins = false;
                                 }
-                                GameObject buttonItem = (GameObject) Instantiate(itemButtonPrefab);
+                                GameObject buttonItem = Instantiate(itemButtonPrefab);
                                 buttonItem.GetComponent<WorkerItemButtonBehaviour>().Init(shopItemData, enoughCoins, highlight, action);
                                 buttonItem.transform.parent = itemsContent.transform.Find("Content");
                                 buttonItem.transform.localPosition = new Vector3(i * 175, 0f, -30);
@@ -457,7 +457,7 @@ namespace DG.View.Mediator {
         }
 
         private GameObject AddShopContent(int id, GameObject prefab) {
-            GameObject itemsContent = (GameObject) Instantiate(prefab);
+            GameObject itemsContent = Instantiate(prefab);
             itemsContent.name = "ShopItemsArea" + id;
             itemsContent.transform.parent = shopContentMenu;
             return itemsContent;

@@ -80,7 +80,7 @@ namespace DG.UI.Panels
 			{
 				if ((item.Value as UnitVO).Category == (int)UnitCategory.BastionTroop)
 				{
-					GameObject unitButton = (GameObject)GameObject.Instantiate(trainUnitButtonTemplate);
+					GameObject unitButton = GameObject.Instantiate(trainUnitButtonTemplate);
 					TrainUnitButtonBehaviour unitButtonBehaviour = unitButton.GetComponent<TrainUnitButtonBehaviour>();
 					unitsButtons.Add(unitButtonBehaviour);
 					unitButtonBehaviour.init(this, item.Value as UnitVO);
@@ -101,7 +101,7 @@ namespace DG.UI.Panels
 
 			for (int i = 1; i < 2; i++)
 			{
-				GameObject comingSoonObject = (GameObject)GameObject.Instantiate(comingSoonTemplate);
+				GameObject comingSoonObject = GameObject.Instantiate(comingSoonTemplate);
 				comingSoonObject.transform.parent = trainUnitButtonsAnchor;
 				comingSoonObject.transform.localPosition = new Vector3((75 + 174 * (i)), -180, -10f);
 			}

@@ -82,7 +82,7 @@ namespace DG.UI.Panels
                 {
                     if (menuVo.id > 0)
                     {
-                        GameObject instance = Instantiate(item.gameObject) as GameObject;
+                        GameObject instance = Instantiate(item.gameObject);
                         instance.transform.parent = content.transform;
                         instance.transform.localPosition = new Vector3(-442, 120 - index * 160, -25);
                         instance.GetComponent<BattlePanelItemBehaviour>().init(menuVo);

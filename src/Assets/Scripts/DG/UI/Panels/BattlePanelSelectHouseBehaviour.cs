@@ -51,7 +51,7 @@ namespace DG.UI.Panels
 			int height = -118;
 			for (int i = 0; i < list.Count; i++) 
 			{
-                GameObject instance = (GameObject)Instantiate(itemPrefab.gameObject);
+                GameObject instance = Instantiate(itemPrefab.gameObject);
                 instance.transform.parent = content.transform;
 				int x = width * (i % 4);
                 int y = height * (int)Mathf.Floor(i / 4);

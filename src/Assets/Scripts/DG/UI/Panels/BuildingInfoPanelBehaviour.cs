@@ -137,7 +137,7 @@ namespace DG.UI.Panels
 		{
 
             Transform tmpTransform = building.gameObject.transform.Find("Assets");
-            GameObject prefab = Instantiate(tmpTransform.gameObject) as GameObject;
+            GameObject prefab = Instantiate(tmpTransform.gameObject);
             prefab.transform.parent = buildingIconHolder;
 			prefab.transform.localPosition = new Vector3(0, 0, 0);
 			prefab.transform.localScale = new Vector3(0.8f,0.8f,1);
@@ -154,7 +154,7 @@ namespace DG.UI.Panels
 		   	Transform tmpTransform2 = building.gameObject.transform.Find("Upgrades");
 		   	if (tmpTransform2 != null)
 		   	{
-                GameObject upgradedPrefab = Instantiate(tmpTransform2.gameObject) as GameObject;
+                GameObject upgradedPrefab = Instantiate(tmpTransform2.gameObject);
                 upgradedPrefab.transform.parent = buildingIconHolder.transform;
                 upgradedPrefab.transform.localPosition = new Vector3(0, 0, 0);
                 upgradedPrefab.transform.localScale = new Vector3(0.8f, 0.8f, 1);
@@ -167,7 +167,7 @@ namespace DG.UI.Panels
             Transform tmpTransform3 = building.gameObject.transform.Find("HouseItems");
             if (tmpTransform3 != null)
             {
-                GameObject generalHouseItems = Instantiate(tmpTransform3.gameObject) as GameObject;
+                GameObject generalHouseItems = Instantiate(tmpTransform3.gameObject);
                 generalHouseItems.transform.parent = buildingIconHolder;
                 generalHouseItems.transform.localPosition = new Vector3(0, 0, 0);
                 generalHouseItems.transform.localScale = new Vector3(0.8f, 0.8f, 1);
@@ -182,7 +182,7 @@ namespace DG.UI.Panels
 			IDictionary<UnitVO, int> data = building.gameObject.GetComponent<TrainComponent>().ComputeOriginalUnitsSize();
 			foreach (var unitElem in data)
 			{
-                GameObject instance = Instantiate(unitIcon.gameObject) as GameObject;
+                GameObject instance = Instantiate(unitIcon.gameObject);
                 instance.transform.parent = bastionBoxContent.transform;
                 instance.transform.localPosition = new Vector3(80 + index * 100, 80, -15);
                 instance.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitElem.Key.IconName);

@@ -280,7 +280,7 @@ namespace DG.UI.Panels
                 if (buildingVO.ConstructionForStrongholdLevel != null && buildingVO.ConstructionForStrongholdLevel.Length > level + 1 && 
                     buildingVO.ConstructionForStrongholdLevel[level + 1] >= 1 && buildingVO.ConstructionForStrongholdLevel[level + 1] > buildingVO.ConstructionForStrongholdLevel[level])
                 {
-                    var gameObject = Instantiate(buildingIcon.gameObject) as GameObject;
+                    var gameObject = Instantiate(buildingIcon.gameObject);
                     gameObject.transform.parent = unlockBoxContent.transform;
                     gameObject.transform.localPosition = new Vector3(80 + (nr * 100), 80, -15);
 
@@ -321,7 +321,7 @@ namespace DG.UI.Panels
                 var rubble = (RubbleVO)kvp.Value;
                 if (rubble.StrongholdLevel == level + 1)
                 {
-                    var gameObject = Instantiate(buildingIcon.gameObject) as GameObject;
+                    var gameObject = Instantiate(buildingIcon.gameObject);
                     gameObject.transform.parent = unlockBoxContent.transform;
                     gameObject.transform.localPosition = new Vector3(80 + (nr * 100), 80, -15);
 
@@ -337,7 +337,7 @@ namespace DG.UI.Panels
                     if (coll != null)
                     {
                         sprite.SetSprite(coll, rubble.SpriteName);
-                        sprite.scale = new Vector3((float)0.25, (float)0.25, 1);
+                        sprite.scale = new Vector3(0.25f, 0.25f, 1);
                         sprite.color = new Color(rubble.SpriteColor[0], rubble.SpriteColor[1], rubble.SpriteColor[2]);
                     }
                     else
@@ -368,7 +368,7 @@ namespace DG.UI.Panels
                 var unitVO = (UnitVO)kvp.Value;
                 if (unitVO.Category == (int)UnitCategory.BastionTroop && unitVO.RequieredBastionLevel == (level + 1))
                 {
-                    var gameObject = Instantiate(unitIcon.gameObject) as GameObject;
+                    var gameObject = Instantiate(unitIcon.gameObject);
                     gameObject.transform.parent = unlockBoxContent.transform;
                     gameObject.transform.localPosition = new Vector3(80 + (nr * 100), 80, -15);
                     gameObject.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitVO.IconName);
@@ -383,10 +383,10 @@ namespace DG.UI.Panels
         {
             var go = building.gameObject.transform.Find("Assets");
             
-            GameObject goA = (GameObject) Instantiate(go.gameObject);
+            GameObject goA = Instantiate(go.gameObject);
             goA.transform.parent = buildingIconHolder;
             goA.transform.localPosition = new Vector3(0, 0, 0);
-            goA.transform.localScale = new Vector3((float)0.8, (float)0.8, 1);
+            goA.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 
             //for walls move the icon down
             if (vo.Category == BuildingCategory.Wall)
@@ -395,30 +395,30 @@ namespace DG.UI.Panels
             }
             
             if (vo.Category == BuildingCategory.MainHouse)
-                goA.transform.localScale = new Vector3((float) 0.42, (float) 0.42, 1);
+                goA.transform.localScale = new Vector3(0.42f, 0.42f, 1);
             
             var go2 = building.gameObject.transform.Find("Upgrades");
 
             if (go2 != null)
             {
-                GameObject goB = (GameObject)Instantiate(go2.gameObject);
+                GameObject goB = Instantiate(go2.gameObject);
                 goB.transform.parent = buildingIconHolder;
                 goB.transform.localPosition = new Vector3(0, 0, 0);
-                goB.transform.localScale = new Vector3((float) 0.8, (float) 0.8, 1);
+                goB.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 
                 if (vo.Category == BuildingCategory.MainHouse)
-                    goB.transform.localScale = new Vector3((float) 0.42, (float) 0.42, 1);
+                    goB.transform.localScale = new Vector3(0.42f, 0.42f, 1);
             }
             
             var go3 = building.gameObject.transform.Find("HouseItems");
 
             if (go3 != null)
             {
-                GameObject goC = (GameObject)Instantiate(go3.gameObject);
+                GameObject goC = Instantiate(go3.gameObject);
                 goC.transform.parent = buildingIconHolder;
 
                 goC.transform.localPosition = new Vector3(0, 0, 0);
-                goC.transform.localScale = new Vector3((float)0.8, (float)0.8, 1);
+                goC.transform.localScale = new Vector3(0.8f, 0.8f, 1);
             }
         }
 

@@ -56,7 +56,7 @@ namespace DG.UI.Panels
 			//init expeditions lists buttons
 			int i = 0;
 			foreach (KeyValuePair<int, IItemVO> pair in component.expeditionList) {
-				GameObject go = Instantiate(buttonPrefab.gameObject) as GameObject;
+				GameObject go = Instantiate(buttonPrefab.gameObject);
 				ExpeditionButtonBehaviour unit = go.GetComponent<ExpeditionButtonBehaviour>();
 				unit.init((ExpeditionVO) pair.Value,  component.buildingBehaviour.StatsComponent.level);
 				unit.ExpeditionSelected += OnExpeditionSelected;
@@ -160,7 +160,7 @@ namespace DG.UI.Panels
 			int j = 0;
 			foreach (var reward in vo.Rewards)
 			{
-				var go = Instantiate(dragonButtonPrefab.gameObject) as GameObject;
+				var go = Instantiate(dragonButtonPrefab.gameObject);
 				var dragon = go.GetComponent<DragonButtonBehaviour>();
 			    var unit = DataManager.Instance.Get<GameModel>().Get<UnitVO>(reward.UnitId);
 			    dragon.egg.color = new Color(unit.eggColor[0]/255f, unit.eggColor[1]/255f, unit.eggColor[2]/255f);

@@ -50,7 +50,7 @@ namespace DG.UI.Panels
 			authenticatedPlatforms = ExternalAuthentication.Instance.GetExternalAuthenticatedPlatforms();
 			for(int index = 0, length = authenticatedPlatforms.Count; index < length; index++)
 			{
-				externalPlatformFriends.Add((ExternalPlatform) authenticatedPlatforms[index].Platform, new ExternalPlatformData());
+				externalPlatformFriends.Add(authenticatedPlatforms[index].Platform, new ExternalPlatformData());
 			}
 
 			Logger.Log(this + " externalPlatformFriends Count " + externalPlatformFriends.Count);
@@ -115,7 +115,7 @@ namespace DG.UI.Panels
 			{
 				for(var i = 0; i < length; i++)
 				{
-					LoadFriends((ExternalPlatform) externalPlatforms[i].Platform);
+					LoadFriends(externalPlatforms[i].Platform);
 				}
 			}
 			else

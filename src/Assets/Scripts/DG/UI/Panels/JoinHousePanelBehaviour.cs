@@ -59,7 +59,7 @@ namespace DG.UI.Panels
             int yOffset = -160;
             for (int i = 0; i < list.Count; i++)
             {
-                GameObject houseItem = (GameObject)GameObject.Instantiate(houseIcon.gameObject);
+                GameObject houseItem = GameObject.Instantiate(houseIcon.gameObject);
                 houseItem.transform.parent = content.transform;
                 int x = xOffset * (i % 4);
 

@@ -111,7 +111,7 @@ namespace DG.UI.Panels
 
             for (int i = 1; i < hhousesLenght; i++)
             {
-                GameObject cycleItem = (GameObject)GameObject.Instantiate(item.gameObject);
+                GameObject cycleItem = GameObject.Instantiate(item.gameObject);
                 cycleItem.transform.parent = content.transform;
                 cycleItem.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - (i - 1) * panelItemYSpacing, panelItemZOffset);
                 cycleItem.GetComponent<LeaderboardPanelItemBehaviour>().Init(this.cyclesLeaderboard.Cycles[i], i % 2 == 0);
@@ -185,7 +185,7 @@ namespace DG.UI.Panels
 
             if (playerLeaderBoardItem == null)
             {
-                playerLeaderBoardItem = (GameObject)GameObject.Instantiate(item.gameObject);
+                playerLeaderBoardItem = GameObject.Instantiate(item.gameObject);
                 playerLeaderBoardItem.transform.parent = content.transform.parent;
                 playerLeaderBoardItem.transform.localPosition = new Vector3(-440.0f, 215.0f, -50.0f);
             }
@@ -215,7 +215,7 @@ namespace DG.UI.Panels
 
             for (int i = 0; i < hhousesLenght; i++)
             {
-                GameObject houseItem = (GameObject)GameObject.Instantiate(item.gameObject);
+                GameObject houseItem = GameObject.Instantiate(item.gameObject);
                 houseItem.transform.parent = content.transform;
                 houseItem.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - i * panelItemYSpacing, panelItemZOffset);
                 houseItem.GetComponent<LeaderboardPanelItemBehaviour>().Init(housesLeaderboard.Houses[i], i % 2 == 0);
@@ -243,7 +243,7 @@ namespace DG.UI.Panels
 
             for (int i = 0; i < userLenght; i++)
             {
-                GameObject playerItem = (GameObject)GameObject.Instantiate(item.gameObject);
+                GameObject playerItem = GameObject.Instantiate(item.gameObject);
                 playerItem.transform.parent = content.transform;
  
                 playerItem.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - i * panelItemYSpacing, panelItemZOffset);
@@ -274,7 +274,7 @@ namespace DG.UI.Panels
             // Add all other entries
             for (int i = 0; i < userLenght; i++)
             {
-                GameObject playerItem = (GameObject)GameObject.Instantiate(item.gameObject);
+                GameObject playerItem = GameObject.Instantiate(item.gameObject);
                 playerItem.transform.parent = content.transform;
 
                 playerItem.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - i * panelItemYSpacing, panelItemZOffset);

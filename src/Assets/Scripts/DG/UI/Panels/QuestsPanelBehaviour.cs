@@ -54,7 +54,7 @@ namespace DG.UI.Panels
                 else if (cleanList.Count >= 3) {
                     offsetX = -265;
                 }
-                GameObject questItem = (GameObject)GameObject.Instantiate(this.item.gameObject);
+                GameObject questItem = GameObject.Instantiate(this.item.gameObject);
                 questItem.transform.parent = content.transform;
                 questItem.transform.localPosition = new Vector3(offsetX + activeItems * 265, 150, -25);
 

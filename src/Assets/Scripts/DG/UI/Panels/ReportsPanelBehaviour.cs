@@ -112,7 +112,7 @@ namespace DG.UI.Panels
       int tot = troops.Count;
       for (int i = 0; i < tot; i++)
       {
-        GameObject instance = GameObject.Instantiate(likeAndTroopItem.gameObject) as GameObject;
+        GameObject instance = GameObject.Instantiate(likeAndTroopItem.gameObject);
         instance.transform.parent = content.transform;
         instance.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - i * panelItemYSpacing, panelItemZOffset);
         instance.GetComponent<ReportsLikeAndTroopPanelItemBehaviour>().Init(troops[i], i % 2 == 0);
@@ -152,7 +152,7 @@ namespace DG.UI.Panels
       int tot = likes.Count;
       for (int i = 0; i < tot; i++)
       {
-        GameObject instance = GameObject.Instantiate(likeAndTroopItem.gameObject) as GameObject;
+        GameObject instance = GameObject.Instantiate(likeAndTroopItem.gameObject);
         instance.transform.parent = content.transform;
         instance.transform.localPosition = new Vector3(panelItemXOffset, panelItemYOffset - i * panelItemYSpacing, panelItemZOffset);
         instance.GetComponent<ReportsLikeAndTroopPanelItemBehaviour>().Init(likes[i], i % 2 == 0);
@@ -200,7 +200,7 @@ namespace DG.UI.Panels
       foreach (BattleResult result in battles ?? new List<BattleResult>())
       {
         result.IsDefenderNew = false;
-        GameObject instance = GameObject.Instantiate(reportItem.gameObject) as GameObject;
+        GameObject instance = GameObject.Instantiate(reportItem.gameObject);
         instance.transform.parent = content.transform;
         instance.transform.localPosition = new Vector3(-442.0f, 100 - (position * 205), -25.0f);
         instance.GetComponent<ReportsPanelItemBehaviour>().Init(result);

@@ -55,7 +55,7 @@ namespace DG.UI.Panels
       {
         if ((pair.Value as UnitVO).Category == (int)UnitCategory.BastionTroop)
         {
-          GameObject instance = GameObject.Instantiate(trainUnitButtonTemplate) as GameObject;
+          GameObject instance = GameObject.Instantiate(trainUnitButtonTemplate);
           ResearchUnitButtonBehaviour button = instance.GetComponent<ResearchUnitButtonBehaviour>();
           unitsButtons.Add(button);
           button.init(this, pair.Value as UnitVO);

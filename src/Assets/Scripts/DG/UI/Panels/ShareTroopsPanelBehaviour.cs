@@ -71,7 +71,7 @@ namespace DG.UI.Panels
       int position = 0;
       foreach (GetTroopsRequestData data in list)
       {
-        GameObject instance = GameObject.Instantiate(item.gameObject) as GameObject;
+        GameObject instance = GameObject.Instantiate(item.gameObject);
         instance.GetComponent<ShareTroopsPanelItemBehaviour>().Init(data, position % 2 == 0);
         instance.GetComponent<ShareTroopsPanelItemBehaviour>().OnGiveTroop += OnTroopsGiven;
         instance.transform.parent = content.transform;

@@ -224,7 +224,7 @@ namespace DG.UI.ResultScreen
                     if (unit.Dead > 0)
                     {
                         UnitVO unitInfo = DataManager.Instance.Get<GameModel>().Get<UnitVO>(unit.Id);
-                        GameObject obj = (GameObject)Instantiate(unitIcon.gameObject);
+                        GameObject obj = Instantiate(unitIcon.gameObject);
                         obj.transform.parent = content.transform;
                         obj.transform.localScale = new Vector3(1, 1, 1);
                         obj.transform.localPosition = new Vector3(80 + (i * 100), 80, -15.0f);

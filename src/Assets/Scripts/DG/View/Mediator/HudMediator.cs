@@ -924,7 +924,7 @@ namespace DG.View.Mediator
 		/// Updates the cycle timer.
 		/// </summary>
 		private void UpdateCycleTimer() {
-			this.cycleRemainingTime = (int)(this.serverModel.Cycle.EndTime - this.serverModel.UTCTime);
+			this.cycleRemainingTime = this.serverModel.Cycle.EndTime - this.serverModel.UTCTime;
 			TimeSpan remainingTimeSpan = TimeSpan.FromSeconds(this.cycleRemainingTime);
 			if (this.cycleRemainingTime <= 0) {
 				this.CancelInvoke("UpdateCycleTimer");
