@@ -180,8 +180,8 @@ namespace DG.UI.Panels
             {
                 workshopBox.SetActive(true);
 
-                var dic = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
-                foreach (var kvp in dic)
+                var units = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
+                foreach (var kvp in units)
                 {
                     var unitVO = (UnitVO)kvp.Value;
                     if (unitVO.Category == (int)UnitCategory.Worker)
@@ -225,16 +225,16 @@ namespace DG.UI.Panels
                     {
                         if (DataManager.Instance.Get<UserModel>().GetMaxResource((Resource) i) < vo.Levels[level].Cost[i])
                         {
-                            var storagesIndex = mapModel.BuildingsByCategory[BuildingCategory.Storage];
-                            foreach (var storagesB in storagesIndex)
+                            var storages = mapModel.BuildingsByCategory[BuildingCategory.Storage];
+                            foreach (var storage in storages)
                             {
-                                if (storagesB.Building != null)
+                                if (storage.Building != null)
                                 {
-                                    if ((int) storagesB.Building.StatsComponent.resourceId == i &&
-                                        storagesB.Building.StatsComponent.level > 0)
+                                    if ((int) storage.Building.StatsComponent.resourceId == i &&
+                                        storage.Building.StatsComponent.level > 0)
                                     {
                                         var message = string.Format(Language.Get("WF_ALERT_NEGATIVE_2"),
-                                            storagesB.Building.BuildingData.LocalizedName());
+                                            storage.Building.BuildingData.LocalizedName());
                                         StorageUpgradeLabel.text = message;
                                         StorageUpgradeLabel.maxChars = message.Length;
                                         StorageUpgradeLabel.gameObject.SetActive(true);
@@ -272,8 +272,8 @@ namespace DG.UI.Panels
             int nr = 0;
 
             // Normal Buildings
-            var ITEMdic = DataManager.Instance.Get<GameModel>().Get<BuildingVO>();
-            foreach (var kvp in ITEMdic)
+            var buildings = DataManager.Instance.Get<GameModel>().Get<BuildingVO>();
+            foreach (var kvp in buildings)
             {
                 var buildingVO = (BuildingVO)kvp.Value;
 
@@ -314,9 +314,9 @@ namespace DG.UI.Panels
             }
 
             //Rubble
-            var RUBBLEdic = DataManager.Instance.Get<GameModel>().Get<RubbleVO>();
+            var rubbles = DataManager.Instance.Get<GameModel>().Get<RubbleVO>();
 
-            foreach (var kvp in RUBBLEdic)
+            foreach (var kvp in rubbles)
             {
                 var rubble = (RubbleVO)kvp.Value;
                 if (rubble.StrongholdLevel == level + 1)
@@ -362,8 +362,8 @@ namespace DG.UI.Panels
             unlockBox.SetActive(true);
             int nr = 0;
 
-            var dic = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
-            foreach (var kvp in dic)
+            var units = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
+            foreach (var kvp in units)
             {
                 var unitVO = (UnitVO)kvp.Value;
                 if (unitVO.Category == (int)UnitCategory.BastionTroop && unitVO.RequieredBastionLevel == (level + 1))
@@ -381,12 +381,12 @@ namespace DG.UI.Panels
         
         private void SetBuildingSprite(BuildingVO vo, int spriteId, BuildingBehaviour building)
         {
-            var go = building.gameObject.transform.Find("Assets");
+            var assetsTransform = building.gameObject.transform.Find("Assets");
             
-            GameObject goA = Instantiate(go.gameObject);
-            goA.transform.parent = buildingIconHolder;
-            goA.transform.localPosition = new Vector3(0, 0, 0);
-            goA.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+            GameObject assets = Instantiate(assetsTransform.gameObject);
+            assets.transform.parent = buildingIconHolder;
+            assets.transform.localPosition = new Vector3(0, 0, 0);
+            assets.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 
             //for walls move the icon down
             if (vo.Category == BuildingCategory.Wall)
@@ -395,30 +395,30 @@ namespace DG.UI.Panels
             }
             
             if (vo.Category == BuildingCategory.MainHouse)
-                goA.transform.localScale = new Vector3(0.42f, 0.42f, 1);
+                assets.transform.localScale = new Vector3(0.42f, 0.42f, 1);
             
-            var go2 = building.gameObject.transform.Find("Upgrades");
+            var upgradesTransform = building.gameObject.transform.Find("Upgrades");
 
-            if (go2 != null)
+            if (upgradesTransform != null)
             {
-                GameObject goB = Instantiate(go2.gameObject);
-                goB.transform.parent = buildingIconHolder;
-                goB.transform.localPosition = new Vector3(0, 0, 0);
-                goB.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+                GameObject upgrades = Instantiate(upgradesTransform.gameObject);
+                upgrades.transform.parent = buildingIconHolder;
+                upgrades.transform.localPosition = new Vector3(0, 0, 0);
+                upgrades.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 
                 if (vo.Category == BuildingCategory.MainHouse)
-                    goB.transform.localScale = new Vector3(0.42f, 0.42f, 1);
+                    upgrades.transform.localScale = new Vector3(0.42f, 0.42f, 1);
             }
             
-            var go3 = building.gameObject.transform.Find("HouseItems");
+            var houseItemsTransform = building.gameObject.transform.Find("HouseItems");
 
-            if (go3 != null)
+            if (houseItemsTransform != null)
             {
-                GameObject goC = Instantiate(go3.gameObject);
-                goC.transform.parent = buildingIconHolder;
+                GameObject houseItems = Instantiate(houseItemsTransform.gameObject);
+                houseItems.transform.parent = buildingIconHolder;
 
-                goC.transform.localPosition = new Vector3(0, 0, 0);
-                goC.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+                houseItems.transform.localPosition = new Vector3(0, 0, 0);
+                houseItems.transform.localScale = new Vector3(0.8f, 0.8f, 1);
             }
         }
 
