@@ -94,11 +94,11 @@ namespace DG.UI.Panels
             {
                 workshopBox.SetActive(true);
 
-                var unitsTmp = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
-                foreach (var unit in unitsTmp)
+                var units = DataManager.Instance.Get<GameModel>().Get<UnitVO>();
+                foreach (var unit in units)
                 {
                     UnitVO unitVo = (UnitVO)unit.Value;
-                    if (unitVo.Category == 1)
+                    if (unitVo.Category == (int)UnitCategory.Worker)
                     {
                         float percentageOffsetWorkerCapacity = 100;
                         if (level > 1)
@@ -136,8 +136,8 @@ namespace DG.UI.Panels
 		void SetBuildingSprite(BuildingVO vo, int spriteId, BuildingBehaviour building)
 		{
 
-            Transform tmpTransform = building.gameObject.transform.Find("Assets");
-            GameObject prefab = Instantiate(tmpTransform.gameObject);
+            Transform assetsTransform = building.gameObject.transform.Find("Assets");
+            GameObject prefab = Instantiate(assetsTransform.gameObject);
             prefab.transform.parent = buildingIconHolder;
 			prefab.transform.localPosition = new Vector3(0, 0, 0);
 			prefab.transform.localScale = new Vector3(0.8f,0.8f,1);
@@ -146,28 +146,28 @@ namespace DG.UI.Panels
                 buildingIconHolder.localPosition += new Vector3(0, -25, 0);
             }
 
-            if (vo.Category == 0)
+            if (vo.Category == BuildingCategory.MainHouse)
             {
                 prefab.transform.localScale = new Vector3(0.42f, 0.42f, 1);
             }
 
-		   	Transform tmpTransform2 = building.gameObject.transform.Find("Upgrades");
-		   	if (tmpTransform2 != null)
+		   	Transform upgradesTransform = building.gameObject.transform.Find("Upgrades");
+		   	if (upgradesTransform != null)
 		   	{
-                GameObject upgradedPrefab = Instantiate(tmpTransform2.gameObject);
+                GameObject upgradedPrefab = Instantiate(upgradesTransform.gameObject);
                 upgradedPrefab.transform.parent = buildingIconHolder.transform;
                 upgradedPrefab.transform.localPosition = new Vector3(0, 0, 0);
                 upgradedPrefab.transform.localScale = new Vector3(0.8f, 0.8f, 1);
-				if (vo.Category == 0)
+				if (vo.Category == BuildingCategory.MainHouse)
 				{
 					upgradedPrefab.transform.localScale = new Vector3(0.42f, 0.42f, 1);
 				}
 		   	}
 
-            Transform tmpTransform3 = building.gameObject.transform.Find("HouseItems");
-            if (tmpTransform3 != null)
+            Transform houseItemsTransform = building.gameObject.transform.Find("HouseItems");
+            if (houseItemsTransform != null)
             {
-                GameObject generalHouseItems = Instantiate(tmpTransform3.gameObject);
+                GameObject generalHouseItems = Instantiate(houseItemsTransform.gameObject);
                 generalHouseItems.transform.parent = buildingIconHolder;
                 generalHouseItems.transform.localPosition = new Vector3(0, 0, 0);
                 generalHouseItems.transform.localScale = new Vector3(0.8f, 0.8f, 1);
