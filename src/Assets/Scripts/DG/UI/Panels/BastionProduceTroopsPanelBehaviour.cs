@@ -211,9 +211,9 @@ namespace DG.UI.Panels
 
 			int[] cost = vo.Levels[userModel.GetUnitLevel(id)].Cost;
 			
-			int cantBuy = userModel.HasEnoughResources(cost);
+			int canBuy = userModel.HasEnoughResources(cost);
 
-            if (cantBuy == 1)
+            if (canBuy == 1)
             {
                 TrainTroopsCommand command = new TrainTroopsCommand(x, y, id, 1, false);
                 command.Execute();
@@ -265,7 +265,7 @@ namespace DG.UI.Panels
 			            }
 			        }
 
-			        int incomingGems = trainComponent.totalTrainingTime;
+			        int totalTrainingTime = trainComponent.totalTrainingTime;
 
 			        currentUnitTrainingTime = trainComponent.currentTroopRemainingTime;
 
@@ -275,7 +275,7 @@ namespace DG.UI.Panels
 			        TimeSpan currentUnit = currentUnitEndTime.Subtract(DateTime.UtcNow);
 
 			        DateTime endTime = DateTime.UtcNow;
-			        endTime = endTime.AddSeconds(incomingGems);
+			        endTime = endTime.AddSeconds(totalTrainingTime);
 
 			        TimeSpan total = endTime.Subtract(DateTime.UtcNow);
 
@@ -289,9 +289,9 @@ namespace DG.UI.Panels
 			        gemsAmountLabel.text = Utils.Utils.FormatPrice(totalGems);
 
 			        qb.timeLabel.text = Utils.Utils.FormatTimeSpan(currentUnit);
-			        float hola = (float) trainComponent.currentTroopRemainingTime/
+			        float remainingRatio = (float) trainComponent.currentTroopRemainingTime/
 			                     (float) trainComponent.troopTrainingTime;
-			        qb.progressBar.Value = 1 - hola;
+			        qb.progressBar.Value = 1 - remainingRatio;
 			        qb.progressBar.gameObject.SetActive(true);
 			    }
 			    else
@@ -348,15 +348,15 @@ namespace DG.UI.Panels
 
 					if (queue.Length <= 0)
 					{
-						bool fuCurrentTroop = false;
+						bool isCurrentTroop = false;
 
 						if (trainComponent.queue[0].Queue == queue)
 						{
-							fuCurrentTroop = true;
+							isCurrentTroop = true;
 						}
 
 						trainComponent.queue.Remove(training);
-						if (trainComponent.queue.Count > 0 && fuCurrentTroop)
+						if (trainComponent.queue.Count > 0 && isCurrentTroop)
 						{
 							trainComponent.currentTroopRemainingTime = Singleton<DataManager>.Instance.Get<GameModel>().Get<UnitVO>(trainComponent.queue[0].UnitId).Levels[0].TrainingTime;
 						}
