@@ -143,8 +143,8 @@ namespace DG.UI.ResultScreen
         private void AddRewards()
         {
             userModel.IncreaseResources(battleResult.AttackerLootedResources);
-            int c = 0;
-            float s = 1;
+            int rewardCount = 0;
+            float slot = 1;
             int deltaX = 140;
             int i;
 
@@ -158,17 +158,17 @@ namespace DG.UI.ResultScreen
                     TweenParms tween = new TweenParms();
                     tween.Prop("localScale", new Vector3(1.2f, 1.2f, 1));
                     tween.Ease(EaseType.EaseOutSine);
-                    tween.Delay(0.1f + (c * 0.25f));
+                    tween.Delay(0.1f + (rewardCount * 0.25f));
                     HOTween.To(rewards[i].transform, 0.25f, tween);
 
                     TweenParms tween2 = new TweenParms();
                     tween2.Prop("localScale", new Vector3(1, 1, 1));
                     tween2.Ease(EaseType.EaseOutSine);
-                    tween2.Delay(0.1f + (c * 0.25f) + 0.25f);
+                    tween2.Delay(0.1f + (rewardCount * 0.25f) + 0.25f);
                     HOTween.To(rewards[i].transform, 0.25f, tween2);
 
                     rewards[i].SetActive(true);
-                    c++;
+                    rewardCount++;
                 }
             }
 
@@ -182,32 +182,32 @@ namespace DG.UI.ResultScreen
                 TweenParms tween = new TweenParms();
                 tween.Prop("localScale", new Vector3(1.2f, 1.2f, 1));
                 tween.Ease(EaseType.EaseOutSine);
-                tween.Delay(0.1f + (c * 0.25f));
+                tween.Delay(0.1f + (rewardCount * 0.25f));
                 HOTween.To(rewards[i].transform, 0.25f, tween);
 
                 TweenParms tween2 = new TweenParms();
                 tween2.Prop("localScale", new Vector3(1, 1, 1));
                 tween2.Ease(EaseType.EaseOutSine);
-                tween2.Delay(0.1f + (c * 0.25f) + 0.25f);
+                tween2.Delay(0.1f + (rewardCount * 0.25f) + 0.25f);
                 HOTween.To(rewards[i].transform, 0.25f, tween2);
 
                 rewards[i].SetActive(true);
-                c++;
+                rewardCount++;
             }
 
-            float delta = c * deltaX / 2 + deltaX / 2;
+            float delta = rewardCount * deltaX / 2 + deltaX / 2;
 
             for (i = 0; i < rewards.Length; i++)
             {
                 if (rewards[i].gameObject.activeInHierarchy)
                 {
                     rewards[i].gameObject.transform.parent = this.rewardsAnchor;
-                    rewards[i].transform.localPosition = new Vector3(s * deltaX - delta, 75f, 0.0f);
-                    s++;
+                    rewards[i].transform.localPosition = new Vector3(slot * deltaX - delta, 75f, 0.0f);
+                    slot++;
                 }
             }
 
-            if (c == 0)
+            if (rewardCount == 0)
             {
                 this.noRewardsLabel.gameObject.SetActive(true);
             }
@@ -224,23 +224,23 @@ namespace DG.UI.ResultScreen
                     if (unit.Dead > 0)
                     {
                         UnitVO unitInfo = DataManager.Instance.Get<GameModel>().Get<UnitVO>(unit.Id);
-                        GameObject obj = Instantiate(unitIcon.gameObject);
-                        obj.transform.parent = content.transform;
-                        obj.transform.localScale = new Vector3(1, 1, 1);
-                        obj.transform.localPosition = new Vector3(80 + (i * 100), 80, -15.0f);
-                        if (unitInfo.Category == 3)
+                        GameObject casualtyIcon = Instantiate(unitIcon.gameObject);
+                        casualtyIcon.transform.parent = content.transform;
+                        casualtyIcon.transform.localScale = new Vector3(1, 1, 1);
+                        casualtyIcon.transform.localPosition = new Vector3(80 + (i * 100), 80, -15.0f);
+                        if (unitInfo.Category == (int)UnitCategory.Dragon)
                         {
-                            obj.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite("icon_unit_dragon");
-                            obj.GetComponent<UnitInfoIconBehaviour>().eggIcon.color = new Color(unitInfo.eggColor[0] / 255f, unitInfo.eggColor[1] / 255f, unitInfo.eggColor[2] / 255f);
-                            obj.GetComponent<UnitInfoIconBehaviour>().eggIcon.transform.parent.gameObject.SetActive(true);
+                            casualtyIcon.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite("icon_unit_dragon");
+                            casualtyIcon.GetComponent<UnitInfoIconBehaviour>().eggIcon.color = new Color(unitInfo.eggColor[0] / 255f, unitInfo.eggColor[1] / 255f, unitInfo.eggColor[2] / 255f);
+                            casualtyIcon.GetComponent<UnitInfoIconBehaviour>().eggIcon.transform.parent.gameObject.SetActive(true);
                         }
                         else
                         {
-                            obj.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitInfo.IconName);
+                            casualtyIcon.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitInfo.IconName);
                         }
-                        obj.GetComponent<UnitInfoIconBehaviour>().countLabel.text = "x" + unit.Dead;
+                        casualtyIcon.GetComponent<UnitInfoIconBehaviour>().countLabel.text = "x" + unit.Dead;
                         i = i + 1;
-                        totalCost += unitInfo.Levels[userModel.GetUnitLevel(unitInfo.id)].Cost[2] * unit.Dead;
+                        totalCost += unitInfo.Levels[userModel.GetUnitLevel(unitInfo.id)].Cost[(int)Resource.Food] * unit.Dead;
                     }
                 }
 
@@ -333,9 +333,9 @@ namespace DG.UI.ResultScreen
         }
         
         private void FadeOut() {
-            GameObject gameObject = GameObject.Find("BlackOverlay");
-            if (gameObject != null){
-                tk2dSprite sprite = gameObject.GetComponent<tk2dSprite>();
+            GameObject blackOverlay = GameObject.Find("BlackOverlay");
+            if (blackOverlay != null){
+                tk2dSprite sprite = blackOverlay.GetComponent<tk2dSprite>();
 
                 sprite.color = new Color(0,0,0,0);
 
