@@ -35,8 +35,7 @@ namespace DG.UI.Panels
             {
                 icon.SetSprite("house_" + vo.id);
 
-                int tmp = vo.id + 10;
-                nameLabel.text = Language.Get("WF_HOUSE_NAME_" + tmp);
+                nameLabel.text = Language.Get("WF_HOUSE_NAME_" + (vo.id + 10));
             }
             else
             {

@@ -29,10 +29,10 @@ namespace DG.UI.Panels
 			List<HouseVO> list = new List<HouseVO>();
             if (userModel.HouseId > 0)
             {
-                HouseVO tmpHousevo = new HouseVO();
-                tmpHousevo.Name = "WF_HOUSE_NAME_10";
-                tmpHousevo.id = -1;
-                list.Add(tmpHousevo);
+                HouseVO houselessVo = new HouseVO();
+                houselessVo.Name = "WF_HOUSE_NAME_10";
+                houselessVo.id = -1;
+                list.Add(houselessVo);
             }
 			var houses = DataManager.Instance.Get<GameModel>().Get<HouseVO>();
 			foreach (var house in houses)

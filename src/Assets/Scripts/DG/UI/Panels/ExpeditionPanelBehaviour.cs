@@ -57,9 +57,9 @@ namespace DG.UI.Panels
 			int i = 0;
 			foreach (KeyValuePair<int, IItemVO> pair in component.expeditionList) {
 				GameObject go = Instantiate(buttonPrefab.gameObject);
-				ExpeditionButtonBehaviour unit = go.GetComponent<ExpeditionButtonBehaviour>();
-				unit.init((ExpeditionVO) pair.Value,  component.buildingBehaviour.StatsComponent.level);
-				unit.ExpeditionSelected += OnExpeditionSelected;
+				ExpeditionButtonBehaviour button = go.GetComponent<ExpeditionButtonBehaviour>();
+				button.init((ExpeditionVO) pair.Value,  component.buildingBehaviour.StatsComponent.level);
+				button.ExpeditionSelected += OnExpeditionSelected;
 				go.transform.parent = content;
 				go.transform.localPosition = new Vector3(250 * i,0,-10f);
 				i++;

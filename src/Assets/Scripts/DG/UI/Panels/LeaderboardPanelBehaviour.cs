@@ -105,11 +105,11 @@ namespace DG.UI.Panels
         {
             this.CleanContent();
             this.playerLeaderBoardItem.GetComponent<LeaderboardPanelItemBehaviour>().Init(this.cyclesLeaderboard.Cycles[0], false);
-            int hhousesLenght = this.cyclesLeaderboard.Cycles.Length;
+            int cyclesLength = this.cyclesLeaderboard.Cycles.Length;
 
             scrollableArea.ContentLength = 0;
 
-            for (int i = 1; i < hhousesLenght; i++)
+            for (int i = 1; i < cyclesLength; i++)
             {
                 GameObject cycleItem = GameObject.Instantiate(item.gameObject);
                 cycleItem.transform.parent = content.transform;
@@ -209,11 +209,11 @@ namespace DG.UI.Panels
 
 
 
-            int hhousesLenght = housesLeaderboard.Houses.Length;
+            int housesLength = housesLeaderboard.Houses.Length;
 
             scrollableArea.ContentLength = 0;
 
-            for (int i = 0; i < hhousesLenght; i++)
+            for (int i = 0; i < housesLength; i++)
             {
                 GameObject houseItem = GameObject.Instantiate(item.gameObject);
                 houseItem.transform.parent = content.transform;

@@ -122,8 +122,8 @@ namespace DG.UI.Panels.Components
 		{
 			AnalyticsManager.i.LogLike("FriendsPanel", this.friendVO.likes);
 
-			var cmda = new LikeAUserCommand(this.friendVO.userId);
-			cmda.Execute();
+			var command = new LikeAUserCommand(this.friendVO.userId);
+			command.Execute();
 
 			this.friendVO.likes++;
 			this.friendVO.isLiked = true;

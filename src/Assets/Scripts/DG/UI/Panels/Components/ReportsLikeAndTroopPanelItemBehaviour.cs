@@ -125,8 +125,8 @@ namespace DG.UI.Panels.Components
 
 			this.playerLikes.text = (int.Parse(this.playerLikes.text) + 1)+string.Empty;
 			this.likeButton.OnClick -= OnLikeClicked;
-			var cmda = new LikeAUserCommand(this.userId);
-			cmda.Execute();
+			var command = new LikeAUserCommand(this.userId);
+			command.Execute();
 
 			this.DisableLike();
 		}

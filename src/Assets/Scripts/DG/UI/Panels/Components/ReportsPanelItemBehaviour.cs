@@ -150,26 +150,26 @@ namespace DG.UI.Panels.Components
 					{
 						var unitDataUnit = DataManager.Instance.Get<GameModel>().Get<UnitVO>(unit.Id);
 
-						GameObject iemUnit = GameObject.Instantiate(this.unitIcon.gameObject);
-						iemUnit.transform.parent = this.content.transform;
-						iemUnit.transform.localPosition = new Vector3(80 + (amount * 80), 90, -15);
-						iemUnit.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
+						GameObject unitItem = GameObject.Instantiate(this.unitIcon.gameObject);
+						unitItem.transform.parent = this.content.transform;
+						unitItem.transform.localPosition = new Vector3(80 + (amount * 80), 90, -15);
+						unitItem.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
 
 						if (unitDataUnit.Category == (int)UnitCategory.Dragon)
 						{
-							iemUnit.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite("icon_unit_dragon");
+							unitItem.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite("icon_unit_dragon");
 
-							iemUnit.GetComponent<UnitInfoIconBehaviour>().eggIcon.color =
+							unitItem.GetComponent<UnitInfoIconBehaviour>().eggIcon.color =
 								new Color(unitDataUnit.eggColor[0]/255f, unitDataUnit.eggColor[1]/255f, unitDataUnit.eggColor[2]/255f);
 
-							iemUnit.GetComponent<UnitInfoIconBehaviour>().eggIcon.transform.parent.gameObject.SetActive(true);
+							unitItem.GetComponent<UnitInfoIconBehaviour>().eggIcon.transform.parent.gameObject.SetActive(true);
 						}
 						else
 						{
-							iemUnit.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitDataUnit.IconName);
+							unitItem.GetComponent<UnitInfoIconBehaviour>().unitIcon.SetSprite(unitDataUnit.IconName);
 						}
 
-						iemUnit.GetComponent<UnitInfoIconBehaviour>().countLabel.text = unit.Dead+"/"+unit.Spawned;
+						unitItem.GetComponent<UnitInfoIconBehaviour>().countLabel.text = unit.Dead+"/"+unit.Spawned;
 
 						amount++;
 						totalDeaths  += unit.Dead;

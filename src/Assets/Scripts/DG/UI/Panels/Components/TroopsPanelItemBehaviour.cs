@@ -13,16 +13,16 @@ namespace DG.UI.Panels.Components
 		public tk2dTextMesh title;
 		public tk2dTextMesh InfoLabel;
 
-		public void init(IDictionary<UnitVO,int> b)
+		public void init(IDictionary<UnitVO,int> units)
 		{
-			if(b != null && b.Count > 0)
+			if(units != null && units.Count > 0)
 			{
 				InfoLabel.gameObject.SetActive(false);
 			}
 			UnitInfoIconBehaviour icon;
 			int i = 0;
 
-			foreach(KeyValuePair<UnitVO,int> pair in b ?? new Dictionary<UnitVO,int>())
+			foreach(KeyValuePair<UnitVO,int> pair in units ?? new Dictionary<UnitVO,int>())
 			{
 				GameObject go = Instantiate(unitIcon.gameObject);
 				go.transform.parent = content.transform;
