@@ -121,10 +121,10 @@ namespace DG.UI
         public static GameObject DisplayShop(int id)
         {
             GameObject go = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Popups/ShopPopupContent"));
-            ShopMediator sm = go.GetComponent<ShopMediator>();
-            sm.Init();
+            ShopMediator shopMediator = go.GetComponent<ShopMediator>();
+            shopMediator.Init();
             PopupManager.Instance.ShowPopup("LargePopup", PopupManager.PopupButton.Close, Language.Get("WF_GENERAL_BUTTON_8"), go);
-            if (id >= 0) sm.ShowCategory(id);
+            if (id >= 0) shopMediator.ShowCategory(id);
             return go;
         }
 

@@ -33,10 +33,10 @@ namespace DG.UI
 
 		public void DisplayMessage(string text, Color c)
 		{
-			GameObject obj = Instantiate(messageLabel.gameObject);
-			if (obj != null)
+			GameObject messageObject = Instantiate(messageLabel.gameObject);
+			if (messageObject != null)
 			{
-				tk2dTextMesh msg = obj.GetComponent<tk2dTextMesh>();
+				tk2dTextMesh msg = messageObject.GetComponent<tk2dTextMesh>();
 				msg.color = c;
 				msg.gameObject.SetActive(true);
 				msg.text = text;
@@ -66,13 +66,13 @@ namespace DG.UI
 
 		void HideAfterDelay(tk2dTextMesh message, float delay)
 		{
-			TweenParms p = new TweenParms();
-			p.Delay(delay);
-			p.Prop("color", new Color(message.color.r, message.color.g, message.color.b, 0.0f));
-			p.Ease(EaseType.Linear);
-			p.OnComplete(OnHideComplete, new object[0]);
+			TweenParms parms = new TweenParms();
+			parms.Delay(delay);
+			parms.Prop("color", new Color(message.color.r, message.color.g, message.color.b, 0.0f));
+			parms.Ease(EaseType.Linear);
+			parms.OnComplete(OnHideComplete, new object[0]);
 
-			HOTween.To(message, 0.2f, p);
+			HOTween.To(message, 0.2f, parms);
 		}
 
 		void OnHideComplete(TweenEvent p_callbackData)

@@ -123,13 +123,13 @@ namespace DG.UI
 			if (goConstructionTransform != null)
 			{
 				Vector3 lp = goConstructionTransform.localPosition;
-				GameObject goConstructioInstance = Instantiate (goConstructionTransform.gameObject);
-				goConstructioInstance.transform.parent = goAssetsInstance.transform;
-				goConstructioInstance.transform.localPosition = new Vector3 (0f, 0f, -1f);
-				goConstructioInstance.transform.localScale = new Vector3 (1f, 1f, 1f);
+				GameObject goConstructionInstance = Instantiate (goConstructionTransform.gameObject);
+				goConstructionInstance.transform.parent = goAssetsInstance.transform;
+				goConstructionInstance.transform.localPosition = new Vector3 (0f, 0f, -1f);
+				goConstructionInstance.transform.localScale = new Vector3 (1f, 1f, 1f);
 				if (buildingVo.Category == GroundHelper.BuildingCategory.Pit)
 				{
-					goConstructioInstance.transform.localScale = new Vector3 (0.21f, 0.21f, 1f);
+					goConstructionInstance.transform.localScale = new Vector3 (0.21f, 0.21f, 1f);
 				}
 			}
 			

@@ -767,10 +767,10 @@ namespace DG.View.Mediator
 					houses.Add ((HouseVO)housePair.Value);
 				}
 
-				IList<Block> bblocks = this.mapModel.BuildingsByCategory[BuildingCategory.HouseBuilding];
-				if (bblocks != null && bblocks.Count > 0) {
-					Block bBlock = bblocks [0];
-					PopupHelper.DisplayJoinHouse(houses, bBlock.Building.GetComponent<HouseBuildingComponent>());
+				IList<Block> houseBlocks = this.mapModel.BuildingsByCategory[BuildingCategory.HouseBuilding];
+				if (houseBlocks != null && houseBlocks.Count > 0) {
+					Block houseBlock = houseBlocks [0];
+					PopupHelper.DisplayJoinHouse(houses, houseBlock.Building.GetComponent<HouseBuildingComponent>());
 				}
 			}
 		}
