@@ -58,7 +58,7 @@ namespace DG.View.ButtonBehaviour
 			int[] upgradeCost = unitData.Levels[userModel.GetUnitLevel(unitData.id)].UpgradeCost;
 			if (upgradeCost != null)
 			{
-				priceLbl.text = Utils.Utils.FormatPrice(upgradeCost[3]);
+				priceLbl.text = Utils.Utils.FormatPrice(upgradeCost[(int)Resource.Mana]);
 			}
 			else
 			{

@@ -65,7 +65,7 @@ namespace DG.View.ButtonBehaviour
 			int level = Zenrorel.Core.Singleton<DataManager>.Instance.Get<UserModel>().GetUnitLevel(vo.id);
 			this.panel = panel;
 			unitData = vo;
-			priceLbl.text = string.Empty + unitData.Levels[level].Cost[2];
+			priceLbl.text = string.Empty + unitData.Levels[level].Cost[(int)Resource.Food];
 			sizeLbl.text = string.Empty + unitData.HousingSpace;
 			
 			var collection = tk2dSystem.LoadResourceByName <tk2dSpriteCollectionData>(unitData.IconSC);
