@@ -67,8 +67,8 @@ namespace DG.UI.Panels
 
 			
 			//init unit info panel
-			GameObject resource = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/UnitInfoPanel"));
-			unitInfoPanel = resource.GetComponent<UnitInfoPanelBehaviour>();
+			GameObject infoPanelObject = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/UnitInfoPanel"));
+			unitInfoPanel = infoPanelObject.GetComponent<UnitInfoPanelBehaviour>();
 			unitInfoPanel.gameObject.transform.parent = infoContent;
 			unitInfoPanel.gameObject.transform.localPosition = Vector3.zero;
 			unitInfoPanel.gameObject.SetActive(false);

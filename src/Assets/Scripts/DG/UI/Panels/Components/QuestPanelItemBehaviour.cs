@@ -30,21 +30,21 @@ namespace DG.UI.Panels.Components
 
 			this.IsNew.SetActive(vo.IsNew);
 
-			string resourceString = string.Empty;
+			string questTitle = string.Empty;
 			if(vo.LocalizationKeys != null && vo.LocalizationKeys.Length == 1)
 			{
-				resourceString = string.Format (vo.LocalizedName(),Language.Get(vo.LocalizationKeys[0]));
+				questTitle = string.Format (vo.LocalizedName(),Language.Get(vo.LocalizationKeys[0]));
 			}
 			else if(vo.LocalizationKeys != null && vo.LocalizationKeys.Length == 2)
 			{
-				resourceString = string.Format (vo.LocalizedName(),Language.Get(vo.LocalizationKeys[0]),Language.Get(vo.LocalizationKeys[1]));
+				questTitle = string.Format (vo.LocalizedName(),Language.Get(vo.LocalizationKeys[0]),Language.Get(vo.LocalizationKeys[1]));
 			}
 			else
 			{
-				resourceString = vo.LocalizedName();
+				questTitle = vo.LocalizedName();
 			}
 
-			this.title.text = resourceString;
+			this.title.text = questTitle;
 			this.descriptionLabel.text = vo.LocalizedDescription();
 			this.progressLabel.text = vo.Progression+" / "+vo.Value;
 			this.progressBar.Value = vo.Completed ? 1:vo.Progression/vo.Value;
