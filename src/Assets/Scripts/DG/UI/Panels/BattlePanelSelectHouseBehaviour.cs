@@ -29,10 +29,10 @@ namespace DG.UI.Panels
 			List<HouseVO> list = new List<HouseVO>();
             if (userModel.HouseId > 0)
             {
-                HouseVO tmpHousevo = new HouseVO();
-                tmpHousevo.Name = "WF_HOUSE_NAME_10";
-                tmpHousevo.id = -1;
-                list.Add(tmpHousevo);
+                HouseVO houselessVo = new HouseVO();
+                houselessVo.Name = "WF_HOUSE_NAME_10";
+                houselessVo.id = -1;
+                list.Add(houselessVo);
             }
 			var houses = DataManager.Instance.Get<GameModel>().Get<HouseVO>();
 			foreach (var house in houses)
@@ -51,7 +51,7 @@ namespace DG.UI.Panels
 			int height = -118;
 			for (int i = 0; i < list.Count; i++) 
 			{
-                GameObject instance = (GameObject)Instantiate(itemPrefab.gameObject);
+                GameObject instance = Instantiate(itemPrefab.gameObject);
                 instance.transform.parent = content.transform;
 				int x = width * (i % 4);
                 int y = height * (int)Mathf.Floor(i / 4);

@@ -56,10 +56,10 @@ namespace DG.UI.Panels
 			//init expeditions lists buttons
 			int i = 0;
 			foreach (KeyValuePair<int, IItemVO> pair in component.expeditionList) {
-				GameObject go = Instantiate(buttonPrefab.gameObject) as GameObject;
-				ExpeditionButtonBehaviour unit = go.GetComponent<ExpeditionButtonBehaviour>();
-				unit.init((ExpeditionVO) pair.Value,  component.buildingBehaviour.StatsComponent.level);
-				unit.ExpeditionSelected += OnExpeditionSelected;
+				GameObject go = Instantiate(buttonPrefab.gameObject);
+				ExpeditionButtonBehaviour button = go.GetComponent<ExpeditionButtonBehaviour>();
+				button.init((ExpeditionVO) pair.Value,  component.buildingBehaviour.StatsComponent.level);
+				button.ExpeditionSelected += OnExpeditionSelected;
 				go.transform.parent = content;
 				go.transform.localPosition = new Vector3(250 * i,0,-10f);
 				i++;
@@ -67,8 +67,8 @@ namespace DG.UI.Panels
 
 			
 			//init unit info panel
-			GameObject resource = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/UnitInfoPanel"));
-			unitInfoPanel = resource.GetComponent<UnitInfoPanelBehaviour>();
+			GameObject infoPanelObject = (GameObject) Instantiate(Resources.Load("Prefabs/Popups/UnitInfoPanel"));
+			unitInfoPanel = infoPanelObject.GetComponent<UnitInfoPanelBehaviour>();
 			unitInfoPanel.gameObject.transform.parent = infoContent;
 			unitInfoPanel.gameObject.transform.localPosition = Vector3.zero;
 			unitInfoPanel.gameObject.SetActive(false);
@@ -160,7 +160,7 @@ namespace DG.UI.Panels
 			int j = 0;
 			foreach (var reward in vo.Rewards)
 			{
-				var go = Instantiate(dragonButtonPrefab.gameObject) as GameObject;
+				var go = Instantiate(dragonButtonPrefab.gameObject);
 				var dragon = go.GetComponent<DragonButtonBehaviour>();
 			    var unit = DataManager.Instance.Get<GameModel>().Get<UnitVO>(reward.UnitId);
 			    dragon.egg.color = new Color(unit.eggColor[0]/255f, unit.eggColor[1]/255f, unit.eggColor[2]/255f);

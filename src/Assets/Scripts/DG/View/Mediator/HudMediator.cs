@@ -767,10 +767,10 @@ namespace DG.View.Mediator
 					houses.Add ((HouseVO)housePair.Value);
 				}
 
-				IList<Block> bblocks = this.mapModel.BuildingsByCategory[BuildingCategory.HouseBuilding];
-				if (bblocks != null && bblocks.Count > 0) {
-					Block bBlock = bblocks [0];
-					PopupHelper.DisplayJoinHouse(houses, bBlock.Building.GetComponent<HouseBuildingComponent>());
+				IList<Block> houseBlocks = this.mapModel.BuildingsByCategory[BuildingCategory.HouseBuilding];
+				if (houseBlocks != null && houseBlocks.Count > 0) {
+					Block houseBlock = houseBlocks [0];
+					PopupHelper.DisplayJoinHouse(houses, houseBlock.Building.GetComponent<HouseBuildingComponent>());
 				}
 			}
 		}
@@ -924,7 +924,7 @@ namespace DG.View.Mediator
 		/// Updates the cycle timer.
 		/// </summary>
 		private void UpdateCycleTimer() {
-			this.cycleRemainingTime = (int)(this.serverModel.Cycle.EndTime - this.serverModel.UTCTime);
+			this.cycleRemainingTime = this.serverModel.Cycle.EndTime - this.serverModel.UTCTime;
 			TimeSpan remainingTimeSpan = TimeSpan.FromSeconds(this.cycleRemainingTime);
 			if (this.cycleRemainingTime <= 0) {
 				this.CancelInvoke("UpdateCycleTimer");
